@@ -1,0 +1,8 @@
+/// <summary>
+/// Audio output route.
+/// </summary>
+public enum AudioType
+{
+  Headset,
+  Amplifier,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Only two quality levels are defined.
+/// </summary>
+public enum VideoQuality
+{
+  Low,
+  Middle,
+}

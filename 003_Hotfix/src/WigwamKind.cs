@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a wigwam is the main one or a part.
+/// </summary>
+public enum WigwamKind
+{
+  Main,
+  Part,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a wigwam is shown immersively.
+/// </summary>
+public enum WigwamMode
+{
+  NoneImmerse,
+  Immerse,
+}
