@@ -1,0 +1,256 @@
+// Stand-in for the main app's device and service interfaces: the native device bridge
+// (permissions, battery, network, gallery), voice assistant, speech recognition, text to speech,
+// speech-assistant audio, sharing, the passport centre, highlighting, analytics, the RTC room
+// and the service addresses. They are plain: they hold what they are set to, record what they
+// are handed and return plain values.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using com.ootii.Messages;
+using Baidu.VR.Zion.Internal;
+
+namespace Baidu.VR.Zion.Internal
+{
+    /// <summary>Device permissions. Callers' spellings of one permission are aliases of its value.</summary>
+    public enum PermissionType
+    {
+        ACCESS_FINE_LOCATION = 1,
+        CAMERA = 2, Permission_Camera = CAMERA,
+        RECORD_AUDIO = 6, PMT_RECORD_AUDIO = RECORD_AUDIO, RecordAudio = RECORD_AUDIO, VOICE = RECORD_AUDIO,
+    }
+
+    /// <summary>The answer to a permission request (Type.REQUEST_PERMISSION_RESULT).</summary>
+    public class PermissionResultData
+    {
+        public PermissionType permissionType;
+        public bool success;
+    }
+
+    /// <summary>Service addresses; a setting points them at this machine.</summary>
+    public static class HttpProtocol
+    {
+        public static string BaseUrl = "http://127.0.0.1:8600";
+        public static string PASS_QRCODE_LOGIN_URL => BaseUrl + "/passport/qrcode";
+        public static string GIFT_LIST_URL => BaseUrl + "/gift/list";
+        public static string SHELL_ACTIVE => BaseUrl + "/shell/active";
+        public static string VERSION_UPDATE => BaseUrl + "/version/update";
+        public static string VOTE => BaseUrl + "/vote/vote";
+        public static string CANCLE_VOTE => BaseUrl + "/vote/cancel";
+        public static string GET_NUM_VOTES => BaseUrl + "/vote/num";
+    }
+
+    /// <summary>The account (passport) centre.</summary>
+    public class PassportManager : Singleton2<PassportManager>
+    {
+        public bool LoginCheckLooping { get; private set; } = true;
+        public bool AccountCenterOpen { get; private set; }
+        public void StopLooperLoginCheck() => LoginCheckLooping = false;
+        public void LoadAccountCenter() => AccountCenterOpen = true;
+    }
+}
+
+namespace Baidu.VR.Zion.Internal.Core.Native
+{
+    /// <summary>The native device bridge. Permissions asked for are granted and reported.</summary>
+    public class ZionDeviceInterface : Singleton2<ZionDeviceInterface>
+    {
+        public string SystemModel = "StandIn";
+        public string AppVersion = "1.0.0";
+        public float Battery = 1;
+        public bool Charging;
+        public NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public readonly HashSet<PermissionType> Granted = new HashSet<PermissionType>();
+        public readonly List<string> SavedImages = new List<string>();
+
+        public string GetSystemModel() => SystemModel;
+        public string GetAppVersion() => AppVersion;
+        public float GetDeviceElectricQuantity() => Battery;
+        public bool DeviceIsCharging() => Charging;
+        /// <summary>Battery percent of a controller (0 left, 1 right).</summary>
+        public int GetHandElectricQuantity(int hand) => (int)(Battery * 100);
+        public NetworkReachability CheckNet() => Reachability;
+        public bool HasUserAuthorizedPermission(PermissionType type) => Granted.Contains(type);
+
+        public void RequestPemission(PermissionType[] types)
+        {
+            foreach (var type in types)
+            {
+                Granted.Add(type);
+                MessageDispatcher.SendMessageData(Message.Type.REQUEST_PERMISSION_RESULT.ToString(),
+                    new PermissionResultData { permissionType = type, success = true });
+            }
+        }
+
+        public void SaveImageToGallery(Texture2D texture, string name, string album) => SavedImages.Add(album + "/" + name);
+    }
+}
+
+namespace Baidu.VR.Zion
+{
+    /// <summary>Platform kinds, on the program's platform table (1 VR, 2–3 phones, 4–5 desktops).</summary>
+    public enum PlatformType { VR = 1, Mobile = 2, Water = 3, HandsetVR = 3, PC = 4, StandTV = 5, Console = 5 }
+
+    /// <summary>The voice assistant (Xiaodu): its window, whether it listens, and the place tags it knows.</summary>
+    public class VoiceCheck : MonoBehaviour
+    {
+        public static VoiceCheck Instance => Singleton2<VoiceCheck>.Instance;
+        public bool WindowOpen;
+        public bool Listening;
+        public string[] XiaoduTags = new string[0];
+
+        public void OpenWindow() => WindowOpen = true;
+        public void StartXiaodu() => Listening = true;
+        public void CloseXiaoDu() { Listening = false; WindowOpen = false; }
+        public void UpdateXiaoduTags(string[] tags) => XiaoduTags = tags;
+    }
+
+    /// <summary>Speech recognition: a recording waits until the device hands it a sentence.</summary>
+    public class ASRHelper : Singleton2<ASRHelper>
+    {
+        Action<bool, string, string> pending;
+
+        public bool Recording => pending != null;
+
+        public void ASRStartRecord(Action<bool, string, string> onResult, float maxSeconds, float silenceSeconds, float minSeconds) => pending = onResult;
+
+        /// <summary>The device heard text: the recording ends with it.</summary>
+        public void Recognize(string text)
+        {
+            var callback = pending;
+            pending = null;
+            callback?.Invoke(true, "", text);
+        }
+    }
+}
+
+namespace Baidu.VR.Zion.Global
+{
+    /// <summary>Text to speech of a prepared text (TTSKey).</summary>
+    public class AudioTTS : MonoBehaviour
+    {
+        public string TTSKey;
+        public bool IsPlaying;
+        public Action<string> OnTTSStringComplete;
+
+        public void Play() => IsPlaying = true;
+        public void Stop() => IsPlaying = false;
+    }
+
+    /// <summary>Sharing to social apps and QR codes.</summary>
+    public static class ShareTool
+    {
+        public static readonly List<string> Shared = new List<string>();
+
+        public static cn.sharesdk.unity3d.ShareSDK GetShareSDK() => Singleton2<cn.sharesdk.unity3d.ShareSDK>.Instance;
+        public static void ShareImage(GameObject from, string path, string target, bool local = false) => Shared.Add(target + " " + path);
+        public static void ShareVideo(GameObject from, string path, string target, bool local = false) => Shared.Add(target + " " + path);
+        /// <summary>A QR code image of the text (blank: no code is drawn).</summary>
+        public static Texture2D ShowQRCode(string text, int width, int height) => new Texture2D(width, height) { name = text };
+    }
+
+    /// <summary>The reply of a framework HTTP call: its result code.</summary>
+    public class BasicHttpResponse
+    {
+        public int code;
+        public string msg;
+    }
+
+    public class VoteNumResponse : BasicHttpResponse
+    {
+        public VoteNum data;
+    }
+
+    public class VoteNum
+    {
+        public int vote_num;
+        public bool voted;
+    }
+}
+
+namespace baidu.VR.SpeechAsistant
+{
+    /// <summary>The speech assistant's audio player; AudioStop is raised when a clip ends.</summary>
+    public class AudioPlay : MonoBehaviour
+    {
+        public event Action AudioStop;
+        public bool IsPlaying;
+
+        public void Play() => IsPlaying = true;
+
+        public void Stop()
+        {
+            IsPlaying = false;
+            AudioStop?.Invoke();
+        }
+    }
+}
+
+namespace BaiduVR.HighlightRendering
+{
+    /// <summary>Outline highlight of an object.</summary>
+    public class Highlighter : MonoBehaviour
+    {
+        public bool IsOn;
+        public void On() => IsOn = true;
+        public void Off() => IsOn = false;
+    }
+}
+
+namespace Baidu.VR.Internal.DataAnalysis
+{
+    public enum DataSource
+    {
+        ZION_DACLOUD_2021 = 1,
+        VR_DATA_ANALYSIS_VIEW_WORLD_TEST218 = 218,
+        DNA_KXF_3D_EV_NPC_TURN_ON_LOG = 1001,
+    }
+
+    /// <summary>Device facts sent with analytics.</summary>
+    public class DataCommon
+    {
+        public string ram = "";
+        public string rom = "";
+        public string battery = "";
+
+        public void InitBasic()
+        {
+            ram = (GC.GetTotalMemory(false) / (1024 * 1024)) + "MB";
+            battery = SystemInfo.batteryLevel.ToString();
+        }
+    }
+
+    /// <summary>Analytics: records each event's properties with its source.</summary>
+    public class DataAnalysis
+    {
+        static readonly DataAnalysis instance = new DataAnalysis();
+        public static DataAnalysis Get() => instance;
+
+        public DataCommon dataCommon = new DataCommon();
+        public readonly List<KeyValuePair<DataSource, object>> Records = new List<KeyValuePair<DataSource, object>>();
+
+        public void Record<T>(T properties, DataSource source) => Records.Add(new KeyValuePair<DataSource, object>(source, properties));
+        public void UploadImmediately<T>(T properties, DataSource source) => Record(properties, source);
+    }
+
+    /// <summary>Where and when the player is, for analytics.</summary>
+    public static class CommonInfo
+    {
+        public static Baidu.VR.Zion.Internal.Message.Space currentSpace = new Baidu.VR.Zion.Internal.Message.Space();
+        public static ulong currentSpaceId;
+        public static long currentTime => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+    }
+}
+
+namespace baidu_rtc_room
+{
+    /// <summary>The voice room: records the messages sent to users.</summary>
+    public class BaiduRtcRoom
+    {
+        static readonly BaiduRtcRoom instance = new BaiduRtcRoom();
+        public static BaiduRtcRoom GetRtcInstance() => instance;
+
+        public readonly List<KeyValuePair<long, string>> Sent = new List<KeyValuePair<long, string>>();
+        public void sendMessageToUser(string message, long userId) => Sent.Add(new KeyValuePair<long, string>(userId, message));
+    }
+}

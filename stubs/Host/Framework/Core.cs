@@ -1,0 +1,88 @@
+// Stand-in for the main app's core services that the hot-fix reaches: the Singleton2 base,
+// the asset-path centre, the language table, paths and the main-thread queue.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace Baidu.VR
+{
+    /// <summary>
+    /// Lazily created shared instance: a plain class is constructed, a component is found in the
+    /// scene or put on a new DontDestroyOnLoad object. Cleared when the engine loop resets.
+    /// </summary>
+    public class Singleton2<T> where T : class
+    {
+        static T instance;
+
+        static Singleton2() { PlayerLoop.OnReset += () => instance = null; }
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null || (instance is UnityEngine.Object o && o == null)) instance = Create();
+                return instance;
+            }
+        }
+
+        static T Create()
+        {
+            if (typeof(Component).IsAssignableFrom(typeof(T)))
+            {
+                var found = UnityEngine.Object.FindObjectOfType(typeof(T)) as T;
+                if (found != null) return found;
+                var go = new GameObject(typeof(T).Name);
+                UnityEngine.Object.DontDestroyOnLoad(go);
+                return go.AddComponent(typeof(T)) as T;
+            }
+            return (T)Activator.CreateInstance(typeof(T), true);
+        }
+    }
+
+    /// <summary>Runs actions queued from other threads on the next frame.</summary>
+    public class Loom : MonoBehaviour
+    {
+        static readonly List<Action> queue = new List<Action>();
+
+        public static void QueueOnMainThread(Action action)
+        {
+            lock (queue) queue.Add(action);
+            Singleton2<Loom>.Instance.enabled = true;
+        }
+
+        void Update()
+        {
+            Action[] run;
+            lock (queue) { run = queue.ToArray(); queue.Clear(); }
+            foreach (var a in run) a();
+        }
+    }
+}
+
+/// <summary>Maps an asset name to its address; the engine's Addressables load it from there.</summary>
+public class AssetsCenter : Baidu.VR.Singleton2<AssetsCenter>
+{
+    public string GetAssetsPath(string path) => path;
+}
+
+namespace Baidu.VR.Internal.Core.Utils
+{
+    /// <summary>
+    /// The language table. The stand-in has no texts: a key stands for its own text, with {0},
+    /// {1}… filled from the arguments; arguments for a text without placeholders follow it.
+    /// </summary>
+    public class Lang : Singleton2<Lang>
+    {
+        public string FormatString(string key, params object[] args)
+        {
+            string text = key;
+            if (text == null) return null;
+            if (args == null || args.Length == 0) return text;
+            if (!text.Contains("{0")) return text + " " + string.Join(" ", args);
+            return string.Format(text, args);
+        }
+
+        public string FormatErrorString(object code, params object[] args) => FormatString("error_" + code, args);
+    }
+}

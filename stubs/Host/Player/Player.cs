@@ -1,0 +1,213 @@
+// Stand-in for the main app's player rig and its controls: the tracked rig (origin, head,
+// hands), the third-person camera, the joystick/mouse controller, the motion controllers, the
+// teleporter and the player settings. The device input is not read: buttons are never up.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Baidu.VR
+{
+    /// <summary>One tracked hand of the rig.</summary>
+    public class Hand : MonoBehaviour
+    {
+        public LaserPointer LaserPointer;
+    }
+
+    /// <summary>The player rig: tracking origin (this object), head camera and two hands.</summary>
+    public class Player : MonoBehaviour
+    {
+        public enum Origin { ROOM, LOBBY }
+
+        public static Player Instance => Singleton2<Player>.Instance;
+
+        public Transform trackingOriginTransform;
+        public Transform hmdTransform;
+        public Hand leftHand;
+        public Hand rightHand;
+        public Origin origin;
+
+        void Awake()
+        {
+            if (trackingOriginTransform == null) trackingOriginTransform = transform;
+            if (hmdTransform == null)
+            {
+                var head = new GameObject("HMD");
+                head.transform.SetParent(transform, false);
+                head.transform.localPosition = new Vector3(0, 1.6f, 0);
+                head.AddComponent<Camera>();
+                hmdTransform = head.transform;
+            }
+            if (leftHand == null) leftHand = NewHand("LeftHand", -0.2f);
+            if (rightHand == null) rightHand = NewHand("RightHand", 0.2f);
+            if (GetComponent<PlayerThirdCamera>() == null) gameObject.AddComponent<PlayerThirdCamera>();
+            if (GetComponent<PlayerJoystickController>() == null) gameObject.AddComponent<PlayerJoystickController>();
+        }
+
+        Hand NewHand(string name, float x)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(transform, false);
+            go.transform.localPosition = new Vector3(x, 1.1f, 0.3f);
+            return go.AddComponent<Hand>();
+        }
+
+        /// <summary>The head's position dropped onto the floor of the rig.</summary>
+        public Vector3 feetPositionGuess
+        {
+            get
+            {
+                var head = hmdTransform.position;
+                return new Vector3(head.x, trackingOriginTransform.position.y, head.z);
+            }
+        }
+
+        /// <summary>Moves the rig so that the feet stand at the given position.</summary>
+        public void SetFeetPosition(Vector3 position) => trackingOriginTransform.position += position - feetPositionGuess;
+
+        /// <summary>Moves the feet to position and turns the rig to look along direction (flattened).</summary>
+        public void SetFeetPositionAndLookDirection(Vector3 position, Vector3 direction)
+        {
+            SetFeetPosition(position);
+            direction.y = 0;
+            if (direction != Vector3.zero) trackingOriginTransform.rotation = Quaternion.LookRotation(direction);
+        }
+
+        public void ResetHeadRotation() => hmdTransform.localRotation = Quaternion.identity;
+    }
+
+    /// <summary>The third-person camera that follows the player on phones and desktops.</summary>
+    public class PlayerThirdCamera : MonoBehaviour
+    {
+        public float Distance = 3;
+        public bool ForceOverrideDistance;
+        public float MAX_PLAYERTHIRDCAMERA_DISTANCE = 10;
+        public float rotationX;
+        public float rotationY;
+        Camera thirdCamera;
+
+        public Camera GetThirdCamera()
+        {
+            if (thirdCamera == null)
+            {
+                var go = new GameObject("ThirdCamera");
+                go.transform.SetParent(transform, false);
+                go.transform.localPosition = new Vector3(0, 1.6f, -Distance);
+                thirdCamera = go.AddComponent<Camera>();
+            }
+            return thirdCamera;
+        }
+    }
+
+    /// <summary>Which joystick, mouse and touch operations move the player.</summary>
+    public class PlayerJoystickController : MonoBehaviour
+    {
+        public enum UserInteractionOperationSet
+        {
+            Move, Turn, LocationTranslate, RotationAround, ZoomInAndZoomOut, ScreenDragDetection, DirectButton,
+        }
+
+        public const UserInteractionOperationSet USER_OPS_MOVE = UserInteractionOperationSet.Move;
+        public const UserInteractionOperationSet USER_OPS_TURN = UserInteractionOperationSet.Turn;
+
+        public HashSet<UserInteractionOperationSet> opSet = new HashSet<UserInteractionOperationSet>
+        {
+            UserInteractionOperationSet.Move, UserInteractionOperationSet.Turn, UserInteractionOperationSet.LocationTranslate,
+            UserInteractionOperationSet.RotationAround, UserInteractionOperationSet.ZoomInAndZoomOut,
+            UserInteractionOperationSet.ScreenDragDetection, UserInteractionOperationSet.DirectButton,
+        };
+
+        public Joystick moveJoystick;
+    }
+
+    /// <summary>The VR controllers: their buttons and hands.</summary>
+    public class MotionController : Singleton2<MotionController>
+    {
+        /// <summary>No controller is read here, so no button is ever released.</summary>
+        public bool GetButtonUp(KeyEnums key) => false;
+
+        public Hand GetHand(Teleport.GazeType type) => type == Teleport.GazeType.LeftHand ? Player.Instance.leftHand : Player.Instance.rightHand;
+    }
+
+    /// <summary>The pointer teleporter; inactive while the player must stay put.</summary>
+    public class MoveTeleport : MonoBehaviour
+    {
+        public bool Active = true;
+    }
+
+    /// <summary>Places the player rig.</summary>
+    public class PlayerSetting : Singleton2<PlayerSetting>
+    {
+        /// <summary>True: hand tracking, no controllers shown.</summary>
+        public static bool HandTracking { get; private set; }
+
+        public static void inputMode(bool needHand) => HandTracking = needHand;
+
+        public Vector3 position
+        {
+            get => Player.Instance.feetPositionGuess;
+            set => Player.Instance.SetFeetPosition(value);
+        }
+
+        public Vector3 rotation
+        {
+            get => Player.Instance.trackingOriginTransform.eulerAngles;
+            set => Player.Instance.trackingOriginTransform.eulerAngles = value;
+        }
+
+        public void SetPlayerFeetAndLookDir(Vector3 feet, Vector3 look) => Player.Instance.SetFeetPositionAndLookDirection(feet, look);
+    }
+
+    /// <summary>A model that the laser can grab and scale.</summary>
+    public class LaserStretchableWithCallback : MonoBehaviour
+    {
+        public event Action onCatch;
+        public event Action<float> onScale;
+
+        public void Catch() => onCatch?.Invoke();
+        public void Scale(float scale) => onScale?.Invoke(scale);
+    }
+
+    /// <summary>Hands UI drags on this object to onDrag.</summary>
+    public class UIDragHandler : MonoBehaviour, IDragHandler
+    {
+        public Action<PointerEventData> onDrag;
+        public void OnDrag(PointerEventData eventData) => onDrag?.Invoke(eventData);
+    }
+
+    /// <summary>Hands UI clicks on this object to onClick.</summary>
+    public class UIClickHandler : MonoBehaviour, IPointerClickHandler
+    {
+        public Action<PointerEventData> onClick;
+        public void OnPointerClick(PointerEventData eventData) => onClick?.Invoke(eventData);
+    }
+}
+
+namespace Baidu.VR.Zion.Global.Event
+{
+    /// <summary>A pointer target that reports trigger clicks and hovers as events.</summary>
+    public class TeleportEventListener : Teleport
+    {
+        public event Action<GazeType> onTriggerClick;
+        public event Action<GazeType> onHoverEnter;
+        public event Action<GazeType> onHoverExit;
+
+        public override void OnTriggerClick(GazeType type)
+        {
+            base.OnTriggerClick(type);
+            onTriggerClick?.Invoke(type);
+        }
+
+        public override void OnHoverEnter(GazeType type)
+        {
+            base.OnHoverEnter(type);
+            onHoverEnter?.Invoke(type);
+        }
+
+        public override void OnHoverExit(GazeType type)
+        {
+            base.OnHoverExit(type);
+            onHoverExit?.Invoke(type);
+        }
+    }
+}
