@@ -72,6 +72,8 @@ namespace Baidu.VR.Zion.Internal.Core.Native
         public NetworkReachability CheckNet() => Reachability;
         public bool HasUserAuthorizedPermission(PermissionType type) => Granted.Contains(type);
 
+        public void RequestPemission(PermissionType type) => RequestPemission(new[] { type });
+
         public void RequestPemission(PermissionType[] types)
         {
             foreach (var type in types)
@@ -216,7 +218,7 @@ namespace Baidu.VR.Internal.DataAnalysis
         public void InitBasic()
         {
             ram = (GC.GetTotalMemory(false) / (1024 * 1024)) + "MB";
-            battery = SystemInfo.batteryLevel.ToString();
+            battery = Baidu.VR.Zion.Internal.Core.Native.ZionDeviceInterface.Instance.GetDeviceElectricQuantity().ToString();
         }
     }
 

@@ -58,7 +58,7 @@ namespace Baidu.VR.Zion.Internal.Message
     {
         public ulong id;
         public string name;
-        public uint staticid;
+        public ulong staticid;
         public int gender;
         public string faces;
         public string equipment;
@@ -249,7 +249,7 @@ namespace Baidu.VR.Zion.Internal.Message
     {
         public UserMaterial[] list = new UserMaterial[0];
         public bool has_next;
-        public long offset;
+        public int offset;
     }
 
     public class UserMaterialListResponse
@@ -321,7 +321,7 @@ namespace Baidu.VR.Zion.Internal.Message
     {
         public string url;
         public string method;
-        public string body;
+        public string param;
         public Action<int, string> response;
     }
 
@@ -330,8 +330,8 @@ namespace Baidu.VR.Zion.Internal.Message
         public string name;
         public string desc;
         public string desc_img;
-        public long begin_time;
-        public long end_time;
+        public ulong begin_time;
+        public ulong end_time;
     }
 
     public class GetActivityList

@@ -33,7 +33,8 @@ namespace Baidu.VR.Zion
         public string CurPlayerCG;
         public bool CGPlaying;
         public bool ForceSingleMode;
-        public float Latency;
+        /// <summary>Round trip to the server, in milliseconds.</summary>
+        public uint Latency;
         public long coinXirang;
         public bool ChatForbid;
         public bool voiceUserBan;

@@ -50,10 +50,11 @@ namespace Baidu.VR.Zion
         public readonly List<string> SentRequests = new List<string>();
         Action<NetworkErrorCode, string> pendingResponse;
 
-        public Vector3 LocalScale
+        /// <summary>The object's uniform scale.</summary>
+        public float LocalScale
         {
-            get => transform.localScale;
-            set => transform.localScale = value;
+            get => transform.localScale.x;
+            set => transform.localScale = Vector3.one * value;
         }
 
         public void SetOwner(NetworkPlayer owner) => IsOwner = owner == null || owner == GlobalData.Instance.Me;
@@ -95,8 +96,8 @@ namespace Baidu.VR.Zion
         public string equipment;
     }
 
-    /// <summary>A networked animation: playing or paused.</summary>
-    public class NetworkAnimator : MonoBehaviour
+    /// <summary>A networked object with an animation: playing or paused.</summary>
+    public class NetworkAnimator : NetworkObject
     {
         public bool Playing = true;
         public void Pause() => Playing = false;
