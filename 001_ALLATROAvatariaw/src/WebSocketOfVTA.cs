@@ -67,7 +67,7 @@ namespace ALLATRO.Avatariaw
 
             m_voiceData = new Dictionary<string, BlendShapesData>();
 
-            InnerClassSingleton<UpdateManager>.GetInstance().AddCallBack(SendHeartBeat);
+            UpdateManager.GetInstance().AddCallBack(SendHeartBeat);
         }
 
         /// <summary>

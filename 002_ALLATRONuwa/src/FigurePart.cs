@@ -172,10 +172,9 @@ namespace ALLATRO.Nuwa
                     Transform rbone = Owner.Bones.GetBoneObject(renderers[i].rootBone.name);
                     if (null != rbone)
                     {
-                        // Already bound to this skeleton, so the whole method returns and later
-                        // renderers are skipped.
+                        // Already bound to this skeleton, so this renderer is skipped.
                         if (renderers[i].rootBone == rbone)
-                            return;
+                            continue;
 
                         renderers[i].rootBone = rbone;
                     }

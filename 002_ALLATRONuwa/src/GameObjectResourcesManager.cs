@@ -21,7 +21,7 @@ namespace ALLATRO.Nuwa
         public override bool LoadAndAdd(string name)
         {
             bool reslut = base.LoadAndAdd(name);
-            m_dic[name] = GameObject.Instantiate<GameObject>(m_dic[name]);
+            if (reslut) m_dic[name] = GameObject.Instantiate<GameObject>(m_dic[name]);
             return reslut;
         }
     }

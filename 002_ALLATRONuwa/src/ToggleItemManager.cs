@@ -100,7 +100,7 @@ namespace ALLATRO.Nuwa
         protected override GameObject CreateObject(int index)
         {
             var v = base.CreateObject(index);
-            CreateItem(v, index);
+            m_allItemObj[index] = (R)Activator.CreateInstance(typeof(R), CreateItem(v, index), index, m_itemAction);
             return v;
         }
 
