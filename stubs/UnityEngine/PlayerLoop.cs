@@ -76,6 +76,7 @@ namespace UnityEngine
             Random.InitState(0);
             SceneManagement.SceneManager.ResetScenes();
             AssetDatabaseFiles.ClearCache();
+            AddressableAssets.Addressables.ResetInstances();
             OnReset?.Invoke();
         }
 
