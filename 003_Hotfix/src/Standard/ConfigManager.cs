@@ -9,7 +9,7 @@ namespace Hotfix.Standard
     /// Every member here is empty: loading does nothing, and both getters return null whatever is
     /// asked for.
     /// </summary>
-    public class ZionConfigs
+    public class ConfigManager
     {
         public void LoadAllConfig()
         {
