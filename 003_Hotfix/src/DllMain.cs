@@ -113,6 +113,31 @@ namespace Hotfix
         public const string sceneConferenceHallLoading = "ConferenceHallLoading";
         public const string sceneElevatorLoading = "ElevatorLoading";
 
+        // Platform ids (curPlatform): 1 VR headset, 2 Android phone, 3 iOS phone, 4 Windows desktop,
+        // 5 macOS desktop, 0 editor. The stand-alone headset logs in in its own window; the desktops
+        // (WEBGL, LITE_MOBILE) log in with a QR code.
+        public const int PLATFORM_VR = 1;
+        public const int PLATFORM_STANDALONE = 1;
+        public const int PLATFORM_MOBILE = 2;
+        public const int PLATFORM_PCWIN = 4;
+        public const int PLATFORM_WEBGL = 4;
+        public const int PLATFORM_LITE_MOBILE = 5;
+
+        // Headset brands are the VR headset.
+        public static class RunningPlatform
+        {
+            public const int Vive = 1;
+            public const int Pico = 1;
+            public const int Quest = 1;
+            public const int PICO4 = 1;
+        }
+
+        // The app in the headset, which looks through the HMD.
+        public static class PlatForm
+        {
+            public const int APP = 1;
+        }
+
         /// <summary>
         /// Single shared handshake flag: each request clears it before sending, and
         /// OnInternalCoreEvent sets it when the matching reply or failure arrives. Only one request

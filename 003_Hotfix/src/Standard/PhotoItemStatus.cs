@@ -13,5 +13,6 @@ namespace Hotfix.Standard
         UploadOver,
         UploadError,
         SyncOver,
+        Init,
     }
 }

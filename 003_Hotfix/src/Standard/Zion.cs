@@ -56,6 +56,14 @@ namespace Hotfix.Standard
         }
 
         /// <summary>
+        /// The id of the space the player is in, from the space list; 0 before entering one.
+        /// </summary>
+        public ulong GetCurSpaceId()
+        {
+            return DllMain.findSpace(DllMain.curSpace);
+        }
+
+        /// <summary>
         /// Stores the callback and runs Init as a coroutine, so this returns at once. uiCanvas,
         /// headTopManager and configs stay null until the callback fires; a null callback is
         /// allowed.

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using Hotfix.Standard;
+using UnityEngine;
+
+namespace Hotfix
+{
+    /// <summary>
+    /// Panels that register themselves by name (MainUIPanel, InviteCodePanel) so other code can find,
+    /// open and close them. A destroyed panel reads as null.
+    /// </summary>
+    public class UIManager
+    {
+        static UIManager _instance;
+
+        readonly Dictionary<string, GameObject> panels = new Dictionary<string, GameObject>();
+
+        public static UIManager Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new UIManager();
+                }
+                return _instance;
+            }
+        }
+
+        public void AddPanel(string name, GameObject panel)
+        {
+            panels[name] = panel;
+        }
+
+        public GameObject GetPanel(string name)
+        {
+            panels.TryGetValue(name, out GameObject panel);
+            return panel != null ? panel : null;
+        }
+
+        public void OpenPanel(string name)
+        {
+            GameObject panel = GetPanel(name);
+            if (panel != null)
+            {
+                Zion.Instance.uiCanvas.Open(panel);
+            }
+        }
+
+        public void ClosePanel(string name)
+        {
+            GameObject panel = GetPanel(name);
+            if (panel != null)
+            {
+                Zion.Instance.uiCanvas.Close(panel);
+            }
+        }
+    }
+}
