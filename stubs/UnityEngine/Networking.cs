@@ -245,7 +245,7 @@ namespace UnityEngine.Networking
             if (err != null) { error = err; result = Result.ConnectionError; }
             else if (code >= 400) { error = "HTTP/1.1 " + code + " " + ((HttpStatusCode)code); result = Result.ProtocolError; }
             else result = Result.Success;
-            if (body != null && downloadHandler != null) downloadHandler.Received(body);
+            if (err == null || !(downloadHandler is DownloadHandlerFile)) downloadHandler?.Received(body ?? new byte[0]);
             isDone = true;
             op.Complete();
             return true;
