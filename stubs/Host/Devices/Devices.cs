@@ -44,7 +44,9 @@ namespace Baidu.VR.Zion.Internal
     public class PassportManager : Singleton2<PassportManager>
     {
         public bool LoginCheckLooping { get; private set; } = true;
-        public bool AccountCenterOpen { get; private set; }
+        /// <summary>Shared by every instance: callers reach it through Singleton and Singleton2.</summary>
+        public static bool AccountCenterOpen { get; private set; }
+        static PassportManager() { PlayerLoop.OnReset += () => AccountCenterOpen = false; }
         public void StopLooperLoginCheck() => LoginCheckLooping = false;
         public void LoadAccountCenter() => AccountCenterOpen = true;
     }
@@ -144,6 +146,8 @@ namespace Baidu.VR.Zion.Global
     {
         public static readonly List<string> Shared = new List<string>();
 
+        static ShareTool() { PlayerLoop.OnReset += Shared.Clear; }
+
         public static cn.sharesdk.unity3d.ShareSDK GetShareSDK() => Singleton2<cn.sharesdk.unity3d.ShareSDK>.Instance;
         public static void ShareImage(GameObject from, string path, string target, bool local = false) => Shared.Add(target + " " + path);
         public static void ShareVideo(GameObject from, string path, string target, bool local = false) => Shared.Add(target + " " + path);
@@ -225,8 +229,7 @@ namespace Baidu.VR.Internal.DataAnalysis
     /// <summary>Analytics: records each event's properties with its source.</summary>
     public class DataAnalysis
     {
-        static readonly DataAnalysis instance = new DataAnalysis();
-        public static DataAnalysis Get() => instance;
+        public static DataAnalysis Get() => Baidu.VR.Singleton2<DataAnalysis>.Instance;
 
         public DataCommon dataCommon = new DataCommon();
         public readonly List<KeyValuePair<DataSource, object>> Records = new List<KeyValuePair<DataSource, object>>();
@@ -249,8 +252,7 @@ namespace baidu_rtc_room
     /// <summary>The voice room: records the messages sent to users.</summary>
     public class BaiduRtcRoom
     {
-        static readonly BaiduRtcRoom instance = new BaiduRtcRoom();
-        public static BaiduRtcRoom GetRtcInstance() => instance;
+        public static BaiduRtcRoom GetRtcInstance() => Baidu.VR.Singleton2<BaiduRtcRoom>.Instance;
 
         public readonly List<KeyValuePair<long, string>> Sent = new List<KeyValuePair<long, string>>();
         public void sendMessageToUser(string message, long userId) => Sent.Add(new KeyValuePair<long, string>(userId, message));

@@ -44,6 +44,7 @@ namespace Baidu.VR
     public class Loom : MonoBehaviour
     {
         static readonly List<Action> queue = new List<Action>();
+        static Loom() { PlayerLoop.OnReset += () => { lock (queue) queue.Clear(); }; }
 
         public static void QueueOnMainThread(Action action)
         {

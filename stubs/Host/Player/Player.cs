@@ -140,6 +140,7 @@ namespace Baidu.VR
     {
         /// <summary>True: hand tracking, no controllers shown.</summary>
         public static bool HandTracking { get; private set; }
+        static PlayerSetting() { PlayerLoop.OnReset += () => HandTracking = false; }
 
         public static void inputMode(bool needHand) => HandTracking = needHand;
 
