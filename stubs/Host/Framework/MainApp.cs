@@ -1,0 +1,22 @@
+// Stand-in for the main app's own start-up, before it loads the hot-fix: the per-frame pump of
+// the avatar parts' UpdateManager and the load of the face-node table that avatars are built on.
+// HostApp calls MainApp.Boot() before DllMain.DllLoaded().
+using UnityEngine;
+using ALLATRO.Nuwa;
+
+namespace Baidu.VR.Zion.Internal
+{
+    public class MainApp : MonoBehaviour
+    {
+        public static MainApp Boot()
+        {
+            var go = new GameObject("[MainApp]");
+            DontDestroyOnLoad(go);
+            var app = go.AddComponent<MainApp>();
+            app.StartCoroutine(InnerClassSingleton<NodeInfoDataManager>.GetInstance().UnityWebRequestReadLitJsonData());
+            return app;
+        }
+
+        void Update() => UpdateManager.GetInstance().RunCallBack();
+    }
+}
