@@ -155,6 +155,32 @@ namespace Baidu.VR.Zion.Global
         public static Texture2D ShowQRCode(string text, int width, int height) => new Texture2D(width, height) { name = text };
     }
 
+    /// <summary>The framework's HTTP helper: posts a body and hands the reply (or the error) back on the main thread.</summary>
+    public static class HttpClient
+    {
+        public static void Post(string url, string body, Action<string> onSuccess, Action<string> onFail, int timeoutSeconds)
+        {
+            Loom.Ensure();
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                try
+                {
+                    using (var client = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(timeoutSeconds) })
+                    using (var reply = await client.PostAsync(url, new System.Net.Http.StringContent(body ?? "", System.Text.Encoding.UTF8, "application/json")))
+                    {
+                        var text = await reply.Content.ReadAsStringAsync();
+                        if (reply.IsSuccessStatusCode) Loom.QueueOnMainThread(() => onSuccess?.Invoke(text));
+                        else Loom.QueueOnMainThread(() => onFail?.Invoke(((int)reply.StatusCode) + " " + text));
+                    }
+                }
+                catch (Exception e)
+                {
+                    Loom.QueueOnMainThread(() => onFail?.Invoke(e.Message));
+                }
+            });
+        }
+    }
+
     /// <summary>The reply of a framework HTTP call: its result code.</summary>
     public class BasicHttpResponse
     {

@@ -46,10 +46,13 @@ namespace Baidu.VR
         static readonly List<Action> queue = new List<Action>();
         static Loom() { PlayerLoop.OnReset += () => { lock (queue) queue.Clear(); }; }
 
+        /// <summary>Makes sure the pump exists; call on the main thread.</summary>
+        public static void Ensure() => _ = Singleton2<Loom>.Instance;
+
         public static void QueueOnMainThread(Action action)
         {
             lock (queue) queue.Add(action);
-            Singleton2<Loom>.Instance.enabled = true;
+            if (!System.Threading.Thread.CurrentThread.IsThreadPoolThread) Ensure();
         }
 
         void Update()
