@@ -98,6 +98,7 @@ namespace UnityEngine
         {
             if (wantsToQuit != null) foreach (Func<bool> f in wantsToQuit.GetInvocationList()) if (!f()) return;
             quitRequested = true; quitExitCode = exitCode;
+            foreach (var b in PlayerLoop.live.ToArray()) if (b is MonoBehaviour && !b.destroyed) Messages.Call(b, "OnApplicationQuit");
             quitting?.Invoke();
         }
         public static void OpenURL(string url) { lock (openedURLs) openedURLs.Add(url); }

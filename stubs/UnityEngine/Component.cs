@@ -168,9 +168,10 @@ namespace UnityEngine
     // Awake/OnEnable/OnDisable as objects enter, leave or change activation in the scene.
     internal static class LifeCycle
     {
-        internal static void ActivationChanged(GameObject go, bool active)
+        // Runs on the object whose activation changed and on its children that follow it (those active themselves).
+        internal static void ActivationChanged(GameObject go, bool active, bool root = true)
         {
-            if (!go.activeSelf || go.destroyed) return;
+            if ((!root && !go.activeSelf) || go.destroyed) return;
             foreach (var c in go.components.ToArray())
             {
                 if (c.destroyed) continue;
@@ -178,7 +179,7 @@ namespace UnityEngine
                 if (!active && c is MonoBehaviour mb) { PlayerLoop.StopCoroutines(mb, null); }
             }
             foreach (var t in go.transform.children.ToArray())
-                if (!active || go.activeInHierarchy) ActivationChanged(t.gameObject, active);
+                if (!active || go.activeInHierarchy) ActivationChanged(t.gameObject, active, false);
         }
         internal static void Awaken(Component c)
         {

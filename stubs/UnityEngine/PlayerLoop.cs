@@ -37,9 +37,12 @@ namespace UnityEngine
         public static void Step()
         {
             inFrame = true;
+            var outer = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(MainThreadContext.Instance);
             try
             {
                 Time.Advance(FrameTime);
+                MainThreadContext.Instance.Drain();
                 SceneManagement.SceneManager.ProcessPending();
                 Func<bool>[] ps; lock (pollers) ps = pollers.ToArray();
                 foreach (var p in ps)
@@ -61,7 +64,7 @@ namespace UnityEngine
                 foreach (var d in destroys.ToArray())
                     if (d.at <= Time.time + 1e-5f) { destroys.Remove(d); Object.DestroyImmediate(d.obj); }
             }
-            finally { inFrame = false; }
+            finally { inFrame = false; System.Threading.SynchronizationContext.SetSynchronizationContext(outer); }
         }
 
         public static void Reset()
@@ -70,6 +73,7 @@ namespace UnityEngine
                 foreach (var r in GameObject.sceneRoots.ToArray()) { try { r.DestroyNow(); } catch (Exception e) { Debug.LogException(e); } GameObject.sceneRoots.Remove(r); }
             live.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             lock (pollers) pollers.Clear();
+            MainThreadContext.Instance.Clear();
             Time.ResetClock();
             Input.ResetState();
             PlayerPrefs.DeleteAll();
@@ -99,6 +103,23 @@ namespace UnityEngine
                 if (i.owner.isActiveAndEnabled || i.rate <= 0) Messages.Call(i.owner, i.method);
             }
         }
+    }
+
+    // Like Unity's main-thread context: an await inside a frame resumes at the start of a later frame, on the thread that runs frames.
+    internal sealed class MainThreadContext : System.Threading.SynchronizationContext
+    {
+        internal static readonly MainThreadContext Instance = new MainThreadContext();
+        readonly Queue<(System.Threading.SendOrPostCallback, object)> queue = new Queue<(System.Threading.SendOrPostCallback, object)>();
+        public override void Post(System.Threading.SendOrPostCallback d, object state) { lock (queue) queue.Enqueue((d, state)); }
+        public override void Send(System.Threading.SendOrPostCallback d, object state) => d(state);
+        public override System.Threading.SynchronizationContext CreateCopy() => this;
+        internal void Drain()
+        {
+            (System.Threading.SendOrPostCallback, object)[] items;
+            lock (queue) { items = queue.ToArray(); queue.Clear(); }
+            foreach (var (d, s) in items) { try { d(s); } catch (Exception e) { Debug.LogException(e); } }
+        }
+        internal void Clear() { lock (queue) queue.Clear(); }
     }
 
     public static partial class Time
