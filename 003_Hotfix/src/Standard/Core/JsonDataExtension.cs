@@ -18,6 +18,15 @@ namespace Hotfix.Standard.Core
         }
 
         /// <summary>
+        /// Gives the value under key when json is an object holding that key.
+        /// </summary>
+        public static bool TryGetValue(this JsonData json, string key, out JsonData value)
+        {
+            value = GetValue(json, key);
+            return value != null;
+        }
+
+        /// <summary>
         /// The value under key converted to T (3 read as a float gives 3f), or defaultValue when the key
         /// is missing or holds null, an object or an array.
         /// </summary>
