@@ -48,14 +48,12 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool IsDone => op == null || op.done;
         public float PercentComplete => IsDone ? 1f : 0f;
         public Exception OperationException => op?.exception;
-        public string DebugName => op?.name ?? "";
         public Task<object> Task => op?.tcs.Task ?? System.Threading.Tasks.Task.FromResult<object>(null);
         public event Action<AsyncOperationHandle> Completed { add { var a = value; op?.OnCompleted(o => a(new AsyncOperationHandle(o))); } remove { } }
         public event Action<AsyncOperationHandle> Destroyed { add { } remove { } }
         public bool IsValid() => op != null && op.refs > 0;
         public AsyncOperationHandle<T> Convert<T>() => new AsyncOperationHandle<T>(op);
         public object WaitForCompletion() { op?.Finish(); return Result; }
-        public DownloadStatus GetDownloadStatus() => new DownloadStatus { IsDone = IsDone };
         object IEnumerator.Current => Result;
         bool IEnumerator.MoveNext() => !IsDone;
         void IEnumerator.Reset() { }
@@ -72,14 +70,11 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool IsDone => op == null || op.done;
         public float PercentComplete => IsDone ? 1f : 0f;
         public Exception OperationException => op?.exception;
-        public string DebugName => op?.name ?? "";
         public Task<TObject> Task { get { var o = op; return o == null ? System.Threading.Tasks.Task.FromResult(default(TObject)) : o.tcs.Task.ContinueWith(t => t.Result is TObject r ? r : default, TaskContinuationOptions.ExecuteSynchronously); } }
         public event Action<AsyncOperationHandle<TObject>> Completed { add { var a = value; op?.OnCompleted(o => a(new AsyncOperationHandle<TObject>(o))); } remove { } }
-        public event Action<AsyncOperationHandle> CompletedTypeless { add { var a = value; op?.OnCompleted(o => a(new AsyncOperationHandle(o))); } remove { } }
         public event Action<AsyncOperationHandle> Destroyed { add { } remove { } }
         public bool IsValid() => op != null && op.refs > 0;
         public TObject WaitForCompletion() { op?.Finish(); return Result; }
-        public DownloadStatus GetDownloadStatus() => new DownloadStatus { IsDone = IsDone };
         public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> h) => new AsyncOperationHandle(h.op);
         object IEnumerator.Current => Result;
         bool IEnumerator.MoveNext() => !IsDone;
@@ -87,7 +82,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool Equals(AsyncOperationHandle<TObject> other) => op == other.op;
         public override int GetHashCode() => op?.GetHashCode() ?? 0;
     }
-    public struct DownloadStatus { public long TotalBytes, DownloadedBytes; public bool IsDone; public float Percent => TotalBytes > 0 ? (float)DownloadedBytes / TotalBytes : IsDone ? 1 : 0; }
 }
 
 namespace UnityEngine.ResourceManagement.ResourceProviders
@@ -95,7 +89,6 @@ namespace UnityEngine.ResourceManagement.ResourceProviders
     public struct SceneInstance
     {
         public Scene Scene { get; internal set; }
-        public AsyncOperation ActivateAsync() => new AsyncOperation().CompleteNextFrame();
     }
     public struct InstantiationParameters
     {
@@ -103,16 +96,6 @@ namespace UnityEngine.ResourceManagement.ResourceProviders
         public InstantiationParameters(Transform parent, bool instantiateInWorldSpace) { Parent = parent; InstantiateInWorldPosition = instantiateInWorldSpace; Position = Vector3.zero; Rotation = Quaternion.identity; SetPositionRotation = false; }
         public InstantiationParameters(Vector3 position, Quaternion rotation, Transform parent) { Parent = parent; Position = position; Rotation = rotation; InstantiateInWorldPosition = false; SetPositionRotation = true; }
     }
-}
-
-namespace UnityEngine.ResourceManagement.ResourceLocations
-{
-    public interface IResourceLocation { string InternalId { get; } string PrimaryKey { get; } Type ResourceType { get; } }
-}
-
-namespace UnityEngine.AddressableAssets.ResourceLocators
-{
-    public interface IResourceLocator { string LocatorId { get; } IEnumerable<object> Keys { get; } }
 }
 
 namespace UnityEngine.AddressableAssets
@@ -124,27 +107,9 @@ namespace UnityEngine.AddressableAssets
         public InvalidKeyException(object key, Type type) : base($"InvalidKeyException: No Location found for Key={key}, Type={type}") { Key = key; Type = type; }
     }
 
-    [Serializable] public class AssetReference
-    {
-        [SerializeField] string m_AssetGUID = "";
-        public AssetReference() { }
-        public AssetReference(string guid) { m_AssetGUID = guid; }
-        public string AssetGUID => m_AssetGUID;
-        public object RuntimeKey => m_AssetGUID;
-        public bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
-        public AsyncOperationHandle<T> LoadAssetAsync<T>() => Addressables.LoadAssetAsync<T>(m_AssetGUID);
-        public AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false) => Addressables.InstantiateAsync(m_AssetGUID, parent, instantiateInWorldSpace);
-        public void ReleaseAsset() { }
-    }
-    [Serializable] public class AssetReferenceGameObject : AssetReference { public AssetReferenceGameObject(string guid) : base(guid) { } }
-    [Serializable] public class AssetReferenceT<TObject> : AssetReference where TObject : Object { public AssetReferenceT(string guid) : base(guid) { } }
-
     public static partial class Addressables
     {
         static readonly HashSet<GameObject> instances = new HashSet<GameObject>();
-        sealed class Locator : ResourceLocators.IResourceLocator { public string LocatorId => "AssetDatabaseFiles"; public IEnumerable<object> Keys => new object[0]; }
-        public static string RuntimePath => AssetDatabaseFiles.Root;
-        public static string BuildPath => AssetDatabaseFiles.Root;
 
         static (object, Exception) Load(object key, Type type)
         {
@@ -153,16 +118,6 @@ namespace UnityEngine.AddressableAssets
         }
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key) =>
             new AsyncOperationHandle<TObject>(Operation.Start(key?.ToString(), () => Load(key, typeof(TObject))));
-        public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
-        {
-            return new AsyncOperationHandle<IList<TObject>>(Operation.Start(key?.ToString(), () =>
-            {
-                var keys = key is IEnumerable e && !(key is string) ? e.Cast<object>() : new[] { key };
-                var list = new List<TObject>();
-                foreach (var k in keys) { var (a, err) = Load(k, typeof(TObject)); if (err != null) return (null, err); list.Add((TObject)a); callback?.Invoke((TObject)a); }
-                return (list, null);
-            }));
-        }
         public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false, bool trackHandle = true) =>
             Instantiate(key, new InstantiationParameters(parent, instantiateInWorldSpace));
         public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Vector3 position, Quaternion rotation, Transform parent = null, bool trackHandle = true) =>
@@ -209,15 +164,6 @@ namespace UnityEngine.AddressableAssets
         }
         public static AsyncOperationHandle<SceneInstance> UnloadSceneAsync(AsyncOperationHandle handle, bool autoReleaseHandle = true) => UnloadSceneAsync(handle.Result is SceneInstance s ? s : default, autoReleaseHandle);
         public static AsyncOperationHandle<SceneInstance> UnloadSceneAsync(AsyncOperationHandle<SceneInstance> handle, bool autoReleaseHandle = true) => UnloadSceneAsync(handle.Result, autoReleaseHandle);
-        public static AsyncOperationHandle<ResourceLocators.IResourceLocator> InitializeAsync() => new AsyncOperationHandle<ResourceLocators.IResourceLocator>(Operation.Start("Init", () => (new Locator(), null)));
-        public static AsyncOperationHandle<long> GetDownloadSizeAsync(object key) => new AsyncOperationHandle<long>(Operation.Start("Size", () => (0L, null)));
-        public static AsyncOperationHandle DownloadDependenciesAsync(object key, bool autoReleaseHandle = false) => new AsyncOperationHandle(Operation.Start("Deps", () => (null, null)));
-        public static AsyncOperationHandle<bool> ClearDependencyCacheAsync(object key, bool autoReleaseHandle) => new AsyncOperationHandle<bool>(Operation.Start("Clear", () => (true, null)));
-        public static AsyncOperationHandle<List<string>> CheckForCatalogUpdates(bool autoReleaseHandle = true) => new AsyncOperationHandle<List<string>>(Operation.Start("Check", () => (new List<string>(), null)));
-        public static AsyncOperationHandle<List<ResourceLocators.IResourceLocator>> UpdateCatalogs(IEnumerable<string> catalogs = null, bool autoReleaseHandle = true) => new AsyncOperationHandle<List<ResourceLocators.IResourceLocator>>(Operation.Start("Update", () => (new List<ResourceLocators.IResourceLocator>(), null)));
-        public static AsyncOperationHandle<IList<ResourceManagement.ResourceLocations.IResourceLocation>> LoadResourceLocationsAsync(object key, Type type = null) =>
-            new AsyncOperationHandle<IList<ResourceManagement.ResourceLocations.IResourceLocation>>(Operation.Start("Locations", () => (AssetDatabaseFiles.FindFile(key?.ToString() ?? "", type ?? typeof(Object)) == null ? new List<ResourceManagement.ResourceLocations.IResourceLocation>() : new List<ResourceManagement.ResourceLocations.IResourceLocation> { new Location(key.ToString(), type) }, null)));
-        sealed class Location : ResourceManagement.ResourceLocations.IResourceLocation { public Location(string k, Type t) { PrimaryKey = InternalId = k; ResourceType = t; } public string InternalId { get; } public string PrimaryKey { get; } public Type ResourceType { get; } }
         internal static void ResetInstances() => instances.Clear();
     }
 }

@@ -8,14 +8,8 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend, Additive }
-    public enum HumanBodyBones { Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head, LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand, LeftToes, RightToes, LeftEye, RightEye, Jaw, UpperChest = 54, LastBone = 55 }
-    public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
 
     public partial class AnimationClip : Object
     {
@@ -26,41 +20,20 @@ namespace UnityEngine
         public bool isLooping => wrapMode == WrapMode.Loop;
         public bool empty => false;
         public Bounds localBounds { get; set; }
-        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
-        public void AddEvent(AnimationEvent evt) => events = events.Append(evt).ToArray();
-        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
-        public void ClearCurves() { }
-        public void SampleAnimation(GameObject go, float time) { }
-    }
-    public class AnimationEvent
-    {
-        public float time; public string functionName = "", stringParameter = ""; public float floatParameter; public int intParameter; public Object objectReferenceParameter;
     }
     public partial class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
-    public partial class AnimatorOverrideController : RuntimeAnimatorController
-    {
-        readonly Dictionary<string, AnimationClip> overrides = new Dictionary<string, AnimationClip>();
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public AnimationClip this[string name] { get => overrides.TryGetValue(name, out var c) ? c : null; set => overrides[name] = value; }
-        public int overridesCount => overrides.Count;
-    }
     public partial class Avatar : Object { public bool isValid => true; public bool isHuman => true; }
 
     public struct AnimatorStateInfo
     {
         internal string stateName; internal float start, len, spd; internal bool looping;
         public bool IsName(string name) => name == stateName || name.EndsWith("." + stateName) || Animator.StringToHash(name) == fullPathHash || Animator.StringToHash(name) == shortNameHash;
-        public bool IsTag(string tag) => false;
         public int fullPathHash => Animator.StringToHash("Base Layer." + stateName);
         public int shortNameHash => Animator.StringToHash(stateName ?? "");
         public int nameHash => fullPathHash;
-        public int tagHash => 0;
         public float normalizedTime => len <= 0 ? 0 : (Time.time - start) * spd / len;
         public float length => len;
         public float speed => spd;
-        public float speedMultiplier => 1f;
         public bool loop => looping;
     }
     public struct AnimatorClipInfo { public AnimationClip clip { get; internal set; } public float weight { get; internal set; } }
@@ -71,20 +44,10 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public Avatar avatar { get; set; }
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get; set; }
-        public bool isInitialized => runtimeAnimatorController != null;
-        public bool hasBoundPlayables => false;
         public bool isHuman => avatar != null;
-        public int layerCount => Math.Max(1, layerWeights.Count);
-        public bool fireEvents { get; set; } = true;
-        public float playbackTime { get; set; }
         [NonSerialized] readonly Dictionary<int, object> values = new Dictionary<int, object>();
         [NonSerialized] readonly Dictionary<int, string> names = new Dictionary<int, string>();
         [NonSerialized] readonly Dictionary<int, AnimatorStateInfo> states = new Dictionary<int, AnimatorStateInfo>();
-        [NonSerialized] readonly List<float> layerWeights = new List<float> { 1f };
 
         // Stable hash of a name (FNV-1a); Unity's own hash values are not reproduced.
         public static int StringToHash(string name) { unchecked { uint h = 2166136261; foreach (char c in name ?? "") { h ^= c; h *= 16777619; } return (int)h; } }
@@ -94,8 +57,6 @@ namespace UnityEngine
         public void SetBool(int id, bool value) => values[id] = value;
         public bool GetBool(string name) => Get<bool>(H(name));
         public bool GetBool(int id) => Get<bool>(id);
-        public void SetInteger(string name, int value) => values[H(name)] = value;
-        public void SetInteger(int id, int value) => values[id] = value;
         public int GetInteger(string name) => Get<int>(H(name));
         public int GetInteger(int id) => Get<int>(id);
         public void SetFloat(string name, float value) => values[H(name)] = value;
@@ -108,10 +69,7 @@ namespace UnityEngine
         public void SetTrigger(int id) => values[id] = true;
         public void ResetTrigger(string name) => values[H(name)] = false;
         public void ResetTrigger(int id) => values[id] = false;
-        public bool IsParameterControlledByCurve(string name) => false;
         public AnimatorControllerParameter[] parameters => values.Select(v => new AnimatorControllerParameter { name = names.TryGetValue(v.Key, out var n) ? n : v.Key.ToString(), type = v.Value is bool ? AnimatorControllerParameterType.Bool : v.Value is int ? AnimatorControllerParameterType.Int : AnimatorControllerParameterType.Float }).ToArray();
-        public int parameterCount => values.Count;
-        public AnimatorControllerParameter GetParameter(int index) => parameters[index];
 
         AnimationClip Clip(string state) => runtimeAnimatorController?.animationClips.FirstOrDefault(c => c != null && c.name == state);
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -121,32 +79,11 @@ namespace UnityEngine
             states[Math.Max(0, layer)] = new AnimatorStateInfo { stateName = stateName, len = len, spd = speed, looping = c?.isLooping ?? false, start = Time.time - nt * len / Math.Max(1e-6f, speed) };
         }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(names.TryGetValue(stateNameHash, out var n) ? n : stateNameHash.ToString(), layer, normalizedTime);
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0) => Play(stateName, layer, 0);
-        public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(stateName, layer, normalizedTime);
-        public void CrossFade(int stateHash, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(stateHash, layer, normalizedTime);
-        public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer = -1, float fixedTime = 0) => Play(stateName, layer, 0);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => states.TryGetValue(layerIndex, out var s) ? s : new AnimatorStateInfo { stateName = "", len = 1, spd = speed, start = 0 };
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { var c = Clip(GetCurrentAnimatorStateInfo(layerIndex).stateName); return c == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = c, weight = 1 } }; }
-        public bool IsInTransition(int layerIndex) => false;
-        public float GetLayerWeight(int layerIndex) => layerIndex < layerWeights.Count ? layerWeights[layerIndex] : 0f;
-        public void SetLayerWeight(int layerIndex, float weight) { while (layerWeights.Count <= layerIndex) layerWeights.Add(0); layerWeights[layerIndex] = weight; }
-        public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
-        public string GetLayerName(int layerIndex) => layerIndex == 0 ? "Base Layer" : "";
-        public bool HasState(int layerIndex, int stateID) => true;
-        public void Rebind() { states.Clear(); }
         public void Update(float deltaTime) { }
         public void StartPlayback() { }
         public void StopPlayback() { }
-        public Transform GetBoneTransform(HumanBodyBones bone) => null;
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
-        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
-        public void SetLookAtPosition(Vector3 lookAtPosition) { }
-        public void SetLookAtWeight(float weight) { }
-        public Vector3 deltaPosition => Vector3.zero;
-        public Quaternion deltaRotation => Quaternion.identity;
     }
 
     public partial class AnimationState
@@ -158,7 +95,6 @@ namespace UnityEngine
         public float weight { get; set; } = 1f;
         public float speed { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public int layer { get; set; }
         public float length => clip?.length ?? 0;
         public float time { get => started < 0 ? 0 : (Time.time - started) * speed; set => started = Time.time - value / Math.Max(1e-6f, speed); }
@@ -171,8 +107,6 @@ namespace UnityEngine
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
-        public AnimationCullingType cullingType { get; set; }
         [NonSerialized] readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
         AnimationState State(string n)
         {
@@ -195,30 +129,17 @@ namespace UnityEngine
             foreach (var o in states.Values) if (o != s) o.enabled = false;
             s.enabled = true; s.started = Time.time; return true;
         }
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
-        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f) => Play(animation);
-        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); return State(animation); }
         public void Stop() { foreach (var s in states.Values) { s.enabled = false; s.started = -1; } }
         public void Stop(string name) { var s = State(name); if (s != null) { s.enabled = false; s.started = -1; } }
-        public void Rewind() { foreach (var s in states.Values) if (s.started >= 0) s.started = Time.time; }
-        public void Rewind(string name) { var s = State(name); if (s != null && s.started >= 0) s.started = Time.time; }
-        public void Sample() { }
-        public void AddClip(AnimationClip clip, string newName) { states[newName] = new AnimationState { owner = this, clip = clip, name = newName, wrapMode = clip.wrapMode }; }
-        public void RemoveClip(string clipName) => states.Remove(clipName);
-        public void RemoveClip(AnimationClip clip) { foreach (var k in states.Where(s => s.Value.clip == clip).Select(s => s.Key).ToList()) states.Remove(k); }
-        public int GetClipCount() => states.Count + (clip != null && !states.ContainsKey(clip.name) ? 1 : 0);
-        public AnimationClip GetClip(string name) => State(name)?.clip;
         public IEnumerator GetEnumerator() { State(clip?.name); return states.Values.ToList().GetEnumerator(); }
         void Start() { if (playAutomatically && clip != null) Play(); }
     }
-    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
 
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
     public enum ParticleSystemSimulationSpace { Local, World, Custom }
     public enum ParticleSystemScalingMode { Hierarchy, Local, Shape }
     public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
     public enum ParticleSystemGradientMode { Color, Gradient, TwoColors, TwoGradients, RandomColor }
-    public enum ParticleSystemRenderMode { Billboard, Stretch, HorizontalBillboard, VerticalBillboard, Mesh, None }
 
     [Serializable] public struct MinMaxCurve
     {
@@ -270,13 +191,6 @@ namespace UnityEngine
             public ParticleSystemSimulationSpace simulationSpace { get => p.s.simulationSpace; set => p.s.simulationSpace = value; }
             public ParticleSystemScalingMode scalingMode { get => p.s.scalingMode; set => p.s.scalingMode = value; }
         }
-        public struct EmissionModule
-        {
-            internal ParticleSystem p;
-            public bool enabled { get => p.s.emissionEnabled; set => p.s.emissionEnabled = value; }
-            public MinMaxCurve rateOverTime { get => p.s.rate; set => p.s.rate = value.constant; }
-            public float rateOverTimeMultiplier { get => p.s.rate; set => p.s.rate = value; }
-        }
         public struct ShapeModule
         {
             internal ParticleSystem p;
@@ -285,19 +199,12 @@ namespace UnityEngine
             public float angle { get => p.s.shapeAngle; set => p.s.shapeAngle = value; }
         }
         public MainModule main => new MainModule { p = this };
-        public EmissionModule emission => new EmissionModule { p = this };
         public ShapeModule shape => new ShapeModule { p = this };
         float Elapsed => playStart < 0 ? 0 : ((pausedAt >= 0 ? pausedAt : Time.time) - playStart) * s.simulationSpeed;
         public float time { get => s.loop && s.duration > 0 ? Elapsed % s.duration : Math.Min(Elapsed, s.duration); set => playStart = Time.time - value / Math.Max(1e-6f, s.simulationSpeed); }
-        public bool isEmitting => isPlaying && (s.loop || Elapsed < s.duration);
         public bool isPlaying => playStart >= 0 && pausedAt < 0 && (s.loop || Elapsed < s.duration + s.startLifetime.constant);
-        public bool isPaused => pausedAt >= 0;
-        public bool isStopped => playStart < 0;
-        public int particleCount => isPlaying ? Math.Min(s.maxParticles, (int)(Math.Min(Elapsed, s.startLifetime.constant) * (s.emissionEnabled ? s.rate : 0)) + emitted) : 0;
         public float playbackSpeed { get => s.simulationSpeed; set => s.simulationSpeed = value; }
         public bool loop { get => s.loop; set => s.loop = value; }
-        public uint randomSeed { get; set; }
-        public bool useAutoRandomSeed { get; set; } = true;
         IEnumerable<ParticleSystem> Self(bool children) => children ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         public void Play() => Play(true);
         public void Play(bool withChildren) { foreach (var p in Self(withChildren)) { if (p.pausedAt >= 0) { p.playStart += Time.time - p.pausedAt; p.pausedAt = -1; } else if (!p.isPlaying) { p.playStart = Time.time; p.emitted = 0; } } }
@@ -305,18 +212,7 @@ namespace UnityEngine
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting) { foreach (var p in Self(withChildren)) { p.playStart = -1; p.pausedAt = -1; } }
         public void Pause(bool withChildren = true) { foreach (var p in Self(withChildren)) if (p.playStart >= 0 && p.pausedAt < 0) p.pausedAt = Time.time; }
         public void Clear(bool withChildren = true) { foreach (var p in Self(withChildren)) p.emitted = 0; }
-        public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true) { foreach (var p in Self(withChildren)) { p.playStart = Time.time - t; p.pausedAt = Time.time; } }
         public void Emit(int count) { if (playStart < 0) { playStart = Time.time; } emitted += count; }
-        public bool IsAlive(bool withChildren = true) => Self(withChildren).Any(p => p.isPlaying);
         internal override void OnSceneEnter() { if (s.playOnAwake) Play(false); }
-    }
-    public partial class ParticleSystemRenderer : Renderer
-    {
-        public ParticleSystemRenderMode renderMode { get; set; }
-        public Mesh mesh { get; set; }
-        public float lengthScale { get; set; } = 2f;
-        public float velocityScale { get; set; }
-        public float minParticleSize { get; set; }
-        public float maxParticleSize { get; set; } = 0.5f;
     }
 }

@@ -101,7 +101,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { var b = data; int s = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0; return Encoding.UTF8.GetString(b, s, b.Length - s); } }
         public byte[] bytes => data;
-        public long dataSize => data.Length;
         public override string ToString() => text;
     }
 
@@ -143,8 +142,6 @@ namespace UnityEngine
         public static Object[] LoadAll(string path, Type systemTypeInstance) => AssetDatabaseFiles.LoadAll(Address(path), systemTypeInstance);
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).OfType<T>().ToArray();
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation().CompleteNextFrame();
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static T GetBuiltinResource<T>(string path) where T : Object => (T)AssetDatabaseFiles.Placeholder(typeof(T), path);
         public static Object[] FindObjectsOfTypeAll(Type type) => Object.FindObjectsOfType(type, true);
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
     }

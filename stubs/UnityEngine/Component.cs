@@ -82,9 +82,6 @@ namespace UnityEngine
 
     public partial class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-        public bool runInEditMode { get; set; }
-        public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -95,7 +92,6 @@ namespace UnityEngine
             var r = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
             return StartCoroutine(r, methodName);
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
         Coroutine StartCoroutine(IEnumerator routine, string method)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -143,7 +139,6 @@ namespace UnityEngine
         }
         static bool SameSig(MethodInfo a, MethodInfo b) => a.GetParameters().Select(p => p.ParameterType).SequenceEqual(b.GetParameters().Select(p => p.ParameterType));
 
-        internal static bool Has(Type type, string name) => All(type, name).Length > 0;
         internal static MethodInfo Find(Type type, string name, object arg)
         {
             var ms = All(type, name);

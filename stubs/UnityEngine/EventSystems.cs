@@ -16,7 +16,6 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDisable() { }
         protected virtual void OnDestroy() { }
         public virtual bool IsActive() => isActiveAndEnabled;
-        public bool IsDestroyed() => this == null;
         protected virtual void OnRectTransformDimensionsChange() { }
         protected virtual void OnTransformParentChanged() { }
         protected virtual void OnCanvasGroupChanged() { }
@@ -43,7 +42,6 @@ namespace UnityEngine.EventSystems
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
     public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
 
-    public enum MoveDirection { Left, Up, Right, Down, None }
     public abstract class AbstractEventData { protected bool m_Used; public virtual bool used => m_Used; public virtual void Reset() => m_Used = false; public virtual void Use() => m_Used = true; }
     public class BaseEventData : AbstractEventData
     {
@@ -55,39 +53,21 @@ namespace UnityEngine.EventSystems
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem es) : base(es) { }
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; }
     }
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left, Right, Middle }
-        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public GameObject pointerEnter { get; set; }
         public GameObject lastPress { get; private set; }
         GameObject m_Press;
         public GameObject pointerPress { get => m_Press; set { if (m_Press != value) { lastPress = m_Press; m_Press = value; } } }
-        public GameObject rawPointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public GameObject pointerClick { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
         public List<GameObject> hovered = new List<GameObject>();
-        public bool eligibleForClick { get; set; }
         public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public float clickTime { get; set; }
-        public int clickCount { get; set; }
-        public Vector2 scrollDelta { get; set; }
-        public bool useDragThreshold { get; set; } = true;
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-        public Camera enterEventCamera => pointerCurrentRaycast.module?.eventCamera;
-        public Camera pressEventCamera => pointerPressRaycast.module?.eventCamera;
-        public bool IsPointerMoving() => delta.sqrMagnitude > 0;
-        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0;
         public override string ToString() => $"<b>Position</b>: {position}\n<b>button</b>: {button}\n<b>pointerEnter</b>: {pointerEnter}\n<b>pointerPress</b>: {pointerPress}";
     }
 
@@ -97,7 +77,7 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject { get => m_GameObject; set => m_GameObject = value; }
         public BaseRaycaster module;
         public float distance, index;
-        public int depth, sortingLayer, sortingOrder, displayIndex;
+        public int depth, sortingLayer, sortingOrder;
         public Vector3 worldPosition, worldNormal;
         public Vector2 screenPosition;
         public bool isValid => module != null && gameObject != null;
@@ -110,7 +90,6 @@ namespace UnityEngine.EventSystems
         internal static readonly List<BaseRaycaster> all = new List<BaseRaycaster>();
         public abstract Camera eventCamera { get; }
         public virtual int sortOrderPriority => int.MinValue;
-        public virtual int renderOrderPriority => int.MinValue;
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
         protected override void OnEnable() { base.OnEnable(); if (!all.Contains(this)) all.Add(this); }
         protected override void OnDisable() { all.Remove(this); base.OnDisable(); }
@@ -122,7 +101,6 @@ namespace UnityEngine.EventSystems
         [SerializeField] protected LayerMask m_EventMask = -1;
         public LayerMask eventMask { get => m_EventMask; set => m_EventMask = value; }
         public int finalEventMask => eventCamera != null ? eventCamera.cullingMask & m_EventMask : -1;
-        public int maxRayIntersections { get; set; }
         public int depth => eventCamera != null ? (int)eventCamera.depth : 0xFFFFFF;
         public override Camera eventCamera => GetComponent<Camera>();
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
@@ -139,30 +117,12 @@ namespace UnityEngine.EventSystems
         protected EventSystem eventSystem => GetComponent<EventSystem>();
         public virtual void Process() { }
         public virtual bool IsPointerOverGameObject(int pointerId) => false;
-        public virtual bool ShouldActivateModule() => enabled && gameObject.activeInHierarchy;
-        public virtual void ActivateModule() { }
-        public virtual void DeactivateModule() { }
-        public virtual void UpdateModule() { }
-        public virtual bool IsModuleSupported() => true;
-    }
-    public abstract partial class PointerInputModule : BaseInputModule { public const int kMouseLeftId = -1, kMouseRightId = -2, kMouseMiddleId = -3, kFakeTouchesId = -4; }
-    public partial class StandaloneInputModule : PointerInputModule
-    {
-        public string horizontalAxis { get; set; } = "Horizontal";
-        public string verticalAxis { get; set; } = "Vertical";
-        public string submitButton { get; set; } = "Submit";
-        public string cancelButton { get; set; } = "Cancel";
-        public float inputActionsPerSecond { get; set; } = 10f;
-        public float repeatDelay { get; set; } = 0.5f;
-        public bool forceModuleActive { get; set; }
     }
 
     public partial class EventSystem : UIBehaviour
     {
         static readonly List<EventSystem> systems = new List<EventSystem>();
         public static EventSystem current { get => systems.Count > 0 ? systems[0] : null; set { if (value == null) return; systems.Remove(value); systems.Insert(0, value); } }
-        public bool sendNavigationEvents { get; set; } = true;
-        public int pixelDragThreshold { get; set; } = 10;
         public GameObject firstSelectedGameObject { get; set; }
         public GameObject currentSelectedGameObject { get; private set; }
         public bool alreadySelecting { get; private set; }
@@ -183,7 +143,6 @@ namespace UnityEngine.EventSystems
             ExecuteEvents.Execute(currentSelectedGameObject, pointer, ExecuteEvents.selectHandler);
             alreadySelecting = false;
         }
-        public void UpdateModules() { }
         // Every raycaster's hits, UI before 3D and nearer before farther.
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
@@ -206,23 +165,9 @@ namespace UnityEngine.EventSystems
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
         public static T ValidateEventData<T>(BaseEventData data) where T : class => data as T ?? throw new ArgumentException("Invalid type: " + data.GetType() + " passed to event expecting " + typeof(T));
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get; } = (h, d) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IDropHandler> dropHandler { get; } = (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get; } = (h, d) => h.OnUpdateSelected(d);
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-        public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
-        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
-        public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
 
         static IEnumerable<T> Handlers<T>(GameObject go) where T : IEventSystemHandler =>
             go == null || !go.activeInHierarchy ? Enumerable.Empty<T>() : go.GetComponents<Component>().Where(c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled)).Cast<T>();
@@ -231,18 +176,6 @@ namespace UnityEngine.EventSystems
             var hs = Handlers<T>(target).ToList();
             foreach (var h in hs) { try { functor(h, eventData); } catch (Exception e) { Debug.LogException(e); } }
             return hs.Count > 0;
-        }
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            for (var t = root?.transform; t != null; t = t.parent)
-                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-            return null;
-        }
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => Handlers<T>(go).Any();
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            for (var t = root?.transform; t != null; t = t.parent) if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
-            return null;
         }
     }
 

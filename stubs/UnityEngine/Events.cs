@@ -10,7 +10,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-    public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
 
     [Serializable]
     public abstract class UnityEventBase
@@ -20,13 +19,7 @@ namespace UnityEngine.Events
         internal void Remove(Delegate d) { if (calls == null) return; int i = calls.LastIndexOf(d); if (i >= 0) calls.RemoveAt(i); }
         internal Delegate[] Snapshot() => calls == null ? Array.Empty<Delegate>() : calls.ToArray();
         public void RemoveAllListeners() => calls?.Clear();
-        public int GetPersistentEventCount() => 0;
-        public string GetPersistentMethodName(int index) => "";
-        public Object GetPersistentTarget(int index) => null;
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
-        public static MethodInfo GetValidMethodInfo(object obj, string functionName, Type[] argumentTypes) => obj.GetType().GetMethod(functionName, argumentTypes);
         // Listener count (for code and tests that check a binding happened).
-        public int listenerCount => calls?.Count ?? 0;
     }
 
     [Serializable] public class UnityEvent : UnityEventBase

@@ -32,12 +32,8 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
         public TouchType type { get; set; }
     }
 
@@ -48,13 +44,7 @@ namespace UnityEngine
         static readonly List<Touch> touchList = new List<Touch>();
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
-        public static bool touchSupported { get; set; } = true;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool mousePresent { get; set; } = true;
-        public static Vector3 acceleration { get; set; }
         public static string inputString { get; set; } = "";
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
@@ -70,11 +60,9 @@ namespace UnityEngine
         public static bool GetButtonDown(string name) => GetButton(name);
         public static bool GetButtonUp(string name) => false;
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => Math.Sign(GetAxis(axisName));
         public static int touchCount => touchList.Count;
         public static Touch GetTouch(int index) => touchList[index];
         public static Touch[] touches => touchList.ToArray();
-        public static void ResetInputAxes() => axes.Clear();
 
         // Test and HostApp hooks: a press shows as "down" during the next frame, a release as "up"; both clear when that frame ends.
         public static void PressKey(KeyCode key) { if (held.Add(key)) down.Add(key); }

@@ -44,7 +44,6 @@ namespace UnityEngine.UI
         public virtual void SetLayoutVertical() => Arrange();
         internal abstract float Preferred(int axis);
         internal abstract void Arrange();
-        protected void SetDirty() { }
         protected virtual void LateUpdate() { if (transform is RectTransform) Arrange(); }
         // Where a block of this size starts inside the free space, by childAlignment (axis 0 from the left, 1 from the top).
         protected float AlignedStart(int axis, float size)
@@ -56,49 +55,6 @@ namespace UnityEngine.UI
         protected static void Place(RectTransform child, int axis, float pos, float size) =>
             child.SetInsetAndSizeFromParentEdge(axis == 0 ? RectTransform.Edge.Left : RectTransform.Edge.Top, pos, size);
     }
-
-    public abstract partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        [SerializeField] protected float m_Spacing;
-        [SerializeField] protected bool m_ChildForceExpandWidth = true, m_ChildForceExpandHeight = true, m_ChildControlWidth = true, m_ChildControlHeight = true, m_ChildScaleWidth, m_ChildScaleHeight, m_ReverseArrangement;
-        public float spacing { get => m_Spacing; set => m_Spacing = value; }
-        public bool childForceExpandWidth { get => m_ChildForceExpandWidth; set => m_ChildForceExpandWidth = value; }
-        public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set => m_ChildForceExpandHeight = value; }
-        public bool childControlWidth { get => m_ChildControlWidth; set => m_ChildControlWidth = value; }
-        public bool childControlHeight { get => m_ChildControlHeight; set => m_ChildControlHeight = value; }
-        public bool childScaleWidth { get => m_ChildScaleWidth; set => m_ChildScaleWidth = value; }
-        public bool childScaleHeight { get => m_ChildScaleHeight; set => m_ChildScaleHeight = value; }
-        public bool reverseArrangement { get => m_ReverseArrangement; set => m_ReverseArrangement = value; }
-        protected abstract int MainAxis { get; }
-        bool Control(int axis) => axis == 0 ? m_ChildControlWidth : m_ChildControlHeight;
-        bool Expand(int axis) => axis == 0 ? m_ChildForceExpandWidth : m_ChildForceExpandHeight;
-        float Size(RectTransform c, int axis) => Control(axis) ? LayoutUtility.GetPreferredSize(c, axis) : c.rect.size[axis];
-        internal override float Preferred(int axis)
-        {
-            var cs = rectChildren; float pad = axis == 0 ? padding.horizontal : padding.vertical;
-            if (cs.Count == 0) return pad;
-            return pad + (axis == MainAxis ? cs.Sum(c => Size(c, axis)) + m_Spacing * (cs.Count - 1) : cs.Max(c => Size(c, axis)));
-        }
-        internal override void Arrange()
-        {
-            var cs = rectChildren; if (m_ReverseArrangement) cs.Reverse();
-            int main = MainAxis, cross = 1 - main;
-            var inner = rectTransform.rect.size - new Vector2(padding.horizontal, padding.vertical);
-            var sizes = cs.Select(c => Size(c, main)).ToList();
-            float total = sizes.Sum() + m_Spacing * Math.Max(0, cs.Count - 1);
-            if (Expand(main) && Control(main) && cs.Count > 0 && total < inner[main]) { float extra = (inner[main] - total) / cs.Count; sizes = sizes.Select(s => s + extra).ToList(); total = inner[main]; }
-            float pos = AlignedStart(main, total);
-            for (int i = 0; i < cs.Count; i++)
-            {
-                Place(cs[i], main, pos, sizes[i]);
-                float cs2 = Control(cross) ? (Expand(cross) ? inner[cross] : LayoutUtility.GetPreferredSize(cs[i], cross)) : cs[i].rect.size[cross];
-                Place(cs[i], cross, AlignedStart(cross, cs2), cs2);
-                pos += sizes[i] + m_Spacing;
-            }
-        }
-    }
-    public partial class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { protected override int MainAxis => 0; }
-    public partial class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { protected override int MainAxis => 1; }
 
     public partial class GridLayoutGroup : LayoutGroup
     {
@@ -117,7 +73,7 @@ namespace UnityEngine.UI
         public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
         public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Math.Max(1, value); }
         // Columns and rows for n cells.
-        Vector2Int Grid(int n)
+        (int x, int y) Grid(int n)
         {
             int cols;
             if (m_Constraint == Constraint.FixedColumnCount) cols = m_ConstraintCount;
@@ -125,7 +81,7 @@ namespace UnityEngine.UI
             else cols = Math.Max(1, Mathf.FloorToInt((rectTransform.rect.width - padding.horizontal + m_Spacing.x + 0.001f) / (m_CellSize.x + m_Spacing.x)));
             cols = Math.Max(1, Math.Min(cols, Math.Max(1, n)));
             int rows = m_Constraint == Constraint.FixedRowCount ? m_ConstraintCount : Mathf.CeilToInt(n / (float)cols);
-            return new Vector2Int(cols, Math.Max(1, rows));
+            return (cols, Math.Max(1, rows));
         }
         internal override float Preferred(int axis)
         {
@@ -166,22 +122,6 @@ namespace UnityEngine.UI
         protected virtual void LateUpdate() { Fit(0); Fit(1); }
     }
 
-    [RequireComponent(typeof(RectTransform))]
-    public partial class AspectRatioFitter : UIBehaviour, ILayoutSelfController
-    {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-        public AspectMode aspectMode { get; set; }
-        public float aspectRatio { get; set; } = 1f;
-        public virtual void SetLayoutHorizontal() { }
-        public virtual void SetLayoutVertical() { }
-        protected virtual void LateUpdate()
-        {
-            if (!(transform is RectTransform rt)) return;
-            if (aspectMode == AspectMode.WidthControlsHeight) rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, rt.rect.width / aspectRatio);
-            else if (aspectMode == AspectMode.HeightControlsWidth) rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rt.rect.height * aspectRatio);
-        }
-    }
-
     public static class LayoutUtility
     {
         // A LayoutElement's value when set, else the layout group's or the text/image's own, else the current size.
@@ -201,12 +141,6 @@ namespace UnityEngine.UI
             float v = le != null && le.enabled ? (axis == 0 ? le.minWidth : le.minHeight) : -1;
             return v >= 0 ? v : 0;
         }
-        public static float GetPreferredWidth(RectTransform rect) => GetPreferredSize(rect, 0);
-        public static float GetPreferredHeight(RectTransform rect) => GetPreferredSize(rect, 1);
-        public static float GetMinWidth(RectTransform rect) => GetMinSize(rect, 0);
-        public static float GetMinHeight(RectTransform rect) => GetMinSize(rect, 1);
-        public static float GetFlexibleWidth(RectTransform rect) => rect.GetComponent<LayoutElement>()?.flexibleWidth ?? -1;
-        public static float GetFlexibleHeight(RectTransform rect) => rect.GetComponent<LayoutElement>()?.flexibleHeight ?? -1;
     }
 
     public class LayoutRebuilder
@@ -219,6 +153,5 @@ namespace UnityEngine.UI
             foreach (var f in layoutRoot.GetComponents<ContentSizeFitter>()) if (f.enabled) { f.Fit(0); f.Fit(1); }
             foreach (var g in layoutRoot.GetComponents<LayoutGroup>()) if (g.enabled) g.Arrange();
         }
-        public static void MarkLayoutForRebuild(RectTransform rect) => ForceRebuildLayoutImmediate(rect);
     }
 }

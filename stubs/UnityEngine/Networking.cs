@@ -63,22 +63,16 @@ namespace UnityEngine
         public string url => req.url;
         public float progress => req.downloadProgress;
         public float uploadProgress => req.uploadProgress;
-        public int bytesDownloaded => (int)req.downloadedBytes;
         public string error => req.error;
         public byte[] bytes => req.isDone ? req.downloadHandler.data : new byte[0];
         public string text => req.isDone ? req.downloadHandler.text : "";
-        public Dictionary<string, string> responseHeaders => req.GetResponseHeaders() ?? new Dictionary<string, string>();
         public Texture2D texture { get { var t = new Texture2D(2, 2); if (isDone) t.LoadImage(bytes); return t; } }
-        public Texture2D textureNonReadable => texture;
-        public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(bytes);
         public AudioClip GetAudioClip() => GetAudioClip(true);
         public AudioClip GetAudioClip(bool threeD, bool stream = false, AudioType audioType = AudioType.UNKNOWN) => AudioClip.FromWav(Path.GetFileNameWithoutExtension(url), bytes) ?? AudioClip.Create(Path.GetFileNameWithoutExtension(url), 1, 1, 44100, false);
-        public AssetBundle assetBundle => null;
         public void Dispose() => req.Dispose();
         public static string EscapeURL(string s) => UnityWebRequest.EscapeURL(s);
         public static string UnEscapeURL(string s) => UnityWebRequest.UnEscapeURL(s);
     }
-    public partial class AssetBundle : Object { }
 }
 
 namespace UnityEngine.Networking
@@ -94,7 +88,6 @@ namespace UnityEngine.Networking
         protected virtual string GetText() { var b = GetData(); if (b == null) return null; int s = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0; return Encoding.UTF8.GetString(b, s, b.Length - s); }
         internal virtual void Received(byte[] b) { bytes = b; done = true; }
         public virtual void Dispose() { }
-        protected virtual float GetProgress() => done ? 1 : 0;
     }
     public sealed partial class DownloadHandlerBuffer : DownloadHandler
     {
@@ -114,20 +107,9 @@ namespace UnityEngine.Networking
         readonly string url; AudioClip clip;
         public DownloadHandlerAudioClip(string url, AudioType audioType) { this.url = url; }
         public DownloadHandlerAudioClip(Uri uri, AudioType audioType) : this(uri.ToString(), audioType) { }
-        public bool streamAudio { get; set; }
-        public bool compressed { get; set; }
         // WAV data is decoded; other formats give an empty clip.
         public AudioClip audioClip { get { if (clip == null && done) clip = AudioClip.FromWav(Path.GetFileNameWithoutExtension(url), bytes) ?? AudioClip.Create(Path.GetFileNameWithoutExtension(url), 1, 1, 44100, false); return clip; } }
         public static AudioClip GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerAudioClip)?.audioClip;
-    }
-    public sealed partial class DownloadHandlerFile : DownloadHandler
-    {
-        readonly string path;
-        public DownloadHandlerFile(string path) { this.path = path; }
-        public DownloadHandlerFile(string path, bool append) : this(path) { }
-        public bool removeFileOnAbort { get; set; }
-        internal override void Received(byte[] b) { Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path))); File.WriteAllBytes(path, b); done = true; }
-        protected override byte[] GetData() => throw new NotSupportedException("Raw data access is not supported");
     }
 
     public partial class UploadHandler : IDisposable
@@ -139,9 +121,6 @@ namespace UnityEngine.Networking
         public virtual void Dispose() { }
     }
     public sealed partial class UploadHandlerRaw : UploadHandler { public UploadHandlerRaw(byte[] data) { payload = data; } }
-    public sealed partial class UploadHandlerFile : UploadHandler { public UploadHandlerFile(string filePath) { payload = File.ReadAllBytes(filePath); } }
-
-    public partial class CertificateHandler : IDisposable { protected virtual bool ValidateCertificate(byte[] certificateData) => true; public void Dispose() { } }
 
     public partial class UnityWebRequestAsyncOperation : AsyncOperation { public UnityWebRequest webRequest { get; internal set; } }
 
@@ -162,17 +141,11 @@ namespace UnityEngine.Networking
         public Uri uri { get => new Uri(url); set => url = value.ToString(); }
         public string method { get; set; } = kHttpVerbGET;
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool disposeCertificateHandlerOnDispose { get; set; } = true;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public CertificateHandler certificateHandler { get; set; }
         public bool isDone { get; private set; }
-        public bool isModifiable => task == null;
         public Result result { get; private set; } = Result.InProgress;
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
@@ -180,8 +153,6 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public float downloadProgress => isDone ? 1 : task == null ? -1 : 0;
         public float uploadProgress => isDone ? 1 : task == null ? -1 : 0;
-        public ulong downloadedBytes => (ulong)(downloadHandler?.bytes?.Length ?? 0);
-        public ulong uploadedBytes => isDone ? (ulong)(uploadHandler?.data?.Length ?? 0) : 0;
 
         public UnityWebRequest() { }
         public UnityWebRequest(string url) { this.url = url; }
@@ -214,9 +185,6 @@ namespace UnityEngine.Networking
         public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s);
 
         public void SetRequestHeader(string name, string value) => reqHeaders[name] = value;
-        public string GetRequestHeader(string name) => reqHeaders.TryGetValue(name, out var v) ? v : "";
-        public string GetResponseHeader(string name) => respHeaders?.FirstOrDefault(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
-        public Dictionary<string, string> GetResponseHeaders() => respHeaders;
 
         [Obsolete] public AsyncOperation Send() => SendWebRequest();
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -245,7 +213,7 @@ namespace UnityEngine.Networking
             if (err != null) { error = err; result = Result.ConnectionError; }
             else if (code >= 400) { error = "HTTP/1.1 " + code + " " + ((HttpStatusCode)code); result = Result.ProtocolError; }
             else result = Result.Success;
-            if (err == null || !(downloadHandler is DownloadHandlerFile)) downloadHandler?.Received(body ?? new byte[0]);
+            downloadHandler?.Received(body ?? new byte[0]);
             isDone = true;
             op.Complete();
             return true;
@@ -285,7 +253,6 @@ namespace UnityEngine.Networking
             catch (HttpRequestException e) { return (0, null, null, e.InnerException is System.Net.Sockets.SocketException s && s.SocketErrorCode == System.Net.Sockets.SocketError.HostNotFound ? "Cannot resolve destination host" : "Cannot connect to destination host"); }
             catch (Exception e) { return (0, null, null, e.Message); }
         }
-        public void Abort() { aborted = true; }
         public void Dispose()
         {
             if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
@@ -294,18 +261,6 @@ namespace UnityEngine.Networking
     }
 
     public interface IMultipartFormSection { string sectionName { get; } byte[] sectionData { get; } string fileName { get; } string contentType { get; } }
-    public class MultipartFormDataSection : IMultipartFormSection
-    {
-        public MultipartFormDataSection(string name, string data) { sectionName = name; sectionData = Encoding.UTF8.GetBytes(data); }
-        public MultipartFormDataSection(string data) : this(null, data) { }
-        public string sectionName { get; } public byte[] sectionData { get; } public string fileName => null; public string contentType => "text/plain";
-    }
-    public class MultipartFormFileSection : IMultipartFormSection
-    {
-        public MultipartFormFileSection(string name, byte[] data, string fileName, string contentType) { sectionName = name; sectionData = data; this.fileName = fileName ?? "file.dat"; this.contentType = contentType ?? "application/octet-stream"; }
-        public MultipartFormFileSection(byte[] data) : this(null, data, null, null) { }
-        public string sectionName { get; } public byte[] sectionData { get; } public string fileName { get; } public string contentType { get; }
-    }
 
     public static class UnityWebRequestTexture
     {

@@ -112,7 +112,6 @@ namespace UnityEngine
         readonly Queue<(System.Threading.SendOrPostCallback, object)> queue = new Queue<(System.Threading.SendOrPostCallback, object)>();
         public override void Post(System.Threading.SendOrPostCallback d, object state) { lock (queue) queue.Enqueue((d, state)); }
         public override void Send(System.Threading.SendOrPostCallback d, object state) => d(state);
-        public override System.Threading.SynchronizationContext CreateCopy() => this;
         internal void Drain()
         {
             (System.Threading.SendOrPostCallback, object)[] items;
@@ -125,20 +124,13 @@ namespace UnityEngine
     public static partial class Time
     {
         public static float time { get; private set; }
-        public static double timeAsDouble => time;
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
-        public static float fixedUnscaledTime => unscaledTime;
-        public static float smoothDeltaTime => deltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static bool inFixedTimeStep => false;
         internal static float levelLoadTime;
         internal static void Advance(float step)
         {
@@ -164,20 +156,17 @@ namespace UnityEngine
     public sealed class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
     }
     public sealed class WaitWhile : CustomYieldInstruction
     {
         readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => predicate();
     }
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
         float until = -1;
         public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting
         {
             get

@@ -159,8 +159,6 @@ namespace UnityEngine
             if (t == typeof(Vector2)) { var f = Floats(s); return new Vector2(f[0], f[1]); }
             if (t == typeof(Vector3)) { var f = Floats(s); return new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0); }
             if (t == typeof(Vector4)) { var f = Floats(s); return new Vector4(f[0], f[1], f[2], f.Length > 3 ? f[3] : 0); }
-            if (t == typeof(Vector2Int)) { var f = Floats(s); return new Vector2Int((int)f[0], (int)f[1]); }
-            if (t == typeof(Vector3Int)) { var f = Floats(s); return new Vector3Int((int)f[0], (int)f[1], (int)f[2]); }
             if (t == typeof(Rect)) { var f = Floats(s); return new Rect(f[0], f[1], f[2], f[3]); }
             if (t == typeof(Quaternion)) { var f = Floats(s); return f.Length == 4 ? new Quaternion(f[0], f[1], f[2], f[3]) : Quaternion.Euler(f[0], f[1], f[2]); }
             if (t == typeof(Color) || t == typeof(Color32))

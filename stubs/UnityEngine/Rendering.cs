@@ -2,22 +2,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum StereoTargetEyeMask { None, Left, Right, Both }
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
     public enum LightType { Spot, Directional, Point, Area, Rectangle = 3, Disc = 4 }
     public enum LightShadows { None, Hard, Soft }
     public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum LineAlignment { View, TransformZ, Local = 1 }
-    public enum LineTextureMode { Stretch, Tile, DistributePerSegment, RepeatPerSegment }
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
     public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
 
     public partial class Camera : Behaviour
     {
@@ -31,8 +25,6 @@ namespace UnityEngine
             }
         }
         public static Camera current => main;
-        public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
         public static event Action<Camera> onPreCull, onPreRender, onPostRender;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
@@ -45,41 +37,20 @@ namespace UnityEngine
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture { get; set; }
-        public int targetDisplay { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public bool useOcclusionCulling { get; set; } = true;
-        public bool stereoEnabled => false;
-        public StereoTargetEyeMask stereoTargetEye { get; set; } = StereoTargetEyeMask.Both;
-        public DepthTextureMode depthTextureMode { get; set; }
-        public float[] layerCullDistances { get; set; } = new float[32];
         float? aspectOverride;
         public float aspect { get => aspectOverride ?? (pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight); set => aspectOverride = value; }
-        public void ResetAspect() => aspectOverride = null;
         int FullW => targetTexture != null ? targetTexture.width : Screen.width;
         int FullH => targetTexture != null ? targetTexture.height : Screen.height;
         public Rect pixelRect { get => new Rect(rect.x * FullW, rect.y * FullH, rect.width * FullW, rect.height * FullH); set => rect = new Rect(value.x / FullW, value.y / FullH, value.width / FullW, value.height / FullH); }
         public int pixelWidth => (int)pixelRect.width;
         public int pixelHeight => (int)pixelRect.height;
-        public int scaledPixelWidth => pixelWidth;
-        public int scaledPixelHeight => pixelHeight;
-        public Matrix4x4 projectionMatrix
-        {
-            get => orthographic ? Matrix4x4.Ortho(-orthographicSize * aspect, orthographicSize * aspect, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane) : Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-            set { }
-        }
-        public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1, 1, -1)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
         public void Render()
         {
             onPreRender?.Invoke(this);
             if (targetTexture != null && clearFlags != CameraClearFlags.Nothing && clearFlags != CameraClearFlags.Depth) targetTexture.Fill(backgroundColor);
             onPostRender?.Invoke(this);
         }
-        public void RenderWithShader(Shader shader, string replacementTag) => Render();
-        public void SetReplacementShader(Shader shader, string replacementTag) { }
-        public void ResetReplacementShader() { }
         public void CopyFrom(Camera other)
         {
             fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane; orthographic = other.orthographic;
@@ -116,11 +87,9 @@ namespace UnityEngine
     {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
         [SerializeField] Material[] m_Materials = new Material[0];
         [NonSerialized] bool instanced;
         public Material sharedMaterial { get => m_Materials.Length > 0 ? m_Materials[0] : null; set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; } }
-        public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = (Material[])value.Clone(); }
         // Like Unity, the first access to material(s) gives this renderer its own copies.
         public Material material
         {
@@ -129,23 +98,12 @@ namespace UnityEngine
         }
         public Material[] materials { get { Own(); return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); instanced = true; } }
         void Own() { if (instanced) return; instanced = true; m_Materials = m_Materials.Select(m => m == null ? null : new Material(m) { name = m.name + " (Instance)" }).ToArray(); }
-        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public uint renderingLayerMask { get; set; } = 1;
-        public int lightmapIndex { get; set; } = -1;
-        public LightProbeUsage lightProbeUsage { get; set; }
-        public ReflectionProbeUsage reflectionProbeUsage { get; set; }
-        public Transform probeAnchor { get; set; }
-        public bool allowOcclusionWhenDynamic { get; set; } = true;
         [NonSerialized] MaterialPropertyBlock block;
         public void SetPropertyBlock(MaterialPropertyBlock properties) => block = properties == null ? null : properties.Copy();
         public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex) => SetPropertyBlock(properties);
         public void GetPropertyBlock(MaterialPropertyBlock dest) { dest.Clear(); if (block != null) dest.CopyFrom(block); }
         public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex) => GetPropertyBlock(dest);
-        public bool HasPropertyBlock() => block != null;
         public virtual Bounds bounds
         {
             get
@@ -169,62 +127,21 @@ namespace UnityEngine
         public Transform[] bones { get; set; } = new Transform[0];
         public Transform rootBone { get; set; }
         public SkinQuality quality { get; set; }
-        public bool updateWhenOffscreen { get; set; }
-        public bool skinnedMotionVectors { get; set; }
         public Bounds localBounds { get; set; }
         [SerializeField] List<float> m_BlendShapeWeights = new List<float>();
-        public float GetBlendShapeWeight(int index) => index < m_BlendShapeWeights.Count ? m_BlendShapeWeights[index] : 0f;
-        public void SetBlendShapeWeight(int index, float value) { while (m_BlendShapeWeights.Count <= index) m_BlendShapeWeights.Add(0); m_BlendShapeWeights[index] = value; }
-        public void BakeMesh(Mesh mesh) { if (sharedMesh != null) mesh.CopyFrom(sharedMesh); }
         public override Bounds bounds => WorldBounds(rootBone ?? transform, sharedMesh != null ? sharedMesh.bounds : localBounds);
-    }
-    public partial class SpriteRenderer : Renderer
-    {
-        public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public SpriteDrawMode drawMode { get; set; }
-        public Vector2 size { get; set; } = Vector2.one;
     }
     public partial class LineRenderer : Renderer
     {
         [SerializeField] List<Vector3> m_Positions = new List<Vector3>();
         public int positionCount { get => m_Positions.Count; set { while (m_Positions.Count < value) m_Positions.Add(Vector3.zero); if (m_Positions.Count > value) m_Positions.RemoveRange(value, m_Positions.Count - value); } }
-        [Obsolete] public void SetVertexCount(int count) => positionCount = count;
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
-        public void SetPositions(Vector3[] positions) { m_Positions = positions.ToList(); }
-        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Count); m_Positions.CopyTo(0, positions, 0, n); return n; }
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public AnimationCurve widthCurve { get; set; } = new AnimationCurve();
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public Gradient colorGradient { get; set; } = new Gradient();
-        public bool useWorldSpace { get; set; } = true;
         public bool loop { get; set; }
-        public int numCapVertices { get; set; }
-        public int numCornerVertices { get; set; }
         public LineAlignment alignment { get; set; }
-        public LineTextureMode textureMode { get; set; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-    }
-    public partial class TrailRenderer : Renderer
-    {
-        public float time { get; set; } = 5f;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public bool emitting { get; set; } = true;
-        public bool autodestruct { get; set; }
-        public float minVertexDistance { get; set; } = 0.1f;
-        public int positionCount => 0;
-        public void Clear() { }
     }
 
     public partial class MeshFilter : Component
@@ -248,37 +165,19 @@ namespace UnityEngine
         Color[] col = new Color[0];
         List<int[]> subs = new List<int[]> { new int[0] };
         public Mesh() { name = ""; }
-        public IndexFormat indexFormat { get; set; }
         public bool isReadable => true;
         public Bounds bounds { get; set; }
-        public int vertexCount => v.Length;
         public Vector3[] vertices { get => (Vector3[])v.Clone(); set => v = (Vector3[])(value ?? new Vector3[0]).Clone(); }
         public Vector3[] normals { get => (Vector3[])n.Clone(); set => n = (Vector3[])(value ?? new Vector3[0]).Clone(); }
-        public Vector4[] tangents { get => (Vector4[])tan.Clone(); set => tan = (Vector4[])(value ?? new Vector4[0]).Clone(); }
         public Vector2[] uv { get => (Vector2[])uv0.Clone(); set => uv0 = (Vector2[])(value ?? new Vector2[0]).Clone(); }
         public Vector2[] uv2 { get => (Vector2[])uv1.Clone(); set => uv1 = (Vector2[])(value ?? new Vector2[0]).Clone(); }
         public Color[] colors { get => (Color[])col.Clone(); set => col = (Color[])(value ?? new Color[0]).Clone(); }
-        public Color32[] colors32 { get => col.Select(c => (Color32)c).ToArray(); set => col = (value ?? new Color32[0]).Select(c => (Color)c).ToArray(); }
         public int[] triangles { get => subs.SelectMany(s => s).ToArray(); set { subs = new List<int[]> { (int[])value.Clone() }; RecalculateBounds(); } }
         public int subMeshCount { get => subs.Count; set { while (subs.Count < value) subs.Add(new int[0]); if (subs.Count > value) subs.RemoveRange(value, subs.Count - value); } }
         public Matrix4x4[] bindposes { get; set; } = new Matrix4x4[0];
         public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
-        public int blendShapeCount => 0;
-        public string GetBlendShapeName(int index) => throw new ArgumentOutOfRangeException(nameof(index));
-        public int GetBlendShapeIndex(string blendShapeName) => -1;
-        public int[] GetTriangles(int submesh) => (int[])subs[submesh].Clone();
-        public int[] GetIndices(int submesh) => GetTriangles(submesh);
         public void SetTriangles(int[] tris, int submesh, bool calculateBounds = true) { subMeshCount = Math.Max(subMeshCount, submesh + 1); subs[submesh] = (int[])tris.Clone(); if (calculateBounds) RecalculateBounds(); }
         public void SetTriangles(List<int> tris, int submesh, bool calculateBounds = true) => SetTriangles(tris.ToArray(), submesh, calculateBounds);
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds = true) => SetTriangles(indices, submesh, calculateBounds);
-        public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
-        public void SetNormals(List<Vector3> inNormals) => normals = inNormals.ToArray();
-        public void SetTangents(List<Vector4> inTangents) => tangents = inTangents.ToArray();
-        public void SetColors(List<Color> inColors) => colors = inColors.ToArray();
-        public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) uv = uvs.ToArray(); else uv2 = uvs.ToArray(); }
-        public void GetVertices(List<Vector3> vertices) { vertices.Clear(); vertices.AddRange(v); }
-        public void GetNormals(List<Vector3> normals) { normals.Clear(); normals.AddRange(n); }
-        public void GetUVs(int channel, List<Vector2> uvs) { uvs.Clear(); uvs.AddRange(channel == 0 ? uv0 : uv1); }
         public void Clear() => Clear(true);
         public void Clear(bool keepVertexLayout) { v = new Vector3[0]; n = new Vector3[0]; tan = new Vector4[0]; uv0 = new Vector2[0]; uv1 = new Vector2[0]; col = new Color[0]; subs = new List<int[]> { new int[0] }; bounds = default; }
         public void RecalculateBounds()
@@ -303,24 +202,8 @@ namespace UnityEngine
             if (n.Length != v.Length) RecalculateNormals();
             tan = n.Select(x => { var t = Vector3.Cross(x, Vector3.up); if (t.sqrMagnitude < 1e-6f) t = Vector3.Cross(x, Vector3.right); t = t.normalized; return new Vector4(t.x, t.y, t.z, -1); }).ToArray();
         }
-        public void MarkDynamic() { }
-        public void Optimize() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
-        {
-            var vs = new List<Vector3>(); var ts = new List<int>();
-            foreach (var c in combine)
-            {
-                if (c.mesh == null) continue;
-                int o = vs.Count;
-                vs.AddRange(c.mesh.v.Select(p => useMatrices ? c.transform.MultiplyPoint3x4(p) : p));
-                ts.AddRange(c.mesh.triangles.Select(i => i + o));
-            }
-            vertices = vs.ToArray(); triangles = ts.ToArray();
-        }
         internal void CopyFrom(Mesh m) { v = m.v; n = m.n; tan = m.tan; uv0 = m.uv0; uv1 = m.uv1; col = m.col; subs = m.subs.Select(s => (int[])s.Clone()).ToList(); bounds = m.bounds; bindposes = m.bindposes; boneWeights = m.boneWeights; }
     }
-    public struct CombineInstance { public Mesh mesh; public int subMeshIndex; public Matrix4x4 transform; }
     public struct BoneWeight { public int boneIndex0, boneIndex1, boneIndex2, boneIndex3; public float weight0, weight1, weight2, weight3; }
 
     public partial class Shader : Object
@@ -328,10 +211,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
-        static readonly HashSet<string> keywords = new HashSet<string>();
-        public static int globalMaximumLOD { get; set; } = int.MaxValue;
-        public int maximumLOD { get; set; } = int.MaxValue;
-        public bool isSupported => true;
         public int renderQueue => 2000;
         // Any shader name is found (the shaders themselves are not here).
         public static Shader Find(string name)
@@ -339,35 +218,16 @@ namespace UnityEngine
             lock (shaders) { if (!shaders.TryGetValue(name ?? "", out var s)) shaders[name ?? ""] = s = new Shader { name = name }; return s; }
         }
         public static int PropertyToID(string name) { lock (ids) { if (!ids.TryGetValue(name, out var i)) ids[name] = i = ids.Count + 1; return i; } }
-        internal static string IdName(int id) { lock (ids) return ids.FirstOrDefault(p => p.Value == id).Key; }
         static T G<T>(int id) { lock (globals) return globals.TryGetValue(id, out var v) && v is T t ? t : default; }
         static void S(int id, object v) { lock (globals) globals[id] = v; }
         public static void SetGlobalVector(string name, Vector4 v) => S(PropertyToID(name), v);
         public static void SetGlobalVector(int id, Vector4 v) => S(id, v);
-        public static void SetGlobalColor(string name, Color c) => S(PropertyToID(name), (Vector4)c);
-        public static void SetGlobalColor(int id, Color c) => S(id, (Vector4)c);
-        public static void SetGlobalFloat(string name, float f) => S(PropertyToID(name), f);
-        public static void SetGlobalFloat(int id, float f) => S(id, f);
-        public static void SetGlobalInt(string name, int i) => S(PropertyToID(name), (float)i);
-        public static void SetGlobalTexture(string name, Texture t) => S(PropertyToID(name), t);
-        public static void SetGlobalMatrix(string name, Matrix4x4 m) => S(PropertyToID(name), m);
-        public static Vector4 GetGlobalVector(string name) => G<Vector4>(PropertyToID(name));
-        public static Color GetGlobalColor(string name) => G<Vector4>(PropertyToID(name));
-        public static float GetGlobalFloat(string name) => G<float>(PropertyToID(name));
-        public static int GetGlobalInt(string name) => (int)G<float>(PropertyToID(name));
-        public static Texture GetGlobalTexture(string name) => G<Texture>(PropertyToID(name));
-        public static Matrix4x4 GetGlobalMatrix(string name) => G<Matrix4x4>(PropertyToID(name));
-        public static void EnableKeyword(string k) { lock (keywords) keywords.Add(k); }
-        public static void DisableKeyword(string k) { lock (keywords) keywords.Remove(k); }
-        public static bool IsKeywordEnabled(string k) { lock (keywords) return keywords.Contains(k); }
-        public static void WarmupAllShaders() { }
     }
 
     // Property values by id; shared by Material and MaterialPropertyBlock.
     public partial class MaterialPropertyBlock
     {
         internal Dictionary<int, object> props = new Dictionary<int, object>();
-        public bool isEmpty => props.Count == 0;
         public void Clear() => props.Clear();
         internal MaterialPropertyBlock Copy() => new MaterialPropertyBlock { props = new Dictionary<int, object>(props) };
         internal void CopyFrom(MaterialPropertyBlock o) { foreach (var p in o.props) props[p.Key] = p.Value; }
@@ -404,18 +264,12 @@ namespace UnityEngine
         [NonSerialized] HashSet<string> kw = new HashSet<string>();
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = -1;
-        public int passCount => 1;
-        public bool enableInstancing { get; set; }
-        public bool doubleSidedGI { get; set; }
-        public MaterialGlobalIlluminationFlags globalIlluminationFlags { get; set; }
         public Material(Shader shader) { this.shader = shader; name = ""; SetColor("_Color", Color.white); }
         public Material(Material source) { shader = source.shader; name = source.name; CopyPropertiesFromMaterial(source); renderQueue = source.renderQueue; }
         internal override void OnCloned() { p = p.Copy(); kw = new HashSet<string>(kw); }
         public void CopyPropertiesFromMaterial(Material m) { p = m.p.Copy(); kw = new HashSet<string>(m.kw); }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
         public bool HasProperty(string name) => p.HasProperty(name);
         public bool HasProperty(int id) => p.props.ContainsKey(id);
         public void SetFloat(string name, float value) => p.SetFloat(name, value);
@@ -431,10 +285,6 @@ namespace UnityEngine
         public void SetMatrix(string name, Matrix4x4 value) => p.SetMatrix(name, value);
         public void SetFloatArray(string name, float[] values) => p.SetFloatArray(name, values);
         public void SetVectorArray(string name, Vector4[] values) => p.SetVectorArray(name, values);
-        public void SetTextureOffset(string name, Vector2 value) => p.props[Shader.PropertyToID(name + "_ST_Offset")] = (Vector4)value;
-        public void SetTextureScale(string name, Vector2 value) => p.props[Shader.PropertyToID(name + "_ST_Scale")] = (Vector4)value;
-        public Vector2 GetTextureOffset(string name) => p.G<Vector4>(Shader.PropertyToID(name + "_ST_Offset"));
-        public Vector2 GetTextureScale(string name) => p.props.TryGetValue(Shader.PropertyToID(name + "_ST_Scale"), out var v) ? (Vector2)(Vector4)v : Vector2.one;
         public float GetFloat(string name) => p.GetFloat(name);
         public float GetFloat(int id) => p.GetFloat(id);
         public int GetInt(string name) => p.GetInt(name);
@@ -445,30 +295,17 @@ namespace UnityEngine
         public Texture GetTexture(string name) => p.GetTexture(name);
         public Texture GetTexture(int id) => p.GetTexture(id);
         public Matrix4x4 GetMatrix(string name) => p.GetMatrix(name);
-        public void EnableKeyword(string keyword) => kw.Add(keyword);
-        public void DisableKeyword(string keyword) => kw.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => kw.Contains(keyword);
-        public string[] shaderKeywords { get => kw.ToArray(); set => kw = new HashSet<string>(value ?? new string[0]); }
-        public string GetTag(string tag, bool searchFallbacks, string defaultValue = "") => defaultValue;
-        public void SetOverrideTag(string tag, string val) { }
-        public bool SetPass(int pass) => true;
         public void Lerp(Material start, Material end, float t) => color = Color.Lerp(start.color, end.color, t);
     }
-    [Flags] public enum MaterialGlobalIlluminationFlags { None = 0, RealtimeEmissive = 1, BakedEmissive = 2, EmissiveIsBlack = 4, AnyEmissive = 3 }
 
     public partial class Light : Behaviour
     {
         public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-        public float bounceIntensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
         public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
         public int cullingMask { get; set; } = -1;
         public LightRenderMode renderMode { get; set; }
-        public Texture cookie { get; set; }
     }
 
     public partial class Font : Object
@@ -476,75 +313,13 @@ namespace UnityEngine
         public Font() { }
         public Font(string name) { this.name = name; }
         public int fontSize { get; set; } = 14;
-        public bool dynamic => true;
         public Material material { get; set; }
-        public string[] fontNames { get; set; } = new string[0];
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname) { fontSize = size };
-        public static Font CreateDynamicFontFromOSFont(string[] fontnames, int size) => new Font(fontnames.FirstOrDefault() ?? "") { fontSize = size, fontNames = fontnames };
-        public static string[] GetOSInstalledFontNames() => new[] { "Arial" };
-        public bool HasCharacter(char c) => true;
-        public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
     }
 
-    [Serializable] public class AnimationCurve
-    {
-        public Keyframe[] keys = new Keyframe[0];
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public int length => keys.Length;
-        public WrapMode preWrapMode { get; set; }
-        public WrapMode postWrapMode { get; set; }
-        public int AddKey(float time, float value) { keys = keys.Append(new Keyframe(time, value)).OrderBy(k => k.time).ToArray(); return Array.FindIndex(keys, k => k.time == time); }
-        public int AddKey(Keyframe key) => AddKey(key.time, key.value);
-        // Linear between keys (tangents are not used).
-        public float Evaluate(float t)
-        {
-            if (keys.Length == 0) return 0;
-            if (t <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++) if (t <= keys[i].time) return Mathf.Lerp(keys[i - 1].value, keys[i].value, Mathf.InverseLerp(keys[i - 1].time, keys[i].time, t));
-            return keys[keys.Length - 1].value;
-        }
-        public static AnimationCurve Linear(float ts, float vs, float te, float ve) => new AnimationCurve(new Keyframe(ts, vs), new Keyframe(te, ve));
-        public static AnimationCurve EaseInOut(float ts, float vs, float te, float ve) => Linear(ts, vs, te, ve);
-        public static AnimationCurve Constant(float ts, float te, float v) => Linear(ts, v, te, v);
-    }
-    public struct Keyframe
-    {
-        public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
-    }
-    [Serializable] public class Gradient
-    {
-        public GradientColorKey[] colorKeys { get; set; } = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
-        public GradientAlphaKey[] alphaKeys { get; set; } = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
-        public void SetKeys(GradientColorKey[] c, GradientAlphaKey[] a) { colorKeys = c; alphaKeys = a; }
-        public Color Evaluate(float t)
-        {
-            Color c = colorKeys.Length > 0 ? colorKeys[0].color : Color.white;
-            for (int i = 1; i < colorKeys.Length; i++) if (t >= colorKeys[i - 1].time) c = Color.Lerp(colorKeys[i - 1].color, colorKeys[i].color, Mathf.InverseLerp(colorKeys[i - 1].time, colorKeys[i].time, t));
-            return c;
-        }
-    }
-    public struct GradientColorKey { public Color color; public float time; public GradientColorKey(Color col, float time) { color = col; this.time = time; } }
-    public struct GradientAlphaKey { public float alpha, time; public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; } }
-}
-
-namespace UnityEngine.Rendering
-{
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum LightProbeUsage { Off, BlendProbes, UseProxyVolume = 2, CustomProvided = 4 }
-    public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
-    public enum IndexFormat { UInt16, UInt32 }
-    public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
-    public enum BlendMode { Zero, One, DstColor, SrcColor, OneMinusDstColor, SrcAlpha, OneMinusSrcColor, DstAlpha, OneMinusDstAlpha, SrcAlphaSaturate, OneMinusSrcAlpha }
-    public enum CullMode { Off, Front, Back }
-    public enum RenderQueue { Background = 1000, Geometry = 2000, AlphaTest = 2450, GeometryLast = 2500, Transparent = 3000, Overlay = 4000 }
-    public enum GraphicsDeviceType { Direct3D11 = 2, Null = 4, OpenGLES2 = 8, OpenGLES3 = 11, Metal = 16, OpenGLCore = 17, Direct3D12 = 18, Vulkan = 21 }
 }
 
 namespace UnityEngine.Experimental.Rendering
 {
     public enum GraphicsFormat { None = 0, R8_SRGB = 1, R8G8B8A8_SRGB = 8, R8G8B8A8_UNorm = 4, B8G8R8A8_SRGB = 57, B8G8R8A8_UNorm = 58, R8G8B8_UNorm = 31, R16G16B16A16_SFloat = 48, R32G32B32A32_SFloat = 52 }
     [Flags] public enum TextureCreationFlags { None = 0, MipChain = 1, Crunch = 64 }
-    public enum FormatUsage { Sample, Linear, Render = 3, Blend, LoadStore = 8 }
 }

@@ -19,14 +19,10 @@ namespace UnityEngine.SceneManagement
     public struct Scene : IEquatable<Scene>
     {
         internal int handle;
-        public int handleValue => handle;
         public string name => SceneManager.Info(handle)?.name ?? "";
         public string path => SceneManager.Info(handle) is SceneManager.SceneInfo i ? "Assets/Scenes/" + i.name + ".unity" : "";
         public int buildIndex => SceneManager.Info(handle)?.buildIndex ?? -1;
-        public bool isLoaded => SceneManager.Info(handle)?.loaded ?? false;
-        public bool isDirty => false;
         public bool IsValid() => SceneManager.Info(handle) != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects() => handle == SceneManager.active ? GameObject.sceneRoots.Where(g => !g.dontDestroyOnLoad && !g.destroyed).ToArray() : new GameObject[0];
         public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
@@ -64,7 +60,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => scenes.Count;
-        public static int sceneCountInBuildSettings => buildNames.Count;
         public static Scene GetActiveScene() => new Scene { handle = active };
         public static bool SetActiveScene(Scene scene)
         {
@@ -73,11 +68,8 @@ namespace UnityEngine.SceneManagement
             activeSceneChanged?.Invoke(old, scene);
             return true;
         }
-        public static Scene GetSceneAt(int index) => S(scenes[index]);
         public static Scene GetSceneByName(string name) => S(scenes.FirstOrDefault(s => s.name == name));
         public static Scene GetSceneByBuildIndex(int index) => S(scenes.FirstOrDefault(s => s.buildIndex == index));
-        public static Scene CreateScene(string name) => S(Add(name));
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) { if (go.transform.parent == null) go.dontDestroyOnLoad = false; }
 
         static string NameOf(int index) => index >= 0 && index < buildNames.Count ? buildNames[index] : "Scene" + index;
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
@@ -111,7 +103,6 @@ namespace UnityEngine.SceneManagement
             });
             return op;
         }
-        [Obsolete] public static bool UnloadScene(string sceneName) { UnloadSceneAsync(sceneName); return true; }
 
         // Runs queued loads at the start of a frame.
         internal static void ProcessPending()

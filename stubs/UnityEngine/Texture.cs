@@ -10,30 +10,19 @@ using UnityEngine.Experimental.Rendering;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20, YUY2 = 21, BC4 = 26, BC5 = 27, BC6H = 24, BC7 = 25, DXT1Crunched = 28, DXT5Crunched = 29, ETC_RGB4 = 34, ETC2_RGB = 45, ETC2_RGBA8 = 47, ASTC_4x4 = 48, ASTC_6x6 = 50, ASTC_8x8 = 51, R8 = 63, RG16 = 62 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGB2101010 = 8, DefaultHDR = 9, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16, BGRA32 = 20, RG16 = 25 }
     public enum RenderTextureReadWrite { Default, Linear, sRGB }
     public enum SpriteMeshType { FullRect, Tight }
-    public enum SpritePackingMode { Tight, Rectangle }
 
     public partial class Texture : Object
     {
         protected int w, h;
         public virtual int width { get => w; set => w = value; }
         public virtual int height { get => h; set => h = value; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public TextureWrapMode wrapModeU { get => wrapMode; set => wrapMode = value; }
-        public TextureWrapMode wrapModeV { get => wrapMode; set => wrapMode = value; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public int mipmapCount => 1;
         public virtual bool isReadable => true;
-        public Vector2 texelSize => new Vector2(1f / Math.Max(1, w), 1f / Math.Max(1, h));
         public uint updateCount { get; protected set; }
-        public IntPtr GetNativeTexturePtr() => new IntPtr(GetInstanceID());
-        public void IncrementUpdateCount() => updateCount++;
         // The pixel store (row 0 at the bottom, as in Unity).
         internal Color32[] pixels = new Color32[0];
         internal void Alloc(int width, int height) { w = Math.Max(0, width); h = Math.Max(0, height); pixels = new Color32[w * h]; }
@@ -50,17 +39,10 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, int mipCount, bool linear) : this(width, height, textureFormat, true) { }
         public Texture2D(int width, int height, GraphicsFormat format, TextureCreationFlags flags) { Alloc(width, height); }
-        static Texture2D Solid(Color c) { var t = new Texture2D(4, 4); t.SetPixels(Enumerable.Repeat(c, 16).ToArray()); return t; }
-        public static Texture2D whiteTexture => Solid(Color.white);
-        public static Texture2D blackTexture => Solid(Color.black);
-        public static Texture2D grayTexture => Solid(Color.gray);
-        public static Texture2D redTexture => Solid(Color.red);
-        public static Texture2D normalTexture => Solid(new Color(0.5f, 0.5f, 1f, 0.5f));
 
         int Index(int x, int y) => Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1);
         public Color GetPixel(int x, int y) => w * h == 0 ? Color.clear : (Color)pixels[Index(x, y)];
         public Color GetPixel(int x, int y, int mipLevel) => GetPixel(x, y);
-        public Color GetPixelBilinear(float u, float v) => GetPixel((int)(u * w), (int)(v * h));
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = c; }
         public Color[] GetPixels() => pixels.Select(p => (Color)p).ToArray();
         public Color[] GetPixels(int mip) => GetPixels();
@@ -84,19 +66,6 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { updateCount++; if (makeNoLongerReadable) readable = false; }
         public bool Resize(int width, int height) { Alloc(width, height); return true; }
         public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; return Resize(width, height); }
-        public bool Reinitialize(int width, int height) => Resize(width, height);
-        public void Compress(bool highQuality) { }
-        public byte[] GetRawTextureData() { var b = new byte[pixels.Length * 4]; for (int i = 0; i < pixels.Length; i++) { b[i * 4] = pixels[i].r; b[i * 4 + 1] = pixels[i].g; b[i * 4 + 2] = pixels[i].b; b[i * 4 + 3] = pixels[i].a; } return b; }
-        public void LoadRawTextureData(byte[] data)
-        {
-            int bpp = format == TextureFormat.RGB24 ? 3 : format == TextureFormat.Alpha8 || format == TextureFormat.R8 ? 1 : 4;
-            for (int i = 0; i < pixels.Length && (i + 1) * bpp <= data.Length; i++)
-            {
-                int o = i * bpp;
-                pixels[i] = bpp == 1 ? new Color32(255, 255, 255, data[o]) : bpp == 3 ? new Color32(data[o], data[o + 1], data[o + 2], 255)
-                    : format == TextureFormat.ARGB32 ? new Color32(data[o + 1], data[o + 2], data[o + 3], data[o]) : format == TextureFormat.BGRA32 ? new Color32(data[o + 2], data[o + 1], data[o], data[o + 3]) : new Color32(data[o], data[o + 1], data[o + 2], data[o + 3]);
-            }
-        }
         // Reads from RenderTexture.active, as Unity does.
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
@@ -122,47 +91,22 @@ namespace UnityEngine
         public byte[] EncodeToJPG(int quality) => ImageCodec.EncodeJpg(w, h, pixels, quality);
     }
 
-    public static class ImageConversion
-    {
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable) => tex.LoadImage(data, markNonReadable);
-        public static bool LoadImage(this Texture2D tex, byte[] data) => tex.LoadImage(data);
-        public static byte[] EncodeToPNG(this Texture2D tex) => tex.EncodeToPNG();
-        public static byte[] EncodeToJPG(this Texture2D tex, int quality) => tex.EncodeToJPG(quality);
-        public static byte[] EncodeToJPG(this Texture2D tex) => tex.EncodeToJPG();
-    }
-
-    public struct RenderTextureDescriptor
-    {
-        public int width, height, depthBufferBits, msaaSamples, volumeDepth;
-        public RenderTextureFormat colorFormat;
-        public RenderTextureDescriptor(int width, int height, RenderTextureFormat colorFormat = RenderTextureFormat.Default, int depthBufferBits = 0)
-        { this.width = width; this.height = height; this.colorFormat = colorFormat; this.depthBufferBits = depthBufferBits; msaaSamples = 1; volumeDepth = 1; }
-    }
-
     public partial class RenderTexture : Texture
     {
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; }
-        public bool enableRandomWrite { get; set; }
         bool created;
         public override int width { get => w; set { w = value; Alloc(w, h); } }
         public override int height { get => h; set { h = value; Alloc(w, h); } }
-        public RenderTextureDescriptor descriptor => new RenderTextureDescriptor(w, h, format, depth);
         public RenderTexture(int width, int height, int depth) { Alloc(width, height); this.depth = depth; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
         public RenderTexture(int width, int height, int depth, GraphicsFormat format) : this(width, height, depth) { }
-        public RenderTexture(RenderTextureDescriptor d) : this(d.width, d.height, d.depthBufferBits, d.colorFormat) { }
         public RenderTexture(RenderTexture other) : this(other.width, other.height, other.depth, other.format) { }
         public bool Create() { created = true; return true; }
         public void Release() { created = false; }
-        public bool IsCreated() => created;
-        public void DiscardContents() { }
-        public void MarkRestoreExpected() { }
         static readonly List<RenderTexture> pool = new List<RenderTexture>();
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default, int antiAliasing = 1)
         {
@@ -170,7 +114,6 @@ namespace UnityEngine
             if (rt != null) { pool.Remove(rt); return rt; }
             return new RenderTexture(width, height, depthBuffer, format) { antiAliasing = antiAliasing };
         }
-        public static RenderTexture GetTemporary(RenderTextureDescriptor d) => GetTemporary(d.width, d.height, d.depthBufferBits, d.colorFormat);
         public static void ReleaseTemporary(RenderTexture temp) { if (temp != null && !pool.Contains(temp)) pool.Add(temp); }
         internal void Fill(Color c) { Color32 k = c; for (int i = 0; i < pixels.Length; i++) pixels[i] = k; }
     }
@@ -182,7 +125,6 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) => Copy(source, dest);
         public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset) => Copy(source, dest);
         public static void Blit(Texture source, Material mat, int pass = -1) => Copy(source, RenderTexture.active);
-        public static void CopyTexture(Texture src, Texture dst) => Copy(src, dst);
         static void Copy(Texture s, Texture d)
         {
             if (s == null || d == null || s.width == 0 || s.height == 0) return;
@@ -196,13 +138,9 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
-        public Vector2 textureRectOffset => Vector2.zero;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Vector4 border { get; private set; }
-        public bool packed => false;
-        public Texture2D associatedAlphaSplitTexture => null;
         public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
         public Vector2[] uv => new[] { new Vector2(rect.xMin / Math.Max(1, texture.width), rect.yMax / Math.Max(1, texture.height)), new Vector2(rect.xMax / Math.Max(1, texture.width), rect.yMax / Math.Max(1, texture.height)), new Vector2(rect.xMin / Math.Max(1, texture.width), rect.yMin / Math.Max(1, texture.height)), new Vector2(rect.xMax / Math.Max(1, texture.width), rect.yMin / Math.Max(1, texture.height)) };
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
@@ -428,22 +366,12 @@ namespace UnityEngine.U2D
     public partial class SpriteAtlas : Object
     {
         readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
-        public bool isVariant => false;
         public string tag => name;
-        public int spriteCount => sprites.Count;
-        public bool CanBindTo(Sprite sprite) => sprite != null && sprites.ContainsValue(sprite);
         // The atlas art is not shipped: each asked-for sprite is a blank placeholder with that name.
         public Sprite GetSprite(string name)
         {
             if (!sprites.TryGetValue(name, out var s)) sprites[name] = s = (Sprite)AssetDatabaseFiles.Placeholder(typeof(Sprite), name);
             return s;
         }
-        public int GetSprites(Sprite[] result) { var v = sprites.Values.ToArray(); Array.Copy(v, result, Math.Min(v.Length, result.Length)); return Math.Min(v.Length, result.Length); }
-        public int GetSprites(Sprite[] result, string name) { result[0] = GetSprite(name); return 1; }
-    }
-    public static class SpriteAtlasManager
-    {
-        public static event Action<string, Action<SpriteAtlas>> atlasRequested;
-        public static event Action<SpriteAtlas> atlasRegistered;
     }
 }

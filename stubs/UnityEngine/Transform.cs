@@ -50,7 +50,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         public Transform root { get { var t = this; while (t.parentInternal != null) t = t.parentInternal; return t; } }
         public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentInternal) if (t == p) return true; return false; }
         public Transform Find(string path)
         {
             if (path == null) return null;
@@ -63,7 +62,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string path) => Find(path);
 
         IList<Transform> Siblings => parentInternal != null ? parentInternal.children : (IList<Transform>)GameObject.sceneRoots.Select(g => g.transform).ToList();
         public int GetSiblingIndex() => parentInternal != null ? parentInternal.children.IndexOf(this) : GameObject.sceneRoots.IndexOf(go);
@@ -107,8 +105,6 @@ namespace UnityEngine
             }
         }
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-        public void GetPositionAndRotation(out Vector3 p, out Quaternion r) { p = position; r = rotation; }
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
@@ -120,9 +116,6 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
         public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
@@ -143,12 +136,6 @@ namespace UnityEngine
         {
             if (relativeTo == Space.Self) localRotation = lr * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
         public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(t) : t;
         public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
@@ -189,7 +176,6 @@ namespace UnityEngine
         internal override void SetLocalPosition(Vector3 v) { var r = AnchorRef; m_Anchored = new Vector2(v.x - r.x, v.y - r.y); lp.z = v.z; }
 
         public Vector2 anchoredPosition { get => m_Anchored; set => m_Anchored = value; }
-        public Vector3 anchoredPosition3D { get => new Vector3(m_Anchored.x, m_Anchored.y, lp.z); set { m_Anchored = value; lp.z = value.z; } }
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
         public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
@@ -238,6 +224,5 @@ namespace UnityEngine
             var m = localToWorldMatrix;
             for (int i = 0; i < 4; i++) corners[i] = m.MultiplyPoint3x4(corners[i]);
         }
-        public void ForceUpdateRectTransforms() { }
     }
 }

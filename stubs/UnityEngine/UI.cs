@@ -9,34 +9,17 @@ using UnityEngine.EventSystems;
 namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-    [Flags] public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     [RequireComponent(typeof(RectTransform))]
     public sealed partial class Canvas : Behaviour
     {
-        public static event Action willRenderCanvases;
-        public static void ForceUpdateCanvases() { willRenderCanvases?.Invoke(); foreach (var c in FindObjectsOfType<Canvas>()) c.Drive(); }
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
-        public float planeDistance { get; set; } = 100f;
         public float scaleFactor { get; set; } = 1f;
         public float referencePixelsPerUnit { get; set; } = 100f;
-        public bool pixelPerfect { get; set; }
-        public bool overrideSorting { get; set; }
-        public bool overridePixelPerfect { get; set; }
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int renderOrder => sortingOrder;
-        public int targetDisplay { get; set; }
-        public float normalizedSortingGridSize { get; set; } = 0.1f;
-        public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
-        public Canvas rootCanvas { get { var c = this; for (var t = transform.parent; t != null; t = t.parent) { var p = t.GetComponent<Canvas>(); if (p != null) c = p; } return c; } }
-        public int cachedSortingLayerValue => 0;
         public static Material GetDefaultCanvasMaterial() => new Material(Shader.Find("UI/Default"));
         // A root screen-space canvas covers the screen (its RectTransform is driven, as in Unity).
         internal void Drive()
@@ -76,22 +59,11 @@ namespace UnityEngine
     public sealed partial class CanvasRenderer : Component
     {
         float alphaValue = 1f; Color colorValue = Color.white;
-        public bool cull { get; set; }
-        public bool cullTransparentMesh { get; set; }
-        public bool hasMoved => false;
-        public int materialCount { get; set; }
-        public int absoluteDepth => 0;
         public void SetAlpha(float alpha) => alphaValue = alpha;
-        public float GetAlpha() => alphaValue;
         public void SetColor(Color color) => colorValue = color;
         public Color GetColor() => colorValue;
-        public float GetInheritedAlpha() { float a = alphaValue; for (var t = transform; t != null; t = t.parent) foreach (var g in t.GetComponents<CanvasGroup>()) a *= g.alpha; return a; }
-        public void SetMaterial(Material material, int index) { }
         public void SetTexture(Texture texture) { }
-        public void SetMesh(Mesh mesh) { }
         public void Clear() { }
-        public void DisableRectClipping() { }
-        public void EnableRectClipping(Rect clipRect) { }
     }
 
     [Serializable]
@@ -137,8 +109,6 @@ namespace UnityEngine
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
             ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var p) && rect.rect.Contains(p);
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint);
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) => point;
-        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) => rectTransform.rect;
         public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
         {
             var corners = new Vector3[4]; var b = new Bounds(); bool first = true;
@@ -151,14 +121,11 @@ namespace UnityEngine
         }
         public static Bounds CalculateRelativeRectTransformBounds(Transform trans) => CalculateRelativeRectTransformBounds(trans, trans);
         public static Ray ScreenPointToRay(Camera cam, Vector2 screenPos) => cam != null ? cam.ScreenPointToRay(screenPos) : new Ray(new Vector3(screenPos.x, screenPos.y, -100), Vector3.forward);
-        public static void FlipLayoutOnAxis(RectTransform rect, int axis, bool keepPositioning, bool recursive) { var p = rect.pivot; p[axis] = 1 - p[axis]; rect.pivot = p; }
-        public static void FlipLayoutAxes(RectTransform rect, bool keepPositioning, bool recursive) { var p = rect.pivot; rect.pivot = new Vector2(p.y, p.x); var s = rect.sizeDelta; rect.sizeDelta = new Vector2(s.y, s.x); }
     }
 }
 
 namespace UnityEngine.UI
 {
-    public interface ICanvasElement { Transform transform { get; } void Rebuild(CanvasUpdate executing); void LayoutComplete(); void GraphicUpdateComplete(); bool IsDestroyed(); }
     public enum CanvasUpdate { Prelayout, Layout, PostLayout, PreRender, LatePreRender, MaxUpdateValue }
     public interface IMaskable { void RecalculateMasking(); }
     public interface IClippable { }
@@ -178,49 +145,26 @@ namespace UnityEngine.UI
         [SerializeField] bool m_RaycastTarget = true;
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
-        public Vector4 raycastPadding { get; set; }
         public static Material defaultGraphicMaterial => Canvas.GetDefaultCanvasMaterial();
         public virtual Material defaultMaterial => defaultGraphicMaterial;
         public virtual Material material { get => m_Material ?? defaultMaterial; set => m_Material = value; }
-        public virtual Material materialForRendering => material;
         public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
         public int depth { get { int d = 0; for (var t = transform; t != null; t = t.parent) d = d * 64 + t.GetSiblingIndex(); return d; } }
-        public virtual void SetAllDirty() { }
-        public virtual void SetLayoutDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
         public virtual void SetNativeSize() { }
         public virtual void Rebuild(CanvasUpdate update) { }
         public virtual void LayoutComplete() { }
         public virtual void GraphicUpdateComplete() { }
         public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => canvasRenderer.SetColor(useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, canvasRenderer.GetColor().a));
         public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB) => CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha);
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
         public virtual bool Raycast(Vector2 sp, Camera eventCamera) => isActiveAndEnabled;
-        public Vector2 PixelAdjustPoint(Vector2 point) => point;
-        public Rect GetPixelAdjustedRect() => rectTransform.rect;
-        public virtual void OnCullingChanged() { }
-        public void RegisterDirtyVerticesCallback(UnityAction action) { }
-        public void UnregisterDirtyVerticesCallback(UnityAction action) { }
-        public void RegisterDirtyLayoutCallback(UnityAction action) { }
-        public void UnregisterDirtyLayoutCallback(UnityAction action) { }
-        public void RegisterDirtyMaterialCallback(UnityAction action) { }
-        public void UnregisterDirtyMaterialCallback(UnityAction action) { }
     }
     public abstract partial class MaskableGraphic : Graphic, IMaskable, IClippable
     {
-        [Serializable] public class CullStateChangedEvent : UnityEvent<bool> { }
-        public CullStateChangedEvent onCullStateChanged = new CullStateChangedEvent();
-        public bool maskable { get; set; } = true;
-        public bool isMaskingGraphic { get; set; }
         public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
         public virtual void RecalculateMasking() { }
-        public virtual void RecalculateClipping() { }
-        public virtual void Cull(Rect clipRect, bool validRect) { }
-        public virtual void SetClipRect(Rect value, bool validRect) { }
     }
 
     public partial class Text : MaskableGraphic, ILayoutElement
@@ -231,17 +175,9 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
-        public bool alignByGeometry { get; set; }
         public float lineSpacing { get; set; } = 1f;
         public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; } = 10;
-        public int resizeTextMaxSize { get; set; } = 40;
-        public HorizontalWrapMode horizontalOverflow { get; set; }
-        public VerticalWrapMode verticalOverflow { get; set; }
         public float pixelsPerUnit => 1f;
-        public TextGenerator cachedTextGenerator => new TextGenerator(text);
-        public TextGenerator cachedTextGeneratorForLayout => cachedTextGenerator;
         public override Texture mainTexture => font?.material?.mainTexture;
         // Layout sizes from a plain estimate: CJK glyphs a full em wide, others about half.
         static float Width(string line, int size) => line.Sum(c => c > 0x2E80 ? size : size * 0.55f);
@@ -255,11 +191,7 @@ namespace UnityEngine.UI
         public virtual int layoutPriority => 0;
         public virtual void CalculateLayoutInputHorizontal() { }
         public virtual void CalculateLayoutInputVertical() { }
-        public TextGenerationSettings GetGenerationSettings(Vector2 extents) => new TextGenerationSettings { font = font, fontSize = fontSize, generationExtents = extents };
-        public static TextGenerationSettings GetTextAnchorPivot(TextAnchor anchor) => default;
-        public void FontTextureChanged() { }
     }
-    public struct TextGenerationSettings { public Font font; public int fontSize; public Vector2 generationExtents; public float lineSpacing, scaleFactor; public bool richText, resizeTextForBestFit; public Color color; public TextAnchor textAnchor; public FontStyle fontStyle; public HorizontalWrapMode horizontalOverflow; public VerticalWrapMode verticalOverflow; public Vector2 pivot; }
     public struct UILineInfo { public int startCharIdx, height; public float topY, leading; }
     public struct UICharInfo { public Vector2 cursorPos; public float charWidth; }
     public partial class TextGenerator
@@ -268,12 +200,6 @@ namespace UnityEngine.UI
         public TextGenerator() : this("") { }
         public TextGenerator(string text) { this.text = text ?? ""; }
         public TextGenerator(int initialCapacity) : this("") { }
-        public int characterCount => text.Length + 1;
-        public int characterCountVisible => text.Length;
-        public int lineCount => text.Split('\n').Length;
-        public float GetPreferredWidth(string str, TextGenerationSettings s) => str.Sum(c => c > 0x2E80 ? s.fontSize : s.fontSize * 0.55f);
-        public float GetPreferredHeight(string str, TextGenerationSettings s) => str.Split('\n').Length * s.fontSize * 1.15f;
-        public bool Populate(string str, TextGenerationSettings settings) => true;
         public IList<UILineInfo> lines => text.Split('\n').Select((l, i) => new UILineInfo { startCharIdx = i }).ToList();
         public IList<UICharInfo> characters => text.Select(c => new UICharInfo()).ToList();
     }
@@ -282,28 +208,17 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum OriginHorizontal { Left, Right }
-        public enum OriginVertical { Bottom, Top }
-        public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
-        public enum Origin180 { Bottom, Left, Top, Right }
-        public enum Origin360 { Bottom, Right, Top, Left }
         [SerializeField] Sprite m_Sprite;
         [NonSerialized] Sprite m_OverrideSprite;
         [SerializeField] float m_FillAmount = 1f;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Sprite overrideSprite { get => m_OverrideSprite ?? m_Sprite; set => m_OverrideSprite = value; }
-        public Sprite activeSprite => overrideSprite;
         public Type type { get; set; }
         public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public bool fillClockwise { get; set; } = true;
         public int fillOrigin { get; set; }
-        public bool fillCenter { get; set; } = true;
         public bool preserveAspect { get; set; }
-        public bool useSpriteMesh { get; set; }
-        public float pixelsPerUnitMultiplier { get; set; } = 1f;
-        public float alphaHitTestMinimumThreshold { get; set; }
-        public bool hasBorder => overrideSprite != null && overrideSprite.border.sqrMagnitude > 0;
         public float pixelsPerUnit => overrideSprite != null ? overrideSprite.pixelsPerUnit / 100f : 1f;
         public override Texture mainTexture => overrideSprite?.texture;
         public override void SetNativeSize() { var s = overrideSprite; if (s != null) rectTransform.sizeDelta = new Vector2(s.rect.width, s.rect.height) / pixelsPerUnit; }
@@ -334,7 +249,6 @@ namespace UnityEngine.UI
         public static ColorBlock defaultColorBlock => new ColorBlock { normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f), selectedColor = new Color(0.96f, 0.96f, 0.96f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1, fadeDuration = 0.1f };
     }
     [Serializable] public struct SpriteState { public Sprite highlightedSprite, pressedSprite, selectedSprite, disabledSprite; }
-    [Serializable] public class AnimationTriggers { public string normalTrigger = "Normal", highlightedTrigger = "Highlighted", pressedTrigger = "Pressed", selectedTrigger = "Selected", disabledTrigger = "Disabled"; }
     [Serializable] public struct Navigation
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
@@ -345,10 +259,7 @@ namespace UnityEngine.UI
     public partial class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
-        protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
         static readonly List<Selectable> all = new List<Selectable>();
-        public static Selectable[] allSelectablesArray => all.ToArray();
-        public static int allSelectableCount => all.Count;
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
@@ -357,22 +268,14 @@ namespace UnityEngine.UI
         public Transition transition { get; set; } = Transition.ColorTint;
         public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
         public SpriteState spriteState { get; set; }
-        public AnimationTriggers animationTriggers { get; set; } = new AnimationTriggers();
         public Navigation navigation { get; set; } = Navigation.defaultNavigation;
         public Animator animator => GetComponent<Animator>();
         [NonSerialized] bool hovered, pressed, selected;
-        protected SelectionState currentSelectionState => !IsInteractable() ? SelectionState.Disabled : pressed ? SelectionState.Pressed : selected ? SelectionState.Selected : hovered ? SelectionState.Highlighted : SelectionState.Normal;
         // Interactable unless this or a CanvasGroup above says no.
         public virtual bool IsInteractable() => m_Interactable && CanvasGroup.Allows(gameObject, false);
-        protected bool IsPressed() => IsActive() && pressed;
-        protected bool IsHighlighted() => IsActive() && hovered;
         protected override void OnEnable() { base.OnEnable(); all.Add(this); }
         protected override void OnDisable() { all.Remove(this); hovered = pressed = false; base.OnDisable(); }
         public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); else selected = true; }
-        public Selectable FindSelectableOnLeft() => navigation.selectOnLeft;
-        public Selectable FindSelectableOnRight() => navigation.selectOnRight;
-        public Selectable FindSelectableOnUp() => navigation.selectOnUp;
-        public Selectable FindSelectableOnDown() => navigation.selectOnDown;
         public virtual void OnMove(AxisEventData eventData) { }
         public virtual void OnPointerDown(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left && IsInteractable()) { pressed = true; Select(); } }
         public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) pressed = false; }
@@ -394,9 +297,7 @@ namespace UnityEngine.UI
 
     public partial class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
         [SerializeField] ToggleGroup m_Group;
         [SerializeField] bool m_IsOn;
@@ -457,12 +358,6 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() => m_Toggles.Any(t => t.isOn);
         public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t.isOn);
         public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff; m_AllowSwitchOff = true;
-            foreach (var t in m_Toggles.ToArray()) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-            m_AllowSwitchOff = old;
-        }
     }
 
     public partial class InputField : Selectable, IPointerClickHandler, ISubmitHandler, IUpdateSelectedHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
@@ -473,7 +368,6 @@ namespace UnityEngine.UI
         public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class EndEditEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] protected Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
@@ -485,31 +379,20 @@ namespace UnityEngine.UI
         public Text textComponent { get => m_TextComponent; set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; UpdateLabel(); } }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        [Obsolete] public OnChangeEvent onValueChange { get => onValueChanged; set => onValueChanged = value; }
         public OnValidateInput onValidateInput { get; set; }
         public int characterLimit { get; set; }
         public InputType inputType { get; set; }
         public CharacterValidation characterValidation { get; set; }
         public LineType lineType { get; set; }
-        public TouchScreenKeyboardType keyboardType { get; set; }
         public bool readOnly { get; set; }
-        public bool shouldHideMobileInput { get; set; }
         public bool shouldActivateOnSelect { get; set; } = true;
         public char asteriskChar { get; set; } = '*';
-        public float caretBlinkRate { get; set; } = 0.85f;
-        public int caretWidth { get; set; } = 1;
-        public Color caretColor { get; set; } = new Color(0.2f, 0.2f, 0.2f);
-        public bool customCaretColor { get; set; }
-        public Color selectionColor { get; set; } = new Color(0.66f, 0.8f, 0.98f, 0.75f);
-        public bool multiLine => lineType != LineType.SingleLine;
         public bool wasCanceled { get; private set; }
         public bool isFocused { get; private set; }
         public int caretPosition { get; set; }
         public int selectionAnchorPosition { get; set; }
         public int selectionFocusPosition { get; set; }
-        public int stringPosition { get => caretPosition; set => caretPosition = value; }
         public ContentType contentType
         {
             get => m_ContentType;
@@ -563,11 +446,9 @@ namespace UnityEngine.UI
             if (m_TextComponent != null) m_TextComponent.text = inputType == InputType.Password ? new string(asteriskChar, m_Text.Length) : m_Text;
             if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }
-        public void ForceLabelUpdate() => UpdateLabel();
         public void ActivateInputField() { if (IsActive() && IsInteractable()) { isFocused = true; wasCanceled = false; } }
         public void DeactivateInputField() { if (!isFocused) return; isFocused = false; m_OnEndEdit.Invoke(m_Text); }
         public void MoveTextEnd(bool shift) { caretPosition = m_Text.Length; if (!shift) selectionAnchorPosition = caretPosition; }
-        public void MoveTextStart(bool shift) { caretPosition = 0; if (!shift) selectionAnchorPosition = 0; }
         public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); if (shouldActivateOnSelect) ActivateInputField(); }
         public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
         public virtual void OnPointerClick(PointerEventData eventData) => ActivateInputField();
@@ -579,7 +460,6 @@ namespace UnityEngine.UI
         protected override void OnEnable() { base.OnEnable(); UpdateLabel(); }
         protected override void OnDisable() { isFocused = false; base.OnDisable(); }
     }
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress, NintendoNetworkAccount, Social, Search, DecimalPad, OneTimeCode }
 
     public partial class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
     {
@@ -588,8 +468,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
         public Direction direction { get; set; }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
@@ -608,38 +486,12 @@ namespace UnityEngine.UI
         }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
-        public void SetDirection(Direction d, bool includeRectLayouts) => direction = d;
-    }
-
-    public partial class Scrollbar : Selectable, IBeginDragHandler, IDragHandler, IInitializePotentialDragHandler
-    {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        [SerializeField] float m_Value, m_Size = 0.2f;
-        [SerializeField] int m_NumberOfSteps;
-        [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-        public RectTransform handleRect { get; set; }
-        public Direction direction { get; set; }
-        public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        public int numberOfSteps { get => m_NumberOfSteps; set { m_NumberOfSteps = value; Set(m_Value, true); } }
-        public float value { get { float v = m_Value; if (m_NumberOfSteps > 1) v = Mathf.Round(v * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1); return v; } set => Set(value, true); }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-        void Set(float input, bool sendCallback)
-        {
-            float old = value; m_Value = Mathf.Clamp01(input);
-            if (old != value && sendCallback) m_OnValueChanged.Invoke(value);
-        }
-        public virtual void OnBeginDrag(PointerEventData eventData) { }
-        public virtual void OnDrag(PointerEventData eventData) { }
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
     }
 
     [RequireComponent(typeof(RectTransform))]
     public partial class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         [SerializeField] RectTransform m_Content, m_Viewport;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
@@ -648,19 +500,8 @@ namespace UnityEngine.UI
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float elasticity { get; set; } = 0.1f;
-        public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
-        public Scrollbar horizontalScrollbar { get; set; }
-        public Scrollbar verticalScrollbar { get; set; }
-        public ScrollbarVisibility horizontalScrollbarVisibility { get; set; }
-        public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
-        public float horizontalScrollbarSpacing { get; set; }
-        public float verticalScrollbarSpacing { get; set; }
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public void StopMovement() => velocity = Vector2.zero;
         RectTransform View => m_Viewport != null ? m_Viewport : transform as RectTransform;
         // 0 = content at its left/bottom end, 1 = right/top end, from where the content sits in the viewport.
         float Get(int axis)
@@ -726,8 +567,6 @@ namespace UnityEngine.UI
         public Text captionText { get; set; }
         public Image captionImage { get; set; }
         public Text itemText { get; set; }
-        public Image itemImage { get; set; }
-        public float alphaFadeSpeed { get; set; } = 0.15f;
         public List<OptionData> options { get => m_Options.options; set { m_Options.options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int value { get => m_Value; set => Set(value, true); }
@@ -746,9 +585,6 @@ namespace UnityEngine.UI
             if (captionText != null) captionText.text = d?.text ?? "";
             if (captionImage != null) { captionImage.sprite = d?.image; captionImage.enabled = d?.image != null; }
         }
-        public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
-        public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
         public void Show() { if (IsActive() && IsInteractable()) IsExpanded = true; }
         public void Hide() => IsExpanded = false;
@@ -761,10 +597,8 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public partial class Mask : UIBehaviour, IMaterialModifier
     {
-        public bool showMaskGraphic { get; set; } = true;
         public RectTransform rectTransform => transform as RectTransform;
         public Graphic graphic => GetComponent<Graphic>();
-        public virtual bool MaskEnabled() => IsActive() && graphic != null;
         public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => !isActiveAndEnabled || RectTransformUtility.RectangleContainsScreenPoint(rectTransform, sp, eventCamera);
     }
@@ -772,35 +606,21 @@ namespace UnityEngine.UI
     public partial class RectMask2D : UIBehaviour
     {
         public Vector4 padding { get; set; }
-        public Vector2Int softness { get; set; }
         public RectTransform rectTransform => transform as RectTransform;
-        public Rect canvasRect => rectTransform.rect;
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => !isActiveAndEnabled || RectTransformUtility.RectangleContainsScreenPoint(rectTransform, sp, eventCamera);
-        public void PerformClipping() { }
-        public void AddClippable(IClippable clippable) { }
-        public void RemoveClippable(IClippable clippable) { }
     }
     public abstract partial class BaseMeshEffect : UIBehaviour, IMeshModifier
     {
         protected Graphic graphic => GetComponent<Graphic>();
-        public virtual void ModifyMesh(Mesh mesh) { }
     }
     public partial class Shadow : BaseMeshEffect
     {
-        public Color effectColor { get; set; } = new Color(0, 0, 0, 0.5f);
-        public Vector2 effectDistance { get; set; } = new Vector2(1, -1);
-        public bool useGraphicAlpha { get; set; } = true;
     }
     public partial class Outline : Shadow { }
-    public partial class PositionAsUV1 : BaseMeshEffect { }
 
     [RequireComponent(typeof(Canvas))]
     public partial class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None, TwoD, ThreeD, All }
-        public bool ignoreReversedGraphics { get; set; } = true;
-        public BlockingObjects blockingObjects { get; set; }
-        public LayerMask blockingMask { get; set; } = -1;
         Canvas canvas => GetComponent<Canvas>();
         public override Camera eventCamera => canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera ?? Camera.main;
         public override int sortOrderPriority => canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.sortingOrder : base.sortOrderPriority;
@@ -831,17 +651,12 @@ namespace UnityEngine.UI
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
         public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-        public enum Unit { Centimeters, Millimeters, Inches, Points, Picas }
         public ScaleMode uiScaleMode { get; set; }
         public float referencePixelsPerUnit { get; set; } = 100f;
         public float scaleFactor { get; set; } = 1f;
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
         public ScreenMatchMode screenMatchMode { get; set; }
         public float matchWidthOrHeight { get; set; }
-        public Unit physicalUnit { get; set; } = Unit.Points;
-        public float fallbackScreenDPI { get; set; } = 96;
-        public float defaultSpriteDPI { get; set; } = 96;
-        public float dynamicPixelsPerUnit { get; set; } = 1f;
         // Sets the canvas scale the way Unity's scaler computes it.
         protected virtual void Handle()
         {
