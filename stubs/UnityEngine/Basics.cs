@@ -77,6 +77,7 @@ namespace UnityEngine
             quitting?.Invoke();
         }
         public static void OpenURL(string url) { lock (openedURLs) openedURLs.Add(url); }
+        internal static void ResetRecords() { quitRequested = false; quitExitCode = 0; lock (openedURLs) openedURLs.Clear(); }
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived, logMessageReceivedThreaded;

@@ -155,26 +155,20 @@ namespace UnityEngine
             foreach (var go in SelfAndDescendants().ToArray()) if (go.activeInHierarchy) go.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
 
-        // Find: by name among active objects, or by path "a/b" from a root.
+        // Find: by name among active objects, or by path "a/b" (a leading "/" anchors it at a root).
         public static GameObject Find(string name)
         {
             if (string.IsNullOrEmpty(name)) return null;
-            if (name.Contains("/"))
+            var parts = name.TrimStart('/');
+            int i = parts.IndexOf('/');
+            string first = i < 0 ? parts : parts.Substring(0, i);
+            var all = sceneRoots.ToArray().SelectMany(r => name.StartsWith("/") ? new[] { r } : r.SelfAndDescendants());
+            foreach (var go in all)
             {
-                var parts = name.TrimStart('/');
-                int i = parts.IndexOf('/');
-                string first = i < 0 ? parts : parts.Substring(0, i);
-                foreach (var r in sceneRoots.ToArray())
-                {
-                    if (r.name != first || !r.activeInHierarchy) continue;
-                    var t = i < 0 ? r.transform : r.transform.Find(parts.Substring(i + 1));
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
+                if (go.name != first || !go.activeInHierarchy) continue;
+                var t = i < 0 ? go.transform : go.transform.Find(parts.Substring(i + 1));
+                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
             }
-            foreach (var r in sceneRoots.ToArray())
-                foreach (var go in r.SelfAndDescendants())
-                    if (go.name == name && go.activeInHierarchy) return go;
             return null;
         }
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();

@@ -77,6 +77,7 @@ namespace UnityEngine
             Time.ResetClock();
             Input.ResetState();
             PlayerPrefs.DeleteAll();
+            Application.ResetRecords();
             Random.InitState(0);
             SceneManagement.SceneManager.ResetScenes();
             AssetDatabaseFiles.ClearCache();

@@ -173,7 +173,7 @@ namespace UnityEngine
         }
     }
 
-    // PNG (8-bit grey/RGB/RGBA/palette, non-interlaced) in and out; JPEG out (baseline, 4:4:4), JPEG in reads the size only.
+    // PNG (8-bit grey/RGB/RGBA/palette, non-interlaced) in and out; baseline JPEG in (any sampling) and out (4:4:4).
     internal static class ImageCodec
     {
         static readonly uint[] crcTable = Enumerable.Range(0, 256).Select(n => { uint c = (uint)n; for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1; return c; }).ToArray();
@@ -255,24 +255,92 @@ namespace UnityEngine
             return true;
         }
         static int Paeth(int a, int b, int c) { int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c); return pa <= pb && pa <= pc ? a : pb <= pc ? b : c; }
+        // Baseline (sequential, Huffman) JPEG, any sampling; a progressive file gives its size with grey pixels.
         static bool JpegSize(byte[] d, out int w, out int h, out Color32[] px)
         {
             w = h = 0; px = null;
-            for (int o = 2; o + 9 < d.Length;)
+            var qt = new int[4][]; var hts = new Dictionary<int, (int[] max, int[] ptr, int[] min, byte[] val)>();
+            (int id, int h, int v, int tq, int td, int ta, int[] plane, int pred)[] comps = null;
+            int ri = 0, o = 2; bool progressive = false;
+            while (o + 4 <= d.Length)
             {
                 if (d[o] != 0xFF) return false;
-                int m = d[o + 1], len = d[o + 2] << 8 | d[o + 3];
-                if (m >= 0xC0 && m <= 0xCF && m != 0xC4 && m != 0xC8 && m != 0xCC)
+                int m = d[o + 1]; if (m == 0xD8 || (m >= 0xD0 && m <= 0xD7) || m == 0x01) { o += 2; continue; }
+                int len = d[o + 2] << 8 | d[o + 3], p = o + 4, end = o + 2 + len;
+                if (m == 0xDB) for (; p < end; p += 65) { var t = new int[64]; for (int i = 0; i < 64; i++) t[zig[i]] = d[p + 1 + i]; qt[d[p] & 3] = t; }
+                else if (m == 0xC4)
+                    while (p < end)
+                    {
+                        int tc = d[p], n = 0; var cnt = new int[17]; for (int i = 1; i <= 16; i++) n += cnt[i] = d[p + i];
+                        var val = d.Skip(p + 17).Take(n).ToArray(); var max = new int[18]; var ptr = new int[17]; var min = new int[17];
+                        for (int l = 1, code = 0, k = 0; l <= 16; l++, code <<= 1) { ptr[l] = k; min[l] = code; code += cnt[l]; k += cnt[l]; max[l] = cnt[l] > 0 ? code - 1 : -1; }
+                        hts[tc] = (max, ptr, min, val); p += 17 + n;
+                    }
+                else if (m == 0xDD) ri = d[p] << 8 | d[p + 1];
+                else if (m >= 0xC0 && m <= 0xCF && m != 0xC4 && m != 0xC8 && m != 0xCC)
                 {
-                    h = d[o + 5] << 8 | d[o + 6]; w = d[o + 7] << 8 | d[o + 8];
-                    px = Enumerable.Repeat(new Color32(128, 128, 128, 255), w * h).ToArray();
-                    return w > 0 && h > 0;
+                    h = d[p + 1] << 8 | d[p + 2]; w = d[p + 3] << 8 | d[p + 4]; progressive = m != 0xC0 && m != 0xC1;
+                    comps = Enumerable.Range(0, d[p + 5]).Select(i => ((int)d[p + 6 + i * 3], d[p + 7 + i * 3] >> 4, d[p + 7 + i * 3] & 15, (int)d[p + 8 + i * 3], 0, 0, (int[])null, 0)).ToArray();
+                    if (progressive) { px = Enumerable.Repeat(new Color32(128, 128, 128, 255), w * h).ToArray(); return w > 0 && h > 0; }
                 }
-                o += 2 + len;
+                else if (m == 0xDA && comps != null)
+                {
+                    for (int i = 0; i < d[p]; i++) { int k = Array.FindIndex(comps, c => c.id == d[p + 1 + i * 2]); comps[k].td = d[p + 2 + i * 2] >> 4; comps[k].ta = d[p + 2 + i * 2] & 15; }
+                    return Scan(d, end, w, h, comps, qt, hts, ri, out px);
+                }
+                o = end;
             }
             return false;
         }
-
+        static bool Scan(byte[] d, int pos, int w, int h, (int id, int h, int v, int tq, int td, int ta, int[] plane, int pred)[] cs, int[][] qt, Dictionary<int, (int[] max, int[] ptr, int[] min, byte[] val)> hts, int ri, out Color32[] px)
+        {
+            int hm = cs.Max(c => c.h), vm = cs.Max(c => c.v), mx = (w + 8 * hm - 1) / (8 * hm), my = (h + 8 * vm - 1) / (8 * vm);
+            for (int i = 0; i < cs.Length; i++) cs[i].plane = new int[mx * cs[i].h * 8 * my * cs[i].v * 8];
+            int bits = 0, nb = 0;
+            int Bit()
+            {
+                if (nb == 0)
+                {
+                    if (pos >= d.Length) return 0;
+                    bits = d[pos++]; if (bits == 0xFF) { if (d[pos] == 0) pos++; else { bits = 0; pos--; } }
+                    nb = 8;
+                }
+                return bits >> --nb & 1;
+            }
+            int Recv(int s) { int v = 0; for (int i = 0; i < s; i++) v = v << 1 | Bit(); return s > 0 && v < 1 << (s - 1) ? v - (1 << s) + 1 : v; }
+            int Dec((int[] max, int[] ptr, int[] min, byte[] val) t) { int code = 0; for (int l = 1; l <= 16; l++) { code = code << 1 | Bit(); if (code <= t.max[l]) return t.val[t.ptr[l] + code - t.min[l]]; } return 0; }
+            var blk = new double[64]; var tmp = new double[64];
+            for (int mcu = 0; mcu < mx * my; mcu++)
+            {
+                if (ri > 0 && mcu > 0 && mcu % ri == 0) { nb = 0; while (pos + 1 < d.Length && !(d[pos] == 0xFF && d[pos + 1] >= 0xD0 && d[pos + 1] <= 0xD7)) pos++; pos += 2; for (int i = 0; i < cs.Length; i++) cs[i].pred = 0; }
+                for (int ci = 0; ci < cs.Length; ci++)
+                    for (int by = 0; by < cs[ci].v; by++)
+                        for (int bx = 0; bx < cs[ci].h; bx++)
+                        {
+                            var q = qt[cs[ci].tq]; Array.Clear(blk, 0, 64);
+                            int s = Dec(hts[cs[ci].td]); cs[ci].pred += Recv(s); blk[0] = cs[ci].pred * q[0];
+                            for (int k = 1; k < 64;)
+                            {
+                                int rs = Dec(hts[16 | cs[ci].ta]), r = rs >> 4; s = rs & 15;
+                                if (s == 0) { if (r != 15) break; k += 16; continue; }
+                                k += r; if (k > 63) break; blk[zig[k]] = Recv(s) * q[zig[k]]; k++;
+                            }
+                            for (int y = 0; y < 8; y++) for (int x = 0; x < 8; x++) { double v = 0; for (int u = 0; u < 8; u++) v += (u == 0 ? Math.Sqrt(0.5) : 1) * blk[y * 8 + u] * cosT[u * 8 + x]; tmp[y * 8 + x] = v / 2; }
+                            int pw = mx * cs[ci].h * 8, ox = (mcu % mx * cs[ci].h + bx) * 8, oy = (mcu / mx * cs[ci].v + by) * 8;
+                            for (int x = 0; x < 8; x++) for (int y = 0; y < 8; y++) { double v = 0; for (int u = 0; u < 8; u++) v += (u == 0 ? Math.Sqrt(0.5) : 1) * tmp[u * 8 + x] * cosT[u * 8 + y]; cs[ci].plane[(oy + y) * pw + ox + x] = (int)Math.Round(v / 2) + 128; }
+                        }
+            }
+            px = new Color32[w * h];
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    int S(int i) => cs[i].plane[(y * cs[i].v / vm) * mx * cs[i].h * 8 + x * cs[i].h / hm];
+                    byte B(double v) => (byte)Mathf.Clamp((float)Math.Round(v), 0, 255);
+                    double Y = S(0), cb = cs.Length > 2 ? S(1) - 128 : 0, cr = cs.Length > 2 ? S(2) - 128 : 0;
+                    px[(h - 1 - y) * w + x] = new Color32(B(Y + 1.402 * cr), B(Y - 0.344136 * cb - 0.714136 * cr), B(Y + 1.772 * cb), 255);
+                }
+            return true;
+        }
         // Baseline JPEG with the standard tables (ITU T.81 annex K), 4:4:4 sampling.
         static readonly double[] cosT = Enumerable.Range(0, 64).Select(i => Math.Cos((2 * (i % 8) + 1) * (i / 8) * Math.PI / 16)).ToArray();
         static readonly byte[] zig = { 0, 1, 8, 16, 9, 2, 3, 10, 17, 24, 32, 25, 18, 11, 4, 5, 12, 19, 26, 33, 40, 48, 41, 34, 27, 20, 13, 6, 7, 14, 21, 28, 35, 42, 49, 56, 57, 50, 43, 36, 29, 22, 15, 23, 30, 37, 44, 51, 58, 59, 52, 45, 38, 31, 39, 46, 53, 60, 61, 54, 47, 55, 62, 63 };
