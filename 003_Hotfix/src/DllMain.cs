@@ -7,76 +7,25 @@ using UnityEngine.Networking;
 using UnityEngine.AddressableAssets;
 using TMPro;
 using DG.Tweening;
-using KoreanCorrect;
-using ALLATRO.Baidu.Audio;
 using com.ootii.Messages;
 using Baidu.VR;
 using Baidu.VR.Internal.Core;
-using Baidu.VR.Internal.Core.Device;
-using Baidu.VR.Internal.Core.Native.Audio;
 using Baidu.VR.Internal.Core.Utils;
 using Baidu.VR.Internal.DataAnalysis;
-using Baidu.VR.Internal.Input.Unity;
-using Baidu.VR.Internal.Input;
-using Baidu.VR.Internal.Platform;
-using Baidu.VR.Internal.Utils;
-using Baidu.VR.Internal.VoiceInput;
-using Baidu.VR.Internal.VR.Platform;
-using Baidu.VR.Plugins.BNPhotoGallery;
-using Baidu.VR.Zion.Internal.Core.Native.Audio;
 using Baidu.VR.Zion.Internal.Core;
 using Baidu.VR.Zion.Internal.Core.Native;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Baidu.VR.Zion.Internal.Message;
-using Baidu.VR.Zion.Internal.Payment.Model;
-using Baidu.VR.Zion.Internal.Platform;
-using Baidu.VR.Zion.Internal.Umplayer;
-using Baidu.VR.Zion.Internal.Umplayer.Native;
-using Baidu.VR.Zion.Internal.Umplayer.Orion;
-using Baidu.VR.Zion.Util;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal;
-using Baidu.VR.Avatariaw.V2;
 using Hotfix.Core;
-using Hotfix.Core.Algorithm;
-using Hotfix.Core.Asset;
-using Hotfix.Core.AW;
-using Hotfix.Core.Coroutines;
-using Hotfix.Core.Extensions;
-using Hotfix.Core.Input;
-using Hotfix.Core.Layers;
-using Hotfix.Core.Networks;
-using Hotfix.Core.ThreadPool;
-using Hotfix.Core.UI;
 using Hotfix.Custom;
-using Hotfix.Custom.Message;
-using Hotfix.Externals;
 using Hotfix.Standard;
-using Hotfix.Standard.Layers;
 using Hotfix.Standard.UI;
-using Hotfix.Standard.UI.ActivityCenter;
-using Hotfix.Standard.UI.Balcony;
 using Hotfix.Standard.UI.Bracelet;
-using Hotfix.Standard.UI.Camera;
-using Hotfix.Standard.UI.ChatWindow;
-using Hotfix.Standard.UI.CloudPhone;
-using Hotfix.Standard.UI.Common;
-using Hotfix.Standard.UI.Flutter;
-using Hotfix.Standard.UI.Gallery;
-using Hotfix.Standard.UI.Guide;
-using Hotfix.Standard.UI.Main;
-using Hotfix.Standard.UI.Payment;
-using Hotfix.Standard.UI.UiCommunity;
-using Hotfix.Standard.UI.UiManagement;
-using Hotfix.Standard.UI.UiMy;
-using Hotfix.Standard.UI.UiNewPlayer;
-using Hotfix.Standard.UI.Wishes;
-using UI.Common;
-using Hotfix.Common.Layers;
 using Baidu.Zion.Internal.UI;
-using Baidu.Zion.QRCoder;
-using Spine;
-using Spine.Unity;
+using Message = Baidu.VR.Zion.Internal.Message;
+using Global = Baidu.VR.Zion.Global;
 
 namespace Hotfix
 {
@@ -403,7 +352,7 @@ namespace Hotfix
                 {
                     GameObject braceletObj = obj.Result;
                     braceletObj.name = "Bracelet";
-                    var leftHand = MotionController.Instance.GetHand(Teleport.GazeType.LEFT).transform;
+                    var leftHand = MotionController.Instance.GetHand(Teleport.GazeType.LeftHand).transform;
                     braceletObj.transform.SetParent(leftHand);
                     // Each host object is inactive while the script name is set, so the
                     // component's startup runs only after scriptClassName is assigned.
@@ -879,7 +828,7 @@ namespace Hotfix
         public static void OnMsgFromFlutter(IMessage rMessage)
         {
             string jsonString = (string)rMessage.Data;
-            FlutterUnity.MsgFromFlutter msg = Baidu.VR.LitJson.JsonMapper.ToObject<FlutterUnity.MsgFromFlutter>(jsonString);
+            FlutterUnity.MsgFromFlutter msg = LitJson.JsonMapper.ToObject<FlutterUnity.MsgFromFlutter>(jsonString);
             if (msg.mtd == "onLoginStatusChanged")
             {
                 ReStart();

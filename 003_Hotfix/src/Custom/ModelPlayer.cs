@@ -38,7 +38,7 @@ namespace Hotfix.Custom
                     AttachModel(networkObject);
                 }
             }
-            MessageDispatcher.AddListener(global::Baidu.VR.Zion.Global.Message.Type.CORE.ToString(), OnCoreEvent, true);
+            MessageDispatcher.AddListener(global::Baidu.VR.Zion.Global.Message.Type.CORE_EVENT.ToString(), OnCoreEvent, true);
             inited = true;
         }
 
@@ -47,7 +47,7 @@ namespace Hotfix.Custom
             // Skips removal when Start never ran, because the listener was only added there.
             if (inited == false)
                 return;
-            MessageDispatcher.RemoveListener(global::Baidu.VR.Zion.Global.Message.Type.CORE.ToString(), OnCoreEvent, true);
+            MessageDispatcher.RemoveListener(global::Baidu.VR.Zion.Global.Message.Type.CORE_EVENT.ToString(), OnCoreEvent, true);
         }
 
         public void OnCoreEvent(IMessage rMessage)

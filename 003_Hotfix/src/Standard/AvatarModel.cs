@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DG.Tweening;
 using ALLATRO.Nuwa;
-using Baidu.VR.LitJson;
+using LitJson;
 using Hotfix;
 using Hotfix.Standard;
 using Hotfix.Standard.Core;

@@ -1,4 +1,4 @@
-using Baidu.VR.LitJson;
+using LitJson;
 using Hotfix.Standard;
 using Hotfix.Standard.Core;
 using System.Collections.Generic;

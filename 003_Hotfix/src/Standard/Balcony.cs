@@ -1,6 +1,6 @@
 namespace Hotfix.Standard
 {
-    using Baidu.VR; using UnityEngine.SceneManagement; using Baidu.Zion.Internal.UI; using System; using System.Collections; using System.Collections.Generic; using System.Collections.ObjectModel; using UnityEngine; using com.ootii.Messages; using UnityEngine.AI; using ALLATRO.VR.ootii.Actions; using DG.Tweening; using UnityEngine.Events; using UnityEngine.Networking; using UnityEngine.EventSystems; using UnityEngine.Video; using UnityEngine.Rendering; using Baidu.VR.Zion; using Baidu.VR.Zion.Internal.Core.Native; using Baidu.VR.Zion.Internal.Core.Utils; using Baidu.VR.Zion.Global.Message; using Baidu.VR.Zion.Internal.Message; using Baidu.VR.Zion.Internal.Framework.UI; using Baidu.VR.Zion.Internal.Framework.UGUI; using Baidu.VR.Zion.Internal.Framework; using Baidu.VR.Zion.Internal; using Baidu.VR.Zion.Internal.Framework.VideoPlayer; using Baidu.VR.Zion.Internal.Core; using Baidu.VR.Zion.Internal.Core.HTTP; using Baidu.VR.Zion.Internal.Core.HTTP.Mirror; using Baidu.VR.Zion.Internal.Native.Audio; using Baidu.VR.Zion.Internal.Native.Database.Schema; using Baidu.VR.Zion.Internal.Native.Database; using Baidu.VR.Zion.Internal.Native.LevelDB; using Baidu.VR.Zion.Internal.Native.Network; using Baidu.VR.Zion.Internal.Native.Signal; using Baidu.VR.Zion.Internal.UI; using Baidu.VR.Zion.Internal.Native.Image; using Baidu.VR.Zion.Internal.UnityNetworkLibrary.Edgegap; using Baidu.VR.Zion.Internal.UnityNetworkLibrary.NetComponent; using Hotfix.Core; using Newtonsoft.Json; using static Baidu.VR.Zion.Internal.Global.Const.ConfigConst; using static Baidu.VR.Zion.Internal.Global.Const.GlobalConst; using static Baidu.VR.Zion.Internal.Global.Const.HttpConst; using Color = UnityEngine.Color; using Random = System.Random;
+    using Baidu.VR; using UnityEngine.SceneManagement; using Baidu.Zion.Internal.UI; using System; using System.Collections; using System.Collections.Generic; using System.Collections.ObjectModel; using UnityEngine; using com.ootii.Messages; using DG.Tweening; using UnityEngine.Events; using UnityEngine.Networking; using UnityEngine.EventSystems; using UnityEngine.Video; using UnityEngine.Rendering; using Baidu.VR.Zion; using Baidu.VR.Zion.Internal.Core.Native; using Baidu.VR.Zion.Global.Message; using Baidu.VR.Zion.Internal.Message; using Baidu.VR.Zion.Internal; using Baidu.VR.Zion.Internal.Core; using Hotfix.Core; using Newtonsoft.Json; using Color = UnityEngine.Color; using Random = System.Random;
 
     using Hotfix.Standard.UI.Role;
     using Hotfix.Standard.UI;
@@ -8,6 +8,7 @@ namespace Hotfix.Standard
     using UnityEngine.ResourceManagement.AsyncOperations;
     using Baidu.VR.Internal.Core.Utils;
     using Baidu.VR.Zion.DeveloperTool;
+    using Hotfix.DeveloperTool;
 
     class Balcony : StandardXRBehaviour
     {
@@ -136,7 +137,7 @@ namespace Hotfix.Standard
                     if (!ClientManager.Instance.DevelopVersion && !ClientManager.Instance.AuditVersion)
                     {
                         CanMoveInBalcony = true;
-                        DllMain.ApplyEnterWorldSpace();
+                        DllMain.ApplyEnterWorldSpace(0);
                     }
                     else
                     {
@@ -337,7 +338,7 @@ namespace Hotfix.Standard
             yield return new CheckGuide2Complete();
             if (DllMain.curPlatform == DllMain.PLATFORM_STANDALONE)
                 yield return new CheckGuideXiaoduComplete();
-            DllMain.ApplyEnterWorldSpace();
+            DllMain.ApplyEnterWorldSpace(0);
             MessageDispatcher.SendMessage("AllGuideComplete");
         }
 
@@ -361,7 +362,7 @@ namespace Hotfix.Standard
             {
                 // Listens for core login results; the listener is removed on both success and
                 // error, so one instance handles one result.
-                MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.Dll.ToString(), OnInternalCoreEvent, true);
+                MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
                 Login();
             }
 
@@ -405,13 +406,13 @@ namespace Hotfix.Standard
                 Baidu.VR.Zion.Global.Message.CoreEvent msg = rMessage.Data as Baidu.VR.Zion.Global.Message.CoreEvent;
                 if (msg.type == Baidu.VR.Zion.Internal.Message.CoreEventType.LOGIN_ZIONWEB_SUCCESS.ToString())
                 {
-                    MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.Dll.ToString(), OnInternalCoreEvent, true);
+                    MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
                     ReleaseAllUI();
                     m_isDone = true;
                 }
                 else if (msg.type == Baidu.VR.Zion.Internal.Message.CoreEventType.LOGIN_ZIONWEB_ERROR.ToString())
                 {
-                    MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.Dll.ToString(), OnInternalCoreEvent, true);
+                    MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
                     // The error is kept but still sets m_isDone, so StartBalcony sees IsLogin
                     // false and tries again.
                     errorMessage = (string)msg.data;
@@ -516,7 +517,7 @@ namespace Hotfix.Standard
                 balcony = b;
                 // Without camera permission a notice is shown first; Cancel ends the step with
                 // takePhotoStepFinished false, so the user goes back to the name and gender steps.
-                if (!Singleton2<ZionDeviceInterface>.Instance.HasUserAuthorizedPermission(Zion.Internal.PermissionType.CAMERA))
+                if (!Singleton2<ZionDeviceInterface>.Instance.HasUserAuthorizedPermission(Baidu.VR.Zion.Internal.PermissionType.CAMERA))
                 {
                     Addressables.InstantiateAsync(AssetsCenter.Instance.GetAssetsPath("UI/ServiceRetaining.prefab")).Completed += OnRetainingLoadComplete;
                     return;
@@ -597,13 +598,13 @@ namespace Hotfix.Standard
 
                 // Role saving is confirmed through the core event, not OnStore, so the step
                 // completes only after the server accepts the update.
-                MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.Dll.ToString(), OnInternalCoreEvent, true);
+                MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
                 Addressables.InstantiateAsync(AssetsCenter.Instance.GetAssetsPath("UI/CharacterEditorPanel.prefab")).Completed += OnCharacterEditorPanelLoadComplete;
             }
 
             ~CheckCharacterEditor()
             {
-                MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.Dll.ToString(), OnInternalCoreEvent, true);
+                MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
                 if(characterEditorPanel != null)
                 {
                     characterEditorPanel.onStore -= OnStore;
@@ -644,9 +645,9 @@ namespace Hotfix.Standard
                 role.faceModeId = 0;
                 AvatarFaceData face = AvatarModelManager.Instance.GetSelfHighAvatarModel().GetCurAvatarFaceData();
                 // An empty string is sent when there is no face or equipment data.
-                role.faces = face == null ? "" : Baidu.VR.LitJson.JsonMapper.ToJson(face);
+                role.faces = face == null ? "" : LitJson.JsonMapper.ToJson(face);
                 AvatarEquipmentData equipmentData = AvatarModelManager.Instance.GetSelfHighAvatarModel().GetCurEquipmentData();
-                role.equipment = equipmentData == null ? "" : Baidu.VR.LitJson.JsonMapper.ToJson(equipmentData);
+                role.equipment = equipmentData == null ? "" : LitJson.JsonMapper.ToJson(equipmentData);
 
                 MessageDispatcher.SendMessageData(Baidu.VR.Zion.Internal.Message.Type.UpdateRole.ToString(), role);
             }

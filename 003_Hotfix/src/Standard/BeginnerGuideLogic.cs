@@ -5,13 +5,8 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Hotfix.Core;
 using Hotfix.Custom.UI.BeginnerGuide;
-using Baidu.VR.SpeechAsistant;
 using UnityEngine.ResourceManagement.AsyncOperations;
-using Baidu.VR.AvatarService;
 using Baidu.VR.Zion;
-using Baidu.VR.Office.LibVrHandler;
-using Baidu.VR.AvatarService.VrlibCloudLog;
-using BaiduVR.Zion.AvatariawUIFrame;
 
 namespace Hotfix.Standard
 {
@@ -27,7 +22,7 @@ namespace Hotfix.Standard
 
         public CheckGuide1Complete() : base()
         {
-            MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.Core.ToString(), OnInternalCoreEvent, true);
+            MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
 
             // The key is reset to 0 right before the check, so this step always loads its window
             // and never takes the else branch.
@@ -53,7 +48,7 @@ namespace Hotfix.Standard
         /// </summary>
         ~CheckGuide1Complete()
         {
-            MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.Core.ToString(), OnInternalCoreEvent, true);
+            MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
         }
 
         /// <summary>

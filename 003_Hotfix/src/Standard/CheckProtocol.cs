@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using Baidu.VR;
 using Baidu.VR.Zion.Internal.Core.Native;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
 namespace Hotfix.Standard
 {

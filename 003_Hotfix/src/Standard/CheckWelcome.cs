@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.Video;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
 namespace Hotfix.Standard
 {

@@ -6,10 +6,10 @@ using UnityEngine.UI;
 using LitJson;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Global.Message;
-using Baidu.VR.Zion.HotfixInterface;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine.Events;
 using Type = Baidu.VR.Zion.Global.Message.Type;
+using Hotfix.DeveloperTool;
 
 namespace Hotfix.Standard
 {
@@ -38,7 +38,7 @@ namespace Hotfix.Standard
 
             // Removed in Exit; Exit always runs from OnDestroy, so the listener cannot outlive the
             // object.
-            MessageDispatcher.AddListener(Type.CoreEvet.ToString(), OnCoreEvent, true);
+            MessageDispatcher.AddListener(Type.CORE_EVENT.ToString(), OnCoreEvent, true);
         }
 
         public override void OnDestroy()
@@ -85,7 +85,7 @@ namespace Hotfix.Standard
 
             // Called on both paths, including after CompleteExit.
             BigWorld.Scene.SceneMeetingTransfer.Get().CompleteEnter();
-            MessageDispatcher.RemoveListener(Type.CoreEvet.ToString(), OnCoreEvent, true);
+            MessageDispatcher.RemoveListener(Type.CORE_EVENT.ToString(), OnCoreEvent, true);
         }
 
     }

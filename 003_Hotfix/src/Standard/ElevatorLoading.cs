@@ -3,6 +3,8 @@ using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using com.ootii.Messages;
 using UnityEngine;
 using UnityEngine.UI;
+using Message = Baidu.VR.Zion.Global.Message;
+using Hotfix.DeveloperTool;
 #pragma warning disable CS0649
 namespace Hotfix.Standard
 {

@@ -8,6 +8,7 @@ using Baidu.VR.Internal.DataAnalysis;
 using Baidu.VR.Zion;
 using com.ootii.Messages;
 using Type = Baidu.VR.Zion.Internal.Message.Type;
+using CoreEventType = Baidu.VR.Zion.Internal.Message.CoreEventType;
 
 
 namespace Hotfix.Standard
@@ -544,7 +545,7 @@ namespace Hotfix.Standard
         {
             // Success and failure are recorded with different action codes, both keyed by the
             // stored id and name.
-            if (code == NetworkErrorCode.OK)
+            if (code == NetworkErrorCode.OP_DONE)
             {
                 DataAnalysis.Get().Record(new Hashtable()
                 {
@@ -606,7 +607,7 @@ namespace Hotfix.Standard
         //发送删除好友反馈
         private static void FriendDeleteRespone(NetworkErrorCode code, string message)
         {
-            if (code == NetworkErrorCode.OK)
+            if (code == NetworkErrorCode.OP_DONE)
             {
                 Hashtable hashtable = new Hashtable();
                 DataAnalysis.Get().Record(hashtable, DataSource.VR_DATA_ANALYSIS_VIEW_WORLD_TEST218);

@@ -1,10 +1,10 @@
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal.Message;
-using Baidu.VR.Zion.Internal.Parser;
 using com.ootii.Messages;
 using Hotfix.Core;
 using System;
 using UnityEngine;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
 namespace Hotfix.Standard {
     /// <summary>
@@ -72,7 +72,7 @@ namespace Hotfix.Standard {
             // still loading.
             if (_frientaddUI == null&&!_isInit) {
                 _isInit = true;
-                UnityEngine.AddressableAssets.InternalAddressable.InstantiateAsync("Assets/Prefabs/VR/UI/ApplyforFriendPanel.prefab").Completed += OnFriendAddUI;
+                InternalAddressable.InstantiateAsync("Assets/Prefabs/VR/UI/ApplyforFriendPanel.prefab").Completed += OnFriendAddUI;
             }
         }
 

@@ -1,5 +1,3 @@
-using Baidu.VR.Zion.Internal.Parser;
-using Baidu.VR.Zion.Internal.Parser.AutoDB;
 using Baidu.VR.Zion.Global.Event;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using com.ootii.Messages;

@@ -1,11 +1,11 @@
-using Balcony;
+using static Hotfix.Standard.Balcony;
 using Baidu.VR;
 using Baidu.VR.Zion;
 using com.ootii.Messages;
-using TopGame.Core;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
 namespace Hotfix.Standard
 {

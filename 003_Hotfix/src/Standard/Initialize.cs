@@ -2,6 +2,7 @@ using System.Collections;
 using Baidu.VR;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;
+using Hotfix.DeveloperTool;
 
 namespace Hotfix.Standard
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Baidu.VR;
-using Baidu.VR.Internal.Core.Godzilla;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Baidu.VR.Zion.Global.Message;
 using Baidu.Zion.Internal.UI;
@@ -9,6 +8,7 @@ using com.ootii.Messages;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
+using Hotfix.DeveloperTool;
 
 namespace Hotfix.Standard
 {
@@ -36,7 +36,7 @@ namespace Hotfix.Standard
                 Zion.Instance.uiCanvas.Open(lPanel.gameObject);
                 // Registering inside the callback means no listener exists if the panel never
                 // loads, which is why OnDestroy removes it only when lPanel is set.
-                MessageDispatcher.AddListener(Baidu.VR.Zion.Global.Message.Type.CORE.ToString(), OnCoreEvent, true);
+                MessageDispatcher.AddListener(Baidu.VR.Zion.Global.Message.Type.CORE_EVENT.ToString(), OnCoreEvent, true);
             };        
         }
 
@@ -49,7 +49,7 @@ namespace Hotfix.Standard
                 Zion.Instance.uiCanvas.Close(lPanel.gameObject);
                 UnityEngine.Object.Destroy(lPanel.gameObject);
                 lPanel = null;
-                MessageDispatcher.RemoveListener(Baidu.VR.Zion.Global.Message.Type.CORE.ToString(), OnCoreEvent, true);
+                MessageDispatcher.RemoveListener(Baidu.VR.Zion.Global.Message.Type.CORE_EVENT.ToString(), OnCoreEvent, true);
             }
             inputMode(true);
         }
@@ -142,7 +142,7 @@ namespace Hotfix.Standard
                 Zion.Instance.uiCanvas.Close(lPanel.gameObject);
                 UnityEngine.Object.Destroy(lPanel.gameObject);
                 lPanel = null;
-                MessageDispatcher.RemoveListener(Baidu.VR.Zion.Global.Message.Type.CORE.ToString(), OnCoreEvent, true);
+                MessageDispatcher.RemoveListener(Baidu.VR.Zion.Global.Message.Type.CORE_EVENT.ToString(), OnCoreEvent, true);
             }
         }
     }

@@ -5,12 +5,7 @@ using com.ootii.Messages;
 using Baidu.VR;
 using Baidu.VR.Internal;
 using Baidu.VR.Internal.Core;
-using Baidu.VR.Context;
-using Baidu.VR.Avatariaw.Login;
-using Baidu.VR.Utils;
-using Baidu.VR.Message;
 using Baidu.VR.Zion;
-using Baidu.VR.Input;
 using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.Message;
 using System.Collections;
@@ -21,6 +16,8 @@ using UnityEngine.EventSystems;
 using DG.Tweening;
 using Lang = Baidu.VR.Internal.Core.Utils.Lang;
 using Message = Baidu.VR.Zion.Internal.Message;
+using CoreEventType = Baidu.VR.Zion.Internal.Message.CoreEventType;
+using Hotfix.DeveloperTool;
 
 namespace Hotfix.Standard
 {
@@ -187,7 +184,7 @@ namespace Hotfix.Standard
 
             // All SMS and login results arrive as CoreEvents on this one channel and are routed in
             // OnInternalCoreEvent.
-            MessageDispatcher.AddListener(Message.Type.Core.ToString(), OnInternalCoreEvent, true);
+            MessageDispatcher.AddListener(Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
             loginButton.onClick.AddListener(OnLoginButtonClick);
             keyboard_1.onClick.AddListener(() =>
             {
@@ -347,7 +344,7 @@ namespace Hotfix.Standard
 
         public override void OnDestroy()
         {
-            MessageDispatcher.RemoveListener(Message.Type.Core.ToString(), OnInternalCoreEvent, true);
+            MessageDispatcher.RemoveListener(Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
             getVerifyNumberButton.onClick.RemoveListener(OnGetVerifyNumberButtonClick);
             loginButton.onClick.RemoveListener(OnLoginButtonClick);
             // Each lambda here is a new delegate, so it is not the instance added in Start and

@@ -4,6 +4,7 @@ using System.IO;
 using CommonModel;
 using Newtonsoft.Json;
 using UnityEngine;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
 namespace Hotfix.Standard
 {

@@ -10,6 +10,7 @@ using Hotfix.Standard.UI.VoiceCall;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
+using Baidu.VR.Internal.DataAnalysis;
 
 namespace Hotfix.Standard
 {

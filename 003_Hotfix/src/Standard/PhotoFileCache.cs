@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Baidu.VR;
-using Baidu.VR.Internal.Core.DataStore;
 using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Baidu.VR.Zion.Internal.Message;
@@ -455,7 +454,7 @@ namespace Hotfix.Standard
             {
                 // Both branches prefer thumb_img_url over list_img_url. If both are empty, an
                 // empty path is still queued.
-                if (type == MaterialType.DOODLES)
+                if (type == MaterialType.VIDEO)
                 {//列表视频
                     if (!string.IsNullOrEmpty(userMaterial.thumb_img_url))
                     {
@@ -485,7 +484,7 @@ namespace Hotfix.Standard
             // 本地文件
             else if (fileInfo != null)
             {
-                if (type == MaterialType.DOODLES)
+                if (type == MaterialType.VIDEO)
                 {
                     // A local video has no thumbnail of its own. The callback waits in
                     // uploadcallback until UploadCallBack finds the cloud record, and path stays
@@ -531,7 +530,7 @@ namespace Hotfix.Standard
                         sharePath = this.userMaterial.list_img_url;
                     }
                 }
-                else if (type == MaterialType.DOODLES)
+                else if (type == MaterialType.VIDEO)
                 {
                     //视频要下载完整视频用于分享
                     if (this.userMaterial != null)
@@ -578,7 +577,7 @@ namespace Hotfix.Standard
                     CloudFileMapping();
                 }
             }
-            else if (type == MaterialType.DOODLES)
+            else if (type == MaterialType.VIDEO)
             {
                 if (this.userMaterial != null)
                 {
@@ -642,7 +641,7 @@ namespace Hotfix.Standard
             else if (fileInfo != null)
             {
                 string path = "";
-                if (type == MaterialType.DOODLES)
+                if (type == MaterialType.VIDEO)
                 {
                     // A local video defers to the upload in the same way as SetThumbImg.
                     uploadcallback = callback;
@@ -714,7 +713,7 @@ namespace Hotfix.Standard
                         }
                     }
                 }
-                else if (type == MaterialType.DOODLES)
+                else if (type == MaterialType.VIDEO)
                 {
                     if (userMaterial.play_url != null)
                     {

@@ -2,6 +2,7 @@ using DG.Tweening;
 using Hotfix.Core;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
 namespace Hotfix.Standard
 {

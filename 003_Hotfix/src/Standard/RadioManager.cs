@@ -3,6 +3,7 @@ using Baidu.VR;
 using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;
+using Message = Baidu.VR.Zion.Internal.Message;
 
 namespace Hotfix.Standard
 {

@@ -14,7 +14,7 @@ using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using com.ootii.Messages;
 using Hotfix.Standard.UI;
-using Teleport;
+using static Teleport;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using MessageConfig = Baidu.VR.Zion.Internal.Message.Type;
@@ -120,7 +120,7 @@ namespace Hotfix.Standard
                 _obj.SendInteractionRequest("#" + functionList[0].strTriggerType + " " + functionList[0].strName, (NetworkErrorCode errorCode, string message) =>
                 {
                     Debug.Log("##### Pick Responese" + errorCode);
-                    if (errorCode == NetworkErrorCode.OK)
+                    if (errorCode == NetworkErrorCode.OP_DONE)
                     {
                         // The first successful pick plays a different sound and a one-time tip on
                         // the listed platforms. Later picks play the ordinary pick sound.
@@ -143,11 +143,11 @@ namespace Hotfix.Standard
 
                         // The shell flies to the hand that clicked, and to the headset for any
                         // other gaze type.
-                        if (gt == GazeType.LeftController)
+                        if (gt == GazeType.LeftHand)
                         {
                             PickShellManager.Instance.Play(BaseMono.transform, Singleton2<Player>.Instance.leftHand.transform);
                         }
-                        else if (gt == GazeType.RightController)
+                        else if (gt == GazeType.RightHand)
                         {
                             PickShellManager.Instance.Play(BaseMono.transform, Singleton2<Player>.Instance.rightHand.transform);
                         }

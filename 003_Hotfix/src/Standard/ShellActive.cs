@@ -1,5 +1,4 @@
 using System;
-using Baidu.VR.Internal.Core.Godzilla;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Baidu.VR.Internal.Core.Utils;
 using Baidu.Zion.Internal.UI;
@@ -7,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
+using Baidu.VR.Zion.Internal;
 
 namespace Hotfix.Standard
 {

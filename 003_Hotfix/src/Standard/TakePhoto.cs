@@ -6,6 +6,7 @@ using Baidu.VR.Zion.Internal.Core.Native;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;
 using UnityEngine.UI;
+using Message = Baidu.VR.Zion.Internal.Message;
 
 namespace Hotfix.Standard
 {

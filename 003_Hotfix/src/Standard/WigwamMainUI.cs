@@ -50,7 +50,7 @@ namespace Hotfix.Standard
                 m_RawImage = SingleModeUi.GetComponent<RawImage>();
             }
 
-            MessageDispatcher.AddListener(MessageType.CoreEvent.ToString(), OnCoreEvent);
+            MessageDispatcher.AddListener(MessageType.CORE_EVENT.ToString(), OnCoreEvent);
             ClosedModeButton.onClick.AddListener(() =>
             {
                 // wigwamMode is never assigned in the shown code, so it keeps its default value
@@ -97,12 +97,12 @@ namespace Hotfix.Standard
         public override void OnDestroy()
         {
             // Removing the listener keeps the dispatcher from calling into a destroyed object.
-            MessageDispatcher.RemoveListener(MessageType.CoreEvent.ToString(), OnCoreEvent);
+            MessageDispatcher.RemoveListener(MessageType.CORE_EVENT.ToString(), OnCoreEvent);
         }
 
         private void ExitWigwam(NetworkErrorCode code, string ms)
         {
-            if (code == NetworkErrorCode.OK)
+            if (code == NetworkErrorCode.OP_DONE)
             {
                 Debug.Log("Exit Wigwam.....");
             }

@@ -1,4 +1,3 @@
-using ootii.Graphics;
 using UnityEngine;
 
 namespace Hotfix.Standard

@@ -5,7 +5,7 @@ using DG.Tweening;
 using Hotfix.DeveloperTool;
 using Hotfix.DeveloperTool.Core;
 using System.Collections;
-using Teleport;
+using static Teleport;
 using UnityEngine;
 using Baidu.VR.Zion.DeveloperTool.ILRuntimeAddition;
 using Baidu.VR.Zion.Global.Event;

@@ -113,7 +113,7 @@ namespace Hotfix.Custom.PritaLor
                     arrow1.SetActive(true);
                     // GlassAnimPlay assigns soundEffect. Bottle and seal hover handlers call
                     // soundEffect.Stop() first, so this call must happen before theirs.
-                    GlassAnimPlay(Teleport.GazeType.NONE);
+                    GlassAnimPlay(Teleport.GazeType.None);
 
                     selectGlassTeleportEventListener = GlassMod.GetComponent<TeleportEventListener>();
                     selectGlassTeleportEventListener.onTriggerClick += OnSelectGlass;
@@ -168,7 +168,7 @@ namespace Hotfix.Custom.PritaLor
                 {
                     //注册第二个
                     arrow2.SetActive(true);
-                    BottleAnimPlay(Teleport.GazeType.NONE);
+                    BottleAnimPlay(Teleport.GazeType.None);
                     selectBottleTeleportEventListener = BottleMod.GetComponent<TeleportEventListener>();
                     selectBottleTeleportEventListener.onTriggerClick += OnSelectBottle;
                     selectBottleTeleportEventListener.onHoverEnter += BottleAnimStop;
@@ -205,7 +205,7 @@ namespace Hotfix.Custom.PritaLor
             Singleton2<CoroutineZion>.Instance.StartCoroutine(
                 AudioPlayFinished(audioSource.clip.length, () =>
                 {
-                    SealAnimPlay(Teleport.GazeType.NONE);
+                    SealAnimPlay(Teleport.GazeType.None);
                     arrow3.SetActive(true);
                     //注册第三个
                     selectSealTeleportEventListener = SealMod.GetComponent<TeleportEventListener>();

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Baidu.VR.Zion;
-using Ilruntime.Mellevik.Zion.VR.Hotfix.Common;
 using DG.Tweening;
 using UnityEngine.Events;
 using Hotfix.Standard;
@@ -11,15 +10,11 @@ using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.Playables;
 using Baidu.VR;
-using Baidu.VR.GenApi;
-using Baidu.VR.Zion.XRTimer;
-using static Baidu.VR.Teleport.Teleport;
-using Mellevik.Zion.VR.Tour.Interaction;
-using Baidu.VR.Zion.UI.Dynamic;
-using Baidu.VR.Zion.UI;
+using static Teleport;
 using UnityEngine.Networking;
 using Baidu.VR.Zion.Internal.Message;
 using Baidu.VR.Zion.Internal;
+using Message = Baidu.VR.Zion.Internal.Message;
 
 namespace Hotfix.Custom.UI
 {

@@ -82,13 +82,13 @@ namespace Hotfix.Custom.UI
                 // Items of any other type appear only in the all view.
                 switch (contentList[i].type)
                 {
-                    case NetworkBigScreen.ScreenContentType.PPT:
+                    case NetworkBigScreen.ScreenContentType.STATIC_PPT:
                         pptButtons.Add(newButton);
                         break;
-                    case NetworkBigScreen.ScreenContentType.Image:
+                    case NetworkBigScreen.ScreenContentType.IMAGE:
                         imageButtons.Add(newButton);
                         break;
-                    case NetworkBigScreen.ScreenContentType.Video:
+                    case NetworkBigScreen.ScreenContentType.VIDEO:
                         videoButtons.Add(newButton);
                         break;
                 }

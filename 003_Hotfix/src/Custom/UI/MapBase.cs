@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.UI;
 using Zion = Baidu.VR.Singleton2<Baidu.VR.Zion.ClientManager>;
-using AssetsCenter = Baidu.VR.Singleton2<AssetsCenter>;
 
 namespace Hotfix.Custom.UI
 {

@@ -42,7 +42,7 @@ namespace Hotfix.Custom.UI
         public override void Start()
         {
             //添加到消息处理机制
-            com.ootii.Messages.MessageDispatcher.AddListener(Message.Type.CoreEvents.ToString(), OnCoreEvent);
+            com.ootii.Messages.MessageDispatcher.AddListener(Message.Type.CORE_EVENT.ToString(), OnCoreEvent);
 
             frame.gameObject.SetActive(false);
             // The frame pulses forever while a route is shown. The tween is killed in OnDestroy.
@@ -60,7 +60,7 @@ namespace Hotfix.Custom.UI
         public override void OnDestroy()
         {
             //从消息处理机制移除监听
-            com.ootii.Messages.MessageDispatcher.RemoveListener(Message.Type.CoreEvents.ToString(), OnCoreEvent);
+            com.ootii.Messages.MessageDispatcher.RemoveListener(Message.Type.CORE_EVENT.ToString(), OnCoreEvent);
             miniMapNav -= OnClickOpenNavigation;
             OpenBigMap -= OpenSpaceMap;
             frame.DOKill(false);

@@ -4,7 +4,6 @@ using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
-using AssetsCenter = Baidu.VR.Singleton2<AssetsCenter>;
 
 namespace Hotfix.Custom.UI
 {

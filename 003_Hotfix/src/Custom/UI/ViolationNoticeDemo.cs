@@ -47,7 +47,7 @@ namespace Hotfix.Custom.UI
 
         private void _addSelf()
         {
-            Name2Id.Add(GlobalData.Instance.Me.name, GlobalData.Instance.Me.NetworkId);
+            Name2Id.Add(GlobalData.Instance.Me.name, (long)GlobalData.Instance.Me.NetworkId);
             Dropdown.OptionData optionData = new Dropdown.OptionData
             {
                 text = GlobalData.Instance.Me.name

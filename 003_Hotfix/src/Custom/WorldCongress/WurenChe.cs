@@ -3,9 +3,7 @@ using Baidu.VR.Zion;
 using Baidu.VR.Zion.Global.Event;
 using Hotfix.DeveloperTool;
 using Hotfix.Standard;
-using Hotfix.Standard.AudioPlayer;
 using UnityEngine;
-using WorldCongress;
 
 namespace Hotfix.Custom.WorldCongress
 {

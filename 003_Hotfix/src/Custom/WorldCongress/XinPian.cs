@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using Baidu.VR.Zion.DeveloperTool.ILRuntimeAddition;
+using InternalAddressable = Baidu.VR.Zion.Internal.ILRuntimeAddition.InternalAddressable;
 
 namespace Hotfix.Custom.WorldCongress
 {

@@ -4,10 +4,10 @@ using Baidu.VR.Zion.Global.Message;
 using com.ootii.Messages;
 using Baidu.VR.Zion.Global.Event;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
-using Baidu.VR.LitJson;
+using LitJson;
 using System;
 using System.Collections;
-using Teleport;
+using static Teleport;
 using Baidu.VR.Internal.DataAnalysis;
 using Baidu.VR.Zion.Internal;
 

@@ -56,7 +56,7 @@ namespace Hotfix.Standard.NPC
                         // {"auto_id": id} is built once and reused by vote and cancel.
                         autoId = (int)(long)var.Var;
                         Debug.Log("autoId" + autoId);
-                        Baidu.VR.LitJson.JsonData data1 = new Baidu.VR.LitJson.JsonData();
+                        LitJson.JsonData data1 = new LitJson.JsonData();
                         data1["auto_id"] = autoId;
                         body = data1.ToJson();
                         // The count is fetched only after autoId is known, since the query needs

@@ -2,7 +2,7 @@ using Baidu.VR.Zion.Global.Message;
 using Baidu.VR.Zion;
 using com.ootii.Messages;
 using System.Collections.Generic;
-using Teleport;
+using static Teleport;
 using UnityEngine;
 using UnityEngine.UI;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;

@@ -11,6 +11,7 @@ using UnityEngine.Networking;
 using Baidu.VR.Zion;
 using cn.sharesdk.unity3d;
 using Baidu.VR.Zion.Global;
+using Internal = Baidu.VR.Zion.Internal;
 
 namespace Hotfix.Standard.UI
 {
@@ -147,7 +148,7 @@ namespace Hotfix.Standard.UI
 
             // Picture versus video decides the tint gate below and the material type that
             // SendShare reports.
-            bool isPhoto = cache.type == Internal.Message.MaterialType.PICTURE;
+            bool isPhoto = cache.type == Internal.Message.MaterialType.PHOTO;
             this.isPhoto = isPhoto;
             if (isPhoto)
             {
@@ -482,7 +483,7 @@ namespace Hotfix.Standard.UI
         {
             // The window closes right away without waiting for the reply. The callback only shows
             // a tip, so it touches no fields of this destroyed window.
-            PhotoDefine.SendMaterialShareInside(SendShareFriends, SendShareIds, isPhoto ? Internal.Message.MaterialType.PICTURE : Internal.Message.MaterialType.VIDEO,
+            PhotoDefine.SendMaterialShareInside(SendShareFriends, SendShareIds, isPhoto ? Internal.Message.MaterialType.PHOTO : Internal.Message.MaterialType.VIDEO,
                 (responseCode, info) =>
                 {
                     if (responseCode != 0)//错误

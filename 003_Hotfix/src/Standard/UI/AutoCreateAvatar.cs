@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Zaltara.ARLOL.GameUI;
 using Baidu.VR;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;

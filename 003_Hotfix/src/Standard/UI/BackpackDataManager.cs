@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Baidu.VR.Unity.ResourcePackage;
 using Baidu.VR.Zion;
 using Hotfix.Standard.Core;
 using UnityEngine;

@@ -4,9 +4,10 @@ using System.Net.Http.Headers;
 using Baidu.VR;
 using UnityEngine;
 using UnityEngine.UI;
-using Baidu.VR.LitJson;
+using LitJson;
 using Baidu.VR.Zion;
-using Zion = Baidu.VR.Zion.Zion; 
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
+using Hotfix.Standard.Core;
 
 namespace Hotfix.Standard.UI
 {

@@ -1,17 +1,16 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Avatar2BackpackSDK;
 using Baidu.VR;
 using Baidu.VR.Zion;
-using ALLATRO.Common;
 using DG.Tweening;
 using Hotfix.Standard.Core;
 using Hotfix.Standard.UI;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
-using Zion = Baidu.VR.Zion.Zion;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
+using Hotfix.Core;
 namespace Hotfix.Standard.UI
 {
     /// <summary>

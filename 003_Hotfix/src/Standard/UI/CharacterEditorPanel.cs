@@ -11,12 +11,6 @@ using UnityEngine.Networking;
 using Hotfix;
 using Hotfix.Standard.Core;
 using Hotfix.Core;
-using Baidu.VR.Seldador.SDK;
-using ALLATRO.Video;
-using NatCorder;
-using NatCorder.Clocks;
-using NatCorder.Inputs;
-using NatShareU;
 using UnityEngine.Rendering;
 
 namespace Hotfix.Standard.UI

@@ -1,5 +1,4 @@
 using Baidu.VR;
-using Baidu.VR.Avatar;
 using Baidu.VR.Zion;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using ALLATRO.Common;
 using UnityEngine;
 using UnityEngine.UI;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
 namespace Hotfix.Standard.UI
 {

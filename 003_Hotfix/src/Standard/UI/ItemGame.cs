@@ -1,13 +1,11 @@
-using Avatar2BackpackSDK;
 using Baidu.VR;
-using ALLATRO.Common;
 using Hotfix.Standard.Core;
 using Hotfix.Standard.UI;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.UI;
-using Zion = Baidu.VR.Zion.Zion;
+using Hotfix.Core;
 
 namespace Hotfix.Standard.UI
 {

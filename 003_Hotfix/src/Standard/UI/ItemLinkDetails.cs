@@ -1,11 +1,10 @@
-using Avatar2BackpackSDK;
 using Baidu.VR;
 using Baidu.VR.Zion;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.UI;
-using Zion = Baidu.VR.Zion.Zion;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
 namespace Hotfix.Standard.UI
 {

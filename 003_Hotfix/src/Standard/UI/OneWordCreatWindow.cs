@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Baidu.VR;
 using Baidu.VR.IME;
-using Baidu.VR.Input;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.Core.Native;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Baidu.VR;
-using Baidu.VR.Input;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;

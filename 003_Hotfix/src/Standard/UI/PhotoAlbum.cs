@@ -1,4 +1,3 @@
-using Baidu.VR.Sdk;
 using Hotfix.Core;
 using Hotfix.Standard.Core;
 using System.Collections.Generic;
@@ -134,7 +133,7 @@ namespace Hotfix.Standard.UI
         #region 生命周期
         public override void Awake()
         {
-            ThisClass = BaseMono.GetXRComponent<PhotoAlbum>();
+            ThisClass = BaseMono.gameObject.GetXRComponent<PhotoAlbum>();
 
             // The ExtralDatas slots are read by position, and the layout differs per platform: the
             // same index means a different object on VR than elsewhere. Reordering the serialized

@@ -1,15 +1,12 @@
 using DG.Tweening;
-using Baidu.VR.Unity;
 using Baidu.VR.Zion.Internal.Message;
 using Hotfix;
 using Hotfix.Core;
 using Hotfix.Standard.Core;
 using UnityEngine;
 using UnityEngine.UI;
-using ALLATRO.AvatarUI;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Newtonsoft.Json;
-using ALLATRO.CommonBase;
 using UnityEngine.AddressableAssets;
 using Baidu.VR.Zion;
 using Baidu.VR;//////////

@@ -103,7 +103,7 @@ namespace Hotfix.Standard.UI
 
 
             SetMaterialType();
-            if (Record_photoFileCache.type == MaterialType.Video && DllMain.curPlatform != PlatformPath.WINDOWS)
+            if (Record_photoFileCache.type == MaterialType.VIDEO && DllMain.curPlatform != PlatformPath.WINDOWS)
             {
                 // A negative height flips the texture vertically for video on non-Windows
                 // platforms. The 180° rotation in SetSelected also depends on this flip.
@@ -125,7 +125,7 @@ namespace Hotfix.Standard.UI
 
             if (selected)
             {
-                if (Record_photoFileCache.type == MaterialType.Video)
+                if (Record_photoFileCache.type == MaterialType.VIDEO)
                 {
                     // The player is created once per item and reused. Deselecting unloads the
                     // media but keeps the component.
@@ -155,7 +155,7 @@ namespace Hotfix.Standard.UI
             }
             else
             {
-                if (Record_photoFileCache.type == MaterialType.Video)
+                if (Record_photoFileCache.type == MaterialType.VIDEO)
                 {
                     if (video_MediaPlayer != null)
                     {
@@ -176,7 +176,7 @@ namespace Hotfix.Standard.UI
 
         private void SetTexture(Texture2D return_texture)
         {
-            if (Record_photoFileCache.type == MaterialType.Picture)
+            if (Record_photoFileCache.type == MaterialType.PHOTO)
             {
                 rawImage.texture = return_texture;
             }
@@ -233,7 +233,7 @@ namespace Hotfix.Standard.UI
             Debug.Log("[Zion][PreviewGame][StopVideo]");
             if (Record_photoFileCache != null)
             {
-                if (Record_photoFileCache.type == MaterialType.Video && video_MediaPlayer != null)
+                if (Record_photoFileCache.type == MaterialType.VIDEO && video_MediaPlayer != null)
                 {
                     // Only a playing video is stopped. A paused or loading player is left as it
                     // is.

@@ -1,7 +1,9 @@
 using Baidu.VR;
-using Baidu.VR.LitJson;
+using LitJson;
 using Baidu.VR.Zion.Internal.Core.Native;
 using UnityEngine;
+using Baidu.VR.Zion.Internal;
+using Baidu.VR.Zion.Global;
 
 namespace Hotfix.Standard.UI
 {

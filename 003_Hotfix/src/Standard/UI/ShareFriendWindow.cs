@@ -5,8 +5,6 @@ using Baidu.VR.Zion.Internal.Message;
 using DG.Tweening;
 using Hotfix.Core;
 using Hotfix.Standard.Core;
-using Hotfix.Standard.UI.Common;
-using Hotfix.Standard.UI.ControllerConfigs;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Global;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
-using Baidu.VR.Zion.Internal.Message.Event;
 using Hotfix;
 using Hotfix.Core;
 using Hotfix.Standard;

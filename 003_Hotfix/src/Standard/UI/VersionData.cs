@@ -1,5 +1,5 @@
 using System;
-using Baidu.VR.LitJson;
+using LitJson;
 using Hotfix.Standard.Core;
 using UnityEngine;
 

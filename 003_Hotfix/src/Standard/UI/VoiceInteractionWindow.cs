@@ -65,7 +65,7 @@ namespace Hotfix.Standard.UI
             // closes it.
             windowCtrl.onConfirmClick.AddListener(() =>
             {
-                Singleton2<ZionDeviceInterface>.Instance.RequestPemission(new PermissionType[] { PermissionType.PMT_RECORD_AUDIO });
+                Singleton2<ZionDeviceInterface>.Instance.RequestPemission(new PermissionType[] { PermissionType.RECORD_AUDIO });
 
                 Zion.Instance.uiCanvas.Close(remindWindow);
             });

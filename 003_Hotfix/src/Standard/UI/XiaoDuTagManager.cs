@@ -1,4 +1,3 @@
-using Baidu.VR.Internal.Voice;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using System;

@@ -13,6 +13,7 @@ using Baidu.Zion.Internal.UI;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Hotfix.Standard.UI;
 using Baidu.VR;
+using CoreEventType = Baidu.VR.Zion.Internal.Message.CoreEventType;
 
 namespace Hotfix.Standard.Wigwam
 {

@@ -60,7 +60,7 @@ namespace Hotfix.Custom.UI.BeginnerGuide
             _askPermission_parts.SetActive(false);
             showInnerWindowExclusive(_permission_part);
             
-            if (ZionDeviceInterface.Instance.HasUserAuthorizedPermission(Baidu.VR.Zion.Internal.PermissionType.RecordAudio))
+            if (ZionDeviceInterface.Instance.HasUserAuthorizedPermission(Baidu.VR.Zion.Internal.PermissionType.RECORD_AUDIO))
             {
                 _xiaodu_parts.SetActive(true);
                 _askPermission_parts.SetActive(false);
@@ -83,9 +83,9 @@ namespace Hotfix.Custom.UI.BeginnerGuide
         {
             // Permission is requested only when it is not already granted. The view still returns
             // to the tips page whatever the user answers.
-            if (!ZionDeviceInterface.Instance.HasUserAuthorizedPermission(Baidu.VR.Zion.Internal.PermissionType.RecordAudio))
+            if (!ZionDeviceInterface.Instance.HasUserAuthorizedPermission(Baidu.VR.Zion.Internal.PermissionType.RECORD_AUDIO))
             {
-                ZionDeviceInterface.Instance.RequestPemission(new Baidu.VR.Zion.Internal.PermissionType[] { Baidu.VR.Zion.Internal.PermissionType.RecordAudio });
+                ZionDeviceInterface.Instance.RequestPemission(new Baidu.VR.Zion.Internal.PermissionType[] { Baidu.VR.Zion.Internal.PermissionType.RECORD_AUDIO });
             }
             if (!Hotfix.Standard.GuestLogic.NeedGuestLogic && !ClientManager.Instance.CloudPhone)
             {

@@ -1,4 +1,3 @@
-using ALLATRO.CommonBase;
 using UnityEngine;
 using UnityEngine.UI;
 

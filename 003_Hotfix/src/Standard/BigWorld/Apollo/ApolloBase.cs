@@ -1,5 +1,5 @@
 using UnityEngine;
-using Teleport;
+using static Teleport;
 using Baidu.VR.Zion;
 using System.Collections.Generic;
 using Baidu.VR.Zion.Global;

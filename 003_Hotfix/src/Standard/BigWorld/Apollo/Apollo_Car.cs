@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Baidu.VR.Zion.Global.Event;
-using Baidu.VR.Zion.Image;
 using Baidu.VR;
 using Baidu.VR.Zion.Global;
 

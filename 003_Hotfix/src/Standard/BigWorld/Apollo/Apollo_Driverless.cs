@@ -1,5 +1,5 @@
 using UnityEngine;
-using Teleport;
+using static Teleport;
 using Baidu.VR.Zion.Global.Event;
 
 namespace Hotfix.Standard.BigWorld.Apollo

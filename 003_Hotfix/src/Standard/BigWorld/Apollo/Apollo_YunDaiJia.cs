@@ -1,5 +1,5 @@
 using UnityEngine;
-using Teleport;
+using static Teleport;
 using Baidu.VR.Zion;
 using Baidu.VR;
 using Baidu.VR.Zion.Global.Event;

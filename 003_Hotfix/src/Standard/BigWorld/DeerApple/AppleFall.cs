@@ -4,7 +4,7 @@ using Baidu.VR.Zion.Global.Event;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Teleport;
+using static Teleport;
 using Hotfix.Core;
 using Baidu.VR.Zion;
 

@@ -1,10 +1,9 @@
-using Baidu.VR.Singleton2;
+using Baidu.VR;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using Zion;
 using Baidu.Zion.Internal.UI;
 using Baidu.VR.Internal.Core.Utils;
 using UnityEngine.AddressableAssets;
@@ -97,12 +96,12 @@ namespace Hotfix.Standard.BigWorld.DuHeadset
             window_Welcome = go;
             CommonRemindWindow window = go.GetComponent<CommonRemindWindow>();
             window.Init("小度好心情补给站", "欢迎来到小度好心情补给站", RemindWindowType.Simple, "", "快给自己充充电吧");
-            Zion.Zion.Instance.uiCanvas.Open(go);
+            Zion.Instance.uiCanvas.Open(go);
             // The charging step starts only after confirm, so leaving before confirming never
             // starts the countdown.
             window.onConfirmClick.AddListener(() =>
             {
-                Zion.Zion.Instance.uiCanvas.Close(go);
+                Zion.Instance.uiCanvas.Close(go);
                 window_Welcome = null;
                 OnPlayDuHeadsetAudio();
                 GameObject.Destroy(go);
@@ -122,13 +121,13 @@ namespace Hotfix.Standard.BigWorld.DuHeadset
                     CommonRemindWindow window = go.GetComponent<CommonRemindWindow>();
                     window_charging = window;
                     window.Init("充电中", "入耳即安静 智能更贴心" + "\n" + "小度主动降噪耳机屏蔽一切纷扰" + "\n" + "(" + chargeTime + ")", RemindWindowType.None, "", "");
-                    Zion.Zion.Instance.uiCanvas.Open(go);
+                    Zion.Instance.uiCanvas.Open(go);
                 };
             }
             else
             {
                 window_charging.Init("充电中", "入耳即安静 智能更贴心" + "\n" + "小度主动降噪耳机屏蔽一切纷扰" + "\n" + "(" + chargeTime + ")", RemindWindowType.None, "", "");
-                Zion.Zion.Instance.uiCanvas.Open(window_charging.gameObject);
+                Zion.Instance.uiCanvas.Open(window_charging.gameObject);
             }
             // Started right away while the first load may still be pending; the first text update
             // runs a second later and needs window_charging set by then.
@@ -154,7 +153,7 @@ namespace Hotfix.Standard.BigWorld.DuHeadset
 
         private void OnCloseBubble()
         {
-            Zion.Zion.Instance.uiCanvas.Close(window_charging.gameObject);
+            Zion.Instance.uiCanvas.Close(window_charging.gameObject);
             anchor_Bubble.gameObject.SetActive(false);
             /* 请求集赞优惠券 type = 2 */
             DllMain.Pick(2, OnPickCouponResponse);
@@ -166,7 +165,7 @@ namespace Hotfix.Standard.BigWorld.DuHeadset
         private void OnPickCouponResponse(NetworkErrorCode errorCode, string message)
         {
             Debug.Log("[Zion] OnPickCouponResponse errorCode:" + errorCode);
-            if (errorCode == NetworkErrorCode.Ok)
+            if (errorCode == NetworkErrorCode.OP_DONE)
             {
                 OnPickCouponSucCallBack();
             }
@@ -188,10 +187,10 @@ namespace Hotfix.Standard.BigWorld.DuHeadset
                 string title = "充电完成，解锁彩蛋！";
                 string desc = "恭喜获得小度主动降噪耳机超值优惠券！\n快去背包查看吧！";
                 window.Init(title, desc, RemindWindowType.Simple, "", Lang.Instance.FormatString("confirm"));
-                Zion.Zion.Instance.uiCanvas.Open(go);
+                Zion.Instance.uiCanvas.Open(go);
                 window.onConfirmClick.AddListener(() =>
                 {
-                    Zion.Zion.Instance.uiCanvas.Close(go);
+                    Zion.Instance.uiCanvas.Close(go);
                     window_ChargeOver = null;
                     GameObject.Destroy(go);
                 });
@@ -211,10 +210,10 @@ namespace Hotfix.Standard.BigWorld.DuHeadset
                 string title = "充电完成，解锁彩蛋！";
                 string desc = "抱歉，没有更多优惠券了。";
                 window.Init(title, desc, RemindWindowType.Simple, "", Lang.Instance.FormatString("confirm"));
-                Zion.Zion.Instance.uiCanvas.Open(go);
+                Zion.Instance.uiCanvas.Open(go);
                 window.onConfirmClick.AddListener(() =>
                 {
-                    Zion.Zion.Instance.uiCanvas.Close(go);
+                    Zion.Instance.uiCanvas.Close(go);
                     window_ChargeOver = null;
                     GameObject.Destroy(go);
                 });
@@ -241,15 +240,15 @@ namespace Hotfix.Standard.BigWorld.DuHeadset
             // live if reopened.
             if (window_Welcome != null)
             {
-                Zion.Zion.Instance.uiCanvas.Close(window_Welcome);
+                Zion.Instance.uiCanvas.Close(window_Welcome);
             }
             if (window_ChargeOver != null)
             {
-                Zion.Zion.Instance.uiCanvas.Close(window_ChargeOver);
+                Zion.Instance.uiCanvas.Close(window_ChargeOver);
             }
             if (window_charging != null)
             {
-                Zion.Zion.Instance.uiCanvas.Close(window_charging.gameObject);
+                Zion.Instance.uiCanvas.Close(window_charging.gameObject);
             }
         }
 

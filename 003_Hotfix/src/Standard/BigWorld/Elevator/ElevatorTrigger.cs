@@ -97,7 +97,7 @@ namespace Hotfix.Standard.BigWorld.Elevator
 
             if (!IsCanJump) return;
 
-            UnityEngine.AddressableAssets.InternalAddressable.InstantiateAsync(Singleton2<AssetsCenter>.Instance.GetAssetsPath("UI/ServiceRetaining.prefab")).Completed += (c) =>
+            InternalAddressable.InstantiateAsync(Singleton2<AssetsCenter>.Instance.GetAssetsPath("UI/ServiceRetaining.prefab")).Completed += (c) =>
             {
                 dialog_obj = c.Result;
                 var dialog = dialog_obj.GetComponent<CommonRemindWindow>();

@@ -2,6 +2,7 @@ using Baidu.VR;
 using Baidu.VR.Internal.Core.Utils;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;
+using Hotfix.Core;
 namespace Hotfix.Standard.BigWorld.Firework
 {
     /// <summary>
@@ -83,7 +84,7 @@ namespace Hotfix.Standard.BigWorld.Firework
         private void OnPickCouponResponse(Baidu.VR.Zion.NetworkErrorCode errorCode, string message)
         {
             Debug.Log("[Zion] OnPickCouponResponse errorCode:" + errorCode);
-            if (errorCode == Baidu.VR.Zion.NetworkErrorCode.SUCCESS)
+            if (errorCode == Baidu.VR.Zion.NetworkErrorCode.OP_DONE)
             {
                 OnPickCouponSucCallBack();
             }
@@ -96,7 +97,7 @@ namespace Hotfix.Standard.BigWorld.Firework
         private void OnPickCouponSucCallBack()
         {
             Debug.Log("显示获取优惠券成功弹窗============");
-            UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationHandle<UnityEngine.GameObject> asyncOperationHandle = UnityEngine.AddressableAssets.InternalAddressable.InstantiateAsync(Singleton2<AssetsCenter>.Instance.GetAssetsPath("UI/ServiceRetaining.prefab"));
+            UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationHandle<UnityEngine.GameObject> asyncOperationHandle = InternalAddressable.InstantiateAsync(Singleton2<AssetsCenter>.Instance.GetAssetsPath("UI/ServiceRetaining.prefab"));
             asyncOperationHandle.Completed += (UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationHandle<UnityEngine.GameObject> obj) =>
             {
                 UnityEngine.GameObject dialog_obj = obj.Result;

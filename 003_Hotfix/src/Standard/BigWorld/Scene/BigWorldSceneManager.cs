@@ -1,6 +1,7 @@
 using Baidu.VR;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;
+using Hotfix.DeveloperTool;
 
 namespace Hotfix.Standard.BigWorld.Scene
 {
@@ -15,13 +16,13 @@ namespace Hotfix.Standard.BigWorld.Scene
             // Both listeners are removed in OnDestroy with the same arguments; keep the pairs in
             // step or a destroyed instance stays subscribed.
             com.ootii.Messages.MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.AppContext_ApplyActive.ToString(), OnApplyActiveFinished, true);
-            com.ootii.Messages.MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.Core_Event.ToString(), OnInternalCoreEvent, true);
+            com.ootii.Messages.MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
         }
 
         public override void OnDestroy()
         {
             com.ootii.Messages.MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.AppContext_ApplyActive.ToString(), OnApplyActiveFinished, true);
-            com.ootii.Messages.MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.Core_Event.ToString(), OnInternalCoreEvent, true);
+            com.ootii.Messages.MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
             // Loading is stopped here so no load keeps running after this object is gone.
             Baidu.VR.Singleton2<Baidu.VR.Zion.PrefabHandlerManager>.Instance.StopLoadPrefab();
         }

@@ -72,7 +72,7 @@ namespace Hotfix.Standard.BigWorld.Scene
             string name = "LoadMeetTimeline.prefab";
             // A new instance is made on every Prepare call; if one is still loading, the later
             // completion replaces transfer.
-            UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationHandle<GameObject> handle = UnityEngine.AddressableAssets.InternalAddressable.InstantiateAsync(Singleton2<AssetsCenter>.Instance.GetAssetsPath(name));
+            UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationHandle<GameObject> handle = InternalAddressable.InstantiateAsync(Singleton2<AssetsCenter>.Instance.GetAssetsPath(name));
             handle.Completed += (UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationHandle<GameObject> obj) =>
             {
                 GameObject _prefab = obj.Result;

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using com.ootii.Messages;
 using UnityEngine;
-using Baidu.VR.Zion.UI.List;
-using Zion;
 using Hotfix.Standard.Wigwam;
-using Baidu.VR.Singleton2;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 

@@ -1,10 +1,5 @@
-using Baidu.Zion.Internal.M47;
 using Baidu.Zion.Internal.UI;
-using Baidu.Zion.Internal.UI.UShow;
-using Baidu.Zion.User;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
-using Baidu.VR.Zion.Internal.M47;
-using Baidu.VR.Zion.Internal.UI;
 using UnityEngine;
 
 namespace Hotfix.Standard.UI.Bracelet

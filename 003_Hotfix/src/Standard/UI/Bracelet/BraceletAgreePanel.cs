@@ -1,16 +1,12 @@
-using Baidu.Zion.Internal.M47;
 using Baidu.Zion.Internal.UI;
-using Baidu.Zion.Internal.UI.UShow;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
-using Baidu.VR.Zion.Internal.M47;
-using Baidu.VR.Zion.Internal.UI;
 using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using static Baidu.Zion.User.FriendDefine;
+using static Hotfix.Standard.FriendDefine;
 
 namespace Hotfix.Standard.UI.Bracelet
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using Baidu.VR;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
-using Baidu.VR.Zion.Internal.UI;
 using com.ootii.Messages;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,29 +1,22 @@
 using Baidu.VR;
-using Baidu.VR.Unity;
 using Baidu.VR.Zion.Global.Event;
 using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.Core;
-using Baidu.VR.Zion.Internal.Core.JSBridge;
 using Baidu.VR.Zion.Internal.Core.Native;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Baidu.VR.Zion.Internal.Message;
-using Baidu.VR.Zion.Internal.Platform.Native;
-using Baidu.VR.Zion.Internal.Platform.Native.AdvertisementScreen;
-using Baidu.VR.Zion.Internal.ScreenShare;
-using Baidu.VR.Zion.Internal.Teleportation;
-using Baidu.VR.Zion.Internal.UI;
 using Baidu.Zion.Internal.UI;
 using com.ootii.Messages;
 using DG.Tweening;
 using Hotfix.Core;
 using Hotfix.Custom.UI;
 using Hotfix.Standard.UI.Settings;
-using Networkbase;
-using Teleport;
+using static Teleport;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.UI;
+using Baidu.VR.Zion;
 
 namespace Hotfix.Standard.UI.Bracelet
 {
@@ -495,7 +488,7 @@ namespace Hotfix.Standard.UI.Bracelet
             BaseMono.gameObject.SetActive(false);
             // Without voice permission the menu still hides, but the voice assistant does not
             // start.
-            if (ZionDeviceInterface.Instance.HasUserAuthorizedPermission(PermissionType.VOICE))
+            if (ZionDeviceInterface.Instance.HasUserAuthorizedPermission(PermissionType.RECORD_AUDIO))
             {
                 VoiceCheck.Instance.StartXiaodu();
                 Debug.Log("StartXiaodu");
@@ -579,7 +572,7 @@ namespace Hotfix.Standard.UI.Bracelet
         {
             // The voice start message asks for the mic off and the speaker on; the buttons swap
             // even when permission is missing.
-            if (ZionDeviceInterface.Instance.HasUserAuthorizedPermission(PermissionType.VOICE))
+            if (ZionDeviceInterface.Instance.HasUserAuthorizedPermission(PermissionType.RECORD_AUDIO))
             {
                 StartVoice voice = new StartVoice();
                 voice.enableMic = false;

@@ -1,5 +1,5 @@
 using System;
-using Teleport;
+using static Teleport;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
@@ -12,6 +12,7 @@ using Baidu.VR.Zion.Global.Event;
 using Baidu.VR.Zion.Internal.Message;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Type = Baidu.VR.Zion.Internal.Message.Type;
+using CoreEventType = Baidu.VR.Zion.Internal.Message.CoreEventType;
 
 namespace Hotfix.Standard.UI.Bracelet
 {

@@ -157,7 +157,7 @@ namespace Hotfix.Standard.UI.Bracelet
                     phone.strSrcHeadIcon = friend.icon;
                 }
             }
-            if (phone.status == PhoneAnswerStatus.PHONE_ANSWER_ACCEPT)
+            if (phone.status == PhoneAnswerStatus.PAS_Accept)
             {
                 //接听
 

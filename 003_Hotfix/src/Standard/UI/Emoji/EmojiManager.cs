@@ -1,10 +1,10 @@
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
-using Baidu.VR.Zion.Internal.UI;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.UI;
+using Baidu.VR;
 
 namespace Hotfix.Standard.UI.Emoji
 {

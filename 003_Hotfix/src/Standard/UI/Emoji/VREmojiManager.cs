@@ -2,6 +2,7 @@ using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;
 
 using UnityEngine.UI;
+using Baidu.VR;
 
 namespace Hotfix.Standard.UI.Emoji
 {

@@ -1,5 +1,4 @@
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
-using Baidu.VR.Zion.Internal.UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

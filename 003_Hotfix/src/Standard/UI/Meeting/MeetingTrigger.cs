@@ -1,18 +1,12 @@
 using System;
 using UnityEngine;
 using Baidu.VR.Zion;
-using Baidu.Zion.User;
-using Baidu.VR.Zion.Internal.Gateway.Protocol.User;
 using UnityEngine.UI;
 using DG.Tweening;
-using Baidu.Zion.Internal.Gateway.Protocol.User;
-using Baidu.VR.Zion.Internal.UI;
-using Baidu.VR.Zion.Internal.M47;
+using Baidu.Zion.Internal.UI;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.AddressableAssets;
-using Baidu.VR.User.ProtoBuf;
 using Hotfix.Standard.NPC;
-using Hotfix.Standard.NPC.Model;
 using Hotfix.Core;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
@@ -119,7 +113,7 @@ namespace Hotfix.Standard.UI.Meeting
                     {
                         switch (errorCode)
                         {
-                            case NetworkErrorCode.OK:
+                            case NetworkErrorCode.OP_DONE:
                                 // OK still shows a tip here, reading "go to the hall".
                                 errWording = "前往会场";
                                 break;
@@ -180,7 +174,7 @@ namespace Hotfix.Standard.UI.Meeting
                 // success shows no tip.
                 transMeetingNpc.response = (NetworkErrorCode errorCode, string errorStr) =>
                 {
-                    if (errorCode == NetworkErrorCode.OK)
+                    if (errorCode == NetworkErrorCode.OP_DONE)
                     {
                         Debug.Log("Success");
                         return;

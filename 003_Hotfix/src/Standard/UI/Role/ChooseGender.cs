@@ -1,5 +1,4 @@
 using System;
-using Baidu.VR.Internal.Core.Log;
 using Baidu.VR.Internal.Core.Utils;
 using Baidu.VR.Zion;
 using com.ootii.Messages;

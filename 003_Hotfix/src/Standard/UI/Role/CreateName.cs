@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using UnityEngine.EventSystems;
-using Baidu.VR.Internal.Core.Log;
 using UnityEngine.UI;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using LitJson;
@@ -15,6 +14,7 @@ using Baidu.VR.Zion.Global.Message;
 using Baidu.VR;
 using Baidu.VR.IME;
 using MessageType = Baidu.VR.Zion.Internal.Message.Type;
+using CoreEventType = Baidu.VR.Zion.Internal.Message.CoreEventType;
 
 namespace Hotfix.Standard.UI.Role
 {
@@ -159,12 +159,12 @@ namespace Hotfix.Standard.UI.Role
 
         public void AddListener()
         {
-            MessageDispatcher.AddListener(MessageType.ZION_INTERNAL_CORE_EVENT.ToString(), OnInternalCoreEvent, true);
+            MessageDispatcher.AddListener(MessageType.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
         }
 
         public void RemoveListener()
         {
-            MessageDispatcher.RemoveListener(MessageType.ZION_INTERNAL_CORE_EVENT.ToString(), OnInternalCoreEvent, true);
+            MessageDispatcher.RemoveListener(MessageType.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
         }
 
         public override bool OnUIEventListener(string EventType, GameObject go)
@@ -204,7 +204,7 @@ namespace Hotfix.Standard.UI.Role
             {
                 // core.data is expected to hold the server result code as a string.
                 string serverCode = (string)(core.data);
-                if (serverCode == NetworkErrorCode.SUCCESS.ToString())
+                if (serverCode == NetworkErrorCode.OP_DONE.ToString())
                 {
                     tips.text = "";
                     onCreateNameComplete?.Invoke();

@@ -4,7 +4,7 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 using Baidu.VR;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal;
-using Baidu.VR.LitJson;
+using LitJson;
 using Baidu.VR.Zion.Internal.Message;
 using Baidu.VR.Zion.Internal.Core.Native;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
@@ -14,10 +14,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Hotfix.Core;
 using Hotfix.Standard.UI.Role;
-using Hotfix.Standard.UI.Event;
-using Hotfix.Standard.UI.Forum;
 using com.ootii.Messages;
-using Baidu.VR.Internal.Event;
 
 namespace Hotfix.Standard.UI.Settings
 {
@@ -357,7 +354,7 @@ namespace Hotfix.Standard.UI.Settings
       public CheckTakePhoto(RedoAvatar redoAvatar)
       {
         this.redoAvatar = redoAvatar;
-        if (!ZionDeviceInterface.Instance.HasUserAuthorizedPermission(PermissionType.Permission_Camera))
+        if (!ZionDeviceInterface.Instance.HasUserAuthorizedPermission(PermissionType.CAMERA))
         {
           Addressables.InstantiateAsync(AssetsCenter.Instance.GetAssetsPath("UI/ServiceRetaining.prefab")).Completed += OnRetainingLoadComplete;
 

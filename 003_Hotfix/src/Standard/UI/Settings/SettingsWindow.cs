@@ -7,8 +7,7 @@ using System.Text.RegularExpressions;
 using Baidu.VR;
 using Baidu.VR.IME;
 using Baidu.VR.Internal.Core.Utils;
-using Baidu.VR.LitJson;
-using Baidu.VR.UI;
+using LitJson;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.Core.Native;
@@ -31,6 +30,7 @@ using Debug = UnityEngine.Debug;
 using Hotfix.Core;
 using Message = Baidu.VR.Zion.Internal.Message;
 using Global = Baidu.VR.Zion.Global;
+using Hotfix.Standard.Core;
 
 namespace Hotfix.Standard.UI.Settings
 {
@@ -1405,14 +1405,14 @@ namespace Hotfix.Standard.UI.Settings
         {
             // Both registrations are removed in OnDestroy through RemoveListener with the same
             // arguments.
-            MessageDispatcher.AddListener(Global.Message.Type.CoreEvent.ToString(), OnCoreEvent, true);
-            MessageDispatcher.AddListener(Message.Type.CoreEvent.ToString(), OnInternalCoreEvent, true);
+            MessageDispatcher.AddListener(Global.Message.Type.CORE_EVENT.ToString(), OnCoreEvent, true);
+            MessageDispatcher.AddListener(Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
         }
 
         public void RemoveListener()
         {
-            MessageDispatcher.RemoveListener(Global.Message.Type.CoreEvent.ToString(), OnCoreEvent, true);
-            MessageDispatcher.RemoveListener(Message.Type.CoreEvent.ToString(), OnInternalCoreEvent, true);
+            MessageDispatcher.RemoveListener(Global.Message.Type.CORE_EVENT.ToString(), OnCoreEvent, true);
+            MessageDispatcher.RemoveListener(Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
         }
 
         public void OnCoreEvent(IMessage rMessage)
@@ -1428,7 +1428,7 @@ namespace Hotfix.Standard.UI.Settings
             if (evt.type == Message.CoreEventType.ChangeRoleRename.ToString())
             {
                 String errorCode = (String)evt.data;
-                if (errorCode == NetworkErrorCode.OK.ToString())
+                if (errorCode == NetworkErrorCode.OP_DONE.ToString())
                 {
                     Tips.text = "";
                     Message.ChangeRole msg = new Message.ChangeRole();
@@ -1449,7 +1449,7 @@ namespace Hotfix.Standard.UI.Settings
             {
                 String errorCode = (String)evt.data;
                 Debug.LogError("ChangeRole " + errorCode);
-                if (errorCode == NetworkErrorCode.OK.ToString())
+                if (errorCode == NetworkErrorCode.OP_DONE.ToString())
                 {
                     if (DllMain.roles != null && DllMain.roles.Length > 0)
                     {

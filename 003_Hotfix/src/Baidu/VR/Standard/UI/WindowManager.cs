@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Baidu.VR.Standard;
 using UnityEngine;
 using Baidu.VR.Zion.Global.Event.UI;
-using Baidu.VR.Zion.Tools.UI;
 using Hotfix;
 using Hotfix.Standard;
 
