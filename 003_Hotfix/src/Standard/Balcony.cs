@@ -1,6 +1,6 @@
 namespace Hotfix.Standard
 {
-    using Baidu.VR; using UnityEngine.SceneManagement; using Baidu.Zion.Internal.UI; using System; using System.Collections; using System.Collections.Generic; using System.Collections.ObjectModel; using UnityEngine; using com.ootii.Messages; using DG.Tweening; using UnityEngine.Events; using UnityEngine.Networking; using UnityEngine.EventSystems; using UnityEngine.Video; using UnityEngine.Rendering; using Baidu.VR.Zion; using Baidu.VR.Zion.Internal.Core.Native; using Baidu.VR.Zion.Global.Message; using Baidu.VR.Zion.Internal.Message; using Baidu.VR.Zion.Internal; using Baidu.VR.Zion.Internal.Core; using Hotfix.Core; using Newtonsoft.Json; using Color = UnityEngine.Color; using Random = System.Random;
+    using Baidu.VR; using UnityEngine.SceneManagement; using Baidu.Zion.Internal.UI; using System; using System.Collections; using System.Collections.Generic; using System.Collections.ObjectModel; using UnityEngine; using com.ootii.Messages; using DG.Tweening; using UnityEngine.Events; using UnityEngine.Networking; using UnityEngine.EventSystems; using UnityEngine.Video; using Baidu.VR.Zion; using Baidu.VR.Zion.Internal.Core.Native; using Baidu.VR.Zion.Global.Message; using Baidu.VR.Zion.Internal.Message; using Baidu.VR.Zion.Internal; using Baidu.VR.Zion.Internal.Core; using Hotfix.Core; using Newtonsoft.Json; using Color = UnityEngine.Color; using Random = System.Random;
 
     using Hotfix.Standard.UI.Role;
     using Hotfix.Standard.UI;

@@ -1,7 +1,6 @@
 using Baidu.VR;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;
-using UnityEngine.Audio;
 using System;
 using Hotfix.Core;
 using System.Collections;

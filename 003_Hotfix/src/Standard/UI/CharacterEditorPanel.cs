@@ -11,7 +11,6 @@ using UnityEngine.Networking;
 using Hotfix;
 using Hotfix.Standard.Core;
 using Hotfix.Core;
-using UnityEngine.Rendering;
 
 namespace Hotfix.Standard.UI
 {

@@ -4,7 +4,6 @@ using Hotfix.Core;
 using System.Collections;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Baidu.VR;
-using UnityEngine.AddressableAssets.ResourceLocators;
 
 namespace Hotfix.Standard.BigWorld.Scene
 {

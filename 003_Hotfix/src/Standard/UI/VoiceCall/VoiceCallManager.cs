@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.AddressableAssets;
-using UnityEngine.AddressableAssets.ResourceLocators;
 using System;
 using Hotfix.Core;
 using Baidu.VR.Zion;
