@@ -24,7 +24,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal void Finish()
         {
             if (done) return;
-            (result, exception) = work();
+            try { (result, exception) = work(); } catch (Exception e) { (result, exception) = (null, e); }
             status = exception == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
             done = true;
             if (exception != null) Debug.LogException(exception);
