@@ -1,11 +1,164 @@
-// The start: a console program that does the host app's part and no more.
+// The start: a console program that does the host app's part and no more. It sets the platform,
+// starts the game-server stand-in, boots the main app, loads the hot-fix and enters it
+// (DllMain.DllLoaded(), then DllMain.Main(platform)), and runs frames until the start-up settles.
+// Then it reads one input line at a time from standard input (echoed as "> line") in place of
+// the controller, mouse and touch, and quits at the end of input after the pending frames.
+//   HostApp [--platform N] [--account NAME] [--data FILE]
+//   N: 1 VR headset, 2 Android phone, 3 iOS phone, 4 Windows desktop (default), 5 macOS desktop, 0 editor/other.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Baidu.VR;
+using Baidu.VR.Zion;
+using Baidu.VR.Zion.Internal;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
+using Baidu.VR.Zion.Server;
+
 namespace HostApp
 {
     public static class Program
     {
+        /// <summary>Seconds without a server request or answer after which the program counts as settled.</summary>
+        const float Quiet = 1.5f;
+        const float MaxSettle = 60f;
+
+        static readonly RuntimePlatform[] platforms =
+        {
+            RuntimePlatform.WindowsEditor, RuntimePlatform.Android, RuntimePlatform.Android,
+            RuntimePlatform.IPhonePlayer, RuntimePlatform.WindowsPlayer, RuntimePlatform.OSXPlayer,
+        };
+
+        static System.Type dllMain;
+
         public static int Main(string[] args)
         {
-            return 0;
+            Console.OutputEncoding = System.Text.Encoding.UTF8;
+            int platform = 4;
+            string account = null, data = null;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                switch (args[i])
+                {
+                    case "--platform": platform = int.Parse(args[i + 1]); break;
+                    case "--account": account = args[i + 1]; break;
+                    case "--data": data = args[i + 1]; break;
+                    default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
+                }
+            }
+
+            Application.platform = platform >= 0 && platform < platforms.Length ? platforms[platform] : RuntimePlatform.WindowsEditor;
+            GameServer.Start(data, account);
+            MainApp.Boot();
+            dllMain = XRBehaviourUnity.FindClass("Hotfix.DllMain");
+            if (dllMain == null) Debug.LogError("HostApp: the hot-fix has no Hotfix.DllMain");
+            CallHotfix("DllLoaded");
+            CallHotfix("Main", platform);
+            Settle();
+
+            string line;
+            while (!Application.quitRequested && (line = Console.In.ReadLine()) != null)
+            {
+                Console.WriteLine("> " + line);
+                if (line.Trim() == "quit") break;
+                try { Execute(line.Trim()); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            if (!Application.quitRequested) Settle();
+            CallHotfix("DllUnLoaded");
+            return Application.quitRequested ? Application.quitExitCode : 0;
+        }
+
+        static void CallHotfix(string method, params object[] args)
+        {
+            try { dllMain?.GetMethod(method, BindingFlags.Public | BindingFlags.Static)?.Invoke(null, args); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+        }
+
+        /// <summary>Runs frames until the game server has been quiet for a while (or the program quits).</summary>
+        static void Settle()
+        {
+            PlayerLoop.RunUntil(() => Application.quitRequested ||
+                (GameServer.Instance.LastActivity >= 0 && Time.time - GameServer.Instance.LastActivity >= Quiet), MaxSettle);
+        }
+
+        static void Execute(string line)
+        {
+            int space = line.IndexOf(' ');
+            string command = space < 0 ? line : line.Substring(0, space);
+            string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            string first = rest.Split(' ')[0];
+            string second = rest.Contains(' ') ? rest.Substring(rest.IndexOf(' ') + 1).Trim() : null;
+            switch (command)
+            {
+                case "": case "#": break;
+                case "frames": PlayerLoop.Step(int.Parse(rest)); break;
+                case "wait": PlayerLoop.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+                case "click": Click(Find(rest)); break;
+                case "ui": UIEvent(first, second == null ? null : Find(second)); break;
+                case "type":
+                    var field = Find(first).GetComponent<InputField>();
+                    field.text = second ?? "";
+                    field.onEndEdit.Invoke(field.text);
+                    break;
+                case "enter": Trigger("OnTriggerEnter", Find(first), second); break;
+                case "exit": Trigger("OnTriggerExit", Find(first), second); break;
+                case "say": ASRHelper.Instance.Recognize(rest); break;
+                case "server": Debug.Log("[Server] " + GameServer.Instance.Execute(rest)); break;
+                default: Debug.LogError("HostApp: unknown input " + command); break;
+            }
+        }
+
+        /// <summary>An active object by path from a root, "Canvas/Window(Clone)/Ok"; "(Clone)" may be left out.</summary>
+        static GameObject Find(string path)
+        {
+            var names = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+            Transform found = null;
+            foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && Is(t, names[0])))
+            {
+                found = root;
+                foreach (var name in names.Skip(1))
+                {
+                    found = Enumerable.Range(0, found.childCount).Select(found.GetChild)
+                        .FirstOrDefault(c => c.gameObject.activeInHierarchy && Is(c, name));
+                    if (found == null) break;
+                }
+                if (found != null) break;
+            }
+            if (found == null) throw new ArgumentException("HostApp: no active object at " + path);
+            return found.gameObject;
+        }
+
+        static bool Is(Transform t, string name) => t.name == name || t.name == name + "(Clone)";
+
+        static void Click(GameObject go)
+        {
+            var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            var handler = (IPointerClickHandler)go.GetComponent<Button>() ?? go.GetComponent<Toggle>();
+            if (handler == null) throw new ArgumentException("HostApp: nothing to click on " + go.name);
+            handler.OnPointerClick(click);
+        }
+
+        static void UIEvent(string eventType, GameObject go)
+        {
+            if (go != null ? UIEventSender.Send(go, eventType)
+                : UnityEngine.Object.FindObjectsOfType<XRBehaviourUnity>().Any(h => h.OnUIEventListener(eventType, h.gameObject))) return;
+            Debug.LogWarning("HostApp: nobody handled the UI event " + eventType);
+        }
+
+        static void Trigger(string message, GameObject go, string otherPath)
+        {
+            Collider other;
+            if (otherPath != null) other = Find(otherPath).GetComponentInChildren<Collider>();
+            else
+            {
+                var player = Player.Instance.gameObject;
+                other = player.GetComponentInChildren<Collider>() ?? player.AddComponent<CapsuleCollider>();
+            }
+            go.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
         }
     }
 }

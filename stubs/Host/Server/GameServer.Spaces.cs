@@ -1,0 +1,218 @@
+// Stand-in for the game server, spaces area: entering a world space, the scene switch with its
+// loading events, the room queue, and the sync commands (section "coupons" of ServerData.json).
+// Answers APPLY_ENTER_WORLD_SPACE, SWITCH_SPACE and SYNC_CMD.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Baidu.VR.Internal.DataAnalysis;
+using Baidu.VR.Zion.Internal.Message;
+using Queue = Baidu.VR.Zion.Internal.Message.Queue;
+using Type = Baidu.VR.Zion.Internal.Message.Type;
+using GlobalMessage = Baidu.VR.Zion.Global.Message;
+
+namespace Baidu.VR.Zion.Server
+{
+    public partial class GameServer
+    {
+        public class Coupon
+        {
+            public int type;
+            public uint staticId;
+            public string name;
+        }
+
+        /// <summary>Seconds between two steps of the room queue (one player ahead leaves).</summary>
+        public static float QueueStep = 2f;
+
+        public List<Coupon> Coupons;
+        /// <summary>The space the own player is in (after its scene loaded and the room let it in).</summary>
+        public SpaceData CurrentSpace { get; private set; }
+        bool enteredSinceLogin;
+        readonly Dictionary<ulong, HashSet<int>> pickedCoupons = new Dictionary<ulong, HashSet<int>>();
+        readonly Dictionary<string, Func<SyncObject, string[], (NetworkErrorCode, string)>> syncCommands =
+            new Dictionary<string, Func<SyncObject, string[], (NetworkErrorCode, string)>>();
+
+        // The progress events of each loading scene, in order (other loading scenes report like "Loading").
+        static readonly Dictionary<string, (GlobalMessage.CoreEventType type, (GlobalMessage.SceneLoadingStatus, float)[] steps)> loadingReports =
+            new Dictionary<string, (GlobalMessage.CoreEventType, (GlobalMessage.SceneLoadingStatus, float)[])>
+        {
+            ["Loading"] = (GlobalMessage.CoreEventType.SCENE_LOADING, new[]
+            {
+                (GlobalMessage.SceneLoadingStatus.CREATE_PROGRESS, 0f), (GlobalMessage.SceneLoadingStatus.UPDATE_PROGRESS, 0.5f),
+                (GlobalMessage.SceneLoadingStatus.UPDATE_PROGRESS, 1f), (GlobalMessage.SceneLoadingStatus.DOWNLOAD_COMPLETE, 1f),
+                (GlobalMessage.SceneLoadingStatus.SCENE_LOADING, 0f), (GlobalMessage.SceneLoadingStatus.LOADING_PROGRESS, 0.5f),
+                (GlobalMessage.SceneLoadingStatus.LOADING_PROGRESS, 1f), (GlobalMessage.SceneLoadingStatus.LOADING_COMPLETE, 1f),
+            }),
+            ["ElevatorLoading"] = (GlobalMessage.CoreEventType.LoadSceneProgress, new[]
+            {
+                (GlobalMessage.SceneLoadingStatus.Start, 0f), (GlobalMessage.SceneLoadingStatus.Progress, 0.5f),
+                (GlobalMessage.SceneLoadingStatus.Progress, 1f), (GlobalMessage.SceneLoadingStatus.Complete, 1f),
+            }),
+            ["ConferenceHallLoading"] = (GlobalMessage.CoreEventType.Loading, new[]
+            {
+                (GlobalMessage.SceneLoadingStatus.Start, 0f), (GlobalMessage.SceneLoadingStatus.Progress, 0.5f),
+                (GlobalMessage.SceneLoadingStatus.Progress, 1f), (GlobalMessage.SceneLoadingStatus.Completed, 1f),
+            }),
+        };
+
+        [Area]
+        void StartSpaces()
+        {
+            Coupons = Section<List<Coupon>>("coupons");
+
+            Listen(Type.APPLY_ENTER_WORLD_SPACE, m => ApplyEnter(((ApplyEnterWorldSpace)m.Data).spaceId));
+            Listen(Type.SWITCH_SPACE, m => Run(SwitchSpace((SwitchSpace)m.Data)));
+            Listen(GlobalMessage.Type.SYNC_CMD, m => Sync((SyncObject)m.Data));
+
+            SyncCommand("#leaveScn", (msg, a) =>
+            {
+                // Leaving a venue goes back to the world's first space (the big world).
+                var lobby = CurrentWorld?.spaces.FirstOrDefault();
+                if (lobby == null) return (NetworkErrorCode.FAILED, "世界不存在");
+                ApplyEnter(lobby.id);
+                return (NetworkErrorCode.OK, lobby.name);
+            });
+            SyncCommand("#playCG", (msg, a) =>
+            {
+                if (a.Length < 1 || Me == null) return (NetworkErrorCode.FAILED, "");
+                if (msg.instanceIds.Count == 0 || msg.instanceIds.Contains(Me.id)) ClientManager.Instance.CurPlayerCG = a[0];
+                return (NetworkErrorCode.OK, a[0]);
+            });
+            SyncCommand("#cliAddCoupon", (msg, a) =>
+            {
+                var coupon = a.Length < 1 ? null : Coupons.FirstOrDefault(c => c.type.ToString() == a[0]);
+                if (coupon == null || Me == null) return (NetworkErrorCode.FAILED, "没有这种优惠券");
+                if (!pickedCoupons.TryGetValue(Me.id, out var picked)) pickedCoupons[Me.id] = picked = new HashSet<int>();
+                if (!picked.Add(coupon.type)) return (NetworkErrorCode.AlreadyPicked, coupon.name);
+                var package = ClientManager.Instance.Package;
+                ulong id = package.Count == 0 ? 1 : package.Keys.Max() + 1;
+                package[id] = new PackItem { nId = id, nStaticId = coupon.staticId, nNum = 1, nPos = (uint)package.Count, nNew = true };
+                return (NetworkErrorCode.OK, coupon.name);
+            });
+
+            Command("enter", a => a.Length < 1 ? "usage: enter SPACE" : ApplyEnter(SpaceByName(a[0])?.id ?? (ulong.TryParse(a[0], out var id) ? id : 0)));
+            Command("online", a =>
+            {
+                var space = a.Length < 2 ? null : SpaceByName(a[0]);
+                if (space == null || !int.TryParse(a[1], out space.online)) return "usage: online SPACE COUNT";
+                return $"{space.name}: {space.online} others, capacity {space.capacity}";
+            });
+            Command("down", a => SetDown(a, true));
+            Command("up", a => SetDown(a, false));
+        }
+
+        /// <summary>A `#name args…` command of SYNC_CMD; returns the code and text handed to the response.</summary>
+        protected void SyncCommand(string name, Func<SyncObject, string[], (NetworkErrorCode, string)> run) => syncCommands[name] = run;
+
+        void Sync(SyncObject msg)
+        {
+            var words = (msg.cmd ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var (code, text) = words.Length > 0 && syncCommands.TryGetValue(words[0], out var run)
+                ? run(msg, words.Skip(1).ToArray()) : (NetworkErrorCode.FAILED, "unknown command");
+            Later(() =>
+            {
+                Debug.Log($"[Server] SYNC_CMD {msg.cmd}: {(code == NetworkErrorCode.OK ? "OK" : code.ToString())} {text}");
+                msg.response?.Invoke(code, text);
+            });
+        }
+
+        /// <summary>A space of the current world by name or id.</summary>
+        public SpaceData SpaceByName(string nameOrId) => CurrentWorld?.spaces.FirstOrDefault(s => s.name == nameOrId || s.id.ToString() == nameOrId);
+
+        string SetDown(string[] a, bool down)
+        {
+            var space = a.Length < 1 ? null : SpaceByName(a[0]);
+            if (space == null) return "no space " + (a.Length < 1 ? "" : a[0]);
+            space.down = down;
+            return space.name + (down ? " is down" : " is up");
+        }
+
+        /// <summary>APPLY_ENTER_WORLD_SPACE: id 0 lets the server pick the world's first space.</summary>
+        string ApplyEnter(ulong id)
+        {
+            var world = CurrentWorld;
+            string error = Session == null ? "未登录" : Me == null ? "没有角色" : world == null ? "世界不存在" : null;
+            SpaceData space = null;
+            if (error == null)
+            {
+                space = id == 0 ? world.spaces.FirstOrDefault() : world.spaces.FirstOrDefault(s => s.id == id);
+                if (space == null) error = "空间不存在: " + id;
+            }
+            var info = new WorldSpaceInfo
+            {
+                world = world?.name, space = space?.name, spaceId = space?.id ?? id,
+                resourceName = space?.resourceName, resourceDir = space?.resourceDir,
+                // The first entry after login is the entry into the world.
+                message = error ?? (enteredSinceLogin ? "" : "EnterWorld"),
+            };
+            if (error != null)
+            {
+                Send(CoreEventType.ENTER_WORLD_SPACE_FAILED, info, error);
+                return error;
+            }
+            enteredSinceLogin = true;
+            Send(CoreEventType.ENTER_WORLD_SPACE_SUCCESSED, info, space.name);
+            return "entering " + space.name;
+        }
+
+        /// <summary>SWITCH_SPACE: the loading scene with its progress, the target scene, then the space's room.</summary>
+        IEnumerator SwitchSpace(SwitchSpace msg)
+        {
+            var load = msg.loadScene ?? new LoadScene();
+            SpaceData space = null;
+            if (msg.spaceId != 0)
+            {
+                space = CurrentWorld?.spaces.FirstOrDefault(s => s.id == msg.spaceId);
+                if (space == null || space.down)
+                {
+                    Send(CoreEventType.SWITCH_SPACE_FAILED, msg, space == null ? "no space " + msg.spaceId : space.name + " does not answer");
+                    yield break;
+                }
+            }
+            LeaveSpace();
+            Send(GlobalMessage.CoreEventType.LOADING_SCENE_BEGIN, load.targetScene);
+            if (!string.IsNullOrEmpty(load.loadingScene))
+            {
+                SceneManager.LoadScene(load.loadingScene);
+                if (!loadingReports.TryGetValue(load.loadingScene, out var report)) report = loadingReports["Loading"];
+                foreach (var (status, progress) in report.steps)
+                {
+                    yield return new WaitForSeconds(0.1f);
+                    Send(report.type, new GlobalMessage.SceneLoading { status = status, progress = progress, targetScene = load.targetScene });
+                }
+            }
+            SceneManager.LoadScene(load.targetScene ?? "");
+            Debug.Log($"[Server] scene \"{load.targetScene}\" loading \"{load.loadingScene}\" space {msg.spaceId}");
+            yield return null;
+            ClientManager.Instance.CurSpaceId = msg.spaceId;
+            CommonInfo.currentSpaceId = msg.spaceId;
+            Send(CoreEventType.SWITCH_SPACE_SUCCESSED, msg, load.targetScene);
+            if (space != null) yield return JoinRoom(space);
+        }
+
+        /// <summary>Lets the own player into the space's room, after a queue while the space is full.</summary>
+        IEnumerator JoinRoom(SpaceData space)
+        {
+            for (int ahead = space.capacity > 0 ? space.online - space.capacity + 1 : 0; ahead > 0; ahead--)
+            {
+                Send(CoreEventType.NETWORK_QUEUE_EVENT, new Queue { leftUsrCount = ahead }, ahead.ToString());
+                yield return new WaitForSeconds(QueueStep);
+                space.online--;
+            }
+            space.online++;
+            CurrentSpace = space;
+            var me = Me;
+            if (me != null) GlobalData.Instance.Me = new NetworkPlayer { NetworkId = me.id, name = me.name, faces = me.faces, equipment = me.equipment };
+            Send(CoreEventType.ENTER_ROOM_SUCCEED, space.name, space.name);
+        }
+
+        void LeaveSpace()
+        {
+            if (CurrentSpace != null) CurrentSpace.online--;
+            CurrentSpace = null;
+        }
+    }
+}
