@@ -176,9 +176,8 @@ namespace Hotfix
                 StepFinished = false;
                 MessageDispatcher.SendMessageData(Message.Type.APPLY_LOGIN.ToString());
                 // Waits with ignoreNetwork set, so this wait ends only when StepFinished is set
-                // and not when the connection drops. LOGIN, LOGIN_FAILED (which sets no flag) or
-                // NETWORK_DISCONNECT while not logged in must set StepFinished, or this coroutine
-                // stays here.
+                // and not when the connection drops: on LOGIN, LOGIN_FAILED or NETWORK_DISCONNECT
+                // while not logged in.
                 yield return WaitStepFinished(true);
 
                 if (!ClientManager.Instance.IsLogin)
@@ -704,6 +703,7 @@ namespace Hotfix
             else if (msg.type == CoreEventType.LOGIN_FAILED.ToString())
             {
                 errorMessage = (string)msg.data;
+                StepFinished = true;
 
                 var go = Addressables.LoadAssetAsync<GameObject>(AssetsCenter.Instance.GetAssetsPath("UI/ServiceRetaining.prefab"));
                 go.Completed += obj =>
@@ -1055,6 +1055,7 @@ namespace Hotfix
             }
             
             //重新认证角色登录
+            CoroutineZion.Instance.StopCoroutine(clientInit);
             clientInit = CoroutineZion.Instance.StartCoroutine(ClientInit(-1));
         }
 

@@ -110,7 +110,7 @@ namespace Baidu.VR.Zion.Server
             var account = Accounts.FirstOrDefault(a => a.name == AccountName);
             if (account == null)
             {
-                Send(CoreEventType.LOGIN_FAILED, "账号不存在: " + AccountName);
+                Send(CoreEventType.LOGIN_FAILED, "账号不存在: " + AccountName, AccountName);
                 return;
             }
             Session = account;

@@ -173,7 +173,7 @@ namespace Baidu.VR.Zion.Server
                 }
             }
             LeaveSpace();
-            Send(GlobalMessage.CoreEventType.LOADING_SCENE_BEGIN, load.targetScene);
+            Send(GlobalMessage.CoreEventType.LOADING_SCENE_BEGIN, load.targetScene, load.targetScene);
             if (!string.IsNullOrEmpty(load.loadingScene))
             {
                 SceneManager.LoadScene(load.loadingScene);
@@ -181,11 +181,11 @@ namespace Baidu.VR.Zion.Server
                 foreach (var (status, progress) in report.steps)
                 {
                     yield return new WaitForSeconds(0.1f);
-                    Send(report.type, new GlobalMessage.SceneLoading { status = status, progress = progress, targetScene = load.targetScene });
+                    Send(report.type, new GlobalMessage.SceneLoading { status = status, progress = progress, targetScene = load.targetScene }, $"{status} {progress}");
                 }
             }
             SceneManager.LoadScene(load.targetScene ?? "");
-            Debug.Log($"[Server] scene \"{load.targetScene}\" loading \"{load.loadingScene}\" space {msg.spaceId}");
+            Later(() => Debug.Log($"[Server] scene \"{load.targetScene}\" loading \"{load.loadingScene}\" space {msg.spaceId}"));
             yield return null;
             ClientManager.Instance.CurSpaceId = msg.spaceId;
             CommonInfo.currentSpaceId = msg.spaceId;

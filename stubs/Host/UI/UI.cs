@@ -58,6 +58,8 @@ namespace Baidu.Zion.Internal.UI
             if (type == RemindWindowType.CONFIRM && string.IsNullOrEmpty(confirmText)) confirmText = cancelText;
             SetButton(confirmBtn, confirm, confirmText);
             SetButton(cancelBtn, cancel, cancelText);
+            // No screen shows the dialog: the log does.
+            Debug.Log($"[Dialog] {title}: {content} [{(confirm ? confirmText : "")}{(cancel ? "|" + cancelText : "")}]");
         }
 
         static void SetButton(Button button, bool show, string label)
