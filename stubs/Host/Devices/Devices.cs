@@ -16,8 +16,8 @@ namespace Baidu.VR.Zion.Internal
     public enum PermissionType
     {
         ACCESS_FINE_LOCATION = 1,
-        CAMERA = 2, Permission_Camera = CAMERA,
-        RECORD_AUDIO = 6, PMT_RECORD_AUDIO = RECORD_AUDIO, RecordAudio = RECORD_AUDIO, VOICE = RECORD_AUDIO,
+        CAMERA = 2,
+        RECORD_AUDIO = 6,
     }
 
     /// <summary>The answer to a permission request (Type.REQUEST_PERMISSION_RESULT).</summary>

@@ -225,11 +225,10 @@ namespace Baidu.VR.Zion.Internal.Message
 
     // ---- materials (album); response(code, data), code 0 is success ----
 
-    /// <summary>Kinds of material. PICTURE/Picture and Video are the spellings some callers use.</summary>
+    /// <summary>Kinds of material.</summary>
     public enum MaterialType
     {
-        ALL = 0, PHOTO = 1, VIDEO = 2, DOODLES = 3,
-        PICTURE = PHOTO, Picture = PHOTO, Video = VIDEO,
+        ALL = 0, PHOTO = 1, VIDEO = 2,
     }
 
     public class UserMaterial

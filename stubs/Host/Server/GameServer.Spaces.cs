@@ -73,13 +73,13 @@ namespace Baidu.VR.Zion.Server
                 var lobby = CurrentWorld?.spaces.FirstOrDefault();
                 if (lobby == null) return (NetworkErrorCode.FAILED, "世界不存在");
                 ApplyEnter(lobby.id);
-                return (NetworkErrorCode.OK, lobby.name);
+                return (NetworkErrorCode.OP_DONE, lobby.name);
             });
             SyncCommand("#playCG", (msg, a) =>
             {
                 if (a.Length < 1 || Me == null) return (NetworkErrorCode.FAILED, "");
                 if (msg.instanceIds.Count == 0 || msg.instanceIds.Contains(Me.id)) ClientManager.Instance.CurPlayerCG = a[0];
-                return (NetworkErrorCode.OK, a[0]);
+                return (NetworkErrorCode.OP_DONE, a[0]);
             });
             SyncCommand("#cliAddCoupon", (msg, a) =>
             {
@@ -90,7 +90,7 @@ namespace Baidu.VR.Zion.Server
                 var package = ClientManager.Instance.Package;
                 ulong id = package.Count == 0 ? 1 : package.Keys.Max() + 1;
                 package[id] = new PackItem { nId = id, nStaticId = coupon.staticId, nNum = 1, nPos = (uint)package.Count, nNew = true };
-                return (NetworkErrorCode.OK, coupon.name);
+                return (NetworkErrorCode.OP_DONE, coupon.name);
             });
 
             Command("enter", a => a.Length < 1 ? "usage: enter SPACE" : ApplyEnter(SpaceByName(a[0])?.id ?? (ulong.TryParse(a[0], out var id) ? id : 0)));
@@ -114,7 +114,7 @@ namespace Baidu.VR.Zion.Server
                 ? run(msg, words.Skip(1).ToArray()) : (NetworkErrorCode.FAILED, "unknown command");
             Later(() =>
             {
-                Debug.Log($"[Server] SYNC_CMD {msg.cmd}: {(code == NetworkErrorCode.OK ? "OK" : code.ToString())} {text}");
+                Debug.Log($"[Server] SYNC_CMD {msg.cmd}: {code} {text}");
                 msg.response?.Invoke(code, text);
             });
         }

@@ -5,10 +5,10 @@ using System.Collections.Generic;
 
 namespace Baidu.VR.Zion
 {
-    /// <summary>Result of a server request. OK, Ok, SUCCESS and OP_DONE are the callers' spellings of success.</summary>
+    /// <summary>Result of a server request; OP_DONE is success.</summary>
     public enum NetworkErrorCode
     {
-        OK = 0, Ok = OK, SUCCESS = OK, OP_DONE = OK,
+        OP_DONE = 0,
         FAILED = 1,
         AlreadyPicked = 2,
         MEETING_ROOM_FULL = 3,
@@ -17,11 +17,10 @@ namespace Baidu.VR.Zion
 
     public enum FriendApplyStatus { INIT = 0, PassStatus = 1, RefuseStatus = 2 }
 
-    /// <summary>A call's state. PHONE_ANSWER_ACCEPT is another caller's spelling of PAS_Accept.</summary>
+    /// <summary>A call's state.</summary>
     public enum PhoneAnswerStatus
     {
         PAS_Calling = 0, PAS_Accept = 1, PAS_Reject = 2, PAS_Busy = 3,
-        PHONE_ANSWER_ACCEPT = PAS_Accept,
     }
 
     /// <summary>A friend, an applicant or a user found by a query.</summary>

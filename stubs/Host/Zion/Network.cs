@@ -128,8 +128,6 @@ namespace Baidu.VR.Zion
         public enum ScreenContentType
         {
             STATIC_PPT, DYNAMIC_PPT, VIDEO, IMAGE,
-            // The content selector's spellings.
-            PPT = STATIC_PPT, Video = VIDEO, Image = IMAGE,
         }
 
         public enum EventType
