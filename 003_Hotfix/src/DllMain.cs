@@ -480,7 +480,7 @@ namespace Hotfix
                         }
                         
                     }
-                    else if(curSpace == spaceConferenceHall || curSpace == spaceConferenceHallEx)
+                    else if(curSpace == spaceConferenceHall || curSpace.StartsWith(spaceConferenceHallEx))
                     {
                         
                     }
@@ -860,7 +860,7 @@ namespace Hotfix
             {
                 Debug.Log($"[Zion] StartEnterWorldSpace world:{info.world} space:{info.space} spaceid:{info.spaceId}");
                 // curSpace keeps the name as the server sent it, before the overflow prefix is
-                // folded, so the exact-match checks in GotoConferenceHall see the full name.
+                // folded ("分会场1").
                 curSpace = info.space;
 
                 //Zion 分会场

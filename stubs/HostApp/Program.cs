@@ -2,7 +2,8 @@
 // starts the game-server stand-in, boots the main app, loads the hot-fix and enters it
 // (DllMain.DllLoaded(), then DllMain.Main(platform)), and runs frames until the start-up settles.
 // Then it reads one input line at a time from standard input (echoed as "> line") in place of
-// the controller, mouse and touch, and quits at the end of input after the pending frames.
+// the controller, mouse and touch (and `show [PATH]`, which prints the texts on show, in place of
+// the screen), and quits at the end of input after the pending frames.
 //   HostApp [--platform N] [--account NAME] [--data FILE]
 //   N: 1 VR headset, 2 Android phone, 3 iOS phone, 4 Windows desktop (default), 5 macOS desktop, 0 editor/other.
 using System;
@@ -108,6 +109,7 @@ namespace HostApp
                 case "exit": Trigger("OnTriggerExit", Find(first), second); break;
                 case "say": ASRHelper.Instance.Recognize(rest); break;
                 case "server": Debug.Log("[Server] " + GameServer.Instance.Execute(rest)); break;
+                case "show": Show(rest == "" ? null : Find(rest)); break;
                 default: Debug.LogError("HostApp: unknown input " + command); break;
             }
         }
@@ -133,6 +135,16 @@ namespace HostApp
         }
 
         static bool Is(Transform t, string name) => t.name == name || t.name == name + "(Clone)";
+
+        /// <summary>Prints the texts on show under go (or everywhere): what the screen would show.</summary>
+        static void Show(GameObject go)
+        {
+            var roots = go != null ? new[] { go.transform } : UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray();
+            foreach (var text in roots.SelectMany(r => r.GetComponentsInChildren<Text>()).Where(t => !string.IsNullOrEmpty(t.text)))
+                Debug.Log($"[Show] {PathOf(text.transform)}: {text.text}");
+        }
+
+        static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
         static void Click(GameObject go)
         {

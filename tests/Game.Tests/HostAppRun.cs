@@ -7,7 +7,7 @@ using System.Text;
 namespace Game.Tests
 {
     // Runs HostApp as a child process (`dotnet HostApp.dll args`) with input lines on its standard input
-    // and returns what it printed. Used by the tests of the jobs that run from HostApp.
+    // and returns what it printed, ending with "[exit N]". Used by the tests of the jobs that run from HostApp.
     public static class HostAppRun
     {
         public static string Run(string args, params string[] lines) => Run(args, lines, 120);
@@ -34,7 +34,7 @@ namespace Game.Tests
                 throw new TimeoutException($"HostApp {args} ran over {timeoutSeconds} s:\n{output}");
             }
             process.WaitForExit();
-            lock (output) return output.ToString();
+            lock (output) return output.AppendLine($"[exit {process.ExitCode}]").ToString();
         }
 
         // HostApp.dll beside the tests when its runtime config was copied too, else in HostApp's own output folder.
@@ -52,5 +52,8 @@ namespace Game.Tests
         /// <summary>The lines of the output that contain text.</summary>
         public static string[] Lines(string output, string text) =>
             output.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Contains(text)).ToArray();
+
+        /// <summary>How many lines of the output contain text.</summary>
+        public static int Count(string output, string text) => Lines(output, text).Length;
     }
 }

@@ -48,6 +48,8 @@ namespace Hotfix.Standard
             if (msg != null && msg.type == CoreEventType.ENTER_WORLD_SPACE_SUCCESSED.ToString())
             {
                 enteredWorld = true;
+                // A restart closed every UI (ENTER_ROOM_*): the HUD comes back with the world.
+                UIManager.Instance.OpenPanel("MainUIPanel");
             }
         }
 

@@ -1,17 +1,30 @@
-// Stand-in for the game server, login area: accounts, their roles, the worlds and their spaces
-// (sections "accounts", "roles", "worlds" of ServerData.json). Answers APPLY_LOGIN, GET_ROLES,
+// Stand-in for the game server, login area: the server's room and its queue, accounts, their
+// roles, the worlds and their spaces (sections "server", "accounts", "roles", "worlds" of
+// ServerData.json). Answers APPLY_LOGIN, LOGIN_SUCCESS (a guest looks around), GET_ROLES,
 // SEND_WORLD_LIST and SEND_SPACE_LIST.
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Baidu.VR.Zion.Internal.Message;
 using Space = Baidu.VR.Zion.Internal.Message.Space;
+using Queue = Baidu.VR.Zion.Internal.Message.Queue;
 using GlobalMessage = Baidu.VR.Zion.Global.Message;
 
 namespace Baidu.VR.Zion.Server
 {
     public partial class GameServer
     {
+        /// <summary>The server's room: the players it holds at once (0: no limit) and those in it now.</summary>
+        public class RoomState
+        {
+            public int capacity;
+            public int online;
+        }
+
+        /// <summary>Seconds between two steps of the login queue (one player ahead leaves).</summary>
+        public static float QueueStep = 2f;
+
         public class Account
         {
             public string name;
@@ -32,14 +45,12 @@ namespace Baidu.VR.Zion.Server
             public string name;
             public string resourceName;
             public string resourceDir;
-            /// <summary>Players the space holds at once (0: no limit); more wait in the queue.</summary>
-            public int capacity;
-            /// <summary>Other players in the space now.</summary>
-            public int online;
             /// <summary>True while the space's server does not answer (its scene switch fails).</summary>
             public bool down;
         }
 
+        public RoomState Room;
+        bool inRoom;
         public List<Account> Accounts;
         public List<Role> Roles;
         public List<WorldData> Worlds;
@@ -53,12 +64,23 @@ namespace Baidu.VR.Zion.Server
         [Area]
         void StartLogin()
         {
+            Room = Section<RoomState>("server");
             Accounts = Section<List<Account>>("accounts");
             Roles = Section<List<Role>>("roles");
             Worlds = Section<List<WorldData>>("worlds");
             if (AccountName == null && Accounts.Count > 0) AccountName = Accounts[0].name;
 
-            Listen(Type.APPLY_LOGIN, m => Login());
+            Listen(Type.APPLY_LOGIN, m => Run(Login()));
+            Listen(Type.LOGIN_SUCCESS, m =>
+            {
+                // Looking around: an anonymous session with a guest role of its own.
+                if (Session != null) return;
+                var guest = new Role { id = 900000 + (ulong)Roles.Count, name = "游客" };
+                Roles.Add(guest);
+                var account = new Account { name = "guest" + guest.id, roles = { guest.id } };
+                Later(() => StartSession(account, true));
+                Send(CoreEventType.ANONYMOUSE_LOGIN_SUCCEED, null, account.name);
+            });
             Listen(Type.GET_ROLES, m =>
             {
                 if (Session == null) Send(CoreEventType.ROLE_LIST_FAILED, "未登录");
@@ -82,6 +104,11 @@ namespace Baidu.VR.Zion.Server
                 Accounts.Add(new Account { name = a[0] });
                 return "registered " + a[0];
             });
+            Command("online", a =>
+            {
+                if (a.Length < 1 || !int.TryParse(a[0], out Room.online)) return "usage: online COUNT";
+                return $"{Room.online} online, room for {Room.capacity}";
+            });
             Command("otherslogin", a =>
             {
                 if (Session == null) return "not logged in";
@@ -97,40 +124,69 @@ namespace Baidu.VR.Zion.Server
             get { int i = ClientManager.Instance.WorldIndex; return i >= 0 && i < Worlds.Count ? Worlds[i] : null; }
         }
 
-        void Login()
+        /// <summary>APPLY_LOGIN: the connection, the queue while the room is full, then the account.</summary>
+        IEnumerator Login()
         {
             var client = ClientManager.Instance;
             if (!client.NetworkConnected || !NetworkManager.Instance.Networker.Connected)
             {
-                // The connection comes first; the client authenticates on NETWORK_CONNECT.
+                LeaveRoom();
+                // The client authenticates on NETWORK_CONNECT.
                 client.NetworkConnected = true;
                 NetworkManager.Instance.Networker.Connected = true;
                 Send(GlobalMessage.CoreEventType.NETWORK_CONNECT);
             }
-            var account = Accounts.FirstOrDefault(a => a.name == AccountName);
+            if (!inRoom)
+            {
+                for (int ahead = Room.capacity > 0 ? Room.online - Room.capacity + 1 : 0; ahead > 0; ahead--)
+                {
+                    Send(CoreEventType.NETWORK_QUEUE_EVENT, new Queue { leftUsrCount = ahead }, ahead.ToString());
+                    yield return new WaitForSeconds(QueueStep);
+                    Room.online--;
+                }
+                Room.online++;
+                inRoom = true;
+                Send(CoreEventType.ENTER_ROOM_SUCCEED);
+            }
+            // A guest's anonymous session logs in again as it is.
+            var account = client.AnonymousLogin && Session != null ? Session : Accounts.FirstOrDefault(a => a.name == AccountName);
             if (account == null)
             {
                 Send(CoreEventType.LOGIN_FAILED, "账号不存在: " + AccountName, AccountName);
-                return;
+                yield break;
             }
+            StartSession(account, client.AnonymousLogin);
+            Send(CoreEventType.LOGIN, account.name, account.name);
+        }
+
+        void StartSession(Account account, bool anonymous)
+        {
+            var client = ClientManager.Instance;
             Session = account;
             enteredSinceLogin = false;
             client.IsLogin = true;
-            client.AnonymousLogin = false;
+            client.AnonymousLogin = anonymous;
             client.AccountInfo.isLogin = true;
             client.AccountInfo.name = account.name;
-            Send(CoreEventType.LOGIN, account.name, account.name);
         }
 
         void EndSession()
         {
-            LeaveSpace();
+            CurrentSpace = null;
+            LeaveRoom();
             Session = null;
             var client = ClientManager.Instance;
             client.IsLogin = false;
+            client.AnonymousLogin = false;
             client.AccountInfo.isLogin = false;
             client.NetworkConnected = false;
             NetworkManager.Instance.Networker.Connected = false;
+        }
+
+        void LeaveRoom()
+        {
+            if (inRoom) Room.online--;
+            inRoom = false;
         }
 
         /// <summary>A role by id or by name; 0 when none.</summary>

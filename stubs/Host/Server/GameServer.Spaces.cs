@@ -1,5 +1,5 @@
 // Stand-in for the game server, spaces area: entering a world space, the scene switch with its
-// loading events, the room queue, and the sync commands (section "coupons" of ServerData.json).
+// loading events, and the sync commands (section "coupons" of ServerData.json).
 // Answers APPLY_ENTER_WORLD_SPACE, SWITCH_SPACE and SYNC_CMD.
 using System;
 using System.Collections;
@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Baidu.VR.Internal.DataAnalysis;
 using Baidu.VR.Zion.Internal.Message;
-using Queue = Baidu.VR.Zion.Internal.Message.Queue;
 using Type = Baidu.VR.Zion.Internal.Message.Type;
 using GlobalMessage = Baidu.VR.Zion.Global.Message;
 
@@ -24,11 +23,8 @@ namespace Baidu.VR.Zion.Server
             public string name;
         }
 
-        /// <summary>Seconds between two steps of the room queue (one player ahead leaves).</summary>
-        public static float QueueStep = 2f;
-
         public List<Coupon> Coupons;
-        /// <summary>The space the own player is in (after its scene loaded and the room let it in).</summary>
+        /// <summary>The space the own player is in (after its scene loaded).</summary>
         public SpaceData CurrentSpace { get; private set; }
         bool enteredSinceLogin;
         readonly Dictionary<ulong, HashSet<int>> pickedCoupons = new Dictionary<ulong, HashSet<int>>();
@@ -94,12 +90,6 @@ namespace Baidu.VR.Zion.Server
             });
 
             Command("enter", a => a.Length < 1 ? "usage: enter SPACE" : ApplyEnter(SpaceByName(a[0])?.id ?? (ulong.TryParse(a[0], out var id) ? id : 0)));
-            Command("online", a =>
-            {
-                var space = a.Length < 2 ? null : SpaceByName(a[0]);
-                if (space == null || !int.TryParse(a[1], out space.online)) return "usage: online SPACE COUNT";
-                return $"{space.name}: {space.online} others, capacity {space.capacity}";
-            });
             Command("down", a => SetDown(a, true));
             Command("up", a => SetDown(a, false));
         }
@@ -158,7 +148,7 @@ namespace Baidu.VR.Zion.Server
             return "entering " + space.name;
         }
 
-        /// <summary>SWITCH_SPACE: the loading scene with its progress, the target scene, then the space's room.</summary>
+        /// <summary>SWITCH_SPACE: the loading scene with its progress, then the target scene; the own player is in the space.</summary>
         IEnumerator SwitchSpace(SwitchSpace msg)
         {
             var load = msg.loadScene ?? new LoadScene();
@@ -172,7 +162,7 @@ namespace Baidu.VR.Zion.Server
                     yield break;
                 }
             }
-            LeaveSpace();
+            CurrentSpace = null;
             Send(GlobalMessage.CoreEventType.LOADING_SCENE_BEGIN, load.targetScene, load.targetScene);
             if (!string.IsNullOrEmpty(load.loadingScene))
             {
@@ -189,30 +179,11 @@ namespace Baidu.VR.Zion.Server
             yield return null;
             ClientManager.Instance.CurSpaceId = msg.spaceId;
             CommonInfo.currentSpaceId = msg.spaceId;
-            Send(CoreEventType.SWITCH_SPACE_SUCCESSED, msg, load.targetScene);
-            if (space != null) yield return JoinRoom(space);
-        }
-
-        /// <summary>Lets the own player into the space's room, after a queue while the space is full.</summary>
-        IEnumerator JoinRoom(SpaceData space)
-        {
-            for (int ahead = space.capacity > 0 ? space.online - space.capacity + 1 : 0; ahead > 0; ahead--)
-            {
-                Send(CoreEventType.NETWORK_QUEUE_EVENT, new Queue { leftUsrCount = ahead }, ahead.ToString());
-                yield return new WaitForSeconds(QueueStep);
-                space.online--;
-            }
-            space.online++;
             CurrentSpace = space;
             var me = Me;
-            if (me != null) GlobalData.Instance.Me = new NetworkPlayer { NetworkId = me.id, name = me.name, faces = me.faces, equipment = me.equipment };
-            Send(CoreEventType.ENTER_ROOM_SUCCEED, space.name, space.name);
-        }
-
-        void LeaveSpace()
-        {
-            if (CurrentSpace != null) CurrentSpace.online--;
-            CurrentSpace = null;
+            if (space != null && me != null)
+                GlobalData.Instance.Me = new NetworkPlayer { NetworkId = me.id, name = me.name, faces = me.faces, equipment = me.equipment };
+            Send(CoreEventType.SWITCH_SPACE_SUCCESSED, msg, load.targetScene);
         }
     }
 }
