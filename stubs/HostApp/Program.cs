@@ -157,7 +157,7 @@ namespace HostApp
         static void UIEvent(string eventType, GameObject go)
         {
             if (go != null ? UIEventSender.Send(go, eventType)
-                : UnityEngine.Object.FindObjectsOfType<XRBehaviourUnity>().Any(h => h.OnUIEventListener(eventType, h.gameObject))) return;
+                : UnityEngine.Object.FindObjectsOfType<XRBehaviourUnity>().Any(h => !h.OnUIEventListener(eventType, h.gameObject))) return;
             Debug.LogWarning("HostApp: nobody handled the UI event " + eventType);
         }
 

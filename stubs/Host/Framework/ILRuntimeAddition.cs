@@ -67,8 +67,8 @@ namespace Baidu.VR.Zion.Internal.ILRuntimeAddition
         public virtual void OnCollisionEnter(Collision collision) { }
         public virtual void OnCollisionStay(Collision collision) { }
         public virtual void OnCollisionExit(Collision collision) { }
-        /// <summary>A UI event from a UIEventSender below the host; true when handled.</summary>
-        public virtual bool OnUIEventListener(string EventType, GameObject go) => false;
+        /// <summary>A UI event from a UIEventSender below the host; false when it takes the event, true to pass it up.</summary>
+        public virtual bool OnUIEventListener(string EventType, GameObject go) => true;
 
         public T GetComponent<T>() => BaseMono.GetComponent<T>();
         public Coroutine StartCoroutine(IEnumerator routine) => BaseMono.StartCoroutine(routine);
@@ -218,8 +218,8 @@ namespace Baidu.VR.Zion.DeveloperTool.ILRuntimeAddition
         protected virtual void OnCollisionStay(Collision c) => DllClass?.OnCollisionStay(c);
         protected virtual void OnCollisionExit(Collision c) => DllClass?.OnCollisionExit(c);
 
-        /// <summary>Hands a UI event to the hot-fix class; true when it handled it.</summary>
-        public bool OnUIEventListener(string eventType, GameObject go) => DllClass != null && DllClass.OnUIEventListener(eventType, go);
+        /// <summary>Hands a UI event to the hot-fix class; false when it took it, true to pass it up.</summary>
+        public bool OnUIEventListener(string eventType, GameObject go) => DllClass == null || DllClass.OnUIEventListener(eventType, go);
     }
 
     /// <summary>The coroutine runner as the developer-tool scripts name it.</summary>

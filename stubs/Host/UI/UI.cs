@@ -164,7 +164,7 @@ namespace Baidu.VR.Zion.Internal.ILRuntimeAddition
     /// <summary>
     /// Turns a click of the Button (or flip of the Toggle) on this object into the UI event
     /// eventType for the hot-fix: the nearest XRBehaviourUnity above gets it first, then the
-    /// next ones up while the handler returns false.
+    /// next ones up while the handler returns true (false: it took the event).
     /// </summary>
     public class UIEventSender : MonoBehaviour
     {
@@ -180,12 +180,12 @@ namespace Baidu.VR.Zion.Internal.ILRuntimeAddition
 
         public void Send() => Send(gameObject, eventType);
 
-        /// <summary>Delivers eventType from the object up its parents; true when a handler took it.</summary>
+        /// <summary>Delivers eventType from the object up its parents; true when a handler took it (returned false).</summary>
         public static bool Send(GameObject from, string eventType)
         {
             for (var t = from.transform; t != null; t = t.parent)
                 foreach (var host in t.GetComponents<XRBehaviourUnity>())
-                    if (host.isActiveAndEnabled && host.OnUIEventListener(eventType, from)) return true;
+                    if (host.isActiveAndEnabled && !host.OnUIEventListener(eventType, from)) return true;
             return false;
         }
     }
