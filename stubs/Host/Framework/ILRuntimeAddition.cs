@@ -162,8 +162,15 @@ namespace Baidu.VR.Zion.DeveloperTool.ILRuntimeAddition
     public abstract class XRBehaviourUnity : Internal.BaseMono
     {
         public string scriptClassName;
-        public Internal.XRBehaviour DllClass;
-        bool initialised;
+        Internal.XRBehaviour dllClass;
+        bool initialised, awoken;
+
+        /// <summary>The hot-fix class; made on first use when a caller reaches it before this host's Awake.</summary>
+        public Internal.XRBehaviour DllClass
+        {
+            get { CreateDllClass(); return dllClass; }
+            set => dllClass = value;
+        }
 
         static readonly Dictionary<string, System.Type> types = new Dictionary<string, System.Type>();
 
@@ -184,28 +191,30 @@ namespace Baidu.VR.Zion.DeveloperTool.ILRuntimeAddition
 
         void CreateDllClass()
         {
-            if (initialised) return;
+            if (initialised || string.IsNullOrEmpty(scriptClassName)) return;
+            initialised = true;
             var type = FindClass(scriptClassName);
             if (type == null)
             {
-                if (!string.IsNullOrEmpty(scriptClassName)) Debug.LogError("XRBehaviourUnity: class not found " + scriptClassName);
+                Debug.LogError("XRBehaviourUnity: class not found " + scriptClassName);
                 return;
             }
-            initialised = true;
             MergeExtralDataNames();
-            DllClass = (Internal.XRBehaviour)Activator.CreateInstance(type, true);
-            DllClass.BaseMono = (Internal.XRBehaviourUnity)this;
-            DllClass.Init();
+            dllClass = (Internal.XRBehaviour)Activator.CreateInstance(type, true);
+            dllClass.BaseMono = (Internal.XRBehaviourUnity)this;
+            dllClass.Init();
         }
 
         protected virtual void Awake()
         {
             CreateDllClass();
-            DllClass?.Awake();
+            if (dllClass == null || awoken) return;
+            awoken = true;
+            dllClass.Awake();
         }
 
-        protected virtual void OnEnable() { if (!initialised) Awake(); DllClass?.OnEnable(); }
-        protected virtual void Start() { if (!initialised) Awake(); DllClass?.Start(); }
+        protected virtual void OnEnable() { Awake(); DllClass?.OnEnable(); }
+        protected virtual void Start() { Awake(); DllClass?.Start(); }
         protected virtual void Update() => DllClass?.Update();
         protected virtual void LateUpdate() => DllClass?.LateUpdate();
         protected virtual void FixedUpdate() => DllClass?.FixedUpdate();
