@@ -71,7 +71,7 @@ namespace ALLATRO.Avatariaw
         }
 
         /// <summary>
-        /// Keys have the form "content_genderTag", matching the key built in Send and ParseResult.
+        /// Keys have the form "text_genderTag", the request text as Send got it.
         /// A missing key logs a message and returns null.
         /// </summary>
         public BlendShapesData this[string ContentGender]
@@ -135,9 +135,6 @@ namespace ALLATRO.Avatariaw
                 if (m_action == "DOWN_SUBTITLE")
                 {
                     m_content = (string)m_bodyDic["content"];
-                    // Uses m_gender from the most recent Send. Animation frames that arrive
-                    // afterwards are stored under this key until the next subtitle.
-                    m_contentKey = $"{m_content}_{m_gender}";
                     DownSubtitleAction?.Invoke(m_content);
 
                 }
@@ -195,6 +192,7 @@ namespace ALLATRO.Avatariaw
                     LasthAction?.Invoke(m_voiceData[$"{text}_{m_gender}"]);
                     return;
                 }
+                m_contentKey = $"{text}_{m_gender}";
                 Dictionary<string, object> body = new Dictionary<string, object>()
                 {
                     ["text"] = text,
@@ -212,9 +210,10 @@ namespace ALLATRO.Avatariaw
 
         public void Send(string text, GenderType gender, UnityAction<BlendShapesData> handler)
         {
-            // The handler stays subscribed, so it also receives every later clip, including cache
-            // hits.
-            LasthAction += handler;
+            // The handler gets the next clip only.
+            UnityAction<BlendShapesData> once = null;
+            once = data => { LasthAction -= once; handler(data); };
+            LasthAction += once;
             Send(text, gender);
         }
         public async void SendHeartBeat()
