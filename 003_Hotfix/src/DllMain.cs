@@ -144,6 +144,7 @@ namespace Hotfix
                 // Client type and channel come from MainConfig and the equip type from the device
                 // model.
                 curChannel = (int)ClientManager.Instance.VersionChannelType;
+                Custom.DllMain.curChannel = curChannel;
                 Debug.Log($"DllMain::Main Channel:{ClientManager.Instance.VersionChannelType}");
 
                 clientInit = CoroutineZion.Instance.StartCoroutine(ClientInit(0));
