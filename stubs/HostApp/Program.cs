@@ -1,5 +1,5 @@
 // The start: a console program that does the host app's part and no more. It sets the platform,
-// starts the game-server stand-in, boots the main app, loads the hot-fix and enters it
+// starts the game-server and speech-service stand-ins, boots the main app, loads the hot-fix and enters it
 // (DllMain.DllLoaded(), then DllMain.Main(platform)), and runs frames until the start-up settles.
 // Then it reads one input line at a time from standard input (echoed as "> line") in place of
 // the controller, mouse and touch (and `show [PATH]`, which prints the texts on show, in place of
@@ -53,6 +53,8 @@ namespace HostApp
 
             Application.platform = platform >= 0 && platform < platforms.Length ? platforms[platform] : RuntimePlatform.WindowsEditor;
             GameServer.Start(data, account);
+            using var speech = SpeechService.Start();
+            ALLATRO.Avatariaw.WebSocketLink.Url = speech.Url;
             MainApp.Boot();
             dllMain = XRBehaviourUnity.FindClass("Hotfix.DllMain");
             if (dllMain == null) Debug.LogError("HostApp: the hot-fix has no Hotfix.DllMain");
@@ -108,6 +110,12 @@ namespace HostApp
                 case "enter": Trigger("OnTriggerEnter", Find(first), second); break;
                 case "exit": Trigger("OnTriggerExit", Find(first), second); break;
                 case "say": ASRHelper.Instance.Recognize(rest); break;
+                case "mouse":
+                    // The pointer in screen pixels (origin bottom left), or its button; one frame reads it.
+                    if (first == "down" || first == "up") Input.SetMouseButton(0, first == "down");
+                    else Input.mousePosition = new Vector3(float.Parse(first, CultureInfo.InvariantCulture), float.Parse(second, CultureInfo.InvariantCulture), 0);
+                    PlayerLoop.Step();
+                    break;
                 case "server": Debug.Log("[Server] " + GameServer.Instance.Execute(rest)); break;
                 case "show": Show(rest == "" ? null : Find(rest)); break;
                 default: Debug.LogError("HostApp: unknown input " + command); break;
