@@ -22,9 +22,7 @@ namespace Hotfix.Standard
 
             for (int i = 0; i < json.Count; i++)
             {
-                // This reads "NpcID" while the entry itself reads "NpcId", so the dictionary key
-                // and the stored id come from different keys and can differ.
-                int NpcId = json[i].GetValue("NpcID", 0);
+                int NpcId = json[i].GetValue("NpcId", 0);
                 NonPlayerData n = new NonPlayerData();
                 // Each element is turned back into JSON text and parsed again by the entry's own
                 // ParseJson.
