@@ -109,7 +109,7 @@ namespace Hotfix
         public static int curChannel = 0;
         public static  string curSpace;
         static XRBehaviourUnity mainLogic;
-        static GuestLogic guestLogic;
+        internal static GuestLogic guestLogic;
         public static string flutterGotoMine = @"{""mtd"":""entryMine""}";
         public static string flutterGotoCouponCenter = @"{""mtd"":""entryCouponCenter""}";
         public static bool isExitWigwam = false;

@@ -4,7 +4,7 @@
 // Then it reads one input line at a time from standard input (echoed as "> line") in place of
 // the controller, mouse and touch (and `show [PATH]`, which prints the texts on show, in place of
 // the screen), and quits at the end of input after the pending frames.
-//   HostApp [--platform N] [--account NAME] [--data FILE]
+//   HostApp [--platform N] [--account NAME] [--data FILE] [--build develop|audit]
 //   N: 1 VR headset, 2 Android phone, 3 iOS phone, 4 Windows desktop (default), 5 macOS desktop, 0 editor/other.
 using System;
 using System.Globalization;
@@ -39,7 +39,7 @@ namespace HostApp
         {
             Console.OutputEncoding = System.Text.Encoding.UTF8;
             int platform = 4;
-            string account = null, data = null;
+            string account = null, data = null, build = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 switch (args[i])
@@ -47,6 +47,7 @@ namespace HostApp
                     case "--platform": platform = int.Parse(args[i + 1]); break;
                     case "--account": account = args[i + 1]; break;
                     case "--data": data = args[i + 1]; break;
+                    case "--build": build = args[i + 1]; break;
                     default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
                 }
             }
@@ -55,6 +56,9 @@ namespace HostApp
             GameServer.Start(data, account);
             using var speech = SpeechService.Start();
             ALLATRO.Avatariaw.WebSocketLink.Url = speech.Url;
+            AssetsCenter.Platform = platform;
+            ClientManager.Instance.DevelopVersion = build == "develop";
+            ClientManager.Instance.AuditVersion = build == "audit";
             MainApp.Boot();
             dllMain = XRBehaviourUnity.FindClass("Hotfix.DllMain");
             if (dllMain == null) Debug.LogError("HostApp: the hot-fix has no Hotfix.DllMain");
@@ -118,6 +122,25 @@ namespace HostApp
                     break;
                 case "server": Debug.Log("[Server] " + GameServer.Instance.Execute(rest)); break;
                 case "show": Show(rest == "" ? null : Find(rest)); break;
+                case "place": PrefabFile.Parse(System.IO.File.ReadAllText(rest)); break;
+                case "key":
+                    var key = (KeyCode)Enum.Parse(typeof(KeyCode), rest, true);
+                    Input.PressKey(key);
+                    PlayerLoop.Step();
+                    Input.ReleaseKey(key);
+                    break;
+                case "axis":
+                    string axis = rest.Substring(0, rest.LastIndexOf(' '));
+                    Input.SetAxis(axis, float.Parse(rest.Substring(axis.Length + 1), CultureInfo.InvariantCulture));
+                    PlayerLoop.Step();
+                    Input.SetAxis(axis, 0);
+                    break;
+                case "button":
+                    var button = (KeyEnums)Enum.Parse(typeof(KeyEnums), rest, true);
+                    MotionController.Released.Add(button);
+                    PlayerLoop.Step();
+                    MotionController.Released.Remove(button);
+                    break;
                 default: Debug.LogError("HostApp: unknown input " + command); break;
             }
         }
@@ -156,10 +179,13 @@ namespace HostApp
 
         static void Click(GameObject go)
         {
+            // A press: pointer down, up, then click on the object's handlers (a button, a toggle, an event trigger…).
             var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            var handler = (IPointerClickHandler)go.GetComponent<Button>() ?? go.GetComponent<Toggle>();
-            if (handler == null) throw new ArgumentException("HostApp: nothing to click on " + go.name);
-            handler.OnPointerClick(click);
+            var handlers = go.GetComponents<Component>();
+            if (!handlers.Any(h => h is IPointerClickHandler || h is IPointerDownHandler)) throw new ArgumentException("HostApp: nothing to click on " + go.name);
+            foreach (var h in handlers.OfType<IPointerDownHandler>()) h.OnPointerDown(click);
+            foreach (var h in handlers.OfType<IPointerUpHandler>()) h.OnPointerUp(click);
+            foreach (var h in handlers.OfType<IPointerClickHandler>()) h.OnPointerClick(click);
         }
 
         static void UIEvent(string eventType, GameObject go)

@@ -33,6 +33,7 @@ namespace Hotfix.Standard
         public override void Start()
         {
             inputMode(true);
+            guestLogic = DllMain.guestLogic;
 
             // 初始化游戏世界位置/朝向点
             if (string.IsNullOrEmpty(ClientManager.Instance.CurPlayerCG))
@@ -758,9 +759,8 @@ namespace Hotfix.Standard
             {
                 if (pact != null)
                 {
-                    // The finalizer subscribes the handlers again instead of removing them.
-                    pact.onNext += OnNext;
-                    pact.onBack += OnBack;
+                    pact.onNext -= OnNext;
+                    pact.onBack -= OnBack;
                 }
             }
 

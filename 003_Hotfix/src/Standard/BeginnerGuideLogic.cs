@@ -24,9 +24,6 @@ namespace Hotfix.Standard
         {
             MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnInternalCoreEvent, true);
 
-            // The key is reset to 0 right before the check, so this step always loads its window
-            // and never takes the else branch.
-            PlayerPrefs.SetInt("Course", 0);
             if (PlayerPrefs.GetInt("Course", 0) == 0)
             {
                 AssetsCenter assetCenter = Baidu.VR.Singleton2<AssetsCenter>.Instance;
@@ -130,9 +127,6 @@ namespace Hotfix.Standard
                 return;
             }
 
-            // As in step one, the reset makes the window load every time unless the skip path
-            // above has already returned.
-            PlayerPrefs.SetInt("Course", 0);
             if (PlayerPrefs.GetInt("Course", 0) == 0)
             {
                 AssetsCenter assetCenter = Baidu.VR.Singleton2<AssetsCenter>.Instance;
@@ -200,7 +194,6 @@ namespace Hotfix.Standard
     {
         public CheckGuideXiaoduComplete() : base()
         {
-            PlayerPrefs.SetInt("Course", 0);
             if (PlayerPrefs.GetInt("Course", 0) == 0)
             {
                 AssetsCenter assetCenter = Baidu.VR.Singleton2<AssetsCenter>.Instance;

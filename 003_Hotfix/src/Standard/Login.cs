@@ -406,11 +406,13 @@ namespace Hotfix.Standard
             selectAccountButton.onClick.RemoveListener(OnSelectAccountClick);
             visitorButton.onClick.RemoveListener(OnVisitorButtonClick);
 
-            // The banner coroutine in HeidSendVerifyNumberCoroutine is not stopped here, only the
-            // resend countdown is.
             if (getVerifyNumberCountdownCoroutine != null)
             {
                 CoroutineZion.Instance.StopCoroutine(getVerifyNumberCountdownCoroutine);
+            }
+            if (HeidSendVerifyNumberCoroutine != null)
+            {
+                CoroutineZion.Instance.StopCoroutine(HeidSendVerifyNumberCoroutine);
             }
 
             // This stops the looping login check started elsewhere so it does not outlive the
@@ -796,7 +798,7 @@ namespace Hotfix.Standard
             }
             HideTips(verifyNumberSendHeadTips);
             // The label is reset to the bare prefix so the next send can append a fresh number.
-            verifyNumberSendHeadTips.GetComponentInChildren<Text>().text = TEXT_VERIFY_NUMBER_SEND;
+            verifyNumberSendHeadTips.GetComponentInChildren<Text>(true).text = TEXT_VERIFY_NUMBER_SEND;
         }
 
         private void CheckTitleText(string info)

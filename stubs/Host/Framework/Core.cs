@@ -64,10 +64,21 @@ namespace Baidu.VR
     }
 }
 
-/// <summary>Maps an asset name to its address; the engine's Addressables load it from there.</summary>
+/// <summary>
+/// Maps an asset name to its address; the engine's Addressables load it from there. Each platform's
+/// build ships its own variant of some views: "VR/UI/X.prefab" (platform 1), "Mobile/…" (2, 3) or
+/// "PC/…" (4, 5) stands for "UI/X.prefab" where it exists.
+/// </summary>
 public class AssetsCenter : Baidu.VR.Singleton2<AssetsCenter>
 {
-    public string GetAssetsPath(string path) => path;
+    /// <summary>The platform the assets are built for (the program's platform table); HostApp sets it.</summary>
+    public static int Platform;
+
+    public string GetAssetsPath(string path)
+    {
+        string group = Platform == 1 ? "VR" : Platform == 2 || Platform == 3 ? "Mobile" : Platform == 4 || Platform == 5 ? "PC" : null;
+        return group != null && File.Exists(Path.Combine(AssetDatabaseFiles.Root, group, path)) ? group + "/" + path : path;
+    }
 }
 
 namespace Baidu.VR.Internal.Core.Utils

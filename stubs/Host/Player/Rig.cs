@@ -1,6 +1,7 @@
 // Stand-in for the main app's player rig: the tracked rig (origin, head, hands), the motion
-// controllers and the player settings that place the rig. The device input is not read:
-// buttons are never up.
+// controllers and the player settings that place the rig. The device input is not read: a
+// button is up only in the frame HostApp's `button` line releases it.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Baidu.VR
@@ -76,8 +77,10 @@ namespace Baidu.VR
     /// <summary>The VR controllers: their buttons and hands.</summary>
     public class MotionController : Singleton2<MotionController>
     {
-        /// <summary>No controller is read here, so no button is ever released.</summary>
-        public bool GetButtonUp(KeyEnums key) => false;
+        /// <summary>The buttons released this frame (HostApp's `button` line).</summary>
+        public static readonly HashSet<KeyEnums> Released = new HashSet<KeyEnums>();
+
+        public bool GetButtonUp(KeyEnums key) => Released.Contains(key);
 
         public Hand GetHand(Teleport.GazeType type) => type == Teleport.GazeType.LeftHand ? Player.Instance.leftHand : Player.Instance.rightHand;
     }

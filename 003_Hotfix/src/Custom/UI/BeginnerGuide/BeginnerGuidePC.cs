@@ -61,6 +61,7 @@ namespace Hotfix.Custom.UI.BeginnerGuide
         private AudioTTS audioTTS ;
         private Vector3 rect = new Vector3(0, 1, 1);
         private HashSet<partActivated> guideCompletedPartSet = new HashSet<partActivated>();
+        private HashSet<Button> waitStarted = new HashSet<Button>(); //每个按钮只启动一次延时激活/监听
         private GameObject pupWindow;
         /***声明结束***/
 
@@ -342,7 +343,7 @@ namespace Hotfix.Custom.UI.BeginnerGuide
         private void _listenWASD()
         {
             playerJoystickController.opSet.Add(PlayerJoystickController.UserInteractionOperationSet.LocationTranslate);
-            Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitActive(nextBtn_move));
+            if (waitStarted.Add(nextBtn_move)) Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitActive(nextBtn_move));
             // Same path as the other steps: last child of the panel's first child, then its second
             // child, so the progress allatro must stay the last child added under that node.
             RectTransform progressAllatroRectTransform = _movePart.transform.GetChild(0).GetChild(_movePart.transform.GetChild(0).childCount - 1).GetChild(1).GetComponent<RectTransform>();
@@ -423,7 +424,7 @@ namespace Hotfix.Custom.UI.BeginnerGuide
             // Same progress allatro path as the other steps; it must match the prefab placement done
             // in InstanceProgressAllatro.
             RectTransform progressAllatroRectTransform = _xiaoduPart.transform.GetChild(0).GetChild(_xiaoduPart.transform.GetChild(0).childCount -1).GetChild(1).GetComponent<RectTransform>();
-            Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitActive(nextBtn_Xiaodu));
+            if (waitStarted.Add(nextBtn_Xiaodu)) Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitActive(nextBtn_Xiaodu));
             progressAllatroRectTransform.localScale = rect;
             // Pressing Q wakes the assistant and ends the guide in the same frame, so the next
             // button is never needed on this path.
@@ -448,7 +449,7 @@ namespace Hotfix.Custom.UI.BeginnerGuide
             }
             //用户可以点击ui按钮唤醒小度。
 
-            _xiaoduBtn.onClick.AddListener(() =>
+            if (waitStarted.Add(_xiaoduBtn)) _xiaoduBtn.onClick.AddListener(() =>
             {
                 
                 guideCompletedPartSet.Add(partActivated.XIAODU);
@@ -460,7 +461,7 @@ namespace Hotfix.Custom.UI.BeginnerGuide
         private void _listenMouse()
         {
             RectTransform progressAllatroRectTransform = _lookPart.transform.GetChild(0).GetChild(_lookPart.transform.GetChild(0).childCount - 1).GetChild(1).GetComponent<RectTransform>();
-            Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitActive(nextBtn_Look));
+            if (waitStarted.Add(nextBtn_Look)) Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitActive(nextBtn_Look));
 
             progressAllatroRectTransform.localScale = rect;
             // Movement is blocked during the look step so that only mouse rotation is practised;
@@ -520,7 +521,7 @@ namespace Hotfix.Custom.UI.BeginnerGuide
             playerJoystickController.opSet.Remove(PlayerJoystickController.UserInteractionOperationSet.LocationTranslate);
             playerJoystickController.opSet.Remove(PlayerJoystickController.UserInteractionOperationSet.RotationAround);
             playerJoystickController.opSet.Remove(PlayerJoystickController.UserInteractionOperationSet.ZoomInAndZoomOut);
-            Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitActive(nextBtn_VoiceTip));
+            if (waitStarted.Add(nextBtn_VoiceTip)) Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitActive(nextBtn_VoiceTip));
             // The tip audio plays once; this method runs every frame while the panel is active.
             if (!voicePlayDone)
             {
