@@ -72,13 +72,14 @@ namespace Hotfix
         public const int PLATFORM_WEBGL = 4;
         public const int PLATFORM_LITE_MOBILE = 5;
 
-        // Headset brands are the VR headset.
+        // The platforms the HUD (StatusAllatro, in MainUIPanel) runs on: Vive and Pico the phones (backpack in the
+        // Flutter coupon centre, carrier signal), Quest and PICO4 the desktops (backpack QR code, wifi by latency).
         public static class RunningPlatform
         {
-            public const int Vive = 1;
-            public const int Pico = 1;
-            public const int Quest = 1;
-            public const int PICO4 = 1;
+            public const int Vive = 2;
+            public const int Pico = 3;
+            public const int Quest = 4;
+            public const int PICO4 = 5;
         }
 
         // The app in the headset, which looks through the HMD.

@@ -120,6 +120,7 @@ namespace HostApp
                     else Input.mousePosition = new Vector3(float.Parse(first, CultureInfo.InvariantCulture), float.Parse(second, CultureInfo.InvariantCulture), 0);
                     PlayerLoop.Step();
                     break;
+                case "look": Look(rest); break;
                 case "server": Debug.Log("[Server] " + GameServer.Instance.Execute(rest)); break;
                 case "show": Show(rest == "" ? null : Find(rest)); break;
                 case "place": PrefabFile.Parse(System.IO.File.ReadAllText(rest)); break;
@@ -146,7 +147,7 @@ namespace HostApp
         }
 
         /// <summary>An active object by path from a root, "Canvas/Window(Clone)/Ok"; "(Clone)" may be left out.</summary>
-        static GameObject Find(string path)
+        static GameObject Find(string path, bool inactive = false)
         {
             var names = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
             Transform found = null;
@@ -156,13 +157,26 @@ namespace HostApp
                 foreach (var name in names.Skip(1))
                 {
                     found = Enumerable.Range(0, found.childCount).Select(found.GetChild)
-                        .FirstOrDefault(c => c.gameObject.activeInHierarchy && Is(c, name));
+                        .FirstOrDefault(c => (inactive || c.gameObject.activeInHierarchy) && Is(c, name));
                     if (found == null) break;
                 }
                 if (found != null) break;
             }
             if (found == null) throw new ArgumentException("HostApp: no active object at " + path);
             return found.gameObject;
+        }
+
+        /// <summary>What the screen shows of an object: whether it is shown, its text, whether its button takes clicks.</summary>
+        static void Look(string path)
+        {
+            GameObject go;
+            try { go = Find(path, true); }
+            catch (ArgumentException) { Debug.Log($"[Look] {path}: none"); return; }
+            var text = go.GetComponent<InputField>()?.text ?? go.GetComponent<Text>()?.text;
+            var button = go.GetComponent<Button>();
+            var at = (go.transform as RectTransform)?.anchoredPosition ?? Vector2.zero;
+            Debug.Log($"[Look] {path}: {(go.activeInHierarchy ? "shown" : "hidden")}{(text == null ? "" : $" \"{text}\"")}" +
+                $"{(button != null && !button.interactable ? " disabled" : "")}{(at == Vector2.zero ? "" : $" at {at.x:0.#},{at.y:0.#}")}");
         }
 
         static bool Is(Transform t, string name) => t.name == name || t.name == name + "(Clone)";

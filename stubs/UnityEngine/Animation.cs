@@ -20,6 +20,30 @@ namespace UnityEngine
         public bool isLooping => wrapMode == WrapMode.Loop;
         public bool empty => false;
         public Bounds localBounds { get; set; }
+        [NonSerialized] List<AnimationEvent> evs = new List<AnimationEvent>();
+        public AnimationEvent[] events { get => evs.ToArray(); set => evs = new List<AnimationEvent>(value ?? new AnimationEvent[0]); }
+        public void AddEvent(AnimationEvent e) => evs.Add(e);
+
+        // A clip file (.anim), one setting a line: "length SECONDS", "event TIME FUNCTION [TEXT]".
+        internal static AnimationClip Read(string file)
+        {
+            var clip = new AnimationClip { name = System.IO.Path.GetFileNameWithoutExtension(file) };
+            foreach (var w in System.IO.File.ReadAllLines(file).Select(l => l.Split(' ', 4, StringSplitOptions.RemoveEmptyEntries)))
+            {
+                if (w.Length >= 2 && w[0] == "length") clip.length = float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture);
+                else if (w.Length >= 3 && w[0] == "event")
+                    clip.AddEvent(new AnimationEvent { time = float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), functionName = w[2], stringParameter = w.Length > 3 ? w[3] : null });
+            }
+            return clip;
+        }
+    }
+
+    // A call the clip makes when its playback passes the time: the function on the animated object's components.
+    public sealed class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter;
     }
     public partial class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
     public partial class Avatar : Object { public bool isValid => true; public bool isHuman => true; }
@@ -88,7 +112,7 @@ namespace UnityEngine
 
     public partial class AnimationState
     {
-        internal Animation owner; internal float started = -1;
+        internal Animation owner; internal float started = -1, fired = -1;
         public AnimationClip clip { get; internal set; }
         public string name { get; set; }
         public bool enabled { get; set; }
@@ -127,12 +151,24 @@ namespace UnityEngine
         {
             var s = State(animation); if (s == null) return false;
             foreach (var o in states.Values) if (o != s) o.enabled = false;
-            s.enabled = true; s.started = Time.time; return true;
+            s.enabled = true; s.started = Time.time; s.fired = -1; return true;
         }
         public void Stop() { foreach (var s in states.Values) { s.enabled = false; s.started = -1; } }
         public void Stop(string name) { var s = State(name); if (s != null) { s.enabled = false; s.started = -1; } }
         public IEnumerator GetEnumerator() { State(clip?.name); return states.Values.ToList().GetEnumerator(); }
         void Start() { if (playAutomatically && clip != null) Play(); }
+        // The clip's events between the last frame and this one.
+        void Update()
+        {
+            foreach (var s in states.Values.ToArray())
+            {
+                if (!s.enabled || s.started < 0 || s.clip == null) continue;
+                float t = Math.Min(s.time, s.length);
+                foreach (var e in s.clip.events)
+                    if (e.time > s.fired && e.time <= t) gameObject.SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
+                s.fired = t;
+            }
+        }
     }
 
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }

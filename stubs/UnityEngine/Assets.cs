@@ -19,6 +19,7 @@ namespace UnityEngine
         static string[] Extensions(Type t) =>
             t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) ? new[] { ".prefab" }
             : t == typeof(TextAsset) ? textExt
+            : t == typeof(AnimationClip) ? new[] { ".anim" }
             : t == typeof(Object) ? new[] { ".prefab" }.Concat(textExt).ToArray()
             : AssetFactory.ImageType(t) ? imageExt : new string[0];
 
@@ -51,6 +52,7 @@ namespace UnityEngine
             }
             else if (type == typeof(TextAsset) || (type == typeof(Object) && textExt.Contains(Path.GetExtension(file).ToLowerInvariant())))
                 result = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+            else if (type == typeof(AnimationClip)) result = AnimationClip.Read(file);
             else result = AssetFactory.FromFile(type, file) ?? Placeholder(type, address);
             if (result != null) lock (cache) cache[key] = result;
             return result;

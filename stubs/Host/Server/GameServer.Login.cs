@@ -155,6 +155,7 @@ namespace Baidu.VR.Zion.Server
                 Send(CoreEventType.LOGIN_FAILED, "账号不存在: " + AccountName, AccountName);
                 yield break;
             }
+            if (InviteGate(account)) yield break;
             StartSession(account, client.AnonymousLogin);
             Send(CoreEventType.LOGIN, account.name, account.name);
         }

@@ -58,7 +58,7 @@ namespace Baidu.VR.Zion
         public void Shutdown() => IsShutdown = true;
     }
 
-    /// <summary>The voice-chat client: holds the switches it is set to.</summary>
+    /// <summary>The voice-chat client: holds the switches it is set to and the players it does not play.</summary>
     public class RtcClient
     {
         bool mic, speaker = true, bgm = true, nearVolume = true;
@@ -73,6 +73,9 @@ namespace Baidu.VR.Zion
         public bool NearVolumeEnabled => nearVolume;
         public void EnableNearVolume() => nearVolume = true;
         public void DisableNearVolume() => nearVolume = false;
+        /// <summary>Players whose voice the player does not hear.</summary>
+        public readonly HashSet<ulong> MutedUsers = new HashSet<ulong>();
+        public void SetRemoteAudioEnable(ulong userId, bool enable) { if (enable) MutedUsers.Remove(userId); else MutedUsers.Add(userId); }
     }
 
     /// <summary>The voice-chat rooms: whether the player is in the conference room.</summary>

@@ -202,9 +202,7 @@ namespace Hotfix.Custom.UI
         private void muteThisUserButtonClick()
         {
             showMuteBtnUIExclusive(_muteState2UnmuteBtn.gameObject);
-            // This toggles the local microphone through the RTC client rather than the other
-            // attendee's audio; only the stored isMute flag is per user.
-            Singleton2<ClientManager>.Instance.GetRtcClient().SetMicrophoneEnable(false);
+            Singleton2<ClientManager>.Instance.GetRtcClient().SetRemoteAudioEnable(current_userId, false);
             if (otherDataDic.ContainsKey(current_userId))
             {
                 otherDataDic[current_userId].isMute = true; 
@@ -221,7 +219,7 @@ namespace Hotfix.Custom.UI
         private void unmuteThisUserButtonClick()
         {
             showMuteBtnUIExclusive(_unmuteState2MuteBtn.gameObject);
-            Singleton2<ClientManager>.Instance.GetRtcClient().SetMicrophoneEnable(true);
+            Singleton2<ClientManager>.Instance.GetRtcClient().SetRemoteAudioEnable(current_userId, true);
             if (otherDataDic.ContainsKey(current_userId))
             {
                 otherDataDic[current_userId].isMute = false;

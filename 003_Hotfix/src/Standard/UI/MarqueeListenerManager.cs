@@ -1,6 +1,7 @@
 using Baidu.VR;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
+using com.ootii.Messages;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 namespace Hotfix.Standard.UI
@@ -13,13 +14,14 @@ namespace Hotfix.Standard.UI
         public static MarqueeListenerManager Instance;
 
         /// <summary>
-        /// Nothing shown here ever sets this flag, so the popup is created on every call on
-        /// platform 1.
+        /// Set when the server's marquee message arrives (the bracelet shows that one), so the next
+        /// call here skips its popup.
         /// </summary>
         private bool isSocketUIMsg; //判断是否刚刚收到socket消息，避免直接显示UI场景跑马灯多次
         public override void Awake()
         {
             Instance = this;
+            MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.MARQUEE_MESSAGE.ToString(), m => isSocketUIMsg = true);
         }
         public void OnReceiveMarqueeMessage()
         {
@@ -32,6 +34,7 @@ namespace Hotfix.Standard.UI
                     {
                         var _uiMarqueeReq = InternalAddressable.InstantiateAsync(Singleton2<AssetsCenter>.Instance.GetAssetsPath("UI/VR_MarqueePupWindow.prefab"));
                     }
+                    isSocketUIMsg = false;
                     break;
                 case 2:
                 case 3:

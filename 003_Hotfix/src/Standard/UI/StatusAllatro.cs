@@ -232,11 +232,11 @@ namespace Hotfix.Standard.UI
                 marqueeRoot.SetActive(true);
 
                 MarqueeManager.InputMessageInfo(marqueeRoot, title, message, icon);
-                // The wait grows with the number of queued items, so each item keeps its own
-                // lifeTime: 3 items at 10 s give a 30 s wait.
+                // The wait grows with the number of queued items (WaitMessageItemInstance gives each
+                // item its lifeTime): 3 items at 10 s give a 30 s wait.
                 if (marqueeRoot.transform.childCount != 0)
                 {
-                    CoroutineZion.Instance.StartCoroutine(MarqueeManager.WaitMessageItemInstance(lifeTime * marqueeRoot.transform.childCount, marqueeRoot, marqueeRoot.transform.childCount));
+                    CoroutineZion.Instance.StartCoroutine(MarqueeManager.WaitMessageItemInstance(lifeTime, marqueeRoot, marqueeRoot.transform.childCount));
                 }
                 else
                 {
@@ -287,7 +287,7 @@ namespace Hotfix.Standard.UI
             if (number == -1)
             {
                 friendGame.SetActive(false);
-                friendText.text = "";
+                friendText.text = "0";
                 return;
             }
 
@@ -306,7 +306,7 @@ namespace Hotfix.Standard.UI
             if (number == -1)
             {
                 photoGame.SetActive(false);
-                photoText.text = "";
+                photoText.text = "0";
 
                 return;
             }

@@ -35,10 +35,8 @@ namespace Hotfix.Standard.UI
             // Uses unscaled real time, so a paused time scale does not stop reporting.
             if(now - lastCheckTime >= 2.0f) {
                 var hitTags = new List<string>();
+                lastCheckTime = now;
                 if(XiaoDuTags.items.Count > 0) {
-                    // lastCheckTime is moved forward only when tag items exist; with none, the
-                    // TAG_ALL-only list is sent again on every online frame.
-                    lastCheckTime = now;
                     var currScene = SceneManager.GetActiveScene().name;
                     var currPos = Baidu.VR.Singleton2<Baidu.VR.Player>.Instance.transform.position;
                     foreach(var item in XiaoDuTags.items) {

@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Baidu.VR.Zion.Server;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Game.Tests.Hud
+{
+    // The HUD, its notices and the invite-code gate, run from HostApp (H1, H3, H4, S5).
+    public class HudJobTests
+    {
+        const string Bar = "Canvas/Panel/MainUIPanel/StatusAllatro/TopRight/";
+        const string Menu = "Canvas/Panel/MainUIPanel/StatusAllatro/Menu/";
+        const string Dialog = "Canvas/Window/ServiceRetaining/";
+
+        static string Look(string output, string path) => HostAppRun.Lines(output, "[Look] " + path + ":").Single();
+
+        [Fact]
+        public void H1_ClockLatencyAndMicrophoneWithItsPermission()
+        {
+            var output = HostAppRun.Run("--platform 4",
+                "wait 3.5", $"look {Bar}Clock", $"look {Bar}Delay", $"look {Bar}Signal/Wifi3",
+                "server latency 250", "wait 3", $"look {Bar}Delay", $"look {Bar}Signal/Wifi2", $"look {Bar}Signal/Wifi3",
+                $"look {Bar}MicMuted", $"click {Bar}MicMuted", "frames 2", $"click {Dialog}Confirm", "frames 2", $"look {Bar}MicOpen",
+                $"click {Bar}MicOpen", "frames 2", $"look {Bar}MicOpen", $"click {Bar}MicMuted", "frames 2");
+
+            Assert.Matches(@"shown ""\d\d:\d\d""$", Look(output, Bar + "Clock"));
+            Assert.EndsWith("shown \"36 ms\"", HostAppRun.Lines(output, "[Look] " + Bar + "Delay")[0]);
+            Assert.EndsWith("shown \"250 ms\"", HostAppRun.Lines(output, "[Look] " + Bar + "Delay")[1]);
+            Assert.EndsWith("hidden", HostAppRun.Lines(output, "Signal/Wifi3:")[1]);
+            Assert.EndsWith("shown", Look(output, Bar + "Signal/Wifi2"));
+            Assert.EndsWith("shown", Look(output, Bar + "MicMuted"));
+            // Asked once for the permission; once granted, the microphone opens and mutes by its buttons.
+            Assert.Single(HostAppRun.Lines(output, "[Dialog] permission_title"));
+            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + Bar + "MicOpen").Select(l => l.Split(' ').Last()));
+            Assert.DoesNotContain("[Exception]", output.Substring(output.IndexOf("> wait 3.5")));
+        }
+
+        [Fact]
+        public void H1_BanCountsDownAndKeepsTheMicrophoneShut()
+        {
+            var data = JObject.Parse(File.ReadAllText(GameServer.DefaultDataFile));
+            data["hud"]["bans"] = new JObject { ["1001"] = 3725 };
+            var file = Path.Combine(Path.GetTempPath(), "hud-banned.json");
+            File.WriteAllText(file, data.ToString());
+
+            var output = HostAppRun.Run($"--platform 4 --data \"{file}\"",
+                "wait 1", $"look {Bar}MuteCountDown", "wait 2", $"look {Bar}MuteCountDown",
+                $"click {Bar}MicMuted", "frames 2", $"click {Dialog}Confirm", "frames 2", $"look {Bar}MicOpen",
+                "server ban 0", $"click {Bar}MicMuted", "frames 2", $"look {Bar}MicOpen");
+
+            var left = HostAppRun.Lines(output, "[Look] " + Bar + "MuteCountDown")
+                .Select(l => TimeSpan.Parse(Regex.Match(l, @"shown ""voice_forbid (\d\d:\d\d:\d\d)""$").Groups[1].Value).TotalSeconds).ToArray();
+            Assert.InRange(left[0], 3715, 3724);
+            Assert.Equal(left[0] - 2, left[1]);
+            Assert.Equal(new[] { "hidden", "shown" }, HostAppRun.Lines(output, "[Look] " + Bar + "MicOpen").Select(l => l.Split(' ').Last()));
+        }
+
+        [Fact]
+        public void H1_MenuButtonsOpenTheirWindows()
+        {
+            var output = HostAppRun.Run("--platform 4",
+                $"click {Menu}Emoji", "frames 12", "look Canvas/Panel/EmojiPanel",
+                $"click {Bar}Return", "frames 2", $"click {Dialog}Cancel", $"click {Menu}Meeting", "frames 2");
+
+            Assert.StartsWith("[Look] Canvas/Panel/EmojiPanel: shown at 760,", Look(output, "Canvas/Panel/EmojiPanel"));
+            Assert.Single(HostAppRun.Lines(output, "[Dialog] warm_prompt: 确认前往出生点?"));
+            Assert.Single(HostAppRun.Lines(output, "[Dialog] warm_prompt: 确认前往会议中心塔?"));
+        }
+
+        [Fact]
+        public void H3_MapActivityNoticeScrollsOnTheBarAndPopsUpOnTheBracelet()
+        {
+            const string marquee = "Canvas/Panel/MainUIPanel/StatusAllatro/Marquee";
+            var output = HostAppRun.Run("--platform 4",
+                "server notice 烟花大会 今晚八点江边放烟花", "frames 3", $"look {marquee}/MessageItem/Message", $"look {marquee}/MessageItem",
+                "wait 1", $"look {marquee}/MessageItem", "wait 13", $"look {marquee}");
+            var vr = HostAppRun.Run("--platform 1",
+                "server notice 烟花大会", "frames 3", "look Player/LeftHand/Bracelet/PupWindowParent/VR_MarqueePupWindow/Message",
+                "wait 10", "look Player/LeftHand/Bracelet/PupWindowParent/VR_MarqueePupWindow");
+
+            Assert.EndsWith("shown \"今晚八点江边放烟花\"", Look(output, marquee + "/MessageItem/Message"));
+            var x = HostAppRun.Lines(output, "[Look] " + marquee + "/MessageItem:").Select(l => float.Parse(l.Split(" at ")[1].Split(',')[0])).ToArray();
+            Assert.True(x[1] < x[0] - 40, string.Join(" > ", x));
+            Assert.EndsWith("hidden", Look(output, marquee));
+            Assert.Contains("shown \"最新公告：烟花大会\"", Look(vr, "Player/LeftHand/Bracelet/PupWindowParent/VR_MarqueePupWindow/Message"));
+            Assert.EndsWith(": none", Look(vr, "Player/LeftHand/Bracelet/PupWindowParent/VR_MarqueePupWindow"));
+        }
+
+        [Fact]
+        public void H3_MarqueeRowsLiveTheirOwnTimeNotItSquared()
+        {
+            // Three rows at once: the last one's timer ends 7.2 + 3 × 10 s later (not 7.2 + 3 × 30 s), so it no
+            // longer clears a notice that comes a minute later.
+            const string marquee = "Canvas/Panel/MainUIPanel/StatusAllatro/Marquee";
+            var output = HostAppRun.Run("--platform 4",
+                "server notice 一", "frames 4", "server notice 二", "frames 4", "server notice 三", "wait 60",
+                "server notice 四", "wait 10", $"look {marquee}/MessageItem/Title");
+
+            Assert.EndsWith("shown \"最新公告\"", Look(output, marquee + "/MessageItem/Title"));
+        }
+
+        [Fact]
+        public void H4_EmojiShowsOverTheHeadForFiveSeconds()
+        {
+            var output = HostAppRun.Run("--platform 4",
+                $"click {Menu}Emoji", "frames 12", "click Canvas/Panel/EmojiPanel/Emojis/Love", "frames 2",
+                "look Player/HMD/Love(Clone)", "wait 4.8", "look Player/HMD/Love(Clone)", "wait 0.3", "look Player/HMD/Love(Clone)");
+
+            var looks = HostAppRun.Lines(output, "[Look] Player/HMD/Love(Clone):");
+            Assert.Equal(new[] { "shown", "shown", "none" }, looks.Select(l => l.Split(' ').Last()));
+        }
+
+        [Fact]
+        public void S5_InviteCodeIsRefusedAndBackQuits()
+        {
+            const string panel = "Canvas/Window/InviteCodePanel/";
+            var output = HostAppRun.Run("--platform 4 --account invitee",
+                $"look {panel}Confirm", $"type {panel}Code abc", $"type {panel}Code ", $"look {panel}Confirm",
+                $"type {panel}Code XR-2023", $"click {panel}Confirm", "frames 2", $"look {panel}ErrorTips",
+                "wait 2.1", $"look {panel}ErrorTips", $"click {panel}Back", "frames 9");
+
+            Assert.DoesNotContain("[Server] LOGIN", output);
+            Assert.All(HostAppRun.Lines(output, "[Look] " + panel + "Confirm"), l => Assert.EndsWith("disabled", l));
+            Assert.Single(HostAppRun.Lines(output, "[Server] INVITECODE_UPDATE_MESSAGE_FAILED \"XR-2023\" refused"));
+            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + panel + "ErrorTips").Select(l => l.Split(' ')[2]));
+            Assert.DoesNotContain("> frames 9", output);
+        }
+    }
+}
