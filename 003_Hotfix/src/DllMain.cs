@@ -857,6 +857,7 @@ namespace Hotfix
             // skip the elevator loading scene.
             bool enterWorld = info.message == "EnterWorld";
             yield return null;
+            yield return WaitCGPlayFinished();
             // A reply with an empty world name loads nothing.
             if (!string.IsNullOrEmpty(info.world))
             {

@@ -13,6 +13,7 @@ public class TraversseRouteDoTween : CheckMainProcess
     {
         m_Trans = trans;
         m_PositionCache = positions;
+        m_CurrentIndex = 0;
         _do();
     }
 
@@ -30,8 +31,7 @@ public class TraversseRouteDoTween : CheckMainProcess
     /// </summary>
     void _do()
     {
-        // An empty list sets done at once. The index is never reset, so a second DoTween call
-        // resumes from where the last stopped.
+        // An empty list sets done at once.
         if (m_CurrentIndex >= m_PositionCache.Length)
         {
             m_isDone = true;

@@ -50,7 +50,7 @@ namespace Hotfix.Standard
         public void OnCoreEvent(IMessage rMessage)
         {
             var rEvent = (CoreEvent)rMessage.Data;
-            if (CoreEventType.Loading.ToString() == rEvent.type)
+            if (CoreEventType.SCENE_LOADING.ToString() == rEvent.type)
             {
                 LoadSceneProgress((SceneLoading)rEvent.data);
             }
@@ -60,7 +60,7 @@ namespace Hotfix.Standard
         {
             switch (loadSceneProgress.status)
             {
-                case SceneLoadingStatus.Completed:
+                case SceneLoadingStatus.LOADING_COMPLETE:
                     // Exit is guarded, so the OnDestroy call that follows does nothing more.
                     Exit();
                     Resources.UnloadUnusedAssets();

@@ -68,7 +68,7 @@ namespace Hotfix.Standard
         {
             CoreEvent coreEvent = (CoreEvent)rMessage.Data;
             // Only scene-load progress events are handled; any other core event is ignored.
-            if (coreEvent.type == CoreEventType.LoadSceneProgress.ToString())
+            if (coreEvent.type == CoreEventType.SCENE_LOADING.ToString())
             {
                 LoadSceneProgress((SceneLoading)coreEvent.data);
             }
@@ -78,7 +78,7 @@ namespace Hotfix.Standard
         {
             switch (loadSceneProgress.status)
             {
-                case SceneLoadingStatus.Start:
+                case SceneLoadingStatus.SCENE_LOADING:
                     curLayer = CGPlayer.GetLayer(CGPlayer.lastSceneName);
                     targetLayer = CGPlayer.GetLayer(loadSceneProgress.targetScene);
 
@@ -92,7 +92,7 @@ namespace Hotfix.Standard
 
                     canvas.gameObject.SetActive(true);
                     break;
-                case SceneLoadingStatus.Progress:
+                case SceneLoadingStatus.LOADING_PROGRESS:
                     // Floors passed so far, truncated toward zero. Example: from 10 to 4 at
                     // progress 0.5 gives (10-4)*0.5 = 3, shown as 7; going up from 2 to 8 gives
                     // -3, shown as 5.
@@ -100,7 +100,7 @@ namespace Hotfix.Standard
 
                     layer.text = (curLayer - curNum).ToString();
                     break;
-                case SceneLoadingStatus.Complete:
+                case SceneLoadingStatus.LOADING_COMPLETE:
                     // Sets the exact target floor, since truncation may leave the counter one
                     // floor short.
                     layer.text = targetLayer.ToString();

@@ -14,7 +14,7 @@ namespace Baidu.VR.Zion.Global.Message
     /// <summary>Global core-event names (CoreEvent.type).</summary>
     public enum CoreEventType
     {
-        NETWORK_CONNECT, LOGIN_OUT, LOADING_SCENE_BEGIN, SCENE_LOADING, Loading, LoadSceneProgress,
+        NETWORK_CONNECT, LOGIN_OUT, LOADING_SCENE_BEGIN, SCENE_LOADING,
         MODEL_CREATED, MODEL_DESTROY, EnterPlayerSpace, LeavePlayerSpace, SkyboxData,
     }
 
@@ -28,14 +28,13 @@ namespace Baidu.VR.Zion.Global.Message
         public CoreEvent(string type, object data) { this.type = type; this.data = data; }
     }
 
-    /// <summary>Steps of a scene load, as each loading screen names them.</summary>
+    /// <summary>Steps of a scene load: the download, then the load of the scene.</summary>
     public enum SceneLoadingStatus
     {
         CREATE_PROGRESS, UPDATE_PROGRESS, DOWNLOAD_COMPLETE, SCENE_LOADING, LOADING_PROGRESS, LOADING_COMPLETE,
-        Start, Progress, Complete, Completed,
     }
 
-    /// <summary>A scene-load report (data of SCENE_LOADING, Loading and LoadSceneProgress).</summary>
+    /// <summary>A scene-load report (data of SCENE_LOADING).</summary>
     public class SceneLoading
     {
         public SceneLoadingStatus status;

@@ -26,7 +26,7 @@ namespace Baidu.VR.Zion.Internal.Message
         MATERIAL_DELETE, SHARE_MATERIAL_DELETE, UploadPhoto,
         // services and notices
         ADD_AUDIO_EFFECT, ENTER_FLUTTER_WIDGET, HTTP, GetConfig, GetActivityList, GetMapNaviData, GiftShellInfo,
-        ReceiveNewGiftBear, MARQUEE_MESSAGE, NOTIFY_MSG, RecieveMessage, REQUEST_PERMISSION_RESULT, Name,
+        ReceiveNewGiftBear, MARQUEE_MESSAGE, NOTIFY_MSG, REQUEST_PERMISSION_RESULT, Name,
     }
 
     /// <summary>Internal core-event names (CoreEvent.type).</summary>

@@ -31,27 +31,13 @@ namespace Baidu.VR.Zion.Server
         readonly Dictionary<string, Func<SyncObject, string[], (NetworkErrorCode, string)>> syncCommands =
             new Dictionary<string, Func<SyncObject, string[], (NetworkErrorCode, string)>>();
 
-        // The progress events of each loading scene, in order (other loading scenes report like "Loading").
-        static readonly Dictionary<string, (GlobalMessage.CoreEventType type, (GlobalMessage.SceneLoadingStatus, float)[] steps)> loadingReports =
-            new Dictionary<string, (GlobalMessage.CoreEventType, (GlobalMessage.SceneLoadingStatus, float)[])>
+        // The progress events (SCENE_LOADING) that every loading scene hears, in order: the download, then the load.
+        static readonly (GlobalMessage.SceneLoadingStatus, float)[] loadingSteps =
         {
-            ["Loading"] = (GlobalMessage.CoreEventType.SCENE_LOADING, new[]
-            {
-                (GlobalMessage.SceneLoadingStatus.CREATE_PROGRESS, 0f), (GlobalMessage.SceneLoadingStatus.UPDATE_PROGRESS, 0.5f),
-                (GlobalMessage.SceneLoadingStatus.UPDATE_PROGRESS, 1f), (GlobalMessage.SceneLoadingStatus.DOWNLOAD_COMPLETE, 1f),
-                (GlobalMessage.SceneLoadingStatus.SCENE_LOADING, 0f), (GlobalMessage.SceneLoadingStatus.LOADING_PROGRESS, 0.5f),
-                (GlobalMessage.SceneLoadingStatus.LOADING_PROGRESS, 1f), (GlobalMessage.SceneLoadingStatus.LOADING_COMPLETE, 1f),
-            }),
-            ["ElevatorLoading"] = (GlobalMessage.CoreEventType.LoadSceneProgress, new[]
-            {
-                (GlobalMessage.SceneLoadingStatus.Start, 0f), (GlobalMessage.SceneLoadingStatus.Progress, 0.5f),
-                (GlobalMessage.SceneLoadingStatus.Progress, 1f), (GlobalMessage.SceneLoadingStatus.Complete, 1f),
-            }),
-            ["ConferenceHallLoading"] = (GlobalMessage.CoreEventType.Loading, new[]
-            {
-                (GlobalMessage.SceneLoadingStatus.Start, 0f), (GlobalMessage.SceneLoadingStatus.Progress, 0.5f),
-                (GlobalMessage.SceneLoadingStatus.Progress, 1f), (GlobalMessage.SceneLoadingStatus.Completed, 1f),
-            }),
+            (GlobalMessage.SceneLoadingStatus.CREATE_PROGRESS, 0f), (GlobalMessage.SceneLoadingStatus.UPDATE_PROGRESS, 0.5f),
+            (GlobalMessage.SceneLoadingStatus.UPDATE_PROGRESS, 1f), (GlobalMessage.SceneLoadingStatus.DOWNLOAD_COMPLETE, 1f),
+            (GlobalMessage.SceneLoadingStatus.SCENE_LOADING, 0f), (GlobalMessage.SceneLoadingStatus.LOADING_PROGRESS, 0.5f),
+            (GlobalMessage.SceneLoadingStatus.LOADING_PROGRESS, 1f), (GlobalMessage.SceneLoadingStatus.LOADING_COMPLETE, 1f),
         };
 
         [Area]
@@ -167,22 +153,24 @@ namespace Baidu.VR.Zion.Server
             if (!string.IsNullOrEmpty(load.loadingScene))
             {
                 SceneManager.LoadScene(load.loadingScene);
-                if (!loadingReports.TryGetValue(load.loadingScene, out var report)) report = loadingReports["Loading"];
-                foreach (var (status, progress) in report.steps)
+                foreach (var (status, progress) in loadingSteps)
                 {
                     yield return new WaitForSeconds(0.1f);
-                    Send(report.type, new GlobalMessage.SceneLoading { status = status, progress = progress, targetScene = load.targetScene }, $"{status} {progress}");
+                    Send(GlobalMessage.CoreEventType.SCENE_LOADING, new GlobalMessage.SceneLoading { status = status, progress = progress, targetScene = load.targetScene }, $"{status} {progress}");
                 }
+                // The loading scene hears of the completion before the target scene replaces it.
+                yield return null;
             }
+            var me = Me;
+            if (space != null && me != null)
+                GlobalData.Instance.Me = new NetworkPlayer { NetworkId = me.id, name = me.name, faces = me.faces, equipment = me.equipment };
+            EnterSpace(space);
             SceneManager.LoadScene(load.targetScene ?? "");
             Later(() => Debug.Log($"[Server] scene \"{load.targetScene}\" loading \"{load.loadingScene}\" space {msg.spaceId}"));
             yield return null;
             ClientManager.Instance.CurSpaceId = msg.spaceId;
             CommonInfo.currentSpaceId = msg.spaceId;
             CurrentSpace = space;
-            var me = Me;
-            if (space != null && me != null)
-                GlobalData.Instance.Me = new NetworkPlayer { NetworkId = me.id, name = me.name, faces = me.faces, equipment = me.equipment };
             Send(CoreEventType.SWITCH_SPACE_SUCCESSED, msg, load.targetScene);
         }
     }

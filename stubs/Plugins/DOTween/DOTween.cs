@@ -131,7 +131,7 @@ namespace DG.Tweening
 
         public void Play() => playing = true;
 
-        public void Kill(bool complete = false)
+        internal void Kill(bool complete)
         {
             if (killed) return;
             if (complete && !completed && loops >= 0) Goto(float.MaxValue);
@@ -241,5 +241,11 @@ namespace DG.Tweening
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.relative = isRelative; return t; }
 
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+    }
+
+    public static class TweenExtensions
+    {
+        // As DOTween's, a null tween is let be.
+        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.Kill(complete); }
     }
 }

@@ -93,6 +93,7 @@ namespace Hotfix.Standard.Wigwam
         private MediaPlayerCtrl m_MediaPlayerCtrlPart;
 
         private IEnumerator SwitchFirstPerspectiveIEnumerator;
+        private Coroutine m_OpeningSteps, m_UserAdd, m_ForceLeaveWindow;
 
         //电台原本的播放状态
         private bool radioStatus;
@@ -109,7 +110,7 @@ namespace Hotfix.Standard.Wigwam
         public void OnCoreEvent(IMessage rMessage)
         {
             CoreEvent param = (CoreEvent)rMessage.Data;
-            NetworkPlayer player = (NetworkPlayer)param.data;
+            NetworkPlayer player = param.data as NetworkPlayer;
             if (param.type == Baidu.VR.Zion.Internal.Message.CoreEventType.RemoveNetworkPlayer.ToString())
             {
                 bool scusse = false;
@@ -125,11 +126,10 @@ namespace Hotfix.Standard.Wigwam
                         break;
                     }
                 }
-                if (!scusse)
+                if (scusse)
                 {
                     // The seat pool is indexed from zero while nSitNO starts at one, so seat 3
-                    // maps to pool slot 2. Only players never tracked in _networkPlayers are
-                    // removed from the pool here; a tracked player is only dropped from the list.
+                    // maps to pool slot 2.
                     m_BillBoardM.UserDelete((int)player.nSitNO.Value - 1);
                 }
             }
@@ -177,7 +177,7 @@ namespace Hotfix.Standard.Wigwam
             doTween = new TraversseRouteDoTween();
 
             //播报消息
-            MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.RecieveMessage.ToString(), OnCoreEvent);
+            MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnCoreEvent);
             // Conference entry pairs with LeaveConference in ExitWigwam.
             Singleton2<ClientManager>.Instance.GetRtcManager().EnterConference();
             m_BillBoardM = BaseMono.ExtralDatas[(int)WigwamExtralData.BillBoardM].parama.GetComponent<SeatsPool>();
@@ -227,10 +227,10 @@ namespace Hotfix.Standard.Wigwam
                 m_wigwamPlayer.Init(wigwamKind);
             }
 
-            CoroutineZion.Instance.StartCoroutine(OpeningSteps());
+            m_OpeningSteps = CoroutineZion.Instance.StartCoroutine(OpeningSteps());
 
             //开始另开的踩点检测协程
-            CoroutineZion.Instance.StartCoroutine(UserAdd());
+            m_UserAdd = CoroutineZion.Instance.StartCoroutine(UserAdd());
             //处于穿越中的tag
             DllMain.isExitWigwam = true;
 
@@ -359,7 +359,7 @@ namespace Hotfix.Standard.Wigwam
             MessageDispatcher.RemoveListener(FlyMode, PTSFlyWigwamMode);
             MessageDispatcher.RemoveListener(EnterSingleModeEvent, PTSEnterSingleMode);
             MessageDispatcher.RemoveListener(ExitSingleModeEvent, PTSExitSingleMode);
-            MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.RecieveMessage.ToString(), OnCoreEvent);
+            MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.CORE_EVENT.ToString(), OnCoreEvent);
         }
 
         /// <summary>
@@ -448,11 +448,9 @@ namespace Hotfix.Standard.Wigwam
             avatar.GetComponentInChildren<Animator>()?.SetBool("isSitdown", false);
 
 
-            CoroutineZion.Instance.StopCoroutine(UserAdd());
-            CoroutineZion.Instance.StopCoroutine(OpeningSteps());
-            // All coroutines on the shared runner are stopped, including the sit-down loop and the
-            // countdown.
-            CoroutineZion.Instance.StopAllCoroutines();
+            CoroutineZion.Instance.StopCoroutine(m_UserAdd);
+            CoroutineZion.Instance.StopCoroutine(m_OpeningSteps);
+            CoroutineZion.Instance.StopCoroutine(m_ForceLeaveWindow);
             Zion.Instance.uiCanvas.Close(m_SingleModelUI.BaseMono.transform);
             GameObject.Destroy(m_SingleModelUI.BaseMono.gameObject);
 
@@ -604,7 +602,7 @@ namespace Hotfix.Standard.Wigwam
                 string content = "百度开发者大会已结束\n您将在" + "<color=#FFA07A><b> 15 </b></color>秒后自动离开会场";
                 window.Init("", content, RemindWindowType.SingleChoose, "", "确定");
                 Zion.Instance.uiCanvas.Open(go);
-                CoroutineZion.Instance.StartCoroutine(ForceLeaveWindow());
+                m_ForceLeaveWindow = CoroutineZion.Instance.StartCoroutine(ForceLeaveWindow());
                 window.onConfirmClick.AddListener(() =>
                 {
                     forceLeaveConference();
@@ -625,7 +623,7 @@ namespace Hotfix.Standard.Wigwam
             {
             });
             MessageDispatcher.SendMessageData(Baidu.VR.Zion.Global.Message.Type.BCP.ToString(), syncObject);
-            CoroutineZion.Instance.StopCoroutine(ForceLeaveWindow());
+            CoroutineZion.Instance.StopCoroutine(m_ForceLeaveWindow);
         }
         #endregion
     }

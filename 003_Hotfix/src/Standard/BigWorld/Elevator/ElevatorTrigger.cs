@@ -51,9 +51,9 @@ namespace Hotfix.Standard.BigWorld.Elevator
             base.Update();
             if (is_transfer)
             {
-                // The sign of the world target height picks the direction: positive moves up, zero
-                // only releases the player, negative moves down.
-                if(moveHeight > 0)
+                // The target's height above the ride's start picks the direction: above moves up,
+                // level only releases the player, below moves down.
+                if(local_v3.y > 0)
                 {
                     // Uses fixedDeltaTime inside Update, so the speed is 16 units per fixed step,
                     // per frame, and depends on frame rate.
@@ -68,9 +68,9 @@ namespace Hotfix.Standard.BigWorld.Elevator
                         IsCanJump = true;
                     }
                 }
-                else if (moveHeight == 0)
+                else if (local_v3.y == 0)
                 {
-                    // At height zero IsCanJump is not reset here, so elevators stay locked after
+                    // At the same height IsCanJump is not reset here, so elevators stay locked after
                     // this branch.
                     is_transfer = false;
                     player_transform.parent = null;

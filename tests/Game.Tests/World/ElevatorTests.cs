@@ -1,0 +1,104 @@
+using System.Linq;
+using Baidu.VR;
+using Baidu.VR.Zion;
+using Baidu.VR.Zion.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.World.WorldScenes;
+
+namespace Game.Tests.World
+{
+    // W6: the venue elevator (CGPlayer, held by the Balcony and XinPian scenes) and the lift trigger (ElevatorTrigger).
+    public class ElevatorTests
+    {
+        // The cabin: its trigger, the car's three stops (up 30, middle 15, down 0), the car with its doors and the
+        // floor panel (the phone and desktop platforms use CanvasMobile).
+        const string Elevator = @"
+Elevator
+  : XRBehaviourUnity scriptClassName=Hotfix.Standard.CGPlayer ExtralDatas=[@Cabin, @Up, @Down, @Middle, @UI/Canvas, @Car, @Car/Door0, @Car/Door1, @Car/Door2, @Car/Door3, @UI]
+  Cabin
+    : CapsuleCollider isTrigger=true
+    : AudioSource
+  Up
+    : Transform localPosition=0,30,0
+  Middle
+    : Transform localPosition=0,15,0
+  Down
+  Car
+    playerPosition
+    Door0
+    Door1
+    Door2
+    Door3
+  UI
+    Canvas
+      : Canvas
+    CanvasMobile
+      : Canvas
+      Layout
+        btnBalcony
+          : Button
+        btnGarroRel
+          : Button
+        btnWorldMeeting
+          : Button
+        btnPritaLor
+          : Button
+      Close
+        : Button";
+
+        static Transform Find(string path) => GameObject.Find(path).transform;
+
+        [Fact]
+        public void W6_CabinPanelRidesToTheChosenFloor_TheLiftDialogMovesThePlayerUpAndDown()
+        {
+            Start(null, null, "Balcony", Elevator, "XinPian", Elevator);
+            var body = new GameObject("Body");
+            body.transform.SetParent(Player.Instance.transform, false);
+            var collider = body.AddComponent<CapsuleCollider>();
+            Enter("城市露观景台");
+
+            Find("Elevator").SendMessage("OnTriggerEnter", collider);
+            var panel = Find("Elevator/UI/CanvasMobile");
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.Equal(new[] { false, true, true, true }, new[] { "btnBalcony", "btnGarroRel", "btnWorldMeeting", "btnPritaLor" }
+                .Select(b => panel.Find("Layout/" + b).gameObject.activeSelf));
+
+            panel.Find("Layout/btnWorldMeeting").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Until(() => ClientManager.Instance.CurPlayerCG == "Elevator", 2));
+            PlayerLoop.Run(5);
+            // Halfway down from the top stop; the player rides in the car and the next scene waits for the ride.
+            Assert.Equal("Balcony", Scene());
+            Assert.InRange(Find("Elevator/Car").position.y, 5f, 25f);
+            Assert.Equal(Find("Elevator/Car/playerPosition"), Player.Instance.transform.parent);
+            Assert.True(Until(() => Scene() == "XinPian", 10));
+            Assert.True(Player.Instance != null && Player.Instance.transform.parent != null, "the player arrives in the car");
+
+            // Arriving from the top floor: the car runs from up to the middle stop with the doors shut, then opens.
+            var door = Find("Elevator/Car/Door0").gameObject;
+            Assert.True(door.activeSelf);
+            Assert.True(Until(() => !door.activeSelf, 11));
+            Assert.Equal(15f, Find("Elevator/Car").position.y, 3);
+            Assert.Null(Player.Instance.transform.parent);
+            Assert.False(ClientManager.Instance.CGPlaying);
+
+            // The lift: up from the ground to 20, then down from 20 to 5, each ride over frames after "是".
+            PrefabFile.Parse("Lift\n  : Transform localPosition=40,0,0\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.BigWorld.Elevator.ElevatorTrigger ExtralDatas=[@., @Platform] OtherData=20\n  Platform");
+            PrefabFile.Parse("LiftTop\n  : Transform localPosition=40,20,0\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.BigWorld.Elevator.ElevatorTrigger ExtralDatas=[@., @Platform] OtherData=5\n  Platform");
+            PlayerLoop.Step();
+            foreach (var (lift, text, from, to) in new[] { ("Lift", "是否前往上一层", 0f, 20f), ("LiftTop", "是否前往下一层", 20f, 5f) })
+            {
+                Find(lift).SendMessage("OnTriggerEnter", collider);
+                var dialog = Dialog();
+                Assert.Equal("欢迎乘坐电梯", dialog.title.text);
+                Assert.Equal(text, dialog.content.text);
+                dialog.confirmBtn.onClick.Invoke();
+                PlayerLoop.Step(3);
+                Assert.InRange(Player.Instance.transform.position.y, Mathf.Min(from, to) + 0.5f, Mathf.Max(from, to) - 0.5f);
+                Assert.True(Until(() => Player.Instance.transform.parent == null, 5));
+                Assert.Equal(to, Player.Instance.transform.position.y, 3);
+            }
+        }
+    }
+}
