@@ -317,7 +317,7 @@ namespace Hotfix.Standard.UI
 
         /// <summary>
         /// Restores the third-person camera rotation saved in the static fields when the settings
-        /// window closes on headset platforms.
+        /// window closes on the HUD's platforms.
         /// </summary>
         public static void OnSettingsWindowClosed()
         {
@@ -891,8 +891,8 @@ namespace Hotfix.Standard.UI
         }
 
         /// <summary>
-        /// Only headset platforms show announcements; the message body is parsed once for its type
-        /// and again as the full type.
+        /// Only the HUD's platforms (RunningPlatform) show announcements; the message body is parsed
+        /// once for its type and again as the full type.
         /// </summary>
         private void OnMarqueeMessage(IMessage rMessage)
         {
