@@ -35,9 +35,11 @@ namespace Baidu.VR.Zion.Internal
         public static string GIFT_LIST_URL => BaseUrl + "/gift/list";
         public static string SHELL_ACTIVE => BaseUrl + "/shell/active";
         public static string VERSION_UPDATE => BaseUrl + "/version/update";
-        public static string VOTE => BaseUrl + "/vote/vote";
-        public static string CANCLE_VOTE => BaseUrl + "/vote/cancel";
-        public static string GET_NUM_VOTES => BaseUrl + "/vote/num";
+        /// <summary>The poster vote service (its local stand-in: Server.VoteService).</summary>
+        public static string VoteUrl = BaseUrl;
+        public static string VOTE => VoteUrl + "/vote/vote";
+        public static string CANCLE_VOTE => VoteUrl + "/vote/cancel";
+        public static string GET_NUM_VOTES => VoteUrl + "/vote/num";
     }
 
     /// <summary>The account (passport) centre.</summary>

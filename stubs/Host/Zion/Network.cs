@@ -57,6 +57,9 @@ namespace Baidu.VR.Zion
             set => transform.localScale = Vector3.one * value;
         }
 
+        /// <summary>The scene's object joins the space: the server hands it its data.</summary>
+        void Awake() => NetworkSetting.Instance.Add(this);
+
         public void SetOwner(NetworkPlayer owner) => IsOwner = owner == null || owner == GlobalData.Instance.Me;
         public void DestorySelf() => Destroy(gameObject);
 
@@ -64,6 +67,7 @@ namespace Baidu.VR.Zion
         {
             SentRequests.Add(request);
             pendingResponse = response;
+            NetworkSetting.Instance.InteractionRequested?.Invoke(this, request);
         }
 
         /// <summary>The server's answer to the last interaction request.</summary>
@@ -174,6 +178,15 @@ namespace Baidu.VR.Zion
     {
         public readonly Dictionary<ulong, NetworkObject> Objects = new Dictionary<ulong, NetworkObject>();
         public readonly List<NetworkPlayer> Players = new List<NetworkPlayer>();
+        /// <summary>An object joined the space; an object sent an interaction request ("#type name").</summary>
+        public Action<NetworkObject> Spawned;
+        public Action<NetworkObject, string> InteractionRequested;
+
+        public void Add(NetworkObject o)
+        {
+            Objects[o.Id] = o;
+            Spawned?.Invoke(o);
+        }
 
         public NetworkObject GetObject(ulong id) => Objects.TryGetValue(id, out var o) && o != null ? o : null;
         public List<NetworkPlayer> GetAllPlayer() => Players;

@@ -1,5 +1,13 @@
+using System.Collections.Generic;
+using System.Linq;
 using Baidu.VR;
+using Baidu.VR.Zion;
 using Baidu.VR.Zion.Global.Event;
+using Baidu.VR.Zion.Internal;
+using Baidu.VR.Zion.Server;
+using Baidu.Zion.Internal.UI;
+using Hotfix;
+using Hotfix.Standard.NPC;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -68,6 +76,62 @@ Npc{id}
             Assert.False(orca.GetComponent<Animator>().GetBool("isSwimming"));
             Assert.InRange(orca.localPosition.x, 0, 19);
             Assert.Equal(0, orca.localPosition.y);
+        }
+    
+        [Fact]
+        public void W2_WebNpcOpensItsPage_PostersCountVoteAndCancelOnTheirOwnVotes()
+        {
+            NpcScene.Boot();
+            using var service = VoteService.Start();
+            service.Votes[7] = 41;
+            service.Votes[8] = 3;
+            HttpProtocol.VoteUrl = service.Url;
+            var counts = new Dictionary<int, int>();
+            GetUrl counted = id => counts[id] = XRnpc.GetInstance().intLikeNumber;
+            XRnpc.GetLikeNumber += counted;
+            try
+            {
+                var web = PrefabFile.Parse("WebNpc\n  : NetworkObject Id=101\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.NPC.PopoutScreenNpc ExtralDatas=[@., @Model]\n  Model\n    : TeleportEventListener");
+                foreach (var id in new[] { 201, 202 })
+                    PrefabFile.Parse($"Poster{id}\n  : NetworkObject Id={id}\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.NPC.PosterNpc ExtralDatas=[@.]");
+                Assert.True(PlayerLoop.RunUntil(() => counts.Count == 2, 2));
+                Assert.Equal(41, counts[201]);
+                Assert.Equal(3, counts[202]);
+
+                web.transform.Find("Model").GetComponent<TeleportEventListener>().OnTriggerClick(Teleport.GazeType.RightHand);
+                PlayerLoop.Step();
+                Assert.StartsWith("https://expo.example/booth?timestamp=", GameServer.Instance.OpenedPages.Single());
+
+                XRnpc.GetInstance().SendLikeMessage(201);
+                Assert.True(PlayerLoop.RunUntil(() => counts[201] == 42, 2));
+                Assert.Equal(new[] { 42, 3 }, new[] { service.Votes[7], service.Votes[8] });
+                XRnpc.GetInstance().SendCancelLikeMessage(201);
+                Assert.True(PlayerLoop.RunUntil(() => counts[201] == 41, 2));
+                Assert.Equal(41, service.Votes[7]);
+            }
+            finally { XRnpc.GetLikeNumber -= counted; }
+        }
+
+        [Fact]
+        public void W2_TeleportNpcShowsTheNoticeOffItsPlatforms_ElseItsRequestTransfers()
+        {
+            NpcScene.Boot();
+            var player = Player.Instance.gameObject.AddComponent<CapsuleCollider>();
+            var npc = PrefabFile.Parse("TransNpc\n  : NetworkObject Id=301\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.NPC.TransNpc ExtralDatas=[@.]");
+            var requests = npc.GetComponent<NetworkObject>().SentRequests;
+            PlayerLoop.Step(2);
+            npc.SendMessage("OnTriggerEnter", player);
+            CommonRemindWindow notice = null;
+            Assert.True(PlayerLoop.RunUntil(() => (notice = Object.FindObjectOfType<CommonRemindWindow>()) != null, 2));
+            Assert.Equal("检测到该开发者发布的空间当前仅支持[ANDORID][VR]，\n暂不支持您当前所使用的客户端类型", notice.content.text);
+            Assert.Empty(requests);
+            notice.confirmBtn.onClick.Invoke();
+
+            GameServer.Instance.Execute("var 301 trans_platform_available 1,1,1,0,0");
+            PlayerLoop.Step();
+            npc.SendMessage("OnTriggerEnter", player);
+            Assert.Equal("#transfer go_chip", requests.Single());
+            Assert.True(PlayerLoop.RunUntil(() => DllMain.curSpace == "芯片" && GameServer.Instance.CurrentSpace?.name == "芯片", 10));
         }
     }
 }

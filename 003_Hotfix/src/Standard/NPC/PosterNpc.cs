@@ -19,13 +19,10 @@ namespace Hotfix.Standard.NPC
         public override void Awake()
         {
             _obj = BaseMono.ExtralDatas[0].parama.GetComponent<NetworkObject>();
-            // npcId is static, so every poster shares it and the last one to wake sets the id that
-            // all UI calls use.
             npcId = (int)_obj.Id;
-            // The lambda parameter hides the field and is unused; Vote and CancelVote always act
-            // on this instance's body.
-            XRnpc.GetInstance().SetLikeMessage(npcId => Vote());
-            XRnpc.GetInstance().SetCancleLikeMessage(npcId => CancelVote());
+            // Each poster takes the likes sent for its own id while it is in the scene.
+            XRnpc.GetInstance().SetLikeMessage(id => { if (id == npcId && BaseMono != null) Vote(); });
+            XRnpc.GetInstance().SetCancleLikeMessage(id => { if (id == npcId && BaseMono != null) CancelVote(); });
             _obj.OnReceiveData += OnReceiveData;
         }
 
@@ -184,7 +181,7 @@ namespace Hotfix.Standard.NPC
             };
             MessageDispatcher.SendMessageData(Type.HTTP.ToString(), msgData);
         }
-        private static int npcId;
+        private int npcId;
         private int initialLikeNum;  //投票数据
         private NetworkObject _obj;
         private TeleportEventListener teleportEventListenerLike;

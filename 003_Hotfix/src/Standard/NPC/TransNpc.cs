@@ -88,6 +88,7 @@ namespace Hotfix.Standard.NPC
         bool windows;
         bool ios;
         bool osx;
+        bool currentAvailable => DllMain.curPlatform switch { 1 => vr, 2 => android, 3 => ios, 4 => windows, 5 => osx, _ => false };
 
         public override void OnTriggerEnter(Collider other)
         {
@@ -121,9 +122,9 @@ namespace Hotfix.Standard.NPC
             // 掉用示例
             OnEncounter += () =>
             {
-                // An empty platform string means no platform was enabled, so the notice is shown
-                // instead of a transfer.
-                if (!string.IsNullOrEmpty(platforms))  //当前平台不支持传送至某些平台时，弹出提示框
+                // The client's own platform must be enabled; otherwise the notice lists the enabled
+                // ones.
+                if (currentAvailable)  //当前平台不支持传送至某些平台时，弹出提示框
                 {
                     Debug.Log("Trans Start Transfer");
                     Transfer();

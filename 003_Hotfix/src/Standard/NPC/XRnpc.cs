@@ -91,11 +91,11 @@ namespace Hotfix.Standard.NPC
         }
         System.Action<int> sendLike;
         /// <summary>
-        /// This replaces any earlier handler. While none is set, SendLikeMessage drops the request.
+        /// Handlers add up, one per poster. While none is set, SendLikeMessage drops the request.
         /// </summary>
         public void SetLikeMessage(System.Action<int> ac)
         {
-            sendLike = ac;
+            sendLike += ac;
         }
         public void SendLikeMessage(int id)
         {
@@ -110,7 +110,7 @@ namespace Hotfix.Standard.NPC
         }
         public void SetCancleLikeMessage(System.Action<int> ac)
         {
-            sendCancelLike = ac;
+            sendCancelLike += ac;
         }
         System.Action<int> getUrl;
         public void SetGetUrlMessage( System.Action<int> ac)
