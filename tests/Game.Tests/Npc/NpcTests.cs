@@ -133,5 +133,53 @@ Npc{id}
             Assert.Equal("#transfer go_chip", requests.Single());
             Assert.True(PlayerLoop.RunUntil(() => DllMain.curSpace == "芯片" && GameServer.Instance.CurrentSpace?.name == "芯片", 10));
         }
+    
+        // The meeting guide as the scene places it: its trigger opens the hall window (MeetingTrigger).
+        static GameObject Guide(int id) => PrefabFile.Parse($"Meeting\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.UI.Meeting.MeetingTrigger ExtralDatas=[@Guide]\n  Guide\n    : NetworkObject Id={id}\n    : XRBehaviourUnity scriptClassName=Hotfix.Standard.NPC.TransMeetingNpc ExtralDatas=[@Guide]").transform.Find("Guide").gameObject;
+
+        static int Tips() => Object.FindObjectsOfType<Transform>().Count(t => t.name == "MeetingTips(Clone)");
+
+        [Fact]
+        public void W3_MeetingGuideOpensTheHallWindow_AHallLaterOnIsRefused_TheOpenHallTransfers()
+        {
+            NpcScene.Boot();
+            var player = Player.Instance.gameObject.AddComponent<CapsuleCollider>();
+            var guide = Guide(401);
+            PlayerLoop.Step(2);
+            guide.SendMessage("OnTriggerEnter", player);
+            GameObject window = null;
+            Assert.True(PlayerLoop.RunUntil(() => (window = GameObject.Find("MeetingPlaceWindow(Clone)")) != null, 2));
+            var halls = window.transform.Find("Content").Cast<Transform>().ToDictionary(b => b.Find("Text").GetComponent<Text>().text);
+            Assert.Equal(new[] { "分会场1", "分会场2" }, halls.Keys);
+            Assert.Equal("<color=#FEAB2E>进行中...</color>", halls["分会场1"].Find("TextTime").GetComponent<Text>().text);
+
+            halls["分会场2"].GetComponent<Button>().onClick.Invoke();
+            window.GetComponent<CommonRemindWindow>().confirmBtn.onClick.Invoke();
+            PlayerLoop.Step(2);
+            Assert.Equal("当前会场未到开放时间，请关注官方公布的会议时间", GameObject.Find("MeetingTips(Clone)/Content").GetComponent<Text>().text);
+            halls["分会场1"].GetComponent<Button>().onClick.Invoke();
+            window.GetComponent<CommonRemindWindow>().confirmBtn.onClick.Invoke();
+            Assert.Equal("#transfer branch_1", guide.GetComponent<NetworkObject>().SentRequests.Single());
+            Assert.True(PlayerLoop.RunUntil(() => DllMain.curSpace == "分会场1" && GameServer.Instance.CurrentSpace?.name == "分会场1", 10));
+        }
+
+        [Fact]
+        public void W3_EachRefusedMainHallTransferShowsOneTip()
+        {
+            NpcScene.Boot();
+            var player = Player.Instance.gameObject.AddComponent<CapsuleCollider>();
+            var guide = Guide(402);
+            PlayerLoop.Step(2);
+            for (int i = 1; i <= 2; i++)
+            {
+                guide.SendMessage("OnTriggerEnter", player);
+                GameObject window = null;
+                Assert.True(PlayerLoop.RunUntil(() => (window = GameObject.Find("MainMeetingPlaceWindow(Clone)")) != null, 2));
+                window.GetComponent<CommonRemindWindow>().confirmBtn.onClick.Invoke();
+                guide.SendMessage("OnTriggerExit", player);
+                PlayerLoop.Step(4);
+                Assert.Equal(i, Tips());
+            }
+        }
     }
 }

@@ -17,7 +17,7 @@ using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 namespace Hotfix.Standard.UI.Meeting
 {
     /// <summary>
-    /// Lists meeting items whose type starts with "branch" and that are running now, one button
+    /// Lists meeting items whose type starts with "branch" and that are not over yet, one button
     /// each. A click records the chosen destination in now_meeting.
     /// </summary>
     public class MeetingPlaceWindow : XRBehaviour
@@ -60,9 +60,9 @@ namespace Hotfix.Standard.UI.Meeting
             {
                 if (_transMeetingNpc.meetingItems[i].Meetingtype.StartsWith("branch"))
                 {
-                    // Both bounds are strict, so an item is skipped at exactly its start or end
-                    // second. Because of this check, the running branch below is always taken.
-                    if (_transMeetingNpc.meetingItems[i].startTime < now_time && now_time < _transMeetingNpc.meetingItems[i].endTime)
+                    // Halls not over yet are listed: a running one as such, a later one with its
+                    // start time.
+                    if (now_time < _transMeetingNpc.meetingItems[i].endTime)
                     {
                         GameObject _btnItem = UnityEngine.Object.Instantiate(_get_on_button, _content); ;
                         _btnItem.transform.localPosition = Vector3.zero;
@@ -94,7 +94,7 @@ namespace Hotfix.Standard.UI.Meeting
                     }
                 }
             }
-            // Counts created buttons only. 0 means no branch session is running now.
+            // Counts created buttons only. 0 means every branch session is over.
             return _conference_;
         }
 

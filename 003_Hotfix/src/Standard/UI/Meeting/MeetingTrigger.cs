@@ -104,9 +104,8 @@ namespace Hotfix.Standard.UI.Meeting
             CurrentOpenWindow = go.gameObject;
             component.onConfirmClick.AddListener(() =>
             {
-                // The handler is added with += on every confirm, so repeated confirms stack
-                // handlers and each response shows one tip per handler.
-                transMeetingNpc.response += (NetworkErrorCode errorCode, string errorStr) =>
+                // The handler replaces any earlier one, so each response shows one tip.
+                transMeetingNpc.response = (NetworkErrorCode errorCode, string errorStr) =>
                 {
                     Debug.LogError($"[Zion] [transMeetingNpc.response] errorCode:{errorCode.ToString()},errorStr:{errorStr}");
                     Addressables.LoadAssetAsync<GameObject>(AssetsCenter.Instance.GetAssetsPath("UI/MeetingTips.prefab")).Completed += (AsyncOperationHandle<GameObject> _obj) =>
