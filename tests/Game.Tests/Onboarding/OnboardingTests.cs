@@ -12,7 +12,9 @@ namespace Game.Tests.Onboarding
         const string W = "Canvas/Window/";
         const string Login = W + "LoginWindow/LoginUI/LoginPanel/";
         const string Name = W + "CreateNameWindow/";
-        static readonly string Balcony = "place " + Path.Combine(AppContext.BaseDirectory, "Onboarding", "Scenes", "Balcony.prefab");
+        static readonly string Balcony = Place("Balcony"), Intro = Place("Initialize");
+
+        static string Place(string sceneObject) => "place " + Path.Combine(AppContext.BaseDirectory, "Onboarding", "Scenes", sceneObject + ".prefab");
 
         static int At(string output, string text) => output.IndexOf(text, StringComparison.Ordinal);
 
@@ -61,6 +63,20 @@ namespace Game.Tests.Onboarding
             Assert.Contains("[Server] LOGIN_ZIONWEB_SUCCESS newcomer", output);
             Assert.Contains("[Server] ROLE_LIST newcomer", output);
             Assert.DoesNotContain("[Exception]", output);
+        }
+
+        [Fact]
+        public void O4_TheIntroAsksForPrivacyThenWelcomes_RefusingTwiceQuits()
+        {
+            var agreed = Run("--platform 4", Intro, "wait 2", "click " + W + "PrivacyProtection/Disagree", "wait 1",
+                "click " + W + "ServiceRetaining/Confirm", "click " + W + "PrivacyProtection/Agree", "wait 3",
+                "click " + W + "WelcomeSpeechWindow/Login", "wait 2");
+            Assert.Contains("[Dialog] warm_prompt: service_promt_content [agree|disagree_exit]", agreed);
+            Assert.True(At(agreed, "> click " + W + "WelcomeSpeechWindow/Login") < At(agreed, "##### 开始进入露台场景"));
+
+            var refused = Run("--platform 4", Intro, "wait 2", "click " + W + "PrivacyProtection/Disagree", "wait 1",
+                "click " + W + "ServiceRetaining/Cancel", "show");
+            Assert.EndsWith("> click " + W + "ServiceRetaining/Cancel\n[exit 0]\n", refused);
         }
 
         [Fact]
