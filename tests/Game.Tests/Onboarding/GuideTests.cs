@@ -2,7 +2,6 @@ using Baidu.VR;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.Core.Native;
-using Baidu.VR.Zion.Server;
 using Hotfix;
 using Hotfix.Standard;
 using UnityEngine;
@@ -12,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests.Onboarding
 {
-    // O6, in-process after the start-up: the tutorial steps that Balcony yields (CheckGuide1/2/XiaoduComplete), on the
+    // O6, in-process once the UI canvas is up: the tutorial steps that Balcony yields (CheckGuide1/2/XiaoduComplete), on the
     // VR headset, a phone and a desktop; and the "Course" mark that keeps a finished tutorial from showing again.
     public class GuideTests
     {
@@ -21,11 +20,10 @@ namespace Game.Tests.Onboarding
         static void Start(int platform)
         {
             PlayerLoop.Reset();
-            AssetsCenter.Platform = platform;
-            GameServer.Start();
-            DllMain.DllLoaded();
-            DllMain.Main(platform);
-            Assert.True(PlayerLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BigWorld", 30));
+            AssetsCenter.Platform = DllMain.curPlatform = Hotfix.Custom.DllMain.curPlatform = platform;
+            bool ready = false;
+            Zion.Instance.InitAsync(() => ready = true);
+            Assert.True(PlayerLoop.RunUntil(() => ready, 5));
         }
 
         static GameObject Find(string path) => GameObject.Find(W + path);
