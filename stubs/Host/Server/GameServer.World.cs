@@ -6,7 +6,6 @@
 // Commands: `fireworks SUBTYPE SECONDS`, `redenvelope COUPON SECONDS`; role commands `join`, `leave`.
 using System.Collections.Generic;
 using System.Linq;
-using com.ootii.Messages;
 using Newtonsoft.Json;
 using UnityEngine;
 using Baidu.VR.Zion.Internal.Message;
@@ -20,13 +19,15 @@ namespace Baidu.VR.Zion.Server
         public readonly Dictionary<ulong, List<NetworkPlayer>> SpacePlayers = new Dictionary<ulong, List<NetworkPlayer>>();
         /// <summary>The space whose conference the own player attends (after EnterConference), or null.</summary>
         public SpaceData Conference { get; private set; }
+        // The space the own player entered last (its scene may still be loading).
+        SpaceData ownSpace;
 
         [Area]
         void StartWorld()
         {
             Listen(CoreEventType.EnterConference, m =>
             {
-                Conference = CurrentSpace;
+                Conference = ownSpace;
                 var me = GlobalData.Instance.Me;
                 Debug.Log($"[Server] EnterConference {Conference?.name} seat {me?.nSitNO}");
             });
@@ -85,6 +86,7 @@ namespace Baidu.VR.Zion.Server
         {
             var me = GlobalData.Instance.Me;
             if (Conference != space) Conference = null;
+            ownSpace = space;
             if (me == null) return;
             if (space == null) { foreach (var list in SpacePlayers.Values) list.Remove(me); return; }
             me.Avatar = OwnAvatar(me.NetworkId);

@@ -14,25 +14,36 @@ namespace Game.Tests.World
     // are built when the scene loads, as the scene would place them.
     static class WorldScenes
     {
-        static readonly Dictionary<string, string> holds = new Dictionary<string, string>();
+        static readonly Dictionary<string, Action> holds = new Dictionary<string, Action>();
 
         static WorldScenes()
         {
             PlayerLoop.OnReset += holds.Clear;
-            SceneManager.sceneLoaded += (scene, mode) => { if (holds.TryGetValue(scene.name, out var text)) PrefabFile.Parse(text); };
+            SceneManager.sceneLoaded += (scene, mode) => { if (holds.TryGetValue(scene.name, out var build)) build(); };
         }
 
         // Starts the program (platform 4) into the big world, calling watch each frame; scenes: pairs of a scene name
         // and what it holds.
         public static void Start(string account, Action watch, params string[] scenes)
         {
+            Boot(account, scenes);
+            Assert.True(Until(() => Scene() == "BigWorld" && GameServer.Instance.CurrentSpace != null, 30, watch));
+        }
+
+        // Starts the program (platform 4) with the game server on the account (null: the first).
+        public static void Boot(string account, params string[] scenes)
+        {
             PlayerLoop.Reset();
-            for (int i = 0; i + 1 < scenes.Length; i += 2) holds[scenes[i]] = scenes[i + 1];
+            // The hot-fix's statics outlive the reset (a reloaded DLL would start afresh).
+            DllMain.isExitWigwam = false;
+            for (int i = 0; i + 1 < scenes.Length; i += 2) Holds(scenes[i], scenes[i + 1]);
             GameServer.Start(account: account);
             DllMain.DllLoaded();
             DllMain.Main(4);
-            Assert.True(Until(() => Scene() == "BigWorld" && GameServer.Instance.CurrentSpace != null, 30, watch));
         }
+
+        public static void Holds(string scene, string prefab) => holds[scene] = () => PrefabFile.Parse(prefab);
+        public static void Holds(string scene, Action build) => holds[scene] = build;
 
         public static string Scene() => SceneManager.GetActiveScene().name;
 

@@ -4,8 +4,9 @@ using UnityEngine;
 namespace Hotfix.Standard.Wigwam
 {
     /// <summary>
-    /// The hall's seats: each child is one seat, numbered from 0 in child order. A seated avatar is
-    /// moved onto its seat; a number outside the seats is ignored.
+    /// The hall's seats and their billboards: each child is one seat, slot 0 the first, and the
+    /// seat's own children are its billboard, the figure shown while nobody sits there. A seated
+    /// avatar is moved onto its seat and hides the billboard; a slot outside the seats is ignored.
     /// </summary>
     public class SeatsPool : MonoBehaviour
     {
@@ -21,12 +22,16 @@ namespace Hotfix.Standard.Wigwam
 
         public void UserDelete(int index)
         {
-            users.Remove(index);
+            if (users.Remove(index))
+            {
+                ShowBillboard(index, true);
+            }
         }
 
-        public void PlayerLogin(int index, GameObject player)
+        /// <summary>The own player takes its seat, given by its seat number (from 1).</summary>
+        public void PlayerLogin(int seatNumber, GameObject player)
         {
-            Seat(player, index);
+            Seat(player, seatNumber - 1);
         }
 
         private bool Seat(GameObject user, int index)
@@ -38,7 +43,16 @@ namespace Hotfix.Standard.Wigwam
             Transform seat = transform.GetChild(index);
             user.transform.position = seat.position;
             user.transform.rotation = seat.rotation;
+            ShowBillboard(index, false);
             return true;
+        }
+
+        private void ShowBillboard(int index, bool show)
+        {
+            foreach (Transform part in transform.GetChild(index))
+            {
+                part.gameObject.SetActive(show);
+            }
         }
     }
 }

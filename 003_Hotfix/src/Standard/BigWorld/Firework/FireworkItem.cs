@@ -33,8 +33,6 @@ namespace Hotfix.Standard.BigWorld.Firework
 
             particleItem = BaseMono.ExtralDatas[1].parama.gameObject.GetXRComponent<ParticleItem>();
 
-            // The static delegates are added to and never removed, so every instance that wakes
-            // stays subscribed.
             onPlayFireworkCall += OnPlayFireworkCallback;
 
             onPlayRedEnvelopeCall += OnPlayRedEnvelopeCallback;
@@ -43,6 +41,12 @@ namespace Hotfix.Standard.BigWorld.Firework
             // start the shower at spread-out times in [0,100).
             UnityEngine.Random.InitState((int)System.DateTime.Now.Ticks);
             redEnvelopWaitTime = UnityEngine.Random.Range(0f, 100f);
+        }
+
+        public override void OnDestroy()
+        {
+            onPlayFireworkCall -= OnPlayFireworkCallback;
+            onPlayRedEnvelopeCall -= OnPlayRedEnvelopeCallback;
         }
 
         void OnPlayFireworkCallback(Baidu.VR.Zion.FireworksMsg _msg)
