@@ -24,6 +24,8 @@ namespace Baidu.VR
             {
                 var go = new GameObject("ThirdCamera");
                 go.transform.SetParent(transform, false);
+                // The rig's last child stays the own avatar, which a taxi ride hides.
+                go.transform.SetAsFirstSibling();
                 go.transform.localPosition = new Vector3(0, 1.6f, -Distance);
                 thirdCamera = go.AddComponent<Camera>();
             }

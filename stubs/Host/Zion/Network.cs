@@ -57,8 +57,8 @@ namespace Baidu.VR.Zion
             set => transform.localScale = Vector3.one * value;
         }
 
-        /// <summary>The scene's object joins the space: the server hands it its data.</summary>
-        void Awake() => NetworkSetting.Instance.Add(this);
+        /// <summary>The object joins the space (its id set by then): the server hands it its data.</summary>
+        void Start() => NetworkSetting.Instance.Add(this);
 
         public void SetOwner(NetworkPlayer owner) => IsOwner = owner == null || owner == GlobalData.Instance.Me;
         public void DestorySelf() => Destroy(gameObject);

@@ -138,7 +138,7 @@ namespace Hotfix.Standard.Taxi
             int a = int.Parse(BaseMono.OtherData);
             _station = (Station)a;
             // Saved so the taxi can be reset here after the return leg.
-            nowCarPosition = this.taxi.localPosition;
+            nowCarPosition = this.taxi.position;
             GetData(StationData.getLuoBoPath(_station));
 
             base.Start();
@@ -398,13 +398,13 @@ namespace Hotfix.Standard.Taxi
             PlayerCanMove();
             if (DllMain.curPlatform == (int)PlatformType.VR)
             {
-                // Drops the player 10 units behind and 0.5 below the taxi in its local axes; both
+                // Drops the player 10 units behind (along world z) and 0.5 below the taxi; both
                 // platform branches use the same offset.
-                player.localPosition = new Vector3(taxi.localPosition.x, taxi.localPosition.y - 0.5f, taxi.localPosition.z - 10);
+                player.position = new Vector3(taxi.position.x, taxi.position.y - 0.5f, taxi.position.z - 10);
             }
             else
             {
-                player.localPosition = new Vector3(taxi.localPosition.x, taxi.localPosition.y - 0.5f, taxi.localPosition.z - 10);
+                player.position = new Vector3(taxi.position.x, taxi.position.y - 0.5f, taxi.position.z - 10);
             }
         }
 
@@ -486,9 +486,9 @@ namespace Hotfix.Standard.Taxi
                 else
                 {
                     isGo = false;
-                    // isChange stays true so no fade starts again until a new Start; GoToNext
-                    // false stops driving.
-                    isChange = true;
+                    // isChange is cleared so the next ride fades again; GoToNext false stops
+                    // driving.
+                    isChange = false;
                     StationData.GoToNext = false;//站点到站
                     StationData.targetName = Station.Null;
                     PlayerBackPosition();//玩家回到车里

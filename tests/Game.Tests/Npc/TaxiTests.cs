@@ -1,0 +1,97 @@
+using System;
+using Baidu.VR;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.Npc
+{
+    // W8: the robotaxi at the TechnologyCenter stop, placed under a road object off the origin as the scene does.
+    public class TaxiTests
+    {
+        readonly GameObject taxi;
+        readonly Collider player;
+
+        public TaxiTests()
+        {
+            NpcScene.Boot();
+            player = Player.Instance.gameObject.AddComponent<CapsuleCollider>();
+            taxi = PrefabFile.Parse(@"
+Road
+  : Transform localPosition=10,0,0
+  Taxi
+    : BoxCollider isTrigger=true
+    : AudioTTS
+    : XRBehaviourUnity scriptClassName=Hotfix.Standard.Taxi.TaxiController ExtralDatas=[@Taxi/Car, @Taxi/Car/Panel/Button, @Taxi/Car/Panel, @Taxi/Car/Seat, @Taxi/Car/VRSeat] OtherData=0
+    Car
+      : Animator
+      Panel
+        : Canvas
+        Button
+          : Button
+      Seat
+      VRSeat").transform.Find("Taxi").gameObject;
+            PlayerLoop.Step();
+        }
+
+        // Gets in and waits for the stop window (the door opens for 2 s).
+        Transform Board()
+        {
+            Player.Instance.transform.position = new Vector3(10, 0, -2);
+            taxi.SendMessage("OnTriggerEnter", player);
+            GameObject window = null;
+            Assert.True(PlayerLoop.RunUntil(() => (window = GameObject.Find("TaxiGetOnWindow(Clone)")) != null, 3));
+            Assert.False(window.transform.Find("Stations/TechnologyCenter").gameObject.activeSelf);
+            return window.transform;
+        }
+
+        // The player sits in the taxi while it drives: the trigger stays on each frame until done.
+        bool Ride(Func<bool> done, float seconds)
+        {
+            for (float t = 0; t < seconds; t += PlayerLoop.FrameTime)
+            {
+                taxi.SendMessage("OnTriggerStay", player);
+                PlayerLoop.Step();
+                if (done()) return true;
+            }
+            return false;
+        }
+
+        static void Click(Transform window, string path) => window.Find(path).GetComponent<Button>().onClick.Invoke();
+
+        [Fact]
+        public void W8_BoardChooseAStopRideAndGetDroppedThere_TheNextRideFadesToo()
+        {
+            foreach (var (stop, at) in new[] { ("DigitalIPStreet", new Vector3(200, -0.5f, -10)), ("HomeOfCreators", new Vector3(10, -0.5f, 190)) })
+            {
+                var window = Board();
+                Assert.Equal(taxi.transform.Find("Seat"), Player.Instance.transform.parent);
+                Assert.DoesNotContain(PlayerJoystickController.UserInteractionOperationSet.Move, Player.Instance.GetComponent<PlayerJoystickController>().opSet);
+                Click(window, "Stations/" + stop);
+                Click(window, "Confirm");
+                float shade = 0;
+                Assert.True(Ride(() =>
+                {
+                    var image = GameObject.Find("CameraShade(Clone)/Shade")?.GetComponent<Image>();
+                    shade = Math.Max(shade, image == null ? 0 : image.color.a);
+                    return Player.Instance.transform.parent == null;
+                }, 60));
+                Assert.Equal(1, shade);
+                Assert.Equal(at, Player.Instance.transform.position);
+                Assert.Equal(new Vector3(10, 0, 0), taxi.transform.position);
+                Assert.Contains(PlayerJoystickController.UserInteractionOperationSet.Move, Player.Instance.GetComponent<PlayerJoystickController>().opSet);
+                taxi.SendMessage("OnTriggerExit", player);
+                PlayerLoop.Run(3);
+            }
+        }
+
+        [Fact]
+        public void W8_CancelGetsOut()
+        {
+            Click(Board(), "Cancel");
+            Assert.True(Ride(() => Player.Instance.transform.parent == null, 1));
+            Assert.Equal(new Vector3(10, -0.5f, -10), Player.Instance.transform.position);
+            Assert.Equal(new Vector3(10, 0, 0), taxi.transform.position);
+        }
+    }
+}
