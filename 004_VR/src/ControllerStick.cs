@@ -140,9 +140,6 @@ public class ControllerStick : MonoBehaviour
 
             //给顶点，UV和三角形赋值
             int pointCount = centerLine.Count;//中心点个数
-            // This local ring size shadows the public circlePointCount field for the vertex and
-            // index layout.
-            int circlePointCount = 20;//圆周点个数
             int vCount = pointCount * circlePointCount;
             // Arrays are reused while the point count is stable, which avoids allocating on every
             // rebuild.
@@ -151,7 +148,7 @@ public class ControllerStick : MonoBehaviour
             if (uvs == null || uvs.Length != vCount)
                 uvs = new Vector2[vCount];
             // Each quad between adjacent rings takes two triangles, or 6 indices. For example, 4
-            // points give 3 * 20 * 6 = 360.
+            // points give 3 * 10 * 6 = 180.
             int trangleIndicesCount = (pointCount - 1) * circlePointCount * 6;
             if (triangles == null || triangles.Length != trangleIndicesCount)
                 triangles = new int[trangleIndicesCount];

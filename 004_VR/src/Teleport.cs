@@ -230,7 +230,7 @@ public class Teleport : MonoBehaviour
                 {
                     if (m_HandLimit < 0)
                     {
-                        if (value > 0)
+                        if (value >= 0)
                         {
                             if (HoveringHands.Count > value)
                             {

@@ -28,7 +28,7 @@ namespace Game.Tests.VR
         public SpeechTests()
         {
             PlayerLoop.Reset();
-            MainApp.Boot();
+            new GameObject("[MainApp]").AddComponent<MainApp>();
             WebSocketLink.Url = service.Url;
             vta = new WebSocketOfVTA();
         }

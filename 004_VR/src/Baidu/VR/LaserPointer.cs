@@ -92,7 +92,7 @@ namespace Baidu.VR
         {
             if (pointer == null && pointerPrefab)
             {
-                pointer = Instantiate(pointerPrefab);
+                pointer = Instantiate(pointerPrefab, transform);
             }
             else if (pointer == null && pointerEvent)
             {

@@ -71,7 +71,7 @@ namespace Baidu.VR
                                 simulatorTouch.phase = TouchPhase.Moved;
                                 simulatorTouch.position = Input.mousePosition;
                             }
-                            else if (simulatorTouch.phase == TouchPhase.Moved)
+                            else if (simulatorTouch.phase != TouchPhase.Ended)
                             {
                                 simulatorTouch.phase = TouchPhase.Ended;
                                 simulatorTouch.position = Input.mousePosition;

@@ -1,0 +1,213 @@
+using System.Collections.Generic;
+using System.Linq;
+using Baidu.VR;
+using Baidu.VR.Zion.Global.Event;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.VR
+{
+    // A7 VR pointer (004): the input module drives LaserPointer, the cursor's PointerEvent, Teleport
+    // and TouchEventModule from the engine's mouse and touch input; ControllerStick draws the stick.
+    public class PointerTests
+    {
+        // A smart-home hall as the scene holds it: the hot-fix's buttons are host TeleportEventListeners 5 m ahead of the head.
+        const string Hall = @"
+SmartHome
+  : NetworkCustomStatus
+  : XRBehaviourUnity scriptClassName=Hotfix.Custom.WorldCongress.ZhinengJiaJu ExtralDatas=[@Girl, @Rest, @Study, @Recreation, @GetUp]
+  Girl
+    : baidu_renwu2_controller
+  Rest
+    : Transform localPosition=1,1.6,5
+    : BoxCollider
+    : TeleportEventListener
+  Study
+    : TeleportEventListener
+  Recreation
+    : TeleportEventListener
+  GetUp
+    : TeleportEventListener
+";
+        static readonly Vector3 Eye = new Vector3(1, 1.6f, 0);
+        readonly List<string> events = new List<string>();
+
+        public PointerTests()
+        {
+            PlayerLoop.Reset();
+            new GameObject("EventSystem").AddComponent<LaserPointerInputModule>();
+            Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
+        }
+
+        // A head camera at the eye, looking along +z, and its laser pointer.
+        static LaserPointer Laser(Teleport.GazeType type, GameObject cursorPrefab = null)
+        {
+            var head = new GameObject("Head");
+            head.transform.position = Eye;
+            head.AddComponent<Camera>();
+            var go = new GameObject("Laser");
+            go.SetActive(false);
+            go.transform.SetParent(head.transform, false);
+            var laser = go.AddComponent<LaserPointer>();
+            laser.gazeType = type;
+            laser.pointerPrefab = cursorPrefab;
+            go.SetActive(true);
+            return laser;
+        }
+
+        // A button 5 m ahead whose hovers and clicks are written to events.
+        TeleportEventListener Button()
+        {
+            var go = new GameObject("Button");
+            go.transform.position = Eye + new Vector3(0, 0, 5);
+            go.AddComponent<BoxCollider>();
+            var button = go.AddComponent<TeleportEventListener>();
+            button.onHoverEnter += t => events.Add("enter " + t);
+            button.onHoverExit += t => events.Add("exit " + t);
+            button.onTriggerClick += t => events.Add("click " + t);
+            return button;
+        }
+
+        static void Click()
+        {
+            Input.SetMouseButton(0, true);
+            PlayerLoop.Step();
+            Input.SetMouseButton(0, false);
+            PlayerLoop.Step();
+        }
+
+        static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"{expected} != {actual}");
+
+        [Fact]
+        public void The_mouse_ray_hits_a_collider_and_the_cursor_sits_at_the_hit_scaled_by_distance()
+        {
+            var box = new GameObject("Box");
+            box.transform.position = Eye + new Vector3(2, 0, 8);
+            box.AddComponent<BoxCollider>();
+            var laser = Laser(Teleport.GazeType.Mouse, new GameObject("Cursor"));
+            // 270 px right of centre on a 1080 px high screen with a 60° view: x/z = 0.25 * 2 tan 30°
+            Input.mousePosition += new Vector3(270, 0);
+
+            PlayerLoop.Step();
+
+            Assert.Same(box, laser.CurHitObject);
+            var hit = Eye + new Vector3(7.5f * 0.5f * Mathf.Tan(30 * Mathf.Deg2Rad), 0, 7.5f);
+            var cursor = hit + (hit - Eye).normalized * laser.pointerDistance;
+            Near(cursor, laser.pointer.transform.position);
+            float scale = Mathf.Tan(30 * Mathf.Deg2Rad) / Mathf.Tan(60 * Mathf.Deg2Rad) * Vector3.Distance(cursor, Eye) * laser.pointerScaleCoefficient;
+            Near(Vector3.one * scale, laser.pointer.transform.localScale);
+        }
+
+        [Fact]
+        public void Hover_and_trigger_click_reach_the_hot_fix_buttons()
+        {
+            new GameObject("StartPoint");
+            var hall = PrefabFile.Parse(Hall);
+            var rest = hall.transform.Find("Rest").GetComponent<TeleportEventListener>();
+            rest.onHoverEnter += t => events.Add("enter " + t);
+            rest.onHoverExit += t => events.Add("exit " + t);
+            Laser(Teleport.GazeType.Mouse);
+
+            PlayerLoop.Step();
+            Click();
+            Input.mousePosition = Vector3.zero;
+            PlayerLoop.Step();
+
+            Assert.Equal(new[] { "enter Mouse", "exit Mouse" }, events);
+            Assert.Equal("Rest", hall.transform.Find("Girl").GetComponent<baidu_renwu2_controller>().LastAction);
+        }
+
+        [Fact]
+        public void A_laser_click_on_a_registered_world_canvas_clicks_the_button_under_it()
+        {
+            var canvas = PrefabFile.Parse(@"
+Canvas
+  : RectTransform localPosition=1,1.6,3 sizeDelta=2,2
+  : Canvas renderMode=WorldSpace
+  : GraphicRaycaster
+  : AddEventSystemGUI
+  Ok
+    : RectTransform sizeDelta=1,1
+    : Image
+    : Button
+    Label
+      : RectTransform sizeDelta=1,0.5 localPosition=0,0,-0.01
+      : Text text=OK
+");
+            int clicks = 0;
+            canvas.transform.Find("Ok").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => clicks++);
+            var laser = Laser(Teleport.GazeType.Mouse);
+            PlayerLoop.Step();
+
+            Click();
+
+            Assert.Equal("Label", laser.CurHitObject.name);
+            Assert.Equal(1, clicks);
+        }
+
+        [Fact]
+        public void The_count_down_reticle_clicks_once_after_two_seconds()
+        {
+            var cursor = new GameObject("Reticle");
+            cursor.AddComponent<MeshRenderer>();
+            cursor.AddComponent<ReticleCountDown>();
+            Button();
+            Laser(Teleport.GazeType.ReticleCountDown, cursor);
+
+            PlayerLoop.Run(1.9f);
+            Assert.DoesNotContain("click ReticleCountDown", events);
+            PlayerLoop.Run(3f);
+
+            Assert.Single(events, "click ReticleCountDown");
+        }
+
+        [Fact]
+        public void A_quick_tap_in_the_editor_is_a_touch_click()
+        {
+            Application.platform = RuntimePlatform.WindowsEditor;
+            Button();
+            Laser(Teleport.GazeType.Touch);
+            PlayerLoop.Step();
+
+            Click();
+
+            Assert.Contains("click Touch", events);
+        }
+
+        [Fact]
+        public void Lowering_the_hand_limit_to_zero_ends_the_hover()
+        {
+            var button = Button();
+            Laser(Teleport.GazeType.Mouse);
+            PlayerLoop.Step();
+
+            button.HandLimit = 0;
+
+            Assert.Equal(new[] { "enter Mouse", "exit Mouse" }, events);
+        }
+
+        class Drawer : MonoBehaviour, IStickDrawer
+        {
+            public bool IsValid() => true;
+            public List<Vector3> GetKeyPoints() => new List<Vector3> { Vector3.zero, Vector3.forward };
+        }
+
+        [Fact]
+        public void The_stick_rings_have_the_set_point_count_and_uv_v_stays_within_one()
+        {
+            var hand = new GameObject("Hand");
+            hand.AddComponent<Drawer>();
+            var stick = new GameObject("Stick");
+            stick.transform.SetParent(hand.transform, false);
+            stick.AddComponent<MeshFilter>();
+            stick.AddComponent<MeshRenderer>();
+            stick.AddComponent<ControllerStick>().circlePointCount = 12;
+
+            PlayerLoop.Step();
+
+            var mesh = stick.GetComponent<MeshFilter>().mesh;
+            Assert.Equal(2 * 12, mesh.vertices.Length);
+            Assert.InRange(mesh.uv.Max(uv => uv.y), 0.9f, 1f);
+        }
+    }
+}
