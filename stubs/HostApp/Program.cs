@@ -56,6 +56,8 @@ namespace HostApp
             GameServer.Start(data, account);
             using var speech = SpeechService.Start();
             ALLATRO.Avatariaw.WebSocketLink.Url = speech.Url;
+            using var avatar = AvatarService.Start();
+            ALLATRO.Nuwa.NetworkManager_SCI.Url = avatar.Url;
             AssetsCenter.Platform = platform;
             ClientManager.Instance.DevelopVersion = build == "develop";
             ClientManager.Instance.AuditVersion = build == "audit";
@@ -146,7 +148,7 @@ namespace HostApp
             }
         }
 
-        /// <summary>An active object by path from a root, "Canvas/Window(Clone)/Ok"; "(Clone)" may be left out.</summary>
+        /// <summary>An active object by path from a root, "Canvas/Window(Clone)/Ok"; "(Clone)" may be left out, "Item[2]" is the third Item.</summary>
         static GameObject Find(string path, bool inactive = false)
         {
             var names = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
@@ -156,8 +158,9 @@ namespace HostApp
                 found = root;
                 foreach (var name in names.Skip(1))
                 {
+                    int open = name.EndsWith("]") ? name.LastIndexOf('[') : -1, nth = open > 0 ? int.Parse(name[(open + 1)..^1]) : 0;
                     found = Enumerable.Range(0, found.childCount).Select(found.GetChild)
-                        .FirstOrDefault(c => (inactive || c.gameObject.activeInHierarchy) && Is(c, name));
+                        .Where(c => (inactive || c.gameObject.activeInHierarchy) && Is(c, open > 0 ? name[..open] : name)).Skip(nth).FirstOrDefault();
                     if (found == null) break;
                 }
                 if (found != null) break;

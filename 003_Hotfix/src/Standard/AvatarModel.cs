@@ -69,9 +69,9 @@ namespace Hotfix.Standard
 
             // OtherData must parse as an integer or Awake throws. The same staticId keys the
             // static part, colour and bone tables, and its parity picks the gender: even is
-            // Female, odd is Male.
+            // Male, odd is Female (style * 2 + gender).
             this.staticId = int.Parse(this.BaseMono.OtherData);
-            this.avatarGender = this.staticId % 2 == 0 ? AvatarGender.Female : AvatarGender.Male;
+            this.avatarGender = this.staticId % 2 == 1 ? AvatarGender.Female : AvatarGender.Male;
 
             this.modelRotateRoot = BaseMono.ExtralDatas[0].parama;
             this.headBoneRoot = BaseMono.ExtralDatas[1].parama;
@@ -83,7 +83,7 @@ namespace Hotfix.Standard
             this.braceletRoot = BaseMono.ExtralDatas[7].parama;
             this.badgeRoot = BaseMono.ExtralDatas[8].parama;
 
-            if (this.BaseMono.ExtralDatas.Count >= 10)
+            if (this.BaseMono.ExtralDatas.Count >= 13)
             {
                 this.modelLight = BaseMono.ExtralDatas[9].parama.GetComponent<Light>();
                 this.modelCamera = BaseMono.ExtralDatas[10].parama.GetComponent<Camera>();

@@ -120,12 +120,13 @@ namespace Baidu.VR.Zion
 
         public void ASRStartRecord(Action<bool, string, string> onResult, float maxSeconds, float silenceSeconds, float minSeconds) => pending = onResult;
 
-        /// <summary>The device heard text: the recording ends with it.</summary>
+        /// <summary>The device heard text: the recording ends with it (nothing heard: it fails).</summary>
         public void Recognize(string text)
         {
             var callback = pending;
             pending = null;
-            callback?.Invoke(true, "", text);
+            if (string.IsNullOrWhiteSpace(text)) callback?.Invoke(false, "没有听清，请再说一遍", "");
+            else callback?.Invoke(true, "", text);
         }
     }
 }

@@ -144,7 +144,7 @@ namespace Hotfix.Standard.UI
                 
                 // 将当前小人信息传递给捏脸界面
                 AvatarModelManager.Instance.MarkAsSelfModel(AvatarStyle.Style_5, curGender);
-                AvatarModelManager.Instance.DestroyCachedAvatarModel();
+                AvatarModelManager.Instance.DestroyCachedAvatarModel(false);
                 onToEdit?.Invoke();
             }
             else if (EventType == "toauto")
@@ -378,7 +378,7 @@ namespace Hotfix.Standard.UI
             }
 
             OpenLodingGame();
-            yield return sciNetwork.Request();
+            if (isSuccess) yield return sciNetwork.Request();
 
             if (isSuccess)
             {
@@ -412,11 +412,11 @@ namespace Hotfix.Standard.UI
             {
                 isOk = false;
             }
-            if (isSuccess && isOk)
+            var gender = AboutGender.GenderTag.IndexOf(sciNetwork.Gender);
+            if (isSuccess && isOk && gender >= 0)
             {
                 // The gender tag's index is mapped by 1 - index, so index 0 becomes enum value 1
-                // and index 1 becomes 0. A tag not in the list gives -1 and maps to 2.
-                var gender = AboutGender.GenderTag.IndexOf(sciNetwork.Gender);
+                // and index 1 becomes 0. An answer without a known gender counts as a failure.
                 PreviewAvatar((AvatarGender)(1 - gender));
 
                 // 设置捏脸骨骼点信息
