@@ -44,7 +44,8 @@ namespace Game.Tests.Parts
         [Fact]
         public void DataManager_reads_the_node_table_from_its_json_file()
         {
-            var nodes = InnerClassSingleton<NodeInfoDataManager>.GetInstance();
+            // A fresh manager reads from this test's folder (the shared one may have been made by a start-up elsewhere).
+            var nodes = (NodeInfoDataManager)Activator.CreateInstance(typeof(NodeInfoDataManager), true);
 
             Run(nodes.UnityWebRequestReadLitJsonData());
 
