@@ -36,6 +36,7 @@ namespace Hotfix.Standard
             {
                 JsonData data = fulljson.GetValue(key);
                 BackpackItemsDetailsConfig temp = new BackpackItemsDetailsConfig();
+                temp.ItemType = data.GetValue<int>("ItemType", 0);
                 temp.StackNum = data.GetValue<int>("StackNum", 0);
                 temp.CanUse = data.GetValue<int>("CanUse", 0);           
                 temp.ItemName = data.GetValue<string>("ItemName", "default");          
@@ -54,6 +55,7 @@ namespace Hotfix.Standard
 
     internal class BackpackItemsDetailsConfig : ZData
     {
+        public int ItemType;
         public int StackNum;
         public int CanUse;
         public string ItemName;

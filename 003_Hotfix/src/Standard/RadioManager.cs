@@ -175,9 +175,9 @@ namespace Hotfix.Standard
             var realSecond = Time.realtimeSinceStartup;
             // Real time is used so the polling gap is not affected by Time.timeScale.
             var forceGap = realSecond - _lastCheck;
-            // Polling only happens while the stream is live and wanted. It retries every 60 s
-            // after a failed or absent link and refreshes every 600 s once linked.
-            if (radioState != 0 && isPlay)
+            // Polling only happens while the stream is wanted and live or not linked. It retries
+            // every 60 s after a failed or absent link and refreshes every 600 s once linked.
+            if ((radioState != 0 || !_isLink) && isPlay)
             {
                 // The audio object follows the player only on every other frame.
                 if (Time.frameCount % 2 == 0)

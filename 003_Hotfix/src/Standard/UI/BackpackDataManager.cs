@@ -28,8 +28,8 @@ namespace Hotfix.Standard.UI
         private Dictionary<ulong, PackItem> m_totalItems = null;
         private Dictionary<int, ZData> m_totalPackageItems = new Dictionary<int, ZData>();
         /// <summary>
-        /// Adds ten sample items. It is only called when the package is empty, because
-        /// Dictionary.Add throws on a repeated nId key (keys 1 to 10 here).
+        /// Adds ten sample items (development data: m_totalItems is the host's package, so
+        /// Refresh does not call it).
         /// </summary>
         private void CreateFalseData()
         {
@@ -131,12 +131,6 @@ namespace Hotfix.Standard.UI
         {
             m_totalPackageItems.Clear();
             m_totalItems = Baidu.VR.Singleton2<ClientManager>.Instance.Package;
-            if (m_totalItems.Keys.Count == 0)
-            {
-                // The sample items go into m_totalItems before grouping, so they are grouped like
-                // real items.
-                CreateFalseData();
-            }
             foreach (var key in m_totalItems.Keys)
             {
                 PackItem item = m_totalItems[key];
@@ -147,7 +141,7 @@ namespace Hotfix.Standard.UI
                 // looked up as "10001".
                 string staticIdStr = item.nStaticId.ToString();
                 var packItemTypeCfg = config.Items[staticIdStr];
-                int type = config.ItemType;
+                int type = packItemTypeCfg.ItemType;
                 // A category's group is created when its first item arrives, so categories with no
                 // items never get a group.
                 if (!m_totalPackageItems.ContainsKey(type))

@@ -156,9 +156,7 @@ namespace Hotfix.Standard.UI.Bracelet
                         Zion.Instance.uiCanvas.Open(giftCenterWindow);
                         t.closeClickEvent += () =>
                         {
-                            // Closes the object that raised the event, while the gift window
-                            // itself is destroyed.
-                            Zion.Instance.uiCanvas.Close(go);
+                            Zion.Instance.uiCanvas.Close(giftCenterWindow);
                             Object.Destroy(giftCenterWindow);
                         };
                     };
@@ -570,12 +568,12 @@ namespace Hotfix.Standard.UI.Bracelet
         /// </summary>
         private void OnClickOpenMicBtn()
         {
-            // The voice start message asks for the mic off and the speaker on; the buttons swap
-            // even when permission is missing.
+            // The voice start message asks for the mic and the speaker on; the buttons swap even
+            // when permission is missing.
             if (ZionDeviceInterface.Instance.HasUserAuthorizedPermission(PermissionType.RECORD_AUDIO))
             {
                 StartVoice voice = new StartVoice();
-                voice.enableMic = false;
+                voice.enableMic = true;
                 voice.enableSpeaker = true;
                 MessageDispatcher.SendMessageData(Type.START_VOICE.ToString(), voice);
             }

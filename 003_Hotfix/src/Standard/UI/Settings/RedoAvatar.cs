@@ -46,9 +46,8 @@ namespace Hotfix.Standard.UI.Settings
     public bool consentSignContract = false;
     public bool IsToAuto;
     /// <summary>
-    /// Static and never cleared inside this class. Once a Return from the gender window sets it,
-    /// the model-building part of the loop is skipped on every later pass until other code resets
-    /// it.
+    /// Set by a Return from the gender window, so that pass skips the model building and goes back
+    /// to the name step; each new gender step clears it.
     /// </summary>
     public static bool isReturnCheckCreateName = false;
 
@@ -309,6 +308,7 @@ namespace Hotfix.Standard.UI.Settings
       ChooseGender chooseGender;
       public CheckChooseGender()
       {
+        RedoAvatar.isReturnCheckCreateName = false;
         Addressables.InstantiateAsync(AssetsCenter.Instance.GetAssetsPath("UI/ChooseGenderWindow.prefab")).Completed += OnChooseGenderLoadComplete;
       }
       ~CheckChooseGender()

@@ -541,7 +541,7 @@ namespace Hotfix.Standard.UI.Settings
         /// <param name="content"></param>
         private void ChangeNameTips(string content)
         {
-            changeNameTips.transform.GetComponentInChildren<Text>().text = content;
+            changeNameTips.transform.GetComponentInChildren<Text>(true).text = content;
             changeNameTips.gameObject.SetActive(true);
             // Each call starts its own 2-second close. A tip shown shortly after another can be
             // hidden early by the earlier coroutine.
@@ -645,7 +645,7 @@ namespace Hotfix.Standard.UI.Settings
             // Only the first role is used, and only when at least one exists.
             if (DllMain.roles != null && DllMain.roles.Length > 0)
             {
-                Editor.GetComponentInChildren<Text>().text = currentRoleName = DllMain.roles[0].name;
+                Editor.GetComponentInChildren<Text>(true).text = currentRoleName = DllMain.roles[0].name;
             }
 
             ShowChangeName(false);
@@ -678,11 +678,9 @@ namespace Hotfix.Standard.UI.Settings
             this.leftHandElectric = tab_status.transform.Find("LeftHandElectric").GetComponentsInChildren<Image>(true);
             this.rightHandElectric = tab_status.transform.Find("RightHandElectric").GetComponentsInChildren<Image>(true);
 
+            // OnEnable ran before this, when the refresh still exited at once: start it again now.
             _initStatus = true;
-            if (updateTabStatus == null)
-            {
-                updateTabStatus = CoroutineZion.Instance.StartCoroutine(UpdateTabStatus());
-            }
+            updateTabStatus = CoroutineZion.Instance.StartCoroutine(UpdateTabStatus());
         }
 
         private void InitItemShow()
@@ -1112,13 +1110,13 @@ namespace Hotfix.Standard.UI.Settings
 
                         characterComponent.SetAvatarModel(curAvatarModel);
 
-                        // The stored look is sent as JSON. A null face or equipment becomes an
-                        // empty string, and the name is whatever rename is still pending.
+                        // The stored look is sent as JSON with the current name. A null face or
+                        // equipment becomes an empty string.
                         characterComponent.onStore += () =>
                         {
                             Message.ChangeRole msg = new Message.ChangeRole();
                             msg.role = new Message.Role();
-                            msg.role.name = changeRoleName;
+                            msg.role.name = currentRoleName;
                             AvatarFaceData faceData = curAvatarModel.GetCurAvatarFaceData();
                             msg.role.faces = faceData == null ? "" : JsonMapper.ToJson(faceData);
                             AvatarEquipmentData equipmentData = curAvatarModel.GetCurEquipmentData();
@@ -1217,9 +1215,7 @@ namespace Hotfix.Standard.UI.Settings
                             Zion.Instance.uiCanvas.Open(giftCenterWindow);
                             giftCenter.closeClickEvent += () =>
                             {
-                                // This closes go, the object that raised the GiftCenter event,
-                                // rather than giftCenterWindow.
-                                Zion.Instance.uiCanvas.Close(go);
+                                Zion.Instance.uiCanvas.Close(giftCenterWindow);
                             };
                         };
                 }
@@ -1453,13 +1449,13 @@ namespace Hotfix.Standard.UI.Settings
                 {
                     if (DllMain.roles != null && DllMain.roles.Length > 0)
                     {
-                        // Name precedence: CreateName.roleName wins when it is set. Otherwise the
-                        // pending changeRoleName is used. If both are empty, the current name is
-                        // kept.
+                        // Name precedence: the pending changeRoleName wins when it is set. Otherwise
+                        // CreateName.roleName (a redone avatar) is used. If both are empty, the
+                        // current name is kept.
                         currentRoleName =
-                            string.IsNullOrEmpty(CreateName.roleName) ? string.IsNullOrEmpty(changeRoleName)
+                            string.IsNullOrEmpty(changeRoleName) ? string.IsNullOrEmpty(CreateName.roleName)
                                 ? currentRoleName
-                                : changeRoleName : CreateName.roleName;
+                                : CreateName.roleName : changeRoleName;
                         // The new name is written both to the button label and to
                         // DllMain.roles[0]. The pending name is then cleared so a later ChangeRole
                         // event does not reuse it.
