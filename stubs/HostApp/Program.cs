@@ -61,6 +61,8 @@ namespace HostApp
             AssetsCenter.Platform = platform;
             ClientManager.Instance.DevelopVersion = build == "develop";
             ClientManager.Instance.AuditVersion = build == "audit";
+            using var qr = QRService.Start();
+            HttpProtocol.QRCODE_URL = qr.Url;
             MainApp.Boot();
             dllMain = XRBehaviourUnity.FindClass("Hotfix.DllMain");
             if (dllMain == null) Debug.LogError("HostApp: the hot-fix has no Hotfix.DllMain");

@@ -224,8 +224,9 @@ namespace UnityEngine
                 else if (type == "IEND") break;
                 o = p + len + 4;
             }
-            if (depth != 8 || interlace != 0 || w <= 0 || h <= 0) return false;
-            int ch = ctype == 0 ? 1 : ctype == 2 ? 3 : ctype == 3 ? 1 : ctype == 4 ? 2 : 4, stride = w * ch;
+            // 8-bit samples, or 1/2/4-bit grey or palette indices packed into bytes.
+            if ((depth != 8 && (depth > 4 || ctype % 3 != 0)) || interlace != 0 || w <= 0 || h <= 0) return false;
+            int ch = ctype == 0 ? 1 : ctype == 2 ? 3 : ctype == 3 ? 1 : ctype == 4 ? 2 : 4, stride = (w * ch * depth + 7) / 8, bpp = Math.Max(1, ch * depth / 8);
             var raw = new MemoryStream();
             idat.Position = 2;
             using (var d = new DeflateStream(idat, CompressionMode.Decompress)) d.CopyTo(raw);
@@ -238,11 +239,13 @@ namespace UnityEngine
                 int f = r[y * (stride + 1)]; Array.Copy(r, y * (stride + 1) + 1, cur, 0, stride);
                 for (int i = 0; i < stride; i++)
                 {
-                    int a = i >= ch ? cur[i - ch] : 0, b = prev[i], c = i >= ch ? prev[i - ch] : 0;
+                    int a = i >= bpp ? cur[i - bpp] : 0, b = prev[i], c = i >= bpp ? prev[i - bpp] : 0;
                     int add = f == 1 ? a : f == 2 ? b : f == 3 ? (a + b) / 2 : f == 4 ? Paeth(a, b, c) : 0;
                     cur[i] = (byte)(cur[i] + add);
                 }
                 int row = (h - 1 - y) * w;
+                var packed = cur;
+                if (depth < 8) { cur = new byte[w]; for (int x = 0; x < w; x++) cur[x] = (byte)((packed[x * depth / 8] >> (8 - depth - x * depth % 8) & (1 << depth) - 1) * (ctype == 0 ? 255 / ((1 << depth) - 1) : 1)); }
                 for (int x = 0; x < w; x++)
                 {
                     int i = x * ch;
@@ -250,7 +253,7 @@ namespace UnityEngine
                         : ctype == 2 ? new Color32(cur[i], cur[i + 1], cur[i + 2], 255) : ctype == 6 ? new Color32(cur[i], cur[i + 1], cur[i + 2], cur[i + 3])
                         : new Color32(pal[cur[i] * 3], pal[cur[i] * 3 + 1], pal[cur[i] * 3 + 2], trns != null && cur[i] < trns.Length ? trns[cur[i]] : (byte)255);
                 }
-                var t = prev; prev = cur; cur = t;
+                cur = prev; prev = packed;
             }
             return true;
         }

@@ -40,6 +40,8 @@ namespace Baidu.VR.Zion.Internal
         public static string VOTE => VoteUrl + "/vote/vote";
         public static string CANCLE_VOTE => VoteUrl + "/vote/cancel";
         public static string GET_NUM_VOTES => VoteUrl + "/vote/num";
+        /// <summary>The QR-code service (Server.QRService), in place of the one the hot-fix names.</summary>
+        public static string QRCODE_URL = "http://127.0.0.1:8601/qrcode/api/v1/qrcode/genqrcode";
     }
 
     /// <summary>The account (passport) centre.</summary>

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
 using Baidu.VR.Zion;
+using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Hotfix.Standard.Core;
 
@@ -74,7 +75,16 @@ namespace Hotfix.Standard.UI
             HttpContent jsonData = new StringContent(JsonMapper.ToJson(json));
             jsonData.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             HttpClient httpClient = new HttpClient();
-            HttpResponseMessage response = httpClient.PostAsync("http://qrservice.portal.example/qrcode/api/v1/qrcode/genqrcode", jsonData).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = httpClient.PostAsync(HttpProtocol.QRCODE_URL, jsonData).Result;
+            }
+            catch (AggregateException e)
+            {
+                Debug.LogError("genqrcode error: " + e.InnerException?.Message);
+                return;
+            }
             if (response.IsSuccessStatusCode)
             {
                 var readResult = response.Content.ReadAsStringAsync();

@@ -1253,7 +1253,7 @@ namespace Hotfix.Standard.UI.Settings
                     HttpClient httpClient = new HttpClient();
                     // .Result blocks the calling thread until the HTTP response arrives, and the
                     // UI event handler waits on it.
-                    HttpResponseMessage response = httpClient.PostAsync("http://qrservice.example/qrcode/api/v1/qrcode/genqrcode", content).Result;
+                    HttpResponseMessage response = httpClient.PostAsync(HttpProtocol.QRCODE_URL, content).Result;
                     if (response.IsSuccessStatusCode)
                     {
                         var responseMsg = response.Content.ReadAsStringAsync();

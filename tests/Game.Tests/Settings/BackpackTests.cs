@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Linq;
+using Baidu.VR.Zion;
+using Baidu.VR.Zion.Internal;
+using Baidu.VR.Zion.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.Settings
+{
+    public class BackpackTests
+    {
+        static string[] Names(GameObject list) =>
+            list.GetComponentsInChildren<Text>().Where(t => t.name == "Name").Select(t => t.text).ToArray();
+
+        [Fact]
+        public void H15_ItemsByTypeTab_Details_UseLowersTheCount()
+        {
+            World.Start(4);
+            var window = World.Open("UI/BackpackWindow.prefab");
+            PlayerLoop.Run(1.5f);
+            var tabs = World.Find(window, "Tabs").transform;
+            var lists = World.Find(window, "Lists").transform;
+            Assert.Equal(new[] { "道具", "卡券", "装扮" }, tabs.GetComponentsInChildren<Text>().Select(t => t.text));
+            Assert.Equal(new[] { "贝壳", "纪念徽章" }, Names(lists.GetChild(0).gameObject));
+            UIEventSenderSend(tabs.GetChild(1).gameObject);
+            Assert.Equal(new[] { "优惠券" }, Names(lists.GetChild(1).gameObject));
+            Assert.False(lists.GetChild(0).gameObject.activeSelf);
+            UIEventSenderSend(tabs.GetChild(2).gameObject);
+            Assert.Equal(new[] { "头像框" }, Names(lists.GetChild(2).gameObject));
+
+            UIEventSenderSend(tabs.GetChild(0).gameObject);
+            var shells = lists.GetChild(0).Find("Viewport/Content").GetChild(0).gameObject;
+            UIEventSenderSend(shells);
+            PlayerLoop.Step(2);
+            var details = World.Find(window, "ItemDetails(Clone)");
+            Assert.Equal("捡到的贝壳，可以兑换礼品", World.Text(details, "Details"));
+            World.Click(shells, "More");
+            PlayerLoop.Step(1);
+            World.Click(shells, "UseBtns/Use");
+            Assert.Equal("x 11", World.Text(shells, "Num"));
+            Assert.False(World.Find(shells, "UseBtns").activeSelf);
+        }
+
+        [Fact]
+        public void H15_AnEmptyPackageShowsTheEmptyNote()
+        {
+            World.Start(4, "xiaodu");
+            var window = World.Open("UI/BackpackWindow.prefab");
+            PlayerLoop.Run(1.5f);
+            Assert.True(World.Find(window, "None").activeSelf);
+            Assert.Empty(ClientManager.Instance.Package);
+        }
+
+        static void UIEventSenderSend(GameObject go)
+        {
+            Baidu.VR.Zion.Internal.ILRuntimeAddition.UIEventSender.Send(go, "Click");
+            PlayerLoop.Step(1);
+        }
+
+        [Fact]
+        public void H15_QRWindowShowsTheQRImage_OrItsFailureTextWithoutTheService()
+        {
+            World.Start(1);
+            var errors = new List<string>();
+            Application.LogCallback log = (m, s, t) => { if (t == LogType.Error) errors.Add(m); };
+            Application.logMessageReceived += log;
+            using (var service = QRService.Start())
+            {
+                HttpProtocol.QRCODE_URL = service.Url;
+                var window = World.Open("UI/BackpackQRWindow.prefab");
+                var sprite = World.Find(window, "HomePage/Icon").GetComponent<Image>().sprite;
+                Assert.True(sprite != null && sprite.texture.width >= 21 * 4);
+                Assert.Equal(new[] { "https://vr.portal.example/product/xirang" }, service.Encoded);
+            }
+            Assert.Empty(errors);
+            var again = World.Open("UI/BackpackQRWindow.prefab");
+            Assert.Null(World.Find(again, "HomePage/Icon").GetComponent<Image>().sprite);
+            Application.logMessageReceived -= log;
+            Assert.StartsWith("genqrcode error: ", errors.Single());
+        }
+    }
+}

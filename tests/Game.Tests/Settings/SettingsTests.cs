@@ -1,0 +1,158 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Baidu.VR;
+using Baidu.VR.Internal.Core.Utils;
+using Baidu.VR.Zion;
+using Baidu.VR.Zion.Internal;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
+using Baidu.VR.Zion.Server;
+using Baidu.Zion.Internal.UI;
+using Hotfix;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.Settings
+{
+    // In-process runs of the settings area's windows after the start-up into the big world: the windows are
+    // opened the way their openers (the HUD, the bracelet menu) open them.
+    static class World
+    {
+        public static void Start(int platform, string account = null)
+        {
+            PlayerLoop.Reset();
+            // The radio keeps the first instance it meets (one per program run).
+            typeof(Hotfix.Standard.RadioManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            GameServer.Start(account: account);
+            DllMain.DllLoaded();
+            DllMain.Main(platform);
+            Assert.True(PlayerLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BigWorld", 30));
+            PlayerLoop.Run(1);
+        }
+
+        /// <summary>Instantiates the window at address and opens it on the canvas, as its opener does.</summary>
+        public static GameObject Open(string address)
+        {
+            GameObject window = null;
+            Addressables.InstantiateAsync(address).Completed += h => Hotfix.Standard.Zion.Instance.uiCanvas.Open(window = h.Result);
+            PlayerLoop.Step(2);
+            Assert.NotNull(window);
+            return window;
+        }
+
+        /// <summary>Calls a method of the hot-fix script on go (the index-th XRBehaviourUnity).</summary>
+        public static object Call(GameObject go, string method, params object[] args)
+        {
+            var script = go.GetComponents<XRBehaviourUnity>()[0].DllClass;
+            return script.GetType().GetMethod(method).Invoke(script, args);
+        }
+
+        public static GameObject Find(GameObject root, string path) => root.transform.Find(path).gameObject;
+        public static string Text(GameObject root, string path) => Find(root, path).GetComponent<Text>().text;
+        public static void Click(GameObject root, string path) => Find(root, path).GetComponent<Button>().onClick.Invoke();
+        public static void Event(GameObject root, string path, string type) => UIEventSender.Send(Find(root, path), type);
+        public static T Only<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Single();
+    }
+
+    public class SettingsTests
+    {
+        static GameObject OpenSettings(int tab)
+        {
+            World.Start(4);
+            var window = World.Open("UI/SettingsWindow.prefab");
+            World.Call(window, "ShowTab", tab);
+            PlayerLoop.Run(0.5f);
+            return window;
+        }
+
+        [Fact]
+        public void H14_SettingsTab_MicBlockedWhileForbidden_VoiceRange_Pages_ExitLogin()
+        {
+            var window = OpenSettings(1);
+            var client = ClientManager.Instance;
+            var enabled = World.Find(window, "SettingTab/Micophone/Enabled");
+            Assert.False(enabled.activeSelf);
+            World.Click(window, "SettingTab/Micophone/Disabled");
+            Assert.True(client.GetMicrophoneEnable() && enabled.activeSelf);
+            client.ChatForbid = true;
+            World.Click(window, "SettingTab/Micophone/Enabled");
+            Assert.True(client.GetMicrophoneEnable() && enabled.activeSelf);
+
+            World.Find(window, "SettingTab/VoiceRange/Slider").GetComponent<Slider>().value = 0.3f;
+            Assert.Equal(3f, client.GetVoiceRange(), 3);
+            Assert.Equal("settings_range 3", World.Text(window, "SettingTab/VoiceRange/Text"));
+
+            World.Event(window, "SettingTab/Protocol", "Protocol");
+            PlayerLoop.Step(2);
+            Assert.Equal("https://portal.example/s/agreement", World.Only<CommonWebView>().Url);
+            World.Click(World.Only<CommonWebView>().gameObject, "Close");
+            World.Event(window, "SettingTab/Privacy", "Privacy");
+            PlayerLoop.Step(2);
+            var privacy = UnityEngine.Object.FindObjectsOfType<CommonWebView>().Single(v => v.gameObject.activeInHierarchy);
+            Assert.Equal("https://portal.example/s/privacy", privacy.Url);
+            Assert.False(window.activeSelf);
+            World.Click(privacy.gameObject, "Close");
+            Assert.True(window.activeSelf);
+            World.Event(window, "SettingTab/AboutUs", "AboutUs");
+            PlayerLoop.Step(2);
+            Assert.Equal("当前版本：v-6.0", World.Text(World.Only<CommonRemindWindow>().gameObject, "Version"));
+            World.Only<CommonRemindWindow>().confirmBtn.onClick.Invoke();
+            PlayerLoop.Step(2);
+
+            World.Event(window, "SettingTab/ExitLogin", "ExitLogin");
+            PlayerLoop.Step(2);
+            var dialog = World.Only<CommonRemindWindow>();
+            Assert.Equal("settings_prompt_exitLogin", dialog.content.text);
+            dialog.confirmBtn.onClick.Invoke();
+            PlayerLoop.Step(2);
+            Assert.Null(GameServer.Instance.Session);
+            Assert.False(client.IsLogin || window.activeInHierarchy);
+        }
+
+        [Fact]
+        public void H14_MineTab_ShowsCoins_RefusesAnEmptyName_RenameKeepsTheNewName()
+        {
+            // A name made at the role's creation is still in CreateName.roleName; the rename must not fall back to it.
+            typeof(DllMain).Assembly.GetType("Hotfix.Standard.UI.Role.CreateName").GetField("roleName").SetValue(null, "旧名字");
+            var window = OpenSettings(2);
+            Assert.Equal("1280", World.Text(window, "MineTab/CoinNum"));
+            GameServer.Instance.Execute("coins 1500");
+            PlayerLoop.Step(2);
+            Assert.Equal("1500", World.Text(window, "MineTab/CoinNum"));
+
+            var field = World.Find(window, "MineTab/NameInputField").GetComponent<InputField>();
+            World.Click(window, "MineTab/Editor");
+            Assert.True(field.gameObject.activeSelf);
+            field.text = "";
+            World.Click(window, "MineTab/Confirm");
+            PlayerLoop.Step(2);
+            Assert.Equal("未修改", World.Text(window, "MineTab/ChangeNameTips/Text"));
+            Assert.Equal("希壤探索者", GameServer.Instance.Me.name);
+
+            World.Click(window, "MineTab/Editor");
+            field.text = "新的探索者";
+            World.Click(window, "MineTab/Confirm");
+            PlayerLoop.Step(4);
+            Assert.Equal("新的探索者", GameServer.Instance.Me.name);
+            Assert.Equal("新的探索者", World.Text(window, "MineTab/Editor/Text"));
+            Assert.Equal("新的探索者", DllMain.roles[0].name);
+            typeof(DllMain).Assembly.GetType("Hotfix.Standard.UI.Role.CreateName").GetField("roleName").SetValue(null, "");
+        }
+
+        [Fact]
+        public void H14_Headset_StatusTabShowsClockAndBattery()
+        {
+            World.Start(1);
+            Baidu.VR.Zion.Internal.Core.Native.ZionDeviceInterface.Instance.Battery = 0.57f;
+            var menu = Bracelet.OpenMenu();
+            World.Event(menu, "Btns/Buttons/Setting", "open_setting");
+            PlayerLoop.Run(1.5f);
+            var window = UnityEngine.Object.FindObjectsOfType<Transform>().Single(t => t.name == "SettingsWindow(Clone)").gameObject;
+            Assert.Matches(@"^\d\d:\d\d$", World.Text(window, "StatusTab/Time"));
+            Assert.Equal("57%", World.Text(window, "StatusTab/ElectricTxt"));
+            Assert.True(World.Find(window, "StatusTab/Electric/Level3").activeSelf);
+        }
+    }
+}
