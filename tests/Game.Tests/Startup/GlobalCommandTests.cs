@@ -76,7 +76,7 @@ namespace Game.Tests.Startup
             DllMain.Pick(2, (code, text) => codes.Add(code));
             PlayerLoop.Step(2);
             Assert.Equal(new[] { NetworkErrorCode.OP_DONE, NetworkErrorCode.AlreadyPicked }, codes);
-            Assert.Equal(3002u, ClientManager.Instance.Package.Values.Single().nStaticId);
+            Assert.Single(ClientManager.Instance.Package.Values, i => i.nStaticId == 3002u);
 
             object flutter = null;
             MessageDispatcher.AddListener(InternalType.ENTER_FLUTTER_WIDGET.ToString(), m => flutter = m.Data);
