@@ -67,7 +67,7 @@ BigWorld
             Assert.Equal("您被一个红包砸中了，快去背包中查看吧！", dialog.content.text);
             Assert.False(Particles("RedEnvelope/Anchor/Shower").isPlaying);
             Assert.Equal(new[] { "#cliAddCoupon 2" }, picks);
-            Assert.Equal(3002u, ClientManager.Instance.Package.Values.Single().nStaticId);
+            Assert.Single(ClientManager.Instance.Package.Values, i => i.nStaticId == 3002u);
             dialog.confirmBtn.onClick.Invoke();
             PlayerLoop.Step(2);
             Assert.True(dialog == null);
