@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests.Settings
 {
-    public class BackpackTests
+    public class BackpackTests : WorldTest
     {
         static string[] Names(GameObject list) =>
             list.GetComponentsInChildren<Text>().Where(t => t.name == "Name").Select(t => t.text).ToArray();

@@ -30,7 +30,7 @@ namespace Game.Tests.Settings
         }
     }
 
-    public class BraceletTests
+    public class BraceletTests : WorldTest
     {
         [Fact]
         public void H16_GazeOpensTheMenu_ButtonsOpenTheirWindows_MenuHidesAfter10s_GuideSteps()

@@ -23,8 +23,6 @@ namespace Game.Tests.Settings
         public static void Start(int platform, string account = null)
         {
             PlayerLoop.Reset();
-            // The radio keeps the first instance it meets (one per program run).
-            typeof(Hotfix.Standard.RadioManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             GameServer.Start(account: account);
             DllMain.DllLoaded();
             DllMain.Main(platform);
@@ -56,7 +54,19 @@ namespace Game.Tests.Settings
         public static T Only<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Single();
     }
 
-    public class SettingsTests
+    // The bracelet and the radio keep their instance in statics for the program's run: each test drops them.
+    public abstract class WorldTest : IDisposable
+    {
+        protected WorldTest() => Dispose();
+
+        public void Dispose()
+        {
+            Hotfix.Standard.UI.Bracelet.BraceletModel.Instance = null;
+            typeof(Hotfix.Standard.RadioManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+    }
+
+    public class SettingsTests : WorldTest
     {
         static GameObject OpenSettings(int tab)
         {
