@@ -44,7 +44,7 @@ namespace Hotfix.Standard
             // in the order they were added.
             _twiceUI.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() =>
             {
-                ChangeType((int)FriendAddStatus.deleteFriend, _id, _name);
+                ChangeType((int)FriendAddStatus.applyFriend, _id, _name);
             });
             _twiceUI.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() =>
             {

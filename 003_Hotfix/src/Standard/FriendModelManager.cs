@@ -107,7 +107,7 @@ namespace Hotfix.Standard {
                 _networkAvatar = target.transform.GetComponent<NetworkAvatar>();
                 // Starts the check chain: friend list, then request history, then the AddFriend
                 // default.
-                FriendDefine.GetFriendList(_networkAvatar.Id, CheckFriend);
+                FriendDefine.GetFriendList(GlobalData.Instance.Me.NetworkId, CheckFriend);
                 _frientaddUI.WaitNext();
                 Zion.Instance.headTopManager.Show(target.transform, _uiNode.gameObject,HeadTopShowType.Firend);
             }
@@ -187,7 +187,7 @@ namespace Hotfix.Standard {
 
             // Not a friend or the list failed, so check whether a request to this user is in the
             // history.
-            FriendDefine.GetFriendApplyHistoryList(_networkAvatar.Id,CheckIsAppFriend);
+            FriendDefine.GetFriendApplyHistoryList(GlobalData.Instance.Me.NetworkId,CheckIsAppFriend);
         }
         /// <summary>
         /// 查询是否自己启动过邀请

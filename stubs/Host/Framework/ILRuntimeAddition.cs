@@ -165,10 +165,14 @@ namespace Baidu.VR.Zion.DeveloperTool.ILRuntimeAddition
         Internal.XRBehaviour dllClass;
         bool initialised, awoken;
 
-        /// <summary>The hot-fix class; made on first use when a caller reaches it before this host's Awake.</summary>
+        /// <summary>
+        /// The hot-fix class; made on first use when a caller reaches it before this host's Awake, and
+        /// woken then if its object is active (a parent's Awake looking up a child's script), as if its
+        /// Awake came first.
+        /// </summary>
         public Internal.XRBehaviour DllClass
         {
-            get { CreateDllClass(); return dllClass; }
+            get { if (!awoken && gameObject.activeInHierarchy) Awake(); else CreateDllClass(); return dllClass; }
             set => dllClass = value;
         }
 

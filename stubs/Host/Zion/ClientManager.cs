@@ -58,15 +58,15 @@ namespace Baidu.VR.Zion
         public void Shutdown() => IsShutdown = true;
     }
 
-    /// <summary>The voice-chat client: holds the switches it is set to and the players it does not play.</summary>
+    /// <summary>The voice-chat client: holds the switches it is set to and the players it does not play; the log tells when the microphone or speaker switches.</summary>
     public class RtcClient
     {
         bool mic, speaker = true, bgm = true, nearVolume = true;
 
         public bool GetMicrophoneEnable() => mic;
-        public void SetMicrophoneEnable(bool enable) => mic = enable;
+        public void SetMicrophoneEnable(bool enable) { if (mic != enable) Debug.Log("[Rtc] microphone " + (enable ? "on" : "off")); mic = enable; }
         public bool GetSpeakerEnable() => speaker;
-        public void SetSpeakerEnable(bool enable) => speaker = enable;
+        public void SetSpeakerEnable(bool enable) { if (speaker != enable) Debug.Log("[Rtc] speaker " + (enable ? "on" : "off")); speaker = enable; }
         public bool BGMEnabled => bgm;
         public void EnableBGM() => bgm = true;
         public void DisableBGM() => bgm = false;

@@ -350,6 +350,7 @@ namespace Hotfix.Standard.UI
         /// <param name="reponse"></param>
         private void GetHistoryData(FriendReponse reponse)
         {
+            if (!reponse.isSucceed) return;
             Dictionary<ulong, ulong> tempHistoryIdDic = new Dictionary<ulong, ulong>();
             foreach (var data in reponse.data.friends)
             {
@@ -387,7 +388,7 @@ namespace Hotfix.Standard.UI
         /// <param name="reponse"></param>
         private void GetFriendData(FriendReponse reponse)
         {
-            if (!FriendAddRoot.activeInHierarchy)
+            if (!FriendAddRoot.activeInHierarchy || !reponse.isSucceed)
             {
                 return;
             }
@@ -463,7 +464,7 @@ namespace Hotfix.Standard.UI
         /// <param name="reponse"></param>
         private void OnUpdateFriendLis(FriendReponse reponse)
         {
-            if (!FriendLisView.activeInHierarchy)
+            if (!FriendLisView.activeInHierarchy || !reponse.isSucceed)
             {
                 return;
             }
@@ -510,7 +511,7 @@ namespace Hotfix.Standard.UI
         /// <param name="reponse"></param>
         private void OnUpdateFriendRequest(FriendReponse reponse)
         {
-            if (!FriendRequestView.activeInHierarchy)
+            if (!FriendRequestView.activeInHierarchy || !reponse.isSucceed)
             {
                 return;
             }
@@ -644,10 +645,11 @@ namespace Hotfix.Standard.UI
         private void CloseFirendRequestCount()
         {
             FriendRequestTip.SetActive(false);
-            FriendRequestTip.GetComponentInChildren<Text>().text = "0";
+            FriendRequestTip.GetComponentInChildren<Text>(true).text = "0";
         }
         private void UpDateFriendRequestCount(FriendReponse reponse)
         {
+            if (!reponse.isSucceed) return;
             int FriendRequestCount = 0;
             foreach (var data in reponse.data.friends)
             {

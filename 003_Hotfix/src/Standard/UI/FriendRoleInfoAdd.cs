@@ -142,9 +142,7 @@ namespace Hotfix.Standard.UI
                 btn_AddFriend.SetActive(true);
             }
 
-            // This adds to the delegate rather than replacing it, so every SetData call adds one
-            // more subscriber to the confirmed delete.
-            DeleteFriendFunc += deleteFunc;
+            DeleteFriendFunc = deleteFunc;
             // The download runs on CoroutineZion rather than on this behaviour.
             CoroutineZion.Instance.StartCoroutine(DownLoadHeadPicture(data.icon));
         }

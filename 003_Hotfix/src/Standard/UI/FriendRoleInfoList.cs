@@ -150,6 +150,7 @@ namespace Hotfix.Standard.UI
                     }
                     CallManager.headSprite = sprite;
                     CallManager.SetHeadPortrait(sprite, phoneData, true);
+                    CallManager.currentPhone = phoneData;
                     //打开通话面板
                     CallManager.OpenCallPanel(CallManager.currentPhone);
                     if (CallManager._voiceCallPanel!=null)

@@ -62,9 +62,11 @@ namespace Hotfix.Standard.UI
                     FriendDefine.SendFriendApplyReply(roleData.id, false, roleData.name);
                     Debug.Log("拒绝好友申请");
                     break;
+                default:
+                    return true;
             }
-            // Any event, including unrecognised ones, greys out both buttons and hands the id to
-            // the owner. roleData and DeleteThis must already be set, or this throws.
+            // An agree or refuse greys out both buttons and hands the id to the owner. roleData
+            // and DeleteThis must already be set, or this throws.
             DontTouchBtn(false);
             DeleteThis(roleData.id);
             Debug.Log("进入UI事件了");
@@ -81,9 +83,7 @@ namespace Hotfix.Standard.UI
             }
             roleData = data;
             this.Name.text = data.name;
-            // This adds to the delegate, so each new person set on this item adds one more
-            // subscriber.
-            DeleteThis += DelteThis;
+            DeleteThis = DelteThis;
             CoroutineZion.Instance.StartCoroutine(DownLoadHeadPicture(data.icon));
         }
 

@@ -106,6 +106,7 @@ namespace Hotfix.Standard.UI
             window_VoiceCallPanel = BaseMono.ExtralDatas[13].parama.GetXRComponent<VRVoiceCallPanel>();
 
             NoItemTips = BaseMono.ExtralDatas[14].parama.gameObject;
+            window_VoiceMiniCall = BaseMono.ExtralDatas[15].parama.GetXRComponent<VRMiniVoiceCall>();
 
             FriendLisDic = new Dictionary<ulong, VRFriendRoleInfoList>();
             FriendListData = FriendLisContent.GetComponent<ListDataRenderPersistence>();
@@ -256,6 +257,7 @@ namespace Hotfix.Standard.UI
 
         public void CloseCallPage()
         {
+            isPlay = false;
             Zion.Instance.uiCanvas.Close(this.window_VoiceCallPanel.BaseMono.gameObject);
             Zion.Instance.uiCanvas.Close(window_VoiceMiniCall.BaseMono.gameObject);
         }
@@ -270,6 +272,7 @@ namespace Hotfix.Standard.UI
         {
             // Truncating to int keeps durations in whole seconds.
             startVoice = (int) (Time.time);
+            isPlay = true;
         }
 
         public override void Update()
@@ -459,7 +462,7 @@ namespace Hotfix.Standard.UI
         {
             // Each step of the chain stops if the add page was closed meanwhile, so the later
             // requests are never issued.
-            if (!FriendAddPage.activeInHierarchy)
+            if (!FriendAddPage.activeInHierarchy || !reponse.isSucceed)
             {
                 return;
             }
@@ -503,7 +506,7 @@ namespace Hotfix.Standard.UI
 
         private void GetFriendData(FriendReponse reponse)
         {
-            if (!FriendAddPage.activeInHierarchy)
+            if (!FriendAddPage.activeInHierarchy || !reponse.isSucceed)
             {
                 return;
             }
@@ -528,13 +531,12 @@ namespace Hotfix.Standard.UI
                 return;
             }
 
-            // The empty-list hint is set from the data even when the request failed.
-            NoItemTips.SetActive(reponse.data.friends.Length == 0);
-
             if (!reponse.isSucceed)
             {
                 return;
             }
+
+            NoItemTips.SetActive(reponse.data.friends.Length == 0);
 
             FriendLisBtnPitchOn.gameObject.SetActive(true);
             //先察重 再排序
@@ -583,7 +585,7 @@ namespace Hotfix.Standard.UI
 
         private void UpDateRequestList(FriendReponse reponse)
         {
-            if (!FriendRequestView.activeInHierarchy)
+            if (!FriendRequestView.activeInHierarchy || !reponse.isSucceed)
             {
                 return;
             }

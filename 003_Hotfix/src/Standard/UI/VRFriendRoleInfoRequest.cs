@@ -44,8 +44,8 @@ namespace Hotfix.Standard.UI
 
         #region UI Event
         /// <summary>
-        /// Every event, even one not matched below, dims the buttons and removes the request
-        /// through the owner callback; returning false skips the base handler.
+        /// An agree or refuse dims the buttons and removes the request through the owner
+        /// callback; returning false skips the base handler. Other events pass up.
         /// </summary>
         public override bool OnUIEventListener(string EventType , GameObject go)
         {
@@ -58,6 +58,8 @@ namespace Hotfix.Standard.UI
                 case VRFRIENDREQUESTVIEW_REFUSE:
                     FriendDefine.SendFriendApplyReply(roleData.id, false, roleData.name);
                     break;
+                default:
+                    return true;
             }
             DontTouchBtn(false);
             DeleteAssginData(roleData.id);
@@ -103,9 +105,7 @@ namespace Hotfix.Standard.UI
                 Debug.Log("当前本地中有这个数据进行重置");
                 return;
             }
-            // Uses += so each new friend assigned to this row adds one more subscriber; all of
-            // them run on the next reply.
-            DeleteAssginData += DeleteAssginCallBack;
+            DeleteAssginData = DeleteAssginCallBack;
             roleData = data;
             Name.text = data.name;
             Singleton2<CoroutineZion>.Instance.StartCoroutine(DownLoadHeadPicture(data.icon));

@@ -142,6 +142,7 @@ namespace Hotfix.Standard.UI.VoiceCall
         private void HangUP()
         {
             FriendDefine.SendPhoneHungUp();
+            PhoneListenerManager.Instance.CloseCall();
 
             Zion.Instance.uiCanvas.Close(BaseMono.transform);
         }

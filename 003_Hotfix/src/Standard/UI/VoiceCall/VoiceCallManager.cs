@@ -287,11 +287,12 @@ namespace Hotfix.Standard.UI.VoiceCall
             {
                 SetCallStates(CallStatus.HaveCall);
                 currentPhone = phone;
+                // Opened first: the prompt takes the caller's name only while it is active.
+                Zion.Instance.uiCanvas.Open(callRequest);
                 SetHeadPortrait(null, phone, false);
                 // The header is first filled from headSprite, which may still be the previous
                 // caller's. GetHead then replaces it once the icon download finishes.
                 CoroutineZion.Instance.StartCoroutine(GetHead(phone.strSrcHeadIcon, phone));
-                Zion.Instance.uiCanvas.Open(callRequest);
                 _voiceCallRequest.OpenCallRequest();
             }
             else
@@ -566,6 +567,7 @@ namespace Hotfix.Standard.UI.VoiceCall
 
         public void FriendRequest(FriendReponse friendReponse)
         {
+            if (!friendReponse.isSucceed) return;
             // The popup list is shown as soon as any request arrives, even when every entry is
             // then skipped.
             if (addFriend_ScrollView.gameObject.activeSelf == false)
@@ -628,6 +630,7 @@ namespace Hotfix.Standard.UI.VoiceCall
         /// </summary>
         private void FriendCache(FriendReponse friendReponse)
         {
+            if (!friendReponse.isSucceed) return;
             foreach (var message in friendReponse.data.friends)
             {
                 if (!cachedFriends.ContainsKey(message.id))

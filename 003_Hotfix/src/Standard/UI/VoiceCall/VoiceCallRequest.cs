@@ -95,21 +95,13 @@ namespace Hotfix.Standard.UI.VoiceCall
         }
 
         /// <summary>
-        /// During a live call this sends hang-up. Otherwise it declines the pending call by id,
-        /// which needs currentPhone to be set.
+        /// Declines the ringing call by id, which needs currentPhone to be set; a call already
+        /// going on stays.
         /// </summary>
         private void HangUP()
         {
-            if (_voiceCallManager.isPlay)
-            {
-                FriendDefine.SendPhoneHungUp();
-                Debug.Log("!挂断了");
-            }
-            else
-            {
-                FriendDefine.SendPhoneAnswer(_voiceCallManager.currentPhone.id, false);
-                Debug.Log("!电话应答");
-            }
+            FriendDefine.SendPhoneAnswer(_voiceCallManager.currentPhone.id, false);
+            Debug.Log("!电话应答");
 
             StopCountDown();
             
