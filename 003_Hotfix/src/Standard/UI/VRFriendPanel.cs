@@ -239,8 +239,8 @@ namespace Hotfix.Standard.UI
 
         public void OpenCallPage(Texture2D headPic, Phone phone, VRFriendRoleInfoList prefab)
         {
-            // An empty Rect is passed as the sprite area.
-            Sprite head = Sprite.Create(headPic, new Rect(), new Vector2());
+            // A friend without a downloaded picture gets no sprite.
+            Sprite head = headPic == null ? null : Sprite.Create(headPic, new Rect(0, 0, headPic.width, headPic.height), new Vector2(0.5f, 0.5f));
             window_VoiceCallPanel.SetData(head, phone, true);
 
             Zion.Instance.uiCanvas.Open(this.window_VoiceCallPanel.BaseMono.gameObject);
@@ -257,7 +257,6 @@ namespace Hotfix.Standard.UI
 
         public void CloseCallPage()
         {
-            isPlay = false;
             Zion.Instance.uiCanvas.Close(this.window_VoiceCallPanel.BaseMono.gameObject);
             Zion.Instance.uiCanvas.Close(window_VoiceMiniCall.BaseMono.gameObject);
         }
@@ -272,7 +271,6 @@ namespace Hotfix.Standard.UI
         {
             // Truncating to int keeps durations in whole seconds.
             startVoice = (int) (Time.time);
-            isPlay = true;
         }
 
         public override void Update()
@@ -453,6 +451,7 @@ namespace Hotfix.Standard.UI
 
             Debug.Log("??FindFriendFunc");
             //先更新列表 再交给GetFriendData  再交给UpdateFriendAdd
+            ClearFriendAddLis();
             HistoryData.Clear();
             FriendData.Clear();
             FriendDefine.GetFriendApplyHistoryList(GlobalData.Instance.Me.NetworkId, GetHistoryData);
@@ -665,9 +664,7 @@ namespace Hotfix.Standard.UI
 
                 FriendAddView.SetActive(true);
 
-                // The user, existing friends and ids already listed are skipped. Because
-                // FriendAddDic is not cleared between searches, rows from an earlier search stay
-                // and matching ids are not added again.
+                // The user, existing friends and ids already listed are skipped.
                 for (int i = 0; i < reponse.data.friends.Length; i++)
                 {
                     //剔除自己 剔除已经是好友的 剔除重复的

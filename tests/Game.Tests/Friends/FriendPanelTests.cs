@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+using static Game.Tests.HostAppRun;
+
+namespace Game.Tests.Friends
+{
+    // H6 and H7 from HostApp: the friends window on a desktop (FriendPanel, opened from the HUD menu) and on the
+    // headset (VRFriendPanel, placed from its view as the bracelet menu's load would build it), against the
+    // friends area of the game-server stand-in; `server as ROLE` lines are the other players.
+    public class FriendPanelTests
+    {
+        [Fact]
+        public void H6_DesktopListRequestsSearchAddCallDelete()
+        {
+            const string p = "Canvas/Window/FriendPanel/", add = p + "AddRoot/", menu = "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Friend";
+            var output = Run("--platform 4",
+                "server as 1004 apply 1001", "server as 1002 apply 1001", "wait 1", menu, "wait 1", "show " + p,
+                $"click {p}Tabs/Request", "wait 1", $"click {p}RequestView/Content/Request/Agree", "wait 1",
+                $"click {p}RequestView/Content/Request/Refuse", "wait 1", $"click {p}Tabs/List", "wait 1", "show " + p + "ListView",
+                $"click {p}Tabs/Add", "frames 1", $"type {add}Find 不存在", $"click {add}FindButton", "wait 1", "show " + add,
+                $"type {add}Find 星河", $"click {add}FindButton", "wait 1", $"click {add}AddView/Content/Found/Add", "wait 1", "show " + add,
+                $"click {p}Tabs/List", "wait 1", $"click {p}ListView/Content/Friend/Buttons/Call", "wait 1", "show Canvas/Window",
+                "server as 1002 answer yes", "wait 2", "show Canvas/Window", "click Canvas/Window/VoiceCallPanel/HangUp", "wait 1",
+                menu, "wait 1", $"click {p}ListView/Content/Friend/Buttons/Delete", "frames 1",
+                $"click {p}ListView/Content/Friend/Confirm/Yes", "wait 1", "show " + p + "ListView");
+            Assert.Contains("FriendPanel(Clone)/Tabs/Request/Badge: 2", output);
+            Assert.Contains("[Server] 希壤探索者 accepts 小度同学", output);
+            Assert.Contains("[Server] 希壤探索者 refuses 星河漫游者", output);
+            // Online friends first.
+            Assert.Matches(new Regex(@"Friend\(Clone\)/Name: 小度同学\n.*Online: 在线\n.*Friend\(Clone\)/Name: 希壤旅行家\n.*Offline: 离线"), output);
+            Assert.Contains("AddRoot/NoResult: 未找到该用户", output);
+            Assert.Contains("[Server] 希壤探索者 applies to 星河漫游者", output);
+            Assert.Contains("Found(Clone)/Sent: 已发送", output);
+            Assert.Contains("[Server] 希壤探索者 calls 小度同学: PAS_Calling", output);
+            // The call view names the friend called.
+            Assert.Contains("VoiceCallPanel(Clone)/Name: 小度同学", output);
+            Assert.Matches(new Regex(@"VoiceCallPanel\(Clone\)/Time: 00:0[1-3]"), output);
+            Assert.Contains("[Server] 希壤探索者 hangs up: PHONE_HUNGUP", output);
+            Assert.Contains("[Server] 希壤探索者 deletes 小度同学", output);
+            var after = output.Substring(output.LastIndexOf("> show " + p + "ListView"));
+            Assert.Contains("Name: 希壤旅行家", after);
+            Assert.DoesNotContain("小度同学", after);
+            Assert.DoesNotContain("[Exception]", output.Substring(output.IndexOf("> server as 1004")));
+        }
+
+        [Fact]
+        public void H7_HeadsetListDeleteSearchAddRequestsCall()
+        {
+            const string p = "FriendPanel/", add = p + "AddPage/";
+            var output = Run("--platform 1",
+                "place " + Path.Combine(AppContext.BaseDirectory, "Assets", "VR", "UI", "FriendPanel.prefab"), "wait 1", "show " + p + "ListView",
+                $"click {p}ListView/Content/Friend/Delete", "frames 1", $"click {p}ListView/Content/Friend/Confirm/Yes", "wait 1", "show " + p,
+                $"click {p}Tabs/Add", "frames 1", $"type {add}Find/Name 星河", $"click {add}Find/Search", "wait 1", "show " + add,
+                $"type {add}Find/Name 小度", $"click {add}Find/Search", "wait 1", $"click {add}AddView/Content/Found/Add", "wait 1", "show " + add,
+                $"type {add}Find/Name 不存在", $"click {add}Find/Search", "wait 1", "show " + add,
+                "server as 1004 apply 1001", "server as 1002 apply 1001", "wait 1", "show Player",
+                $"click {p}Tabs/Request", "wait 1", $"click {p}RequestView/Content/Request/Agree", "wait 1",
+                $"click {p}RequestView/Content/Request/Refuse", "wait 1", $"click {p}Tabs/List", "wait 1", "show " + p + "ListView",
+                $"click {p}ListView/Content/Friend/Call", "wait 1", "show Canvas/Window", "server as 1002 answer yes", "wait 1",
+                "show Canvas/Window", "server as 1002 hangup", "wait 1", "show Canvas/Window");
+            Assert.Contains("[Server] 希壤探索者 deletes 希壤旅行家", output);
+            Assert.Contains("FriendPanel/NoItem: 暂无数据", output);
+            // A pending request shows as sent; a new search shows only its own results.
+            Assert.Equal(2, Count(output, "Found(Clone)/Sent: 已发送"));
+            Assert.Contains("[Server] 希壤探索者 applies to 小度同学", output);
+            Assert.Equal(1, Count(output, "Found(Clone)/Name: 小度同学"));
+            Assert.Equal(1, Count(output, "Found(Clone)/Name: 星河漫游者"));
+            Assert.Contains("AddPage/NoResult: 未找到该用户", output);
+            Assert.Contains("BraceletAgreePanel(Clone)/Text: 小度同学想要添加您为好友", output);
+            Assert.Contains("[Server] 希壤探索者 accepts 小度同学", output);
+            Assert.Contains("[Server] 希壤探索者 refuses 星河漫游者", output);
+            Assert.Contains("ListView/Content/Friend(Clone)/Name: 小度同学", output);
+            Assert.Contains("[Server] 希壤探索者 calls 小度同学: PAS_Calling", output);
+            Assert.Contains("VoiceCallPanel(Clone)/Name: 小度同学", output);
+            // The friend's answer opens the list's call page; the hang-up closes it.
+            Assert.Contains("Window/CallPanel/Name: 小度同学", output);
+            Assert.Contains("hideWindow.......CallPanel", output);
+            Assert.DoesNotContain("[Exception]", output.Substring(output.IndexOf("> place")));
+        }
+    }
+}
