@@ -37,8 +37,11 @@ namespace Game.Tests.Friends
         public void H10_DesktopNoticesAndReplyTip_CallAnsweredTimedSwitched_ASecondCallDeclinedKeepsTheFirst()
         {
             const string notices = "Canvas/Tips/FriendRequest/AddFriend_ScrollView/Content/1002/Group/", prompt = "Canvas/Tips/VoiceCallRequest";
+            const string friends = "Canvas/Window/FriendPanel/", add = friends + "AddRoot/";
             var output = Run("--platform 4",
-                "wait 6", "server as 1004 reply 1001 yes", "wait 1", "show Canvas/Tips/FriendRequest",
+                "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Friend", "wait 1", $"click {friends}Tabs/Add", "frames 1",
+                $"type {add}Find 星河", $"click {add}FindButton", "wait 1", $"click {add}AddView/Content/Found/Add", $"click {friends}Close",
+                "wait 1", "server as 1004 reply 1001 yes", "wait 1", "show Canvas/Tips/FriendRequest",
                 "server as 1002 apply 1001", "wait 1", "click " + notices + "Refuse", "server as 1002 apply 1001", "wait 1",
                 "click " + notices + "Consent", "wait 1",
                 "server as 1002 call 1001", "wait 1", "click " + prompt + "/Answer", "wait 3", "show Canvas/Tips/VoiceMiniCall",

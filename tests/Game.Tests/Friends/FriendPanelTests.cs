@@ -54,6 +54,7 @@ namespace Game.Tests.Friends
                 $"click {p}ListView/Content/Friend/Delete", "frames 1", $"click {p}ListView/Content/Friend/Confirm/Yes", "wait 1", "show " + p,
                 $"click {p}Tabs/Add", "frames 1", $"type {add}Find/Name 星河", $"click {add}Find/Search", "wait 1", "show " + add,
                 $"type {add}Find/Name 小度", $"click {add}Find/Search", "wait 1", $"click {add}AddView/Content/Found/Add", "wait 1", "show " + add,
+                $"click {add}Find/Search", "wait 1", "show " + add,
                 $"type {add}Find/Name 不存在", $"click {add}Find/Search", "wait 1", "show " + add,
                 "server as 1004 apply 1001", "server as 1002 apply 1001", "wait 1", "show Player",
                 $"click {p}Tabs/Request", "wait 1", $"click {p}RequestView/Content/Request/Agree", "wait 1",
@@ -62,11 +63,11 @@ namespace Game.Tests.Friends
                 "show Canvas/Window", "server as 1002 hangup", "wait 1", "show Canvas/Window");
             Assert.Contains("[Server] 希壤探索者 deletes 希壤旅行家", output);
             Assert.Contains("FriendPanel/NoItem: 暂无数据", output);
-            // A pending request shows as sent; a new search shows only its own results.
-            Assert.Equal(2, Count(output, "Found(Clone)/Sent: 已发送"));
-            Assert.Contains("[Server] 希壤探索者 applies to 小度同学", output);
-            Assert.Equal(1, Count(output, "Found(Clone)/Name: 小度同学"));
+            // A new search shows only its own results; a pending request shows as sent.
             Assert.Equal(1, Count(output, "Found(Clone)/Name: 星河漫游者"));
+            Assert.Contains("[Server] 希壤探索者 applies to 小度同学", output);
+            Assert.Equal(2, Count(output, "Found(Clone)/Name: 小度同学"));
+            Assert.Equal(2, Count(output, "Found(Clone)/Sent: 已发送"));
             Assert.Contains("AddPage/NoResult: 未找到该用户", output);
             Assert.Contains("BraceletAgreePanel(Clone)/Text: 小度同学想要添加您为好友", output);
             Assert.Contains("[Server] 希壤探索者 accepts 小度同学", output);
