@@ -5,6 +5,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
@@ -162,11 +163,12 @@ namespace Baidu.VR
 namespace Baidu.VR.Zion.Internal.ILRuntimeAddition
 {
     /// <summary>
-    /// Turns a click of the Button (or flip of the Toggle) on this object into the UI event
-    /// eventType for the hot-fix: the nearest XRBehaviourUnity above gets it first, then the
-    /// next ones up while the handler returns true (false: it took the event).
+    /// Turns a click of the Button (or the user's flip of the Toggle, not one made by code) on
+    /// this object into the UI event eventType for the hot-fix: the nearest XRBehaviourUnity
+    /// above gets it first, then the next ones up while the handler returns true (false: it
+    /// took the event).
     /// </summary>
-    public class UIEventSender : MonoBehaviour
+    public class UIEventSender : MonoBehaviour, IPointerClickHandler
     {
         public string eventType;
 
@@ -174,8 +176,12 @@ namespace Baidu.VR.Zion.Internal.ILRuntimeAddition
         {
             var button = GetComponent<Button>();
             if (button != null) button.onClick.AddListener(Send);
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
             var toggle = GetComponent<Toggle>();
-            if (toggle != null) toggle.onValueChanged.AddListener(_ => Send());
+            if (toggle != null && GetComponent<Button>() == null && toggle.IsActive() && toggle.IsInteractable()) Send();
         }
 
         public void Send() => Send(gameObject, eventType);
