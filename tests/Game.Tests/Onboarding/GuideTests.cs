@@ -20,6 +20,8 @@ namespace Game.Tests.Onboarding
         static void Start(int platform)
         {
             PlayerLoop.Reset();
+            // A logged-in user, not a guest (the flag is the hot-fix's static; an earlier test's guest login may have set it).
+            typeof(CheckMainProcess).Assembly.GetType("Hotfix.Standard.GuestLogic").GetField("NeedGuestLogic").SetValue(null, false);
             AssetsCenter.Platform = DllMain.curPlatform = Hotfix.Custom.DllMain.curPlatform = platform;
             bool ready = false;
             Zion.Instance.InitAsync(() => ready = true);
