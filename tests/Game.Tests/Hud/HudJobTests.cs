@@ -61,11 +61,17 @@ namespace Game.Tests.Hud
         [Fact]
         public void H1_MenuButtonsOpenTheirWindows()
         {
+            const string settings = "Canvas/Window/SettingsWindow/";
             var output = HostAppRun.Run("--platform 4",
                 $"click {Menu}Emoji", "frames 12", "look Canvas/Panel/EmojiPanel",
+                $"click {Bar}Role", "frames 3", $"look {settings}MineTab", $"click {Bar}Settings", "frames 2", $"look {settings}SettingTab",
+                $"click {Menu}Backpack", "frames 3", "look Canvas/Window/BackpackQRWindow",
                 $"click {Bar}Return", "frames 2", $"click {Dialog}Cancel", $"click {Menu}Meeting", "frames 2");
 
             Assert.StartsWith("[Look] Canvas/Panel/EmojiPanel: shown at 760,", Look(output, "Canvas/Panel/EmojiPanel"));
+            Assert.EndsWith("shown", Look(output, settings + "MineTab"));
+            Assert.EndsWith("shown", Look(output, settings + "SettingTab"));
+            Assert.EndsWith("shown", Look(output, "Canvas/Window/BackpackQRWindow"));
             Assert.Single(HostAppRun.Lines(output, "[Dialog] warm_prompt: 确认前往出生点?"));
             Assert.Single(HostAppRun.Lines(output, "[Dialog] warm_prompt: 确认前往会议中心塔?"));
         }
