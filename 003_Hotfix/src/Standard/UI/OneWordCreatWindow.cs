@@ -378,7 +378,8 @@ namespace Hotfix.Standard.UI
             }
 
             OpenLodingGame();
-            if (isSuccess) yield return sciNetwork.Request();
+            // After an ASR failure nothing is sent; the error tip shows for the time it takes to type.
+            yield return isSuccess ? sciNetwork.Request() : (object)new WaitForSeconds(1f);
 
             if (isSuccess)
             {
