@@ -32,10 +32,9 @@ namespace Hotfix.Standard
         private NetworkObject _obj;
 
         /// <summary>
-        /// Per-account key prefix taken from the account name's hash. It is static, so it is
-        /// computed once when the class is first used.
+        /// Per-account key prefix: the name of the account logged in now, the same in every run.
         /// </summary>
-        public static string ID = Singleton2<ClientManager>.Instance.AccountInfo.name.GetHashCode().ToString();
+        public static string ID => Singleton2<ClientManager>.Instance.AccountInfo.name;
         public string FirstPickUp = ID + "FirstPickUp";
         public override void OnTriggerEnter(Collider other)
         {
