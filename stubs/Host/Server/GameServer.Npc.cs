@@ -12,6 +12,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using Type = Baidu.VR.Zion.Internal.Message.Type;
+using CoreEventType = Baidu.VR.Zion.Internal.Message.CoreEventType;
 using HTTP = Baidu.VR.Zion.Internal.Message.HTTP;
 using GlobalMessage = Baidu.VR.Zion.Global.Message;
 
@@ -98,13 +99,17 @@ namespace Baidu.VR.Zion.Server
             });
         }
 
-        /// <summary>A role picks a shell: once per role and shell; the own role's coins go up by one.</summary>
+        /// <summary>A role picks a shell: once per role and shell; the own account's coins go up by one.</summary>
         (NetworkErrorCode, string) Pick(ulong role, ulong shell)
         {
             if (role == 0) return (NetworkErrorCode.FAILED, "未登录");
             if (!pickedShells.TryGetValue(role, out var picked)) pickedShells[role] = picked = new HashSet<ulong>();
             if (!picked.Add(shell)) return (NetworkErrorCode.AlreadyPicked, "已拾取");
-            if (role == Me?.id) ClientManager.Instance.coinXirang++;
+            if (role == Me?.id)
+            {
+                ClientManager.Instance.coinXirang = ++SessionData().coins;
+                Send(CoreEventType.UpdateAccount, null, SessionData().coins.ToString());
+            }
             return (NetworkErrorCode.OP_DONE, "");
         }
 

@@ -37,6 +37,7 @@ Shell{id}
         {
             NpcScene.Boot();
             PickShellManager._instance = null;
+            long coins = ClientManager.Instance.coinXirang + 1;
             int firstPickTips = 0;
             MessageDispatcher.AddListener("openPickShellTip", m => firstPickTips++);
             var count = PrefabFile.Parse("ShellHand\n  : Animation\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.ShellHandUI ExtralDatas=[@Count, @.]\n  Count\n    : Text").transform.Find("Count").GetComponent<Text>();
@@ -46,8 +47,8 @@ Shell{id}
 
             click.OnTriggerClick(Teleport.GazeType.RightHand);
             PlayerLoop.Step(2);
-            Assert.Equal(1, ClientManager.Instance.coinXirang);
-            Assert.Equal("1", count.text);
+            Assert.Equal(coins, ClientManager.Instance.coinXirang);
+            Assert.Equal(coins.ToString(), count.text);
             Assert.True(Shown("恭喜你!    贝壳+1"));
             Assert.Equal(1, firstPickTips);
             Assert.Equal(1, PlayerPrefs.GetInt("explorerFirstPickUp"));
@@ -58,7 +59,7 @@ Shell{id}
             click.OnTriggerClick(Teleport.GazeType.RightHand);
             PlayerLoop.Step(2);
             Assert.True(Shown("pick_once"));
-            Assert.Equal(1, ClientManager.Instance.coinXirang);
+            Assert.Equal(coins, ClientManager.Instance.coinXirang);
 
             Shell(602, new Vector3(-3, 1, 3));
             var avatar = PrefabFile.Parse(@"
@@ -81,7 +82,7 @@ Avatar1002
             var flight = Flying();
             PlayerLoop.Run(1);
             Assert.Equal(new Vector3(-8, 1.4f, 9), flight.position);
-            Assert.Equal(1, ClientManager.Instance.coinXirang);
+            Assert.Equal(coins, ClientManager.Instance.coinXirang);
         }
 
         [Fact]
