@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 using static Game.Tests.HostAppRun;
 
@@ -17,6 +18,17 @@ namespace Game.Tests.Onboarding
         static string Place(string sceneObject) => "place " + Path.Combine(AppContext.BaseDirectory, "Onboarding", "Scenes", sceneObject + ".prefab");
 
         static int At(string output, string text) => output.IndexOf(text, StringComparison.Ordinal);
+
+        // From the NewPlayer scene of an account without a role: the name, the gender window's button (Auto on the
+        // headset, Confirm on the desktops), the automatic preview, then the editor's store.
+        static string[] ToThePact(string name, string create) => new[]
+        {
+            Balcony, "wait 1", "type " + Name + "Input " + name, "click " + Name + "Next", "wait 1", "click " + W + "ChooseGenderWindow/Girl",
+            "click " + W + "ChooseGenderWindow/" + create, "wait 3", "click " + W + "AutoCreateAvatar/ToEdit", "wait 2",
+            "click " + W + "CharacterEditorPanel/Store", "wait 3",
+        };
+
+        static string[] Then(string[] first, params string[] more) => first.Concat(more).ToArray();
 
         [Fact]
         public void O1_WelcomeLogsInThroughTheQrPage_OrLooksAroundAsAGuest()
@@ -80,6 +92,48 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
+        public void O5_FromNoRoleToTheWorld_OnTheDesktopAndTheHeadset_ADevelopBuildListsTheSpaces()
+        {
+            const string Guide = W + "BeginnerGuideWindow2/";
+            var desktop = Run("--platform 4 --account newcomer", Then(ToThePact("新人甲", "Confirm"),
+                "click " + W + "PactWindow/Consent", "frames 2", "click " + W + "PactWindow/Sign", "wait 2",
+                "click " + W + "BeginnerGuideWindow1/Next", "wait 2.5", "show " + Guide, "key Return", "key Mouse1", "wait 2.5", "key Return",
+                "axis Mouse ScrollWheel 1", "wait 2.5", "key Return", "show " + Guide, "key W", "key A", "key S", "key D", "wait 2.5",
+                "key Return", "show " + Guide, "key Q", "wait 5"));
+            Assert.Matches(@"\[Server\] UDPATE_ROLE_SUCCESS role \d+ 新人甲 staticid \d+ gender 1", desktop);
+            Assert.Contains("VoiceTip/VoiceTipGuide: 戴上耳机", desktop);
+            Assert.Contains("Move/WASDGuide: 按W、A、S、D键行走", desktop);
+            Assert.Contains("Xiaodu/XiaoduGuide: 按Q键唤醒小度", desktop);
+            Assert.Contains("[Server] scene \"BigWorld\" loading \"Loading\" space 1", desktop);
+
+            var headset = Run("--platform 1 --account newcomer", Then(ToThePact("新人乙", "Auto"),
+                "click " + W + "PactWindow/Select", "frames 2", "click " + W + "PactWindow/Sign", "wait 2",
+                "click " + W + "BeginnerGuideWindow1/Next", "wait 1", "click " + Guide + "Skip", "wait 1",
+                "click " + W + "XiaoduGuideWindow/XiaoduParts/Permission/Ask", "click " + W + "XiaoduGuideWindow/AskPermission/PermitAndClose", "wait 5"));
+            Assert.Matches(@"\[Server\] UDPATE_ROLE_SUCCESS role \d+ 新人乙 staticid \d+ gender 1", headset);
+            Assert.Contains("[Server] scene \"BigWorld\" loading \"Loading\" space 1", headset);
+
+            var develop = Run("--platform 4 --build develop", Balcony, "wait 2", "show " + W + "ChooseScene/List", "click " + W + "ChooseScene/List/芯片", "wait 4");
+            Assert.Contains("ChooseScene(Clone)/List/创作者之家/Label: 创作者之家", develop);
+            Assert.Contains("[Server] scene \"XinPian\" loading \"\" space 5", develop);
+        }
+
+        [Fact]
+        public void O8_ReturnGoesBackToTheName_APhotoNeedsTheCameraNotice()
+        {
+            const string G = W + "ChooseGenderWindow/";
+            var output = Run("--platform 1 --account newcomer", Balcony, "wait 1", "type " + Name + "Input 新人丙", "click " + Name + "Next", "wait 1",
+                "click " + G + "Return", "wait 1", "click " + Name + "Next", "wait 1", "click " + G + "Manual", "wait 3",
+                "click " + W + "ServiceRetaining/Cancel", "wait 1", "click " + Name + "Next", "wait 1", "click " + G + "Girl", "click " + G + "Manual",
+                "wait 3", "click " + W + "ServiceRetaining/Confirm", "wait 1", "click " + W + "TakePhotoPanel/Shoot", "wait 2", "show " + W);
+            Assert.Equal(3, Count(output, "[Server] MODIFY_PROFILE OP_DONE 新人丙"));
+            Assert.Equal(2, Count(output, "[Dialog] permission_title"));
+            Assert.Contains("cur style Style_7, gender Male", output);
+            Assert.Contains("[Zion] TakePhotoPanel photo taken, gender:Female", output);
+            Assert.Contains("[Show] Canvas(Clone)/Window/CharacterEditorPanel(Clone)", output);
+        }
+
+        [Fact]
         public void O7_CreateNameSendsOnlyAValidFreeName()
         {
             var output = Run("--platform 4 --account newcomer", Balcony, "wait 1",
@@ -92,6 +146,20 @@ namespace Game.Tests.Onboarding
             Assert.Contains("[Server] MODIFY_PROFILE OP_DONE 新人甲", output);
             Assert.Equal(2, Count(output, "[Server] MODIFY_PROFILE"));
             Assert.Contains("ChooseGenderWindow(Clone)/Title: choosegender_title", output);
+        }
+
+        [Fact]
+        public void O13_TheSignatureNeedsConsentAndANameWithoutSpaces()
+        {
+            const string P = W + "PactWindow/";
+            var output = Run("--platform 4 --account newcomer", Then(ToThePact("新人甲", "Confirm"),
+                "click " + P + "Sign", "click " + P + "Consent", "click " + P + "Signature", "frames 2", "type " + P + "Contract/NameInput 新人 甲",
+                "click " + P + "Signature", "frames 2", "show " + P + "Contract/Name", "click " + P + "Sign", "wait 1", "show " + P + "Contract/Name",
+                "click " + P + "Signature", "frames 2", "type " + P + "Contract/NameInput 新人甲", "click " + P + "Signature", "frames 2",
+                "click " + P + "Sign", "wait 2", "show " + W + "BeginnerGuideWindow1/Title"));
+            Assert.Equal(2, Count(output, "PactWindow(Clone)/Contract/Name: 新人 甲"));
+            Assert.True(At(output, "> type " + P + "Contract/NameInput 新人甲") < At(output, "hideWindow.......PactWindow(Clone)"));
+            Assert.Contains("BeginnerGuideWindow1(Clone)/Title: 欢迎来到希壤", output);
         }
     }
 }

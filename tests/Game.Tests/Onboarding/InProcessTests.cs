@@ -4,16 +4,19 @@ using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.Core.Native;
 using Hotfix;
 using Hotfix.Standard;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Onboarding
 {
-    // O6, in-process once the UI canvas is up: the tutorial steps that Balcony yields (CheckGuide1/2/XiaoduComplete), on the
-    // VR headset, a phone and a desktop; and the "Course" mark that keeps a finished tutorial from showing again.
-    public class GuideTests
+    // In-process once the UI canvas is up. O6: the tutorial steps that Balcony yields (CheckGuide1/2/XiaoduComplete), on
+    // the VR headset, a phone and a desktop, and the "Course" mark that keeps a finished tutorial from showing again.
+    // O9: the automatic avatar preview that Balcony's AutoCreateEdit opens.
+    public class InProcessTests
     {
         const string W = "Canvas(Clone)/Window/";
 
@@ -30,9 +33,12 @@ namespace Game.Tests.Onboarding
 
         static GameObject Find(string path) => GameObject.Find(W + path);
 
-        static void Click(string path)
+        static void Click(string path) => Click(Find(path));
+
+        static void Click(GameObject go)
         {
-            Find(path).GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+            var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            foreach (var handler in go.GetComponents<IPointerClickHandler>()) handler.OnPointerClick(click);
             PlayerLoop.Step();
         }
 
@@ -105,6 +111,59 @@ namespace Game.Tests.Onboarding
                 Assert.False(new CheckGuideXiaoduComplete().keepWaiting);
             }
             finally { AssetsCenter.Platform = 0; }
+        }
+
+        [Fact]
+        public void O9_ThePreviewSwitchesStyleTurnsAndFramesHalfOrFull()
+        {
+            var models = AvatarModelManager.Instance;
+            try
+            {
+                Start(4);
+                foreach (var style in new[] { AvatarStyle.Style_3, AvatarStyle.Style_5, AvatarStyle.Style_7 })
+                    models.CreateHighAvatarModelAsync(style, AvatarGender.Female);
+                AvatarModel Model(AvatarStyle style) => models.GetHighAvatarModel(style, AvatarGender.Female);
+                Assert.True(PlayerLoop.RunUntil(() => Model(AvatarStyle.Style_7) != null && Model(AvatarStyle.Style_3) != null && Model(AvatarStyle.Style_5) != null, 5));
+                GameObject window = null;
+                Addressables.InstantiateAsync("UI/AutoCreateAvatar.prefab").Completed += h => window = h.Result;
+                Assert.True(PlayerLoop.RunUntil(() => window != null, 5));
+                var preview = window.GetComponent<XRBehaviourUnity>().DllClass;
+                preview.GetType().GetMethod("SetGender").Invoke(preview, new object[] { AvatarGender.Female });
+                preview.GetType().GetMethod("ShowPreview").Invoke(preview, null);
+                var image = window.transform.Find("Model/Image").GetComponent<RawImage>();
+                Assert.Same(Model(AvatarStyle.Style_3).GetRenderTexture(), image.texture);
+
+                Click(window.transform.Find("Realism").gameObject);
+                var realism = Model(AvatarStyle.Style_7);
+                Assert.True(realism.BaseMono.gameObject.activeSelf);
+                Assert.False(Model(AvatarStyle.Style_3).BaseMono.gameObject.activeSelf);
+                Assert.Same(realism.GetRenderTexture(), image.texture);
+                image.GetComponent<UIDragHandler>().OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(50, 0) });
+                Assert.Equal(350f, realism.BaseMono.transform.Find("Model").localEulerAngles.y, 2);
+
+                var camera = realism.BaseMono.transform.Find("Camera");
+                Click(window.transform.Find("HalfBody").gameObject);
+                PlayerLoop.Run(0.5f);
+                Assert.Equal(realism.BaseMono.transform.Find("CameraHalf").localPosition, camera.localPosition);
+                Assert.True(window.transform.Find("HalfBodyBG").gameObject.activeSelf);
+                Click(window.transform.Find("FullBody").gameObject);
+                PlayerLoop.Run(0.5f);
+                Assert.Equal(realism.BaseMono.transform.Find("CameraFull").localPosition, camera.localPosition);
+                Assert.False(window.transform.Find("HalfBodyBG").gameObject.activeSelf);
+
+                bool edit = false;
+                preview.GetType().GetField("onToEdit").SetValue(preview, (System.Action)(() => edit = true));
+                window.GetComponent<XRBehaviourUnity>().OnUIEventListener("toEdit", null);
+                PlayerLoop.Step();
+                Assert.True(edit);
+                Assert.Equal(3UL, models.GetSelfAvatarStaticId());
+                Assert.True(Model(AvatarStyle.Style_3) == null && Model(AvatarStyle.Style_7) == realism);
+            }
+            finally
+            {
+                models.DestroyCachedAvatarModel(true);
+                AssetsCenter.Platform = 0;
+            }
         }
     }
 }
