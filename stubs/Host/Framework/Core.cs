@@ -52,7 +52,9 @@ namespace Baidu.VR
         public static void QueueOnMainThread(Action action)
         {
             lock (queue) queue.Add(action);
-            if (!System.Threading.Thread.CurrentThread.IsThreadPoolThread) Ensure();
+            // The main thread (not a pool thread, or one with a synchronisation context: the engine's
+            // frames, a test's) makes sure the pump exists; other threads only queue.
+            if (!System.Threading.Thread.CurrentThread.IsThreadPoolThread || System.Threading.SynchronizationContext.Current != null) Ensure();
         }
 
         void Update()
