@@ -58,6 +58,8 @@ namespace HostApp
             ALLATRO.Avatariaw.WebSocketLink.Url = speech.Url;
             using var avatar = AvatarService.Start();
             ALLATRO.Nuwa.NetworkManager_SCI.Url = avatar.Url;
+            using var votes = VoteService.Start();
+            HttpProtocol.VoteUrl = votes.Url;
             AssetsCenter.Platform = platform;
             ClientManager.Instance.DevelopVersion = build == "develop";
             ClientManager.Instance.AuditVersion = build == "audit";
