@@ -8,6 +8,9 @@ using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Baidu.VR.Zion.Server;
 using Baidu.Zion.Internal.UI;
+using com.ootii.Messages;
+using CoreEvent = Baidu.VR.Zion.Global.Message.CoreEvent;
+using InternalType = Baidu.VR.Zion.Internal.Message.Type;
 using Hotfix;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -24,6 +27,7 @@ namespace Game.Tests.Settings
         {
             PlayerLoop.Reset();
             GameServer.Start(account: account);
+            AssetsCenter.Platform = platform;
             DllMain.DllLoaded();
             DllMain.Main(platform);
             Assert.True(PlayerLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BigWorld", 30));
@@ -54,13 +58,16 @@ namespace Game.Tests.Settings
         public static T Only<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Single();
     }
 
-    // The bracelet and the radio keep their instance in statics for the program's run: each test drops them.
+    // The bracelet and the radio keep their instance in statics for the program's run, and the views' platform is
+    // the program's: each test drops them.
     public abstract class WorldTest : IDisposable
     {
         protected WorldTest() => Dispose();
 
         public void Dispose()
         {
+            AssetsCenter.Platform = 0;
+            typeof(DllMain).Assembly.GetType("Hotfix.Standard.UI.Role.CreateName").GetField("roleName").SetValue(null, "");
             Hotfix.Standard.UI.Bracelet.BraceletModel.Instance = null;
             typeof(Hotfix.Standard.RadioManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
@@ -148,7 +155,15 @@ namespace Game.Tests.Settings
             Assert.Equal("新的探索者", GameServer.Instance.Me.name);
             Assert.Equal("新的探索者", World.Text(window, "MineTab/Editor/Text"));
             Assert.Equal("新的探索者", DllMain.roles[0].name);
-            typeof(DllMain).Assembly.GetType("Hotfix.Standard.UI.Role.CreateName").GetField("roleName").SetValue(null, "");
+            Assert.False(field.gameObject.activeSelf);
+
+            // Edit role: the stored look goes to the server with the role's name.
+            World.Event(window, "MineTab/EditorRole", "EditorRole");
+            World.Click(Shown("CharacterEditorPanel"), "Store");
+            PlayerLoop.Step(3);
+            Assert.Equal("", World.Text(window, "MineTab/Tips"));
+            Assert.Equal("新的探索者", GameServer.Instance.Me.name);
+            Assert.Equal("新的探索者", World.Text(window, "MineTab/Editor/Text"));
         }
 
         [Fact]
@@ -164,5 +179,47 @@ namespace Game.Tests.Settings
             Assert.Equal("57%", World.Text(window, "StatusTab/ElectricTxt"));
             Assert.True(World.Find(window, "StatusTab/Electric/Level3").activeSelf);
         }
-    }
+    
+        static GameObject Shown(string name)
+        {
+            GameObject found = null;
+            Assert.True(PlayerLoop.RunUntil(() => (found = UnityEngine.Object.FindObjectsOfType<Transform>()
+                .FirstOrDefault(t => t.name == name + "(Clone)" && t.gameObject.activeInHierarchy)?.gameObject) != null, 10), name);
+            return found;
+        }
+
+        static void Name(string name)
+        {
+            var window = Shown("CreateNameWindow");
+            World.Find(window, "Input").GetComponent<InputField>().text = name;
+            World.Click(window, "Next");
+            PlayerLoop.Step(3);
+        }
+
+        [Fact]
+        public void O12_RedoAvatar_NameGenderPreviewEditor_ChangeRole_Restart_ReturnGoesBackOnce()
+        {
+            var window = OpenSettings(2);
+            World.Event(window, "MineTab/RedoAvatar", "Open_RedoAvatar");
+            World.Event(window, "RedoAvatarTips/Confirm", "RedoAvatar");
+            Name("重塑者");
+            World.Click(Shown("ChooseGenderWindow"), "Return");
+            Name("重塑者");
+            var gender = Shown("ChooseGenderWindow");
+            World.Find(gender, "Girl").GetComponent<Toggle>().isOn = true;
+            World.Click(gender, "Confirm");
+            World.Event(Shown("AutoCreateAvatar"), "ToEdit", "toEdit");
+            World.Click(Shown("CharacterEditorPanel"), "Store");
+            var dialog = Shown("ServiceRetaining").GetComponent<CommonRemindWindow>();
+            Assert.Equal("重新创建角色后，需要重启应用", dialog.content.text);
+            bool listed = false;
+            MessageDispatcher.AddListener(InternalType.CORE_EVENT.ToString(), m => listed |= ((CoreEvent)m.Data).type == "ROLE_LIST", true);
+            dialog.confirmBtn.onClick.Invoke();
+            Assert.Equal(("重塑者", 1), (GameServer.Instance.Me.name, GameServer.Instance.Me.gender));
+            Assert.False(NetworkManager.Instance.Networker.Connected);
+            // The restart logs in again: the role list names the changed role.
+            Assert.True(PlayerLoop.RunUntil(() => listed, 15));
+            Assert.Equal("重塑者", DllMain.roles.Single().name);
+        }
+}
 }

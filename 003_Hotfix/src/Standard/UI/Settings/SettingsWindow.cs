@@ -1110,13 +1110,14 @@ namespace Hotfix.Standard.UI.Settings
 
                         characterComponent.SetAvatarModel(curAvatarModel);
 
-                        // The stored look is sent as JSON with the current name. A null face or
-                        // equipment becomes an empty string.
+                        // The stored look is sent as JSON with the current name, kept as the pending
+                        // one for the ChangeRole answer. A null face or equipment becomes an empty
+                        // string.
                         characterComponent.onStore += () =>
                         {
                             Message.ChangeRole msg = new Message.ChangeRole();
                             msg.role = new Message.Role();
-                            msg.role.name = currentRoleName;
+                            msg.role.name = changeRoleName = currentRoleName;
                             AvatarFaceData faceData = curAvatarModel.GetCurAvatarFaceData();
                             msg.role.faces = faceData == null ? "" : JsonMapper.ToJson(faceData);
                             AvatarEquipmentData equipmentData = curAvatarModel.GetCurEquipmentData();
