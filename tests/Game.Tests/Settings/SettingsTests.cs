@@ -53,7 +53,12 @@ namespace Game.Tests.Settings
 
         public static GameObject Find(GameObject root, string path) => root.transform.Find(path).gameObject;
         public static string Text(GameObject root, string path) => Find(root, path).GetComponent<Text>().text;
-        public static void Click(GameObject root, string path) => Find(root, path).GetComponent<Button>().onClick.Invoke();
+        /// <summary>The user clicks the Button or Toggle at path.</summary>
+        public static void Click(GameObject root, string path)
+        {
+            var click = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left };
+            foreach (var handler in Find(root, path).GetComponents<UnityEngine.EventSystems.IPointerClickHandler>()) handler.OnPointerClick(click);
+        }
         public static void Event(GameObject root, string path, string type) => UIEventSender.Send(Find(root, path), type);
         public static T Only<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Single();
     }
@@ -93,9 +98,11 @@ namespace Game.Tests.Settings
             Assert.False(enabled.activeSelf);
             World.Click(window, "SettingTab/Micophone/Disabled");
             Assert.True(client.GetMicrophoneEnable() && enabled.activeSelf);
-            client.ChatForbid = true;
+            GameServer.Instance.Execute("ban 30");
+            PlayerLoop.Run(1.1f);
+            Assert.StartsWith("voice_forbid 00:00:", World.Text(window, "SettingTab/Micophone/Forbid"));
             World.Click(window, "SettingTab/Micophone/Enabled");
-            Assert.True(client.GetMicrophoneEnable() && enabled.activeSelf);
+            Assert.True(client.ChatForbid && enabled.activeSelf);
 
             World.Find(window, "SettingTab/VoiceRange/Slider").GetComponent<Slider>().value = 0.3f;
             Assert.Equal(3f, client.GetVoiceRange(), 3);
@@ -185,6 +192,7 @@ namespace Game.Tests.Settings
             GameObject found = null;
             Assert.True(PlayerLoop.RunUntil(() => (found = UnityEngine.Object.FindObjectsOfType<Transform>()
                 .FirstOrDefault(t => t.name == name + "(Clone)" && t.gameObject.activeInHierarchy)?.gameObject) != null, 10), name);
+            PlayerLoop.Step(1);
             return found;
         }
 
@@ -206,7 +214,7 @@ namespace Game.Tests.Settings
             World.Click(Shown("ChooseGenderWindow"), "Return");
             Name("重塑者");
             var gender = Shown("ChooseGenderWindow");
-            World.Find(gender, "Girl").GetComponent<Toggle>().isOn = true;
+            World.Click(gender, "Girl");
             World.Click(gender, "Confirm");
             World.Event(Shown("AutoCreateAvatar"), "ToEdit", "toEdit");
             World.Click(Shown("CharacterEditorPanel"), "Store");
