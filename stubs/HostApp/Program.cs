@@ -117,6 +117,7 @@ namespace HostApp
                     field.text = second ?? "";
                     field.onEndEdit.Invoke(field.text);
                     break;
+                case "scroll": Find(first).GetComponent<ScrollRect>().verticalNormalizedPosition = float.Parse(second, CultureInfo.InvariantCulture); break;
                 case "enter": Trigger("OnTriggerEnter", Find(first), second); break;
                 case "exit": Trigger("OnTriggerExit", Find(first), second); break;
                 case "say": ASRHelper.Instance.Recognize(rest); break;

@@ -588,7 +588,7 @@ namespace Hotfix.Standard
         public static string SavePng(string pathFloder, string fileName, Texture2D texture)
         {
             byte[] pngData = texture.EncodeToPNG();
-            string realFile = pathFloder + "/" + fileName + ".png";
+            string realFile = pathFloder + "/" + fileName;
             if (!fileName.EndsWith(".png"))
             {
                 realFile += ".png";
@@ -604,7 +604,7 @@ namespace Hotfix.Standard
 
         public static string SaveMp4(string pathFloder, string fileName, byte[] data)
         {
-            string realFile = pathFloder + "/" + fileName + ".mp4";
+            string realFile = pathFloder + "/" + fileName;
             if (!fileName.EndsWith(".mp4"))
             {
                 realFile += ".mp4";

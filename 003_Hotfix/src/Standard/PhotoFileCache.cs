@@ -345,6 +345,7 @@ namespace Hotfix.Standard
                 temp.play_url = ((UserMaterial)o).play_url;
                 this.userMaterial = temp;
                 upload = 1f;
+                isUpload = true;
                 Debug.Log("[Zion][PhotoFileCache][UploadRespones]上传成功 ");
                 Debug.Log("上传完成 : list_img_url " + temp.list_img_url);
                 isUploadError = false;
@@ -432,7 +433,7 @@ namespace Hotfix.Standard
             // set. The thumbnail lookup below still runs.
             if (userMaterial == null && this.alreadyTriggerUpload == false)
             {
-                Singleton2<CoroutineZion>.Instance.StartCoroutine(PhotoDefine.PhotoFileCacheUploadSync(this));
+                CloudFileMapping();
             }
             if (masterMaterial)
             {

@@ -170,6 +170,7 @@ namespace Baidu.VR.Zion.Server
             yield return null;
             ClientManager.Instance.CurSpaceId = msg.spaceId;
             CommonInfo.currentSpaceId = msg.spaceId;
+            if (space != null) CommonInfo.currentSpace = new Baidu.VR.Zion.Internal.Message.Space { id = space.id, name = space.name };
             CurrentSpace = space;
             Send(CoreEventType.SWITCH_SPACE_SUCCESSED, msg, load.targetScene);
         }

@@ -102,15 +102,15 @@ namespace Hotfix.Standard.UI
         /// <summary>
         /// 相分享 ---取消
         /// </summary>
-        private const string FRIEND_PHOTO_CANCEL = "friendphotomultiple";
+        private const string FRIEND_PHOTO_CANCEL = "friendcancel";
         /// <summary>
         /// 相分享 ---刪除
         /// </summary>
-        private const string FRIEND_PHOTO_DELETE = "friendphotomultiple";
+        private const string FRIEND_PHOTO_DELETE = "frienddelete";
         /// <summary>
         /// 相分享 ---保存
         /// </summary>
-        private const string FRIEND_PHOTO_SAVE = "friendphotomultiple";
+        private const string FRIEND_PHOTO_SAVE = "friendsave";
 
         /// <summary>
         /// 重新
@@ -389,6 +389,7 @@ namespace Hotfix.Standard.UI
             // Marks that the first friend page has arrived, which enables scroll paging and stops
             // the tab switch from fetching again.
             isFriendSharePhoneAlbumDataLoaded = true;
+            isFriendSharePhoneAlbumDataLoading = false;
 
             UpdateFriendSharePhoneList(photoList);
             
@@ -673,6 +674,8 @@ namespace Hotfix.Standard.UI
             else
             {
                 my_MultipleChoiceAllatro.gameObject.SetActive(false);
+                friendShare_MultipleChoiceAllatro.gameObject.SetActive(false);
+                btn_FriendMultiSelect.gameObject.SetActive(true);
             }
             //條目選中顯示狀態關閉
             if (curListData is ListDataRender)
@@ -698,13 +701,18 @@ namespace Hotfix.Standard.UI
             }
             #region 手机相册
             ///多选
-            else if (EventType == MY_PHOTO_MULTISELECT)
+            else if (EventType == MY_PHOTO_MULTISELECT || EventType == FRIEND_PHOTO_MULTISELECT)
             {
                 btn_MultiSelect.gameObject.SetActive(false);
 
                 if (DllMain.curPlatform == PlatformPath.VR)
                 {
                     showDeleteTips.gameObject.SetActive(true);
+                }
+                else if (EventType == FRIEND_PHOTO_MULTISELECT)
+                {
+                    btn_FriendMultiSelect.gameObject.SetActive(false);
+                    friendShare_MultipleChoiceAllatro.gameObject.SetActive(true);
                 }
                 else
                 {
@@ -716,13 +724,13 @@ namespace Hotfix.Standard.UI
                 return false;
             }
             ///取消多选
-            else if (EventType == MY_PHOTO_CANCEL)
+            else if (EventType == MY_PHOTO_CANCEL || EventType == FRIEND_PHOTO_CANCEL)
             {
                 MultipleCancel();
                 return false;
             }
             //刪除
-            else if (EventType == MY_PHOTO_DELETE)
+            else if (EventType == MY_PHOTO_DELETE || EventType == FRIEND_PHOTO_DELETE)
             {
                 // On VR, deleting takes two presses. The first shows the confirmation text, and
                 // the second deletes and hides it.
@@ -763,7 +771,7 @@ namespace Hotfix.Standard.UI
                 SetDeleteConfirm(false);
             }
             ///保存
-            else if (EventType == MY_PHOTO_SAVE)
+            else if (EventType == MY_PHOTO_SAVE || EventType == FRIEND_PHOTO_SAVE)
             {
                 Debug.Log("進入保存所選了？");
                 SavePhoto();
@@ -772,8 +780,7 @@ namespace Hotfix.Standard.UI
             #endregion
 
 
-            // Events not handled above, including the friend-share ones, are passed to the base
-            // behaviour.
+            // Events not handled above are passed to the base behaviour.
             return base.OnUIEventListener(EventType, go);
         }
 

@@ -428,7 +428,7 @@ namespace Hotfix.Standard.UI
             // entry.
             _temp.StopVideo();
             /// 删除指定预览的数据
-            PhotoDefine.DeletePhotoFileCache(_temp.Record_photoFileCache, false);
+            PhotoDefine.DeletePhotoFileCache(_temp.Record_photoFileCache, IsShare);
 
             previewGameContent.DeleteItem(_temp.Record_photoFileCache);
             // RecordData and the rendered list must shrink together to keep indices aligned.

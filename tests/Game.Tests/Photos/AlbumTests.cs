@@ -1,0 +1,102 @@
+using System.IO;
+using System.Linq;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
+using Baidu.VR.Zion.Internal.Message;
+using Baidu.VR.Zion.Server;
+using Hotfix;
+using Hotfix.Standard;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Photos
+{
+    // H11: the album on a phone lists the own photos and pages on scroll, deletes and saves a multi-selection,
+    // previews with next/prev; the friends' shares are deleted from their own list; an empty album says so.
+    public class AlbumTests
+    {
+        const string Album = "Canvas/Panel/panel_PhotoAlbum/";
+        const string Mine = Album + "MyAlbumView/";
+        const string Friends = Album + "FriendShareView/";
+
+        // The seed with 25 own photos (p1 oldest) and two shared by a friend.
+        static string Data()
+        {
+            var data = JObject.Parse(File.ReadAllText(GameServer.DefaultDataFile));
+            data["materials"] = JObject.FromObject(new
+            {
+                albums = new JObject
+                {
+                    ["1001"] = new JArray(Enumerable.Range(1, 25).Select(i => JObject.FromObject(new { id = "p" + i, time = 1700000000000L + i * 60000, location = "芯片" }))),
+                    ["1005"] = JArray.FromObject(new[] { new { id = "s1", time = 1700000000000L }, new { id = "s2", time = 1700000060000L } }),
+                },
+                shares = new JObject { ["1001"] = JArray.FromObject(new[] { new { id = "s1", from = 1005 }, new { id = "s2", from = 1005 } }) },
+            });
+            var file = Path.Combine(Path.GetTempPath(), "photos-album.json");
+            File.WriteAllText(file, data.ToString());
+            return file;
+        }
+
+        [Fact]
+        public void H11_AlbumPagesDeletesSavesAndPreviews()
+        {
+            var output = HostAppRun.Run($"--platform 2 --data \"{Data()}\"",
+                "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Album", "frames 10", $"scroll {Mine} 0", "frames 10", $"look {Mine}Viewport/Content/p1",
+                $"click {Mine}MultiSelect", "frames 1", $"click {Mine}Viewport/Content/p25", $"click {Mine}Viewport/Content/p3", $"look {Album}SelectCount",
+                $"click {Mine}MultipleChoice/Save", "frames 5", $"click {Mine}MultipleChoice/Delete", "frames 1", $"click {Album}DeleteConfirm/Confirm", "frames 5",
+                $"click {Mine}Viewport/Content/p20", "frames 3", $"look {Album}Preview/MyTop/Name",
+                $"click {Album}Preview/Last", $"click {Album}Preview/Save", "frames 3", $"click {Album}Preview/Next", $"click {Album}Preview/Next", $"click {Album}Preview/Save", "frames 3",
+                $"click {Album}Preview/Return", $"click {Album}Tabs/Friend", "frames 5", $"click {Friends}MultiSelect", "frames 1", $"click {Friends}Viewport/Content/s2",
+                $"click {Friends}MultipleChoice/Delete", "frames 1", $"click {Album}DeleteConfirm/Confirm", "frames 3",
+                $"click {Friends}Viewport/Content/s1", "frames 3", $"click {Album}Preview/Delete", "frames 1", $"click {Album}Preview/DeleteConfirm/Confirm", "frames 3",
+                "server as 1001 album", "server as 1001 shares");
+
+            Assert.Equal(new[] { "[Server] GET_MATERIAL_LIST 20 of 25 from 0", "[Server] GET_MATERIAL_LIST 5 of 25 from 20" }, HostAppRun.Lines(output, "GET_MATERIAL_LIST"));
+            Assert.StartsWith($"[Look] {Mine}Viewport/Content/p1: shown", HostAppRun.Lines(output, "Content/p1:").Single());
+            Assert.Contains($"[Look] {Album}SelectCount: shown \"已选择 2 项\"", output);
+            // Saved to the gallery by their ids, then deleted: the saved files and the cloud copies.
+            var saved = HostAppRun.Lines(output, "Savepng>>").Select(l => l.Substring("Savepng>>".Length)).ToArray();
+            Assert.Equal(new[] { "p3.png", "p25.png", "p19.png", "p21.png" }, saved.Select(Path.GetFileName));
+            Assert.Equal(4, HostAppRun.Count(output, "Permission result: Granted"));
+            Assert.False(File.Exists(saved[0]) || File.Exists(saved[1]));
+            Assert.True(File.Exists(saved[2]) && File.Exists(saved[3]));
+            Assert.Equal(new[] { "[Server] MATERIAL_DELETE p3 deleted", "[Server] MATERIAL_DELETE p25 deleted" }, HostAppRun.Lines(output, "MATERIAL_DELETE p"));
+            Assert.Contains($"[Look] {Album}Preview/MyTop/Name: shown \"芯片\"", output);
+            // A friend's share leaves only the own share list, from the grid and from the preview alike.
+            Assert.Equal(new[] { "[Server] SHARE_MATERIAL_DELETE s2 deleted", "[Server] SHARE_MATERIAL_DELETE s1 deleted" }, HostAppRun.Lines(output, "MATERIAL_DELETE s"));
+            Assert.Equal("[Server] 1001 shares: ", HostAppRun.Lines(output, "[Server] 1001 shares:").Single());
+            Assert.Equal(23, HostAppRun.Lines(output, "[Server] 1001 album:").Single().Split(',').Length);
+            Assert.DoesNotContain("[Exception]", output.Substring(output.IndexOf("> click")));
+        }
+
+        [Fact]
+        public void H11_EmptyAlbumShowsTheEmptyPanel()
+        {
+            var output = HostAppRun.Run("--platform 4 --account xiaodu",
+                "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Album", "frames 10", $"look {Album}Null", $"look {Album}Loading");
+
+            Assert.Contains($"[Look] {Album}Null: shown \"暂无照片\"", output);
+            Assert.Contains($"[Look] {Album}Loading: hidden", output);
+        }
+
+        // A tile asks for the thumbnail of a local video that was never uploaded: it is uploaded once, and then counts as uploaded.
+        [Fact]
+        public void LocalVideoTileUploadsItOnce()
+        {
+            PlayerLoop.Reset();
+            GameServer.Start();
+            DllMain.DllLoaded();
+            DllMain.Main(4);
+            Assert.True(PlayerLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BigWorld", 30));
+            var file = Path.Combine(PathUtils.VideosFolderPath, "local.mp4");
+            File.WriteAllBytes(file, new byte[] { 0, 0, 0, 8, (byte)'f', (byte)'r', (byte)'e', (byte)'e' });
+
+            var cache = new PhotoFileCache(new FileInfo(file));
+            cache.SetThumbImg(t => { });
+            PlayerLoop.Step(10);
+
+            Assert.Single(GameServer.Instance.Materials.albums[1001], m => m.type == MaterialType.VIDEO);
+            Assert.Equal(PhotoItemStatus.UploadOver, cache.Status);
+        }
+    }
+}

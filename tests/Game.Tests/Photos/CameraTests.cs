@@ -1,0 +1,96 @@
+using System.IO;
+using System.Linq;
+using Baidu.VR;
+using Baidu.VR.Zion.Internal.Core.Native;
+using Baidu.VR.Zion.Server;
+using Hotfix;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.Photos
+{
+    // H13: the camera panel shoots, writes the picture, uploads it and opens the share panel, which shares it with a
+    // quick friend (desktop); the headset's in-world camera counts down, captures its lens, uploads the JPEG and
+    // saves it to the gallery.
+    public class CameraTests
+    {
+        const string Camera = "Canvas/Panel/CameraShootPanel/";
+        const string Share = "Canvas/Window/PhotoSharePanel/";
+
+        [Fact]
+        public void H13_DesktopPhotoIsWrittenUploadedOnceAndShared()
+        {
+            var output = HostAppRun.Run("--platform 4",
+                "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Camera", "frames 2", $"click {Camera}CameraBtn", "wait 2",
+                $"click {Share}Platforms/WeixinQR", $"look {Share}Platforms/Weixin/QR", $"look {Share}Platforms/Weixin/QR/Cover", $"click {Share}Friends/Friend1", "frames 1", $"click {Share}Friends/Send", "frames 3",
+                "server as 1001 album", "server as 1005 shares");
+
+            string file = HostAppRun.Lines(output, "[UploadFile]path：").Single().Split('：')[1];
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
+            // One upload, though the share panel asks for the share address before it is done.
+            Assert.Single(HostAppRun.Lines(output, "[Server] MATERIAL_UPLOAD m5 PHOTO"));
+            Assert.Contains("[Server] 1001 album: p1 PHOTO, p2 PHOTO, p3 PHOTO, m5 PHOTO", output);
+            // The share panel waited for the upload; then the QR code replaced the cover.
+            Assert.Single(HostAppRun.Lines(output, "是否同步完成 : True"));
+            Assert.EndsWith("Platforms/Weixin/QR: shown", HostAppRun.Lines(output, "[Look] " + Share + "Platforms/Weixin/QR:").Single());
+            Assert.EndsWith("Platforms/Weixin/QR/Cover: hidden", HostAppRun.Lines(output, "[Look] " + Share + "Platforms/Weixin/QR/Cover:").Single());
+            Assert.Contains("[Server] 1005 shares: m5 from 1001", output);
+        }
+
+        [Fact]
+        public void H13_HeadsetCamerasCountDownThenCaptureUploadAndKeepTheShot()
+        {
+            PlayerLoop.Reset();
+            GameServer.Start();
+            DllMain.DllLoaded();
+            DllMain.Main(1);
+            Assert.True(PlayerLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BigWorld", 30));
+            var album = GameServer.Instance.Materials.albums[1001];
+
+            // The bracelet's camera panel: a 3 s countdown, then the shot is written, uploaded and shrinks to an icon.
+            GameObject panel = null;
+            AssetsCenter.Platform = 1;
+            try
+            {
+                Addressables.InstantiateAsync(AssetsCenter.Instance.GetAssetsPath("UI/CameraShootPanel.prefab")).Completed += h => Hotfix.Standard.Zion.Instance.uiCanvas.Open(panel = h.Result);
+                PlayerLoop.Step(2);
+            }
+            finally { AssetsCenter.Platform = 0; }
+            panel.transform.Find("CameraBtn").GetComponent<Button>().onClick.Invoke();
+            PlayerLoop.Run(2.5f);
+            Assert.True(panel.transform.Find("CountDownAnim").gameObject.activeSelf);
+            Assert.Equal(3, album.Count);
+            PlayerLoop.Run(2.5f);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(album.Last().file).Take(4));
+            Assert.True(panel.transform.Find("ScreenShootIcon").gameObject.activeSelf);
+
+            // The in-world camera as the scene places it: the countdown animation calls back at its end.
+            var go = PrefabFile.Parse(@"
+VRCamera
+  : XRBehaviourUnity scriptClassName=Hotfix.Standard.TakePhoto ExtralDatas=[@CountDown, @Shutter, @Lens, @Store, @., @Shutter]
+  CountDown
+    : Animation playAutomatically=false
+    : UIEventSender eventType=CountDownComplete
+  Shutter
+    : Button
+    : AudioSource
+  Lens
+    : RawImage
+  Store
+    : RawImage");
+            var clip = new AnimationClip { name = "CountDown", length = 3 };
+            clip.AddEvent(new AnimationEvent { time = 3, functionName = "Send" });
+            go.transform.Find("CountDown").GetComponent<Animation>().clip = clip;
+            go.transform.Find("Lens").GetComponent<RawImage>().texture = new RenderTexture(64, 36, 24);
+            go.transform.Find("Shutter").GetComponent<Button>().onClick.Invoke();
+            PlayerLoop.Run(2.5f);
+            Assert.Equal(4, album.Count);
+            PlayerLoop.Run(1f);
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(album.Last().file).Take(2));
+            Assert.Equal(64, go.transform.Find("Store").GetComponent<RawImage>().texture.width);
+            Assert.Single(Singleton2<ZionDeviceInterface>.Instance.SavedImages, s => s.StartsWith("xirang/"));
+        }
+    }
+}

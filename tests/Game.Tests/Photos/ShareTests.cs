@@ -1,0 +1,31 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests.Photos
+{
+    // H12: a photo of the album shared with two friends lands in both their share lists; a send with nobody
+    // picked sends nothing.
+    public class ShareTests
+    {
+        [Fact]
+        public void H12_AlbumPhotoSharedWithTwoFriends()
+        {
+            const string Album = "Canvas/Panel/panel_PhotoAlbum/", Window = "Canvas/Window/Album_ShoreFriendListWindow/";
+            var output = HostAppRun.Run("--platform 4",
+                "server as 1004 apply 1001", "server as 1001 reply 1004 yes",
+                "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Album", "frames 10", $"click {Album}MyAlbumView/Viewport/Content/p3", "frames 3",
+                $"click {Album}Preview/Share", "frames 5", $"click {Window}Send", "frames 3",
+                $"click {Window}List/Content/Friend[0]", $"click {Window}List/Content/Friend[1]", $"look {Window}Count", $"click {Window}Send", "frames 5",
+                "show Canvas/Tips", "server as 1005 shares", "server as 1004 shares", "server as 1002 shares");
+
+            var shared = HostAppRun.Lines(output, "[Server] MATERIAL_SHARE").Single();
+            Assert.Equal("[Server] MATERIAL_SHARE p3 to 1005,1004 shared", shared);
+            Assert.True(output.IndexOf(shared, StringComparison.Ordinal) > output.IndexOf("已选 2 个好友", StringComparison.Ordinal));
+            Assert.Contains(": 分享成功", HostAppRun.Lines(output, "[Show] Canvas").Single());
+            Assert.Contains("[Server] 1005 shares: p3 from 1001", output);
+            Assert.Contains("[Server] 1004 shares: p3 from 1001", output);
+            Assert.Equal("[Server] 1002 shares: ", HostAppRun.Lines(output, "[Server] 1002 shares:").Single());
+        }
+    }
+}
