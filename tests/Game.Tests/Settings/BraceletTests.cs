@@ -52,7 +52,11 @@ namespace Game.Tests.Settings
             Assert.False(menu.activeSelf);
             Assert.True(World.Find(Bracelet.OpenMenu(), "Btns/Buttons/Setting").GetComponent<Button>().interactable);
 
-            World.Event(menu, "Btns/Buttons/Setting", "open_setting");
+            World.Event(menu, "Btns/Buttons/Friend", "friend");
+            Assert.False(menu.activeSelf);
+            World.Shown("FriendPanel");
+
+            World.Event(Bracelet.OpenMenu(), "Btns/Buttons/Setting", "open_setting");
             PlayerLoop.Step(2);
             var settings = Object.FindObjectsOfType<Transform>().Single(t => t.name == "SettingsWindow(Clone)").gameObject;
             Assert.True(settings.activeInHierarchy);

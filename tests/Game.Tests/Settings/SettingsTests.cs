@@ -51,6 +51,16 @@ namespace Game.Tests.Settings
             return script.GetType().GetMethod(method).Invoke(script, args);
         }
 
+        /// <summary>Waits for the window called name to show.</summary>
+        public static GameObject Shown(string name)
+        {
+            GameObject found = null;
+            Assert.True(PlayerLoop.RunUntil(() => (found = UnityEngine.Object.FindObjectsOfType<Transform>()
+                .FirstOrDefault(t => t.name == name + "(Clone)" && t.gameObject.activeInHierarchy)?.gameObject) != null, 10), name);
+            PlayerLoop.Step(1);
+            return found;
+        }
+
         public static GameObject Find(GameObject root, string path) => root.transform.Find(path).gameObject;
         public static string Text(GameObject root, string path) => Find(root, path).GetComponent<Text>().text;
         /// <summary>The user clicks the Button or Toggle at path.</summary>
@@ -166,7 +176,7 @@ namespace Game.Tests.Settings
 
             // Edit role: the stored look goes to the server with the role's name.
             World.Event(window, "MineTab/EditorRole", "EditorRole");
-            World.Click(Shown("CharacterEditorPanel"), "Store");
+            World.Click(World.Shown("CharacterEditorPanel"), "Store");
             PlayerLoop.Step(3);
             Assert.Equal("", World.Text(window, "MineTab/Tips"));
             Assert.Equal("新的探索者", GameServer.Instance.Me.name);
@@ -187,18 +197,9 @@ namespace Game.Tests.Settings
             Assert.True(World.Find(window, "StatusTab/Electric/Level3").activeSelf);
         }
     
-        static GameObject Shown(string name)
-        {
-            GameObject found = null;
-            Assert.True(PlayerLoop.RunUntil(() => (found = UnityEngine.Object.FindObjectsOfType<Transform>()
-                .FirstOrDefault(t => t.name == name + "(Clone)" && t.gameObject.activeInHierarchy)?.gameObject) != null, 10), name);
-            PlayerLoop.Step(1);
-            return found;
-        }
-
         static void Name(string name)
         {
-            var window = Shown("CreateNameWindow");
+            var window = World.Shown("CreateNameWindow");
             World.Find(window, "Input").GetComponent<InputField>().text = name;
             World.Click(window, "Next");
             PlayerLoop.Step(3);
@@ -211,14 +212,14 @@ namespace Game.Tests.Settings
             World.Event(window, "MineTab/RedoAvatar", "Open_RedoAvatar");
             World.Event(window, "RedoAvatarTips/Confirm", "RedoAvatar");
             Name("重塑者");
-            World.Click(Shown("ChooseGenderWindow"), "Return");
+            World.Click(World.Shown("ChooseGenderWindow"), "Return");
             Name("重塑者");
-            var gender = Shown("ChooseGenderWindow");
+            var gender = World.Shown("ChooseGenderWindow");
             World.Click(gender, "Girl");
             World.Click(gender, "Confirm");
-            World.Event(Shown("AutoCreateAvatar"), "ToEdit", "toEdit");
-            World.Click(Shown("CharacterEditorPanel"), "Store");
-            var dialog = Shown("ServiceRetaining").GetComponent<CommonRemindWindow>();
+            World.Event(World.Shown("AutoCreateAvatar"), "ToEdit", "toEdit");
+            World.Click(World.Shown("CharacterEditorPanel"), "Store");
+            var dialog = World.Shown("ServiceRetaining").GetComponent<CommonRemindWindow>();
             Assert.Equal("重新创建角色后，需要重启应用", dialog.content.text);
             bool listed = false;
             MessageDispatcher.AddListener(InternalType.CORE_EVENT.ToString(), m => listed |= ((CoreEvent)m.Data).type == "ROLE_LIST", true);
