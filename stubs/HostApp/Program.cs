@@ -34,11 +34,11 @@ namespace HostApp
         };
 
         static System.Type dllMain;
+        static int platform = 4;
 
         public static int Main(string[] args)
         {
             Console.OutputEncoding = System.Text.Encoding.UTF8;
-            int platform = 4;
             string account = null, data = null, build = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
@@ -128,6 +128,7 @@ namespace HostApp
                     PlayerLoop.Step();
                     break;
                 case "look": Look(rest); break;
+                case "point": Point(Find(rest)); break;
                 case "server": Debug.Log("[Server] " + GameServer.Instance.Execute(rest)); break;
                 case "show": Show(rest == "" ? null : Find(rest)); break;
                 case "place": PrefabFile.Parse(System.IO.File.ReadAllText(rest)); break;
@@ -185,6 +186,15 @@ namespace HostApp
             var at = (go.transform as RectTransform)?.anchoredPosition ?? Vector2.zero;
             Debug.Log($"[Look] {path}: {(go.activeInHierarchy ? "shown" : "hidden")}{(text == null ? "" : $" \"{text}\"")}" +
                 $"{(button != null && !button.interactable ? " disabled" : "")}{(at == Vector2.zero ? "" : $" at {at.x:0.#},{at.y:0.#}")}");
+        }
+
+        /// <summary>The pointer onto an object in the world, where the player's camera shows it (its body's centre), for one frame.</summary>
+        static void Point(GameObject go)
+        {
+            var cam = platform == 1 ? Player.Instance.hmdTransform.GetComponent<Camera>() : Player.Instance.GetComponent<PlayerThirdCamera>().GetThirdCamera();
+            var body = go.GetComponentInChildren<Collider>();
+            Input.mousePosition = cam.WorldToScreenPoint(body != null ? body.bounds.center : go.transform.position);
+            PlayerLoop.Step();
         }
 
         static bool Is(Transform t, string name) => t.name == name || t.name == name + "(Clone)";

@@ -2,12 +2,13 @@
 // connection's latency and the voice bans as the host's ClientManager holds them, the server's
 // notices (NOTIFY_MSG for the HUD, MARQUEE_MESSAGE for the bracelet) and the invite-code gate.
 // The server refuses every invite code: the check stays in force. Answers MSG_NET_INVITECODE_BIND;
-// commands `latency MS`, `ban SECONDS [ROLE]`, `notice NAME [DESC…]`.
+// commands `latency MS`, `ban SECONDS [ROLE]`, `notice NAME [DESC…]`; role command `walk X Z`.
 using System.Collections.Generic;
 using System.Linq;
 using com.ootii.Messages;
 using Newtonsoft.Json;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Baidu.VR.Zion.Internal.Message;
 using CoreEvent = Baidu.VR.Zion.Global.Message.CoreEvent;
 using Type = Baidu.VR.Zion.Internal.Message.Type;
@@ -58,6 +59,14 @@ namespace Baidu.VR.Zion.Server
                     Send(CoreEventType.UserForbidEvent, null, $"{seconds} s");
                 }
                 return seconds > 0 ? $"role {role} banned for {seconds} s" : $"role {role} may speak";
+            });
+            // Another player walks to X Z of the space (the avatar panel needs it in sight).
+            RoleCommand("walk", (role, a) =>
+            {
+                var avatar = Object.FindObjectsOfType<NetworkAvatar>().FirstOrDefault(x => x.Id == role && x.transform.parent == null);
+                if (avatar == null || a.Length < 2 || !float.TryParse(a[0], out var x) || !float.TryParse(a[1], out var z)) return "usage: as ROLE walk X Z (a role in the space)";
+                avatar.transform.position = new Vector3(x, 0, z);
+                return $"{avatar.name} at {x},{z}";
             });
             Command("notice", a =>
             {

@@ -121,6 +121,11 @@ namespace Baidu.VR.Zion.Server
             model.transform.SetParent(go.transform, false);
             model.AddComponent<Animator>();
             model.AddComponent<GPUSkinningPlayerMono>();
+            // The body that pointers and rays hit (the avatar panel's halo sits on it).
+            var body = new GameObject("PlayerCollider");
+            body.transform.SetParent(go.transform, false);
+            body.transform.localPosition = new Vector3(0, 1, 0);
+            body.AddComponent<CapsuleCollider>();
             return avatar;
         }
 

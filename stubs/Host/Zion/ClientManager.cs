@@ -75,7 +75,10 @@ namespace Baidu.VR.Zion
         public void DisableNearVolume() => nearVolume = false;
         /// <summary>Players whose voice the player does not hear.</summary>
         public readonly HashSet<ulong> MutedUsers = new HashSet<ulong>();
-        public void SetRemoteAudioEnable(ulong userId, bool enable) { if (enable) MutedUsers.Remove(userId); else MutedUsers.Add(userId); }
+        public void SetRemoteAudioEnable(ulong userId, bool enable)
+        {
+            if (enable ? MutedUsers.Remove(userId) : MutedUsers.Add(userId)) Debug.Log($"[Rtc] {userId} {(enable ? "heard" : "muted")}");
+        }
     }
 
     /// <summary>The voice-chat rooms: whether the player is in the conference room.</summary>

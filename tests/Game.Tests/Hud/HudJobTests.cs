@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests.Hud
 {
-    // The HUD, its notices and the invite-code gate, run from HostApp (H1, H3, H4, S5).
+    // The HUD, its notices, the avatar panel and the invite-code gate, run from HostApp (H1, H3, H4, H5, S5).
     public class HudJobTests
     {
         const string Bar = "Canvas/Panel/MainUIPanel/StatusAllatro/TopRight/";
@@ -65,13 +65,14 @@ namespace Game.Tests.Hud
             var output = HostAppRun.Run("--platform 4",
                 $"click {Menu}Emoji", "frames 12", "look Canvas/Panel/EmojiPanel",
                 $"click {Bar}Role", "frames 3", $"look {settings}MineTab", $"click {Bar}Settings", "frames 2", $"look {settings}SettingTab",
-                $"click {Menu}Backpack", "frames 3", "look Canvas/Window/BackpackQRWindow",
+                $"click {Menu}Backpack", "frames 3", "look Canvas/Window/BackpackQRWindow", $"click {Menu}Friend", "frames 3", "look Canvas/Window/FriendPanel",
                 $"click {Bar}Return", "frames 2", $"click {Dialog}Cancel", $"click {Menu}Meeting", "frames 2");
 
             Assert.StartsWith("[Look] Canvas/Panel/EmojiPanel: shown at 760,", Look(output, "Canvas/Panel/EmojiPanel"));
             Assert.EndsWith("shown", Look(output, settings + "MineTab"));
             Assert.EndsWith("shown", Look(output, settings + "SettingTab"));
             Assert.EndsWith("shown", Look(output, "Canvas/Window/BackpackQRWindow"));
+            Assert.EndsWith("shown", Look(output, "Canvas/Window/FriendPanel"));
             Assert.Single(HostAppRun.Lines(output, "[Dialog] warm_prompt: 确认前往出生点?"));
             Assert.Single(HostAppRun.Lines(output, "[Dialog] warm_prompt: 确认前往会议中心塔?"));
         }
@@ -117,6 +118,26 @@ namespace Game.Tests.Hud
 
             var looks = HostAppRun.Lines(output, "[Look] Player/HMD/Love(Clone):");
             Assert.Equal(new[] { "shown", "shown", "none" }, looks.Select(l => l.Split(' ').Last()));
+        }
+
+        [Fact]
+        public void H5_TapAnAvatar_AddAsFriend_MuteIt_ThePanelHides()
+        {
+            const string pin = "Canvas/Panel/MainUIPanel/AvatarMutePin";
+            var output = HostAppRun.Run("--platform 4",
+                "server as 1002 join", "frames 2", "server as 1002 walk 3 3", "point Avatar 小度同学", "click Canvas/Panel/MainUIPanel/HitAvatarBlocker",
+                "frames 3", $"look {pin}/Name", "look Avatar 小度同学/PlayerCollider/circular", $"click {pin}/AddFriend", "frames 3",
+                $"look {pin}/SentAddFriend", $"click {pin}/Mute", $"look {pin}/Unmute", "wait 13.5", $"look {pin}", "wait 1.5", $"look {pin}");
+
+            Assert.EndsWith("shown \"Avatar 小度同学\"", Look(output, pin + "/Name"));
+            Assert.EndsWith("shown", Look(output, "Avatar 小度同学/PlayerCollider/circular"));
+            Assert.Single(HostAppRun.Lines(output, "[Server] 希壤探索者 applies to 小度同学"));
+            Assert.EndsWith("shown", Look(output, pin + "/SentAddFriend"));
+            // The other player is muted, not the own microphone.
+            Assert.Single(HostAppRun.Lines(output, "[Rtc] 1002 muted"));
+            Assert.EndsWith("shown", Look(output, pin + "/Unmute"));
+            // 5 s, and 5 more for each button used.
+            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + pin + ":").Select(l => l.Split(' ').Last()));
         }
 
         [Fact]
