@@ -66,6 +66,7 @@ namespace Game.Tests.Hud
                 $"click {Menu}Emoji", "frames 12", "look Canvas/Panel/EmojiPanel",
                 $"click {Bar}Role", "frames 3", $"look {settings}MineTab", $"click {Bar}Settings", "frames 2", $"look {settings}SettingTab",
                 $"click {Menu}Backpack", "frames 3", "look Canvas/Window/BackpackQRWindow", $"click {Menu}Friend", "frames 3", "look Canvas/Window/FriendPanel",
+                $"click {Menu}Camera", "frames 3", "look Canvas/Panel/CameraShootPanel", $"click {Menu}Album", "frames 3", "look Canvas/Panel/panel_PhotoAlbum",
                 $"click {Bar}Return", "frames 2", $"click {Dialog}Cancel", $"click {Menu}Meeting", "frames 2");
 
             Assert.StartsWith("[Look] Canvas/Panel/EmojiPanel: shown at 760,", Look(output, "Canvas/Panel/EmojiPanel"));
@@ -73,6 +74,8 @@ namespace Game.Tests.Hud
             Assert.EndsWith("shown", Look(output, settings + "SettingTab"));
             Assert.EndsWith("shown", Look(output, "Canvas/Window/BackpackQRWindow"));
             Assert.EndsWith("shown", Look(output, "Canvas/Window/FriendPanel"));
+            Assert.EndsWith("shown", Look(output, "Canvas/Panel/CameraShootPanel"));
+            Assert.EndsWith("shown", Look(output, "Canvas/Panel/panel_PhotoAlbum"));
             Assert.Single(HostAppRun.Lines(output, "[Dialog] warm_prompt: 确认前往出生点?"));
             Assert.Single(HostAppRun.Lines(output, "[Dialog] warm_prompt: 确认前往会议中心塔?"));
         }
