@@ -15,6 +15,7 @@ namespace Hotfix.Jalribex
         private Transform m_self;
         private WaitForSeconds _wfs;
         private bool isEnable;
+        private Coroutine lookCor;
         public override void Awake()
         {
             m_MainCamera = GameObject.FindGameObjectWithTag("MainCamera").transform;
@@ -26,16 +27,14 @@ namespace Hotfix.Jalribex
         {
             base.Start();
             isEnable = true;
-            Singleton2<CoroutineZion>.Instance.StartCoroutine(OnCoroutineCall());
+            lookCor = Singleton2<CoroutineZion>.Instance.StartCoroutine(OnCoroutineCall());
         }
 
         public override void OnDestroy()
         {
             base.OnDestroy();
-            // Clearing isEnable is what ends the loop. StopCoroutine on a new enumerator does not
-            // match the running one.
             isEnable = false;
-            Singleton2<CoroutineZion>.Instance.StopCoroutine(OnCoroutineCall());
+            Singleton2<CoroutineZion>.Instance.StopCoroutine(lookCor);
         }
 
         private IEnumerator OnCoroutineCall()

@@ -26,7 +26,7 @@ namespace Hotfix.Jalribex
         private Player player;
         private Transform effect;
         private Transform findoutOBJUI;
-        private Coroutine effectCor;
+        private Coroutine effectCor, checkCor;
         private bool has;
         private int hitindex;
         private TeleportEventListener selftel;
@@ -87,7 +87,7 @@ namespace Hotfix.Jalribex
             infoDic.Add(4, wenwuinfo4);
             infoDic.Add(5, wenwuinfo5);
             isEnable = true;
-            CoroutineZion.Instance.StartCoroutine(OnCoroutineCall());
+            checkCor = CoroutineZion.Instance.StartCoroutine(OnCoroutineCall());
         }
 
         private Transform m_MainCamera;
@@ -97,7 +97,7 @@ namespace Hotfix.Jalribex
         {
             base.OnDestroy();
             isEnable = false;
-            CoroutineZion.Instance.StopCoroutine(OnCoroutineCall());
+            CoroutineZion.Instance.StopCoroutine(checkCor);
         }
 
 

@@ -17,6 +17,7 @@ namespace Hotfix.Jalribex
         private Player m_Player;
         private float distance;
         private bool veryNear;
+        private Coroutine checkCor;
 
         public override void Awake()
         {
@@ -24,13 +25,13 @@ namespace Hotfix.Jalribex
             m_EndPos = m_Myself.GetChild(0);
             distance = float.Parse(BaseMono.ExtralDatas[1].paramaName);
             m_Player = GameObject.FindObjectOfType<Player>();
-            CoroutineZion.Instance.StartCoroutine(CheckNear());
+            checkCor = CoroutineZion.Instance.StartCoroutine(CheckNear());
         }
         
         public override void OnDestroy()
         {
             base.OnDestroy();
-            CoroutineZion.Instance.StopCoroutine(CheckNear());
+            CoroutineZion.Instance.StopCoroutine(checkCor);
         }
 
         /// <summary>

@@ -135,15 +135,15 @@ namespace Baidu.VR.Zion
 
 namespace Baidu.VR.Zion.Global
 {
-    /// <summary>Text to speech of a prepared text (TTSKey).</summary>
+    /// <summary>Text to speech of a prepared text (TTSKey), heard through the object's AudioSource when it has one.</summary>
     public class AudioTTS : MonoBehaviour
     {
         public string TTSKey;
         public bool IsPlaying;
         public Action<string> OnTTSStringComplete;
 
-        public void Play() => IsPlaying = true;
-        public void Stop() => IsPlaying = false;
+        public void Play() { IsPlaying = true; GetComponent<AudioSource>()?.Play(); }
+        public void Stop() { IsPlaying = false; GetComponent<AudioSource>()?.Stop(); }
     }
 
     /// <summary>Sharing to social apps and QR codes.</summary>

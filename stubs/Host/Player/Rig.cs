@@ -12,7 +12,7 @@ namespace Baidu.VR
         public LaserPointer LaserPointer;
     }
 
-    /// <summary>The player rig: tracking origin (this object), head camera and two hands.</summary>
+    /// <summary>The player rig: tracking origin (this object), head camera (the main camera) and two hands with lasers.</summary>
     public class Player : MonoBehaviour
     {
         public enum Origin { ROOM, LOBBY }
@@ -34,20 +34,29 @@ namespace Baidu.VR
                 head.transform.SetParent(transform, false);
                 head.transform.localPosition = new Vector3(0, 1.6f, 0);
                 head.AddComponent<Camera>();
+                head.tag = "MainCamera";
                 hmdTransform = head.transform;
             }
-            if (leftHand == null) leftHand = NewHand("LeftHand", -0.2f);
-            if (rightHand == null) rightHand = NewHand("RightHand", 0.2f);
+            if (leftHand == null) leftHand = NewHand("LeftHand", -0.2f, Teleport.GazeType.LeftHand);
+            if (rightHand == null) rightHand = NewHand("RightHand", 0.2f, Teleport.GazeType.RightHand);
             if (GetComponent<PlayerThirdCamera>() == null) gameObject.AddComponent<PlayerThirdCamera>();
             if (GetComponent<PlayerJoystickController>() == null) gameObject.AddComponent<PlayerJoystickController>();
         }
 
-        Hand NewHand(string name, float x)
+        // A hand with its laser pointer (aimed along the hand; the scene's LaserPointerInputModule drives it).
+        Hand NewHand(string name, float x, Teleport.GazeType gaze)
         {
             var go = new GameObject(name);
             go.transform.SetParent(transform, false);
             go.transform.localPosition = new Vector3(x, 1.1f, 0.3f);
-            return go.AddComponent<Hand>();
+            var hand = go.AddComponent<Hand>();
+            var laser = new GameObject("Laser");
+            laser.SetActive(false);
+            laser.transform.SetParent(go.transform, false);
+            hand.LaserPointer = laser.AddComponent<LaserPointer>();
+            hand.LaserPointer.gazeType = gaze;
+            laser.SetActive(true);
+            return hand;
         }
 
         /// <summary>The head's position dropped onto the floor of the rig.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for the game server, spaces area: entering a world space, the scene switch with its
-// loading events, and the sync commands (section "coupons" of ServerData.json).
+// loading events (the own player's LeavePlayerSpace and EnterPlayerSpace around it), and the sync
+// commands (section "coupons" of ServerData.json).
 // Answers APPLY_ENTER_WORLD_SPACE, SWITCH_SPACE and SYNC_CMD.
 using System;
 using System.Collections;
@@ -148,6 +149,7 @@ namespace Baidu.VR.Zion.Server
                     yield break;
                 }
             }
+            if (CurrentSpace != null) Send(GlobalMessage.CoreEventType.LeavePlayerSpace, CurrentSpace.id, CurrentSpace.name);
             CurrentSpace = null;
             Send(GlobalMessage.CoreEventType.LOADING_SCENE_BEGIN, load.targetScene, load.targetScene);
             if (!string.IsNullOrEmpty(load.loadingScene))
@@ -173,6 +175,7 @@ namespace Baidu.VR.Zion.Server
             if (space != null) CommonInfo.currentSpace = new Baidu.VR.Zion.Internal.Message.Space { id = space.id, name = space.name };
             CurrentSpace = space;
             Send(CoreEventType.SWITCH_SPACE_SUCCESSED, msg, load.targetScene);
+            if (space != null) Send(GlobalMessage.CoreEventType.EnterPlayerSpace, space.id, space.name);
         }
     }
 }

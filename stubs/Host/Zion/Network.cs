@@ -111,23 +111,33 @@ namespace Baidu.VR.Zion
     /// <summary>Marks a networked model object (created through Global CreateObject).</summary>
     public class ModelHandler : MonoBehaviour { }
 
-    /// <summary>A networked free-form status string with a progress value.</summary>
-    public class NetworkCustomStatus : MonoBehaviour
+    /// <summary>
+    /// A networked free-form status string with a progress value. A change goes through the server
+    /// (Requested), which hands it to every client's object (Receive).
+    /// </summary>
+    public class NetworkCustomStatus : NetworkObject
     {
         public string Status;
         public float Process;
         public event Action<string, float> OnStatusUpdated;
+        public static Action<NetworkCustomStatus, string> Requested;
 
-        public void SetStatusStr(string status)
+        public void SetStatusStr(string status) => Requested?.Invoke(this, status);
+
+        public void Receive(string status, float process)
         {
             Status = status;
-            Process = 0;
+            Process = process;
             OnStatusUpdated?.Invoke(Status, Process);
         }
     }
 
-    /// <summary>The shared big screen: its content list, the content on show and its play state.</summary>
-    public class NetworkBigScreen : MonoBehaviour
+    /// <summary>
+    /// The shared big screen: its content list, the content on show and its play state. Its controls ask
+    /// the server (Requested: the event and its value); the server's answer changes the state and is heard
+    /// by EventListener (Receive).
+    /// </summary>
+    public class NetworkBigScreen : NetworkObject
     {
         public enum ScreenContentType
         {
@@ -153,24 +163,34 @@ namespace Baidu.VR.Zion
         public bool VideoPlaying;
         public double VideoCurProcess;
         public event Action<EventType, object> EventListener;
+        public static Action<NetworkBigScreen, EventType, object> Requested;
 
-        void Raise(EventType type, object param) => EventListener?.Invoke(type, param);
+        void Ask(EventType type, object value) => Requested?.Invoke(this, type, value);
 
-        public void SetContent(string name)
+        public void SetContent(string name) => Ask(EventType.START_PLAY_CONTENT, name);
+        public void NextPage() => Ask(EventType.UPDATE_PPT_PAGE, PPTCurPage + 1);
+        public void PrePage() => Ask(EventType.UPDATE_PPT_PAGE, PPTCurPage > 0 ? PPTCurPage - 1 : 0u);
+        public void PauseVideo() => Ask(EventType.UPDATE_VIDEO_PLAY_STATE, false);
+        public void ResumeVideo() => Ask(EventType.UPDATE_VIDEO_PLAY_STATE, true);
+        public void SeekVideo(double pos) => Ask(EventType.UPDATE_VIDEO_TIMESTAMP, pos);
+
+        /// <summary>The server's update: the state changes, then the listeners hear it (START_PLAY_CONTENT carries the content).</summary>
+        public void Receive(EventType type, object param)
         {
-            CurrentContent = ContentList.FirstOrDefault(c => c.name == name);
-            if (CurrentContent == null) return;
-            PPTCurPage = 0;
-            VideoCurProcess = 0;
-            VideoPlaying = CurrentContent.type == ScreenContentType.VIDEO;
-            Raise(EventType.START_PLAY_CONTENT, CurrentContent);
+            switch (type)
+            {
+                case EventType.START_PLAY_CONTENT:
+                    CurrentContent = (ScreenContent)param;
+                    PPTCurPage = 0;
+                    VideoCurProcess = 0;
+                    VideoPlaying = CurrentContent.type == ScreenContentType.VIDEO;
+                    break;
+                case EventType.UPDATE_PPT_PAGE: PPTCurPage = (uint)param; break;
+                case EventType.UPDATE_VIDEO_PLAY_STATE: VideoPlaying = (bool)param; break;
+                case EventType.UPDATE_VIDEO_TIMESTAMP: VideoCurProcess = (double)param; break;
+            }
+            EventListener?.Invoke(type, param);
         }
-
-        public void NextPage() { PPTCurPage++; Raise(EventType.UPDATE_PPT_PAGE, PPTCurPage); }
-        public void PrePage() { if (PPTCurPage > 0) PPTCurPage--; Raise(EventType.UPDATE_PPT_PAGE, PPTCurPage); }
-        public void PauseVideo() { VideoPlaying = false; Raise(EventType.UPDATE_VIDEO_PLAY_STATE, VideoPlaying); }
-        public void ResumeVideo() { VideoPlaying = true; Raise(EventType.UPDATE_VIDEO_PLAY_STATE, VideoPlaying); }
-        public void SeekVideo(double pos) { VideoCurProcess = pos; Raise(EventType.UPDATE_VIDEO_TIMESTAMP, pos); }
     }
 
     /// <summary>The networked objects and players of the current space.</summary>

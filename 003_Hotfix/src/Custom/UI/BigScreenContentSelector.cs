@@ -72,7 +72,7 @@ namespace Hotfix.Custom.UI
             for (int i = 0; i < contentList.Count; i++)
             {
                 var newItem = UnityEngine.Object.Instantiate(selectButton.gameObject, selectButton.transform.parent);
-                newItem.GetComponentInChildren<Text>().text = contentList[i].name;
+                newItem.GetComponentInChildren<Text>(true).text = contentList[i].name;
                 var newButton = newItem.GetComponent<Button>();
                 // The index is copied into a local so that each lambda keeps its own value instead
                 // of the shared loop variable. It is an index into contentList, and it is passed
@@ -83,6 +83,7 @@ namespace Hotfix.Custom.UI
                 switch (contentList[i].type)
                 {
                     case NetworkBigScreen.ScreenContentType.STATIC_PPT:
+                    case NetworkBigScreen.ScreenContentType.DYNAMIC_PPT:
                         pptButtons.Add(newButton);
                         break;
                     case NetworkBigScreen.ScreenContentType.IMAGE:

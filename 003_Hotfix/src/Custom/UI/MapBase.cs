@@ -26,6 +26,7 @@ namespace Hotfix.Custom.UI
         public static bool isShowNav = false;
         public static List<Vector3> NavVector3;
         public static bool isLeaveSpace = false;
+        private readonly List<GameObject> buildings = new List<GameObject>();
 
         /// <summary>
         /// A space without a map name gets no panel; Start hides it instead of loading.
@@ -108,17 +109,21 @@ namespace Hotfix.Custom.UI
         }
 
         /// <summary>
-        /// Clones the hidden template once per area, so calling this twice adds a second set of
-        /// buttons. mapScale must already be set.
+        /// Clones the template once per area, replacing the buttons of the space before. mapScale
+        /// must already be set.
         /// </summary>
         protected void CalcMapBuildingLayer()
         {
             var areas = spaceData.areaDatas;
             var tempBtn = BaseMono.ExtralDatas[0].parama.Find("template").GetComponent<Button>();
+            buildings.ForEach(GameObject.Destroy);
+            buildings.Clear();
             for (int i = 0; i < areas.Length; i++)
             {
                 var info = areas[i];
                 var building = GameObject.Instantiate(tempBtn);
+                building.gameObject.SetActive(true);
+                buildings.Add(building.gameObject);
                 building.name = info.areaId.ToString();
                 building.transform.parent = tempBtn.transform.parent;
                 building.GetComponentInChildren<Text>().text = info.name;

@@ -142,16 +142,14 @@ namespace Hotfix.Custom.UI
         private void OnCoreEvent(com.ootii.Messages.IMessage msg)
         {
             var evt = (Message.CoreEvent)msg.Data;
-            // Leaving calls OnEnterSpace and entering calls OnLeaveSpace. Those bodies are what
-            // actually run for each event.
             if (evt.type == Message.CoreEventType.LeavePlayerSpace.ToString())
             {
-                OnEnterSpace();
+                OnLeaveSpace();
             }
 
             if (evt.type == Message.CoreEventType.EnterPlayerSpace.ToString())
             {
-                OnLeaveSpace();
+                OnEnterSpace();
             }
         }
 
@@ -213,7 +211,7 @@ namespace Hotfix.Custom.UI
         {
             if (hasMap)
             {
-                Zion.Instance.uiCanvas.Close(bigMap);
+                if (bigMap != null) Zion.Instance.uiCanvas.Close(bigMap);
                 ShowMap(false);
                 // Destroys the loaded map texture, so the next space must load its own.
                 Object.Destroy(map.texture);

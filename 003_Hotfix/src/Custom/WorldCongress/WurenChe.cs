@@ -29,6 +29,7 @@ namespace Hotfix.Custom.WorldCongress
         {
             inputMode(true);
             networkCustomStatus = BaseMono.GetComponent<NetworkCustomStatus>();
+            networkCustomStatus.OnStatusUpdated += OnStatusUpdated;
 
             wurencheCtrl = BaseMono.ExtralDatas[0].parama.GetComponent<baidu_wurenche_alpha_controller>();
             intelligentExperienceButton = BaseMono.ExtralDatas[1].parama.GetComponent<TeleportEventListener>();
@@ -75,6 +76,7 @@ namespace Hotfix.Custom.WorldCongress
             socialInterconnectionButton.onTriggerClick -= OnSocialInterconnectionButtonClick;
 
             chuXingButton.onTriggerClick -= OnChuXingButtonClick;
+            networkCustomStatus.OnStatusUpdated -= OnStatusUpdated;
 
             com.ootii.Messages.MessageDispatcher.RemoveListener("ShowWurenChe", OnShowWurenChe, true);
         }

@@ -31,6 +31,7 @@ namespace Hotfix.Custom.WorldCongress
         {
             inputMode(true);
             networkCustomStatus = BaseMono.GetComponent<NetworkCustomStatus>();
+            networkCustomStatus.OnStatusUpdated += OnStatusUpdated;
 
             xinPianVideoCtrl = BaseMono.ExtralDatas[0].parama.GetComponent<XinpianVideoController>();
             renZhiButton = BaseMono.ExtralDatas[1].parama.GetComponent<TeleportEventListener>();
@@ -61,6 +62,7 @@ namespace Hotfix.Custom.WorldCongress
             renZhiButton.onTriggerClick -= OnRenZhiButtonClick;
             ganZhiButton.onTriggerClick -= OnGanZhiButtonClick;
             daNaoButton.onTriggerClick -= OnDaNaoButtonClick;
+            networkCustomStatus.OnStatusUpdated -= OnStatusUpdated;
 
             com.ootii.Messages.MessageDispatcher.RemoveListener("WorldCongressTriggerEnter", OnWorldCongressTriggerEnter, true);
             com.ootii.Messages.MessageDispatcher.RemoveListener("ElevatorArriveAndActive", OnArriveBaiduWorld);

@@ -28,6 +28,7 @@ namespace Hotfix.Custom.WorldCongress
             inputMode(true);
 
             networkCustomStatus = this.BaseMono.GetComponent<NetworkCustomStatus>();
+            networkCustomStatus.OnStatusUpdated += OnStatusUpdated;
             // Inspector slot 0 must hold the object carrying the character controller; Start
             // throws if it is missing.
             baiduRenwu1Ctrl = BaseMono.ExtralDatas[0].parama.GetComponent<baidu_renwu1_controller>();
@@ -76,6 +77,7 @@ namespace Hotfix.Custom.WorldCongress
         public override void OnDestroy()
         {
             com.ootii.Messages.MessageDispatcher.RemoveListener("WorldCongressTriggerEnter", OnWorldCongressTriggerEnter, true);
+            networkCustomStatus.OnStatusUpdated -= OnStatusUpdated;
 
         }
 

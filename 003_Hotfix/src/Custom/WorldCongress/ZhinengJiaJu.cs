@@ -32,6 +32,7 @@ namespace Hotfix.Custom.WorldCongress
             inputMode(true);
 
             networkCustomStatus = this.BaseMono.GetComponent<NetworkCustomStatus>();
+            networkCustomStatus.OnStatusUpdated += OnStatusUpdated;
             // Inspector slots are positional: 0 is the character, 1 to 4 are the rest, study,
             // recreation and get-up buttons, in that order.
             renwu2Ctrl = BaseMono.ExtralDatas[0].parama.GetComponent<baidu_renwu2_controller>();
@@ -65,6 +66,7 @@ namespace Hotfix.Custom.WorldCongress
             studyButton.onTriggerClick -= OnStudyButtonClick;
             recreationButton.onTriggerClick -= OnRecreationButtonClick;
             getUpButton.onTriggerClick -= OnGetUpButtonButtonClick;
+            networkCustomStatus.OnStatusUpdated -= OnStatusUpdated;
         }
 
         void OnStatusUpdated(string status, float process)

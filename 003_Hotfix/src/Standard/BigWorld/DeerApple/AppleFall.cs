@@ -71,8 +71,8 @@ namespace Hotfix.Standard.BigWorld.DeerApple
             // world point when apple_obj is a direct child of apple_fall.
             Vector3 appleLocalPosition = new Vector3(apple_obj.transform.localPosition.x * apple_fall.transform.localScale.x, apple_obj.transform.localPosition.y * apple_fall.transform.localScale.y, apple_obj.transform.localPosition.z * apple_fall.transform.localScale.z);
             Vector3 endPoint = apple_fall.transform.position + apple_fall.transform.rotation * appleLocalPosition;
-            // The deer list is refreshed before the search; an empty list throws at index 0.
-            deer_manage.DeerListAdd();
+            // The deer list is filled on the first search; an empty list throws at index 0.
+            if (deer_manage.deerList.Count == 0) deer_manage.DeerListAdd();
             deer_list = deer_manage.deerList;
             temp_deer = deer_list[0];
             for (int i = 0; i < deer_list.Count; i++)
