@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Baidu.VR;
 using Baidu.VR.Zion.Global.Event;
@@ -8,6 +9,7 @@ using Baidu.Zion.Internal.UI;
 using Hotfix;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Props
@@ -23,6 +25,29 @@ namespace Game.Tests.Props
             DllMain.DllLoaded();
             DllMain.Main(platform);
             Assert.True(Until(() => SceneManager.GetActiveScene().name == "BigWorld" && GameServer.Instance.CurrentSpace != null, 30));
+        }
+
+        // A guest who looks around from the welcome window.
+        public static void BootGuest()
+        {
+            PlayerLoop.Reset();
+            GameServer.Start(account: "nobody");
+            DllMain.DllLoaded();
+            DllMain.Main(4);
+            Button lookAround = null;
+            Assert.True(Until(() => (lookAround = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == "LookAround")) != null, 30));
+            lookAround.onClick.Invoke();
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "BigWorld" && GameServer.Instance.CurrentSpace != null, 30));
+        }
+
+        // The log lines from now on.
+        public static List<string> Logs()
+        {
+            var logs = new List<string>();
+            Application.LogCallback log = (text, stack, type) => logs.Add(text);
+            Application.logMessageReceived += log;
+            PlayerLoop.OnReset += () => Application.logMessageReceived -= log;
+            return logs;
         }
 
         public static bool Until(Func<bool> done, float seconds = 10) => PlayerLoop.RunUntil(done, seconds);
