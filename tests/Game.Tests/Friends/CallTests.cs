@@ -17,7 +17,9 @@ namespace Game.Tests.Friends
                 "server as 1002 call 1001", "wait 1", "show " + Ring, "click " + Ring + "/Answer", "wait 3", "show Canvas",
                 "click Canvas/Window/VoiceCallPanel/MicOpen", "click Canvas/Window/VoiceCallPanel/SpeakerOpen",
                 "click Canvas/Window/VoiceCallPanel/Minimize", "wait 1", "show Canvas", "click Canvas/Tips/MiniVoiceCall/HangUp", "wait 1",
-                "server as 1004 call 1001", "wait 1", "click " + Ring + "/Answer", "wait 2", "show Canvas", "server as 1004 hangup", "wait 1",
+                "server as 1004 call 1001", "wait 1", "click " + Ring + "/Answer", "wait 2", "show Canvas",
+                "click Canvas/Window/VoiceCallPanel/HangUp", "wait 1",
+                "server as 1002 call 1001", "wait 1", "click " + Ring + "/Answer", "wait 2", "show Canvas", "server as 1002 hangup", "wait 1",
                 "server as 1002 call 1001", "wait 1", "click " + Ring + "/Refuse", "wait 1");
             Assert.Contains("BraceletCallPanel(Clone)/Name: 小度同学", output);
             Assert.Contains("[Server] 希壤探索者 answers 小度同学", output);
@@ -27,8 +29,11 @@ namespace Game.Tests.Friends
             Assert.Contains("[Rtc] speaker off", output);
             Assert.Matches(new Regex(@"MiniVoiceCall\(Clone\)/Time: 00:0[3-5]"), output);
             Assert.Contains("[Server] 希壤探索者 hangs up: PHONE_HUNGUP", output);
-            // The second call's timer starts again (the own hang-up ends the call for the manager too).
+            // The next calls' timers start again (the own hang-up, from either view, ends the call for the manager too).
             Assert.Matches(new Regex(@"VoiceCallPanel\(Clone\)/Name: 星河漫游者\n.*VoiceCallPanel\(Clone\)/Time: 00:0[1-3]\n"), output);
+            Assert.Equal(2, Count(output, "[Server] 希壤探索者 hangs up: PHONE_HUNGUP"));
+            Assert.Matches(new Regex(@"VoiceCallPanel\(Clone\)/Name: 小度同学\n.*VoiceCallPanel\(Clone\)/Time: 00:0[1-3]\n"),
+                output.Substring(output.IndexOf("> click Canvas/Window/VoiceCallPanel/HangUp")));
             Assert.Contains("[Server] 希壤探索者 declines 小度同学", output);
             Assert.DoesNotContain("[Exception]", output);
         }

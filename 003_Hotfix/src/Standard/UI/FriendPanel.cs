@@ -388,7 +388,7 @@ namespace Hotfix.Standard.UI
         /// <param name="reponse"></param>
         private void GetFriendData(FriendReponse reponse)
         {
-            if (!FriendAddRoot.activeInHierarchy || !reponse.isSucceed)
+            if (!FriendAddRoot.activeInHierarchy)
             {
                 return;
             }

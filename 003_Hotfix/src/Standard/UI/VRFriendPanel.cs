@@ -461,7 +461,7 @@ namespace Hotfix.Standard.UI
         {
             // Each step of the chain stops if the add page was closed meanwhile, so the later
             // requests are never issued.
-            if (!FriendAddPage.activeInHierarchy || !reponse.isSucceed)
+            if (!FriendAddPage.activeInHierarchy)
             {
                 return;
             }
@@ -505,7 +505,7 @@ namespace Hotfix.Standard.UI
 
         private void GetFriendData(FriendReponse reponse)
         {
-            if (!FriendAddPage.activeInHierarchy || !reponse.isSucceed)
+            if (!FriendAddPage.activeInHierarchy)
             {
                 return;
             }

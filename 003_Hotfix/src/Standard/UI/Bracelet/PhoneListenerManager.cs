@@ -108,7 +108,6 @@ namespace Hotfix.Standard.UI.Bracelet
         /// </summary>
         void OnUpdateCache(FriendReponse reponse)
         {
-            if (!reponse.isSucceed) return;
             foreach (var friend in reponse.data.friends)
             {
                 if (cachedFriends.ContainsKey(friend.id) == false)
@@ -130,7 +129,6 @@ namespace Hotfix.Standard.UI.Bracelet
         /// </summary>
         private void Initlist(FriendReponse reponse)
         {
-            if (!reponse.isSucceed) return;
             Debug.Log("Initlist : " + reponse.data.friends.Length);
             foreach (var friend in reponse.data.friends)
             {

@@ -567,7 +567,6 @@ namespace Hotfix.Standard.UI.VoiceCall
 
         public void FriendRequest(FriendReponse friendReponse)
         {
-            if (!friendReponse.isSucceed) return;
             // The popup list is shown as soon as any request arrives, even when every entry is
             // then skipped.
             if (addFriend_ScrollView.gameObject.activeSelf == false)
@@ -630,7 +629,6 @@ namespace Hotfix.Standard.UI.VoiceCall
         /// </summary>
         private void FriendCache(FriendReponse friendReponse)
         {
-            if (!friendReponse.isSucceed) return;
             foreach (var message in friendReponse.data.friends)
             {
                 if (!cachedFriends.ContainsKey(message.id))

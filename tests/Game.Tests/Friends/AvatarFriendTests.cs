@@ -1,0 +1,88 @@
+using System.Linq;
+using Baidu.VR;
+using Baidu.VR.Zion;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
+using Baidu.VR.Zion.Server;
+using BaiduVR.HighlightRendering;
+using Hotfix;
+using Hotfix.Standard;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.Friends
+{
+    // H8 in-process on the headset: the program started into the big world, another player's avatar placed as the
+    // main app puts it in the space (FriendMutualComponent with its pointer listener and highlight), and the
+    // headset's mouse laser pointing at it: hover → the friend panel over its head → apply → (accepted) → delete.
+    public class AvatarFriendTests
+    {
+        static void Click()
+        {
+            Input.SetMouseButton(0, true);
+            PlayerLoop.Step();
+            Input.SetMouseButton(0, false);
+            PlayerLoop.Run(0.5f);
+        }
+
+        [Fact]
+        public void H8_HoverAnAvatar_ApplyFromItsPanel_DeleteTheFriendItBecame()
+        {
+            PlayerLoop.Reset();
+            // The friend hub listens from the hot-fix's load on; a reset dropped the listener, so it is made anew.
+            FriendDefine.Disponse();
+            FriendDefine.Init();
+            AssetsCenter.Platform = 1;
+            GameServer.Start();
+            DllMain.DllLoaded();
+            DllMain.Main(1);
+            Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "BigWorld" && GlobalData.Instance.Me != null, 30));
+
+            new GameObject("EventSystem").AddComponent<LaserPointerInputModule>();
+            var head = Player.Instance.hmdTransform;
+            var laser = new GameObject("Laser");
+            laser.SetActive(false);
+            laser.transform.SetParent(head, false);
+            laser.AddComponent<LaserPointer>().gazeType = Teleport.GazeType.Mouse;
+            laser.SetActive(true);
+            Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
+            var at = head.position + head.forward * 3;
+            var avatar = PrefabFile.Parse($@"
+小度同学
+  : Transform localPosition={at.x},{at.y},{at.z}
+  : BoxCollider
+  : NetworkAvatar Id=1002
+  : TeleportEventListener
+  : Highlighter
+  : XRBehaviourUnity scriptClassName=Hotfix.Standard.FriendMutualComponent");
+            PlayerLoop.Run(0.5f);
+            Assert.True(avatar.GetComponent<Highlighter>().IsOn);
+
+            Click();
+            var panel = Object.FindObjectsOfType<XRBehaviourUnity>(true).Single(x => x.scriptClassName == "Hotfix.Standard.FriendAddUI").transform;
+            bool Shows(string part) => panel.localScale.x > 0 && panel.Find(part).localScale == Vector3.one;
+            Assert.True(PlayerLoop.RunUntil(() => Shows("Apply"), 2));
+            panel.Find("Apply").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Shows("Sent"));
+            PlayerLoop.Step(2);
+            Assert.Contains(GameServer.Instance.Friends.applies, a => a.from == 1001 && a.to == 1002);
+
+            GameServer.Instance.Execute("as 1002 reply 1001 yes");
+            Click();
+            Click();
+            // The avatar is looked for in the own friend list: now a friend, so the panel offers to delete.
+            Assert.True(PlayerLoop.RunUntil(() => Shows("Delete"), 2));
+            panel.Find("Delete").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Shows("Confirm"));
+            panel.Find("Confirm/Yes").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Shows("Apply"));
+            PlayerLoop.Step(2);
+            Assert.DoesNotContain(GameServer.Instance.Friends.friends, f => f.Other(1001) == 1002);
+
+            Input.mousePosition = Vector3.zero;
+            PlayerLoop.Step();
+            Assert.False(avatar.GetComponent<Highlighter>().IsOn);
+        }
+    }
+}
