@@ -178,7 +178,8 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
             var list = new List<RaycastHit>();
-            foreach (var c in Candidates(layerMask, q)) if (c.Cast(ray, maxDistance, out var h)) list.Add(h);
+            // As in Unity, a ray does not hit a collider it starts inside (the head in the own avatar's body).
+            foreach (var c in Candidates(layerMask, q)) if (c.DistanceTo(ray.origin) > 0 && c.Cast(ray, maxDistance, out var h)) list.Add(h);
             return list.OrderBy(h => h.distance).ToArray();
         }
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => RaycastAll(new Ray(origin, direction), maxDistance, layerMask, q);

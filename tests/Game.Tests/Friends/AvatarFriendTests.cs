@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Baidu.VR;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
@@ -16,8 +17,17 @@ namespace Game.Tests.Friends
     // H8 in-process on the headset: the program started into the big world, another player's avatar placed as the
     // main app puts it in the space (FriendMutualComponent with its pointer listener and highlight), and the
     // headset's mouse laser pointing at it: hover → the friend panel over its head → apply → (accepted) → delete.
-    public class AvatarFriendTests
+    public class AvatarFriendTests : System.IDisposable
     {
+        // The headset's boot leaves its bracelet, the views' platform and the avatar panel's manager in statics for the
+        // program's run: dropped before and after.
+        public void Dispose()
+        {
+            AssetsCenter.Platform = 0;
+            Hotfix.Standard.UI.Bracelet.BraceletModel.Instance = null;
+            typeof(FriendModelManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
         static void Click()
         {
             Input.SetMouseButton(0, true);
@@ -30,9 +40,11 @@ namespace Game.Tests.Friends
         public void H8_HoverAnAvatar_ApplyFromItsPanel_DeleteTheFriendItBecame()
         {
             PlayerLoop.Reset();
-            // The friend hub listens from the hot-fix's load on; a reset dropped the listener, so it is made anew.
+            // As a fresh load of the hot-fix would: the friend hub listens anew (the reset dropped its listener), and the
+            // avatar panel's manager of an earlier boot in this process is forgotten.
             FriendDefine.Disponse();
             FriendDefine.Init();
+            Dispose();
             AssetsCenter.Platform = 1;
             GameServer.Start();
             DllMain.DllLoaded();
