@@ -44,8 +44,12 @@ namespace Baidu.VR.Zion.Server
         {
             Friends = Section<FriendsState>("friends");
 
-            Listen(Type.GET_FRIEND_LIST, m => ListAnswer(CoreEventType.GET_FRIEND_LIST_SUCCEED, CoreEventType.GET_FRIEND_LIST_FAILED,
-                FriendsOf(((ApplyRequest)m.Data).id).Select(f => Info(f.Other(((ApplyRequest)m.Data).id), ((ApplyRequest)m.Data).id, f.time, 0))));
+            Listen(Type.GET_FRIEND_LIST, m =>
+            {
+                ulong id = ((ApplyRequest)m.Data).id;
+                ListAnswer(CoreEventType.GET_FRIEND_LIST_SUCCEED, CoreEventType.GET_FRIEND_LIST_FAILED,
+                    FriendsOf(id).Select(f => Info(f.Other(id), id, f.time, 0)));
+            });
             Listen(Type.GET_FRIEND_APPLY_LIST, m =>
             {
                 ulong id = ((ApplyRequest)m.Data).id;
