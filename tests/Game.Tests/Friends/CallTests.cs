@@ -22,19 +22,19 @@ namespace Game.Tests.Friends
                 "server as 1002 call 1001", "wait 1", "click " + Ring + "/Answer", "wait 2", "show Canvas", "server as 1002 hangup", "wait 1",
                 "server as 1002 call 1001", "wait 1", "click " + Ring + "/Refuse", "wait 1");
             Assert.Contains("BraceletCallPanel(Clone)/Name: 小度同学", output);
-            Assert.Contains("[Server] 希壤探索者 answers 小度同学", output);
+            Assert.Contains("[Server] 云端探索者 answers 小度同学", output);
             Assert.Contains("VoiceCallPanel(Clone)/Name: 小度同学", output);
             Assert.Matches(new Regex(@"VoiceCallPanel\(Clone\)/Time: 00:0[2-4]"), output);
             Assert.Contains("[Rtc] microphone off", output);
             Assert.Contains("[Rtc] speaker off", output);
             Assert.Matches(new Regex(@"MiniVoiceCall\(Clone\)/Time: 00:0[3-5]"), output);
-            Assert.Contains("[Server] 希壤探索者 hangs up: PHONE_HUNGUP", output);
+            Assert.Contains("[Server] 云端探索者 hangs up: PHONE_HUNGUP", output);
             // The next calls' timers start again (the own hang-up, from either view, ends the call for the manager too).
             Assert.Matches(new Regex(@"VoiceCallPanel\(Clone\)/Name: 星河漫游者\n.*VoiceCallPanel\(Clone\)/Time: 00:0[1-3]\n"), output);
-            Assert.Equal(2, Count(output, "[Server] 希壤探索者 hangs up: PHONE_HUNGUP"));
+            Assert.Equal(2, Count(output, "[Server] 云端探索者 hangs up: PHONE_HUNGUP"));
             Assert.Matches(new Regex(@"VoiceCallPanel\(Clone\)/Name: 小度同学\n.*VoiceCallPanel\(Clone\)/Time: 00:0[1-3]\n"),
                 output.Substring(output.IndexOf("> click Canvas/Window/VoiceCallPanel/HangUp")));
-            Assert.Contains("[Server] 希壤探索者 declines 小度同学", output);
+            Assert.Contains("[Server] 云端探索者 declines 小度同学", output);
             Assert.DoesNotContain("[Exception]", output);
         }
 
@@ -55,16 +55,16 @@ namespace Game.Tests.Friends
                 "server as 1004 call 1001", "wait 1", "show " + prompt, "click " + prompt + "/HangUp", "wait 1",
                 "server as 1002 hangup", "wait 1", "show Canvas/Tips/FriendRequest");
             Assert.Contains("RequestResult/Text: 星河漫游者 已通过您的好友申请", output);
-            Assert.Contains("[Server] 希壤探索者 refuses 小度同学", output);
-            Assert.Contains("[Server] 希壤探索者 accepts 小度同学", output);
-            Assert.Contains("[Server] 希壤探索者 answers 小度同学", output);
+            Assert.Contains("[Server] 云端探索者 refuses 小度同学", output);
+            Assert.Contains("[Server] 云端探索者 accepts 小度同学", output);
+            Assert.Contains("[Server] 云端探索者 answers 小度同学", output);
             Assert.Matches(new Regex(@"VoiceMiniCall\(Clone\)/Time: 00:0[2-4]"), output);
             Assert.Contains("[Rtc] microphone off", output);
             Assert.Contains("[Rtc] speaker off", output);
             // The second caller's name shows, and declining it leaves the first call on.
             Assert.Contains("VoiceCallRequest(Clone)/Name: 星河漫游者", output);
-            Assert.Contains("[Server] 希壤探索者 declines 星河漫游者", output);
-            Assert.DoesNotContain("希壤探索者 hangs up", output);
+            Assert.Contains("[Server] 云端探索者 declines 星河漫游者", output);
+            Assert.DoesNotContain("云端探索者 hangs up", output);
             Assert.Contains("RequestResult/Text: 对方已挂断", output);
         }
     }

@@ -32,21 +32,21 @@ namespace Game.Tests.Friends
             Assert.Contains("FriendPanel(Clone)/Tabs/Request/Badge: 2", output);
             // Another UI event from a row passes it by.
             Assert.Equal(2, Count(output, "Request(Clone)/Name: 星河漫游者"));
-            Assert.Contains("[Server] 希壤探索者 accepts 小度同学", output);
-            Assert.Contains("[Server] 希壤探索者 refuses 星河漫游者", output);
+            Assert.Contains("[Server] 云端探索者 accepts 小度同学", output);
+            Assert.Contains("[Server] 云端探索者 refuses 星河漫游者", output);
             // Online friends first.
-            Assert.Matches(new Regex(@"Friend\(Clone\)/Name: 小度同学\n.*Online: 在线\n.*Friend\(Clone\)/Name: 希壤旅行家\n.*Offline: 离线"), output);
+            Assert.Matches(new Regex(@"Friend\(Clone\)/Name: 小度同学\n.*Online: 在线\n.*Friend\(Clone\)/Name: 云端旅行家\n.*Offline: 离线"), output);
             Assert.Contains("AddRoot/NoResult: 未找到该用户", output);
-            Assert.Contains("[Server] 希壤探索者 applies to 星河漫游者", output);
+            Assert.Contains("[Server] 云端探索者 applies to 星河漫游者", output);
             Assert.Contains("Found(Clone)/Sent: 已发送", output);
-            Assert.Contains("[Server] 希壤探索者 calls 小度同学: PAS_Calling", output);
+            Assert.Contains("[Server] 云端探索者 calls 小度同学: PAS_Calling", output);
             // The call view names the friend called while it waits.
             Assert.Matches(new Regex(@"VoiceCallPanel\(Clone\)/Name: 小度同学\n.*VoiceCallPanel\(Clone\)/Wait: 等待对方接听"), output);
             Assert.Matches(new Regex(@"VoiceCallPanel\(Clone\)/Time: 00:0[1-3]"), output);
-            Assert.Contains("[Server] 希壤探索者 hangs up: PHONE_HUNGUP", output);
-            Assert.Contains("[Server] 希壤探索者 deletes 小度同学", output);
+            Assert.Contains("[Server] 云端探索者 hangs up: PHONE_HUNGUP", output);
+            Assert.Contains("[Server] 云端探索者 deletes 小度同学", output);
             var after = output.Substring(output.LastIndexOf("> show " + p + "ListView"));
-            Assert.Contains("Name: 希壤旅行家", after.Substring(0, after.IndexOf("> server otherslogin")));
+            Assert.Contains("Name: 云端旅行家", after.Substring(0, after.IndexOf("> server otherslogin")));
             Assert.DoesNotContain("小度同学", after.Substring(0, after.IndexOf("> server otherslogin")));
             foreach (var list in new[] { "GET_FRIEND_LIST", "GET_FRIEND_APPLY_LIST", "GET_FRIEND_APPLY_HISTORY_LIST" })
                 Assert.Contains($"[Server] {list}_FAILED 未登录", after);
@@ -70,20 +70,20 @@ namespace Game.Tests.Friends
                 $"click {p}RequestView/Content/Request/Refuse", "wait 1", $"click {p}Tabs/List", "wait 1", "show " + p + "ListView",
                 $"click {p}ListView/Content/Friend/Call", "wait 1", "show Canvas/Window", "server as 1002 answer yes", "wait 1",
                 "show Canvas/Window", "server as 1002 hangup", "wait 1", "show Canvas/Window");
-            Assert.Contains("[Server] 希壤探索者 deletes 希壤旅行家", output);
+            Assert.Contains("[Server] 云端探索者 deletes 云端旅行家", output);
             Assert.Contains("FriendPanel/NoItem: 暂无数据", output);
             // A new search shows only its own results; a pending request shows as sent.
             Assert.Equal(1, Count(output, "Found(Clone)/Name: 星河漫游者"));
-            Assert.Contains("[Server] 希壤探索者 applies to 小度同学", output);
+            Assert.Contains("[Server] 云端探索者 applies to 小度同学", output);
             Assert.Equal(2, Count(output, "Found(Clone)/Name: 小度同学"));
             Assert.Equal(2, Count(output, "Found(Clone)/Sent: 已发送"));
             Assert.Contains("AddPage/NoResult: 未找到该用户", output);
             Assert.Contains("BraceletAgreePanel(Clone)/Text: 小度同学想要添加您为好友", output);
             Assert.Equal(2, Count(output, "Request(Clone)/Name: 星河漫游者"));
-            Assert.Contains("[Server] 希壤探索者 accepts 小度同学", output);
-            Assert.Contains("[Server] 希壤探索者 refuses 星河漫游者", output);
+            Assert.Contains("[Server] 云端探索者 accepts 小度同学", output);
+            Assert.Contains("[Server] 云端探索者 refuses 星河漫游者", output);
             Assert.Contains("ListView/Content/Friend(Clone)/Name: 小度同学", output);
-            Assert.Contains("[Server] 希壤探索者 calls 小度同学: PAS_Calling", output);
+            Assert.Contains("[Server] 云端探索者 calls 小度同学: PAS_Calling", output);
             Assert.Contains("VoiceCallPanel(Clone)/Name: 小度同学", output);
             // The friend's answer opens the list's call page; the hang-up closes it.
             Assert.Contains("Window/CallPanel/Name: 小度同学", output);
@@ -97,7 +97,7 @@ namespace Game.Tests.Friends
             const string p = "FriendPanel/";
             string view = Path.Combine(AppContext.BaseDirectory, "Assets", "VR", "UI", "FriendPanel.prefab");
             var refused = Run("--platform 1", "place " + view, "wait 1", $"click {p}ListView/Content/Friend/Call", "wait 1", "show Canvas/Window");
-            Assert.Contains("[Server] 希壤探索者 calls 希壤旅行家: PAS_Reject", refused);
+            Assert.Contains("[Server] 云端探索者 calls 云端旅行家: PAS_Reject", refused);
             Assert.DoesNotContain("CallPanel/", refused);
             var loggedOut = Run("--platform 1", "place " + view, "wait 1",
                 "server otherslogin", $"click {p}Tabs/Request", "frames 1", $"click {p}Tabs/List", "frames 2");

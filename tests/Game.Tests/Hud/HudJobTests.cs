@@ -134,7 +134,7 @@ namespace Game.Tests.Hud
 
             Assert.EndsWith("shown \"Avatar 小度同学\"", Look(output, pin + "/Name"));
             Assert.EndsWith("shown", Look(output, "Avatar 小度同学/PlayerCollider/circular"));
-            Assert.Single(HostAppRun.Lines(output, "[Server] 希壤探索者 applies to 小度同学"));
+            Assert.Single(HostAppRun.Lines(output, "[Server] 云端探索者 applies to 小度同学"));
             Assert.EndsWith("shown", Look(output, pin + "/SentAddFriend"));
             // The other player is muted, not the own microphone.
             Assert.Single(HostAppRun.Lines(output, "[Rtc] 1002 muted"));

@@ -52,7 +52,7 @@ Npc{id}
             PlayerLoop.Step(2);
             Assert.Equal("小度", guide.transform.Find("MoveNPC/Canvas/NameBillboard").GetComponentInChildren<Text>().text);
             guide.transform.Find("MoveNPC").GetComponent<TeleportEventListener>().OnTriggerClick(Teleport.GazeType.RightHand);
-            Assert.Contains(Bubble(guide), new[] { "你好，欢迎来到希壤！", "往前走就是会展中心。" });
+            Assert.Contains(Bubble(guide), new[] { "你好，欢迎光临！", "往前走就是会展中心。" });
             PlayerLoop.Run(1);
             player.position = new Vector3(0, 0, 31);
             PlayerLoop.Run(1);

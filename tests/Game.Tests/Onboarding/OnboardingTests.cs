@@ -159,7 +159,7 @@ namespace Game.Tests.Onboarding
                 "click " + P + "Sign", "wait 2", "show " + W + "BeginnerGuideWindow1/Title"));
             Assert.Equal(2, Count(output, "PactWindow(Clone)/Contract/Name: 新人 甲"));
             Assert.True(At(output, "> type " + P + "Contract/NameInput 新人甲") < At(output, "hideWindow.......PactWindow(Clone)"));
-            Assert.Contains("BeginnerGuideWindow1(Clone)/Title: 欢迎来到希壤", output);
+            Assert.Contains("BeginnerGuideWindow1(Clone)/Title: 欢迎光临", output);
         }
     }
 }

@@ -88,7 +88,7 @@ BigScreenPlayer
             Assert.False(GameServer.Instance.Props.screens[701].playing);
 
             var items = screen.Find("Selector").Cast<Transform>().Where(t => t.name == "Item(Clone)").ToArray();
-            Assert.Equal(new[] { "希壤介绍", "宣传片" }, items.Select(i => i.GetComponentInChildren<Text>(true).text));
+            Assert.Equal(new[] { "世界介绍", "宣传片" }, items.Select(i => i.GetComponentInChildren<Text>(true).text));
             Press(screen.Find("Selector/PPT"));
             Assert.Equal(new[] { true, false }, items.Select(i => i.gameObject.activeSelf));
             Press(items[0]);

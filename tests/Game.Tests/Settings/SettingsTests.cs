@@ -163,7 +163,7 @@ namespace Game.Tests.Settings
             World.Click(window, "MineTab/Confirm");
             PlayerLoop.Step(2);
             Assert.Equal("未修改", World.Text(window, "MineTab/ChangeNameTips/Text"));
-            Assert.Equal("希壤探索者", GameServer.Instance.Me.name);
+            Assert.Equal("云端探索者", GameServer.Instance.Me.name);
 
             World.Click(window, "MineTab/Editor");
             field.text = "新的探索者";
