@@ -71,6 +71,12 @@ namespace HostApp
             CallHotfix("DllLoaded");
             CallHotfix("Main", platform);
             Settle();
+            // The mouse's laser from the player's camera: `mouse` and `point` lines aim and press it through 004's input module.
+            var laser = new GameObject("MouseLaser");
+            laser.SetActive(false);
+            laser.transform.SetParent(PlayerCamera().transform, false);
+            laser.AddComponent<LaserPointer>().gazeType = Teleport.GazeType.Mouse;
+            laser.SetActive(true);
 
             string line;
             while (!Application.quitRequested && (line = Console.In.ReadLine()) != null)
@@ -191,11 +197,13 @@ namespace HostApp
         /// <summary>The pointer onto an object in the world, where the player's camera shows it (its body's centre), for one frame.</summary>
         static void Point(GameObject go)
         {
-            var cam = platform == 1 ? Player.Instance.hmdTransform.GetComponent<Camera>() : Player.Instance.GetComponent<PlayerThirdCamera>().GetThirdCamera();
+            var cam = PlayerCamera();
             var body = go.GetComponentInChildren<Collider>();
             Input.mousePosition = cam.WorldToScreenPoint(body != null ? body.bounds.center : go.transform.position);
             PlayerLoop.Step();
         }
+
+        static Camera PlayerCamera() => platform == 1 ? Player.Instance.hmdTransform.GetComponent<Camera>() : Player.Instance.GetComponent<PlayerThirdCamera>().GetThirdCamera();
 
         static bool Is(Transform t, string name) => t.name == name || t.name == name + "(Clone)";
 

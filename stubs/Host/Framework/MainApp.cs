@@ -1,5 +1,6 @@
 // Stand-in for the main app's own start-up, before it loads the hot-fix: the per-frame pump of
-// the avatar parts' UpdateManager and the load of the face-node table that avatars are built on.
+// the avatar parts' UpdateManager, the load of the face-node table that avatars are built on,
+// and the VR pointer's input module (004), which aims and clicks the registered laser pointers.
 // HostApp calls MainApp.Boot() before DllMain.DllLoaded().
 using UnityEngine;
 using ALLATRO.Nuwa;
@@ -13,6 +14,7 @@ namespace Baidu.VR.Zion.Internal
             var go = new GameObject("[MainApp]");
             DontDestroyOnLoad(go);
             var app = go.AddComponent<MainApp>();
+            go.AddComponent<LaserPointerInputModule>();
             app.StartCoroutine(InnerClassSingleton<NodeInfoDataManager>.GetInstance().UnityWebRequestReadLitJsonData());
             return app;
         }

@@ -99,6 +99,17 @@ SmartHome
         }
 
         [Fact]
+        public void From_HostApp_the_mouse_lines_aim_and_press_the_pointer_onto_a_hall_button()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"hall{System.Environment.ProcessId}.prefab");
+            System.IO.File.WriteAllText(file, Hall.Replace("  : NetworkCustomStatus", "  : AnimatorManager\n  : NetworkCustomStatus Id=803") + "  StartPoint\n");
+
+            string output = HostAppRun.Run("--platform 1", "place " + file, "point SmartHome/Rest", "mouse down", "mouse up");
+
+            Assert.Contains("[Server] status 803 Rest", output);
+        }
+
+        [Fact]
         public void Hover_and_trigger_click_reach_the_hot_fix_buttons()
         {
             new GameObject("StartPoint");
