@@ -7,38 +7,8 @@ using UnityEngine;
 
 namespace Baidu.VR
 {
-    /// <summary>
-    /// Lazily created shared instance: a plain class is constructed, a component is found in the
-    /// scene or put on a new DontDestroyOnLoad object. Cleared when the engine loop resets.
-    /// </summary>
-    public class Singleton2<T> where T : class
-    {
-        static T instance;
-
-        static Singleton2() { PlayerLoop.OnReset += () => instance = null; }
-
-        public static T Instance
-        {
-            get
-            {
-                if (instance == null || (instance is UnityEngine.Object o && o == null)) instance = Create();
-                return instance;
-            }
-        }
-
-        static T Create()
-        {
-            if (typeof(Component).IsAssignableFrom(typeof(T)))
-            {
-                var found = UnityEngine.Object.FindObjectOfType(typeof(T)) as T;
-                if (found != null) return found;
-                var go = new GameObject(typeof(T).Name);
-                UnityEngine.Object.DontDestroyOnLoad(go);
-                return go.AddComponent(typeof(T)) as T;
-            }
-            return (T)Activator.CreateInstance(typeof(T), true);
-        }
-    }
+    /// <summary>The main app's second name for 004's Singleton: the same shared instance of T.</summary>
+    public class Singleton2<T> : Singleton<T> where T : class { }
 
     /// <summary>Runs actions queued from other threads on the next frame.</summary>
     public class Loom : MonoBehaviour
