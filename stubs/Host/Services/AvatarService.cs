@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using LitJson;
@@ -17,7 +16,7 @@ using Newtonsoft.Json;
 
 namespace Baidu.VR.Zion.Server
 {
-    public sealed class AvatarService : IDisposable
+    public sealed class AvatarService : LocalService
     {
         public const string NotUnderstood = "我好像不明白你说什么";
         static readonly string[] Points = { "Jaw", "Cheek_L", "Brow_L", "Eye_L", "Nose", "Mouth", "Ear_L" };
@@ -38,47 +37,24 @@ namespace Baidu.VR.Zion.Server
             ("白皙", "skin", 1, 1), ("小麦", "skin", 2, 2), ("黝黑", "skin", 3, 3),
         };
 
-        readonly HttpListener listener = new HttpListener();
-
         /// <summary>The address to give ALLATRO.Nuwa.NetworkManager_SCI.Url.</summary>
         public string Url { get; }
         /// <summary>The sentences received, in order.</summary>
         public List<string> Queries { get; } = new List<string>();
 
-        AvatarService(int port)
-        {
-            Url = $"http://127.0.0.1:{port}/ar-api/avatar/iaw";
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            Task.Run(Accept);
-        }
+        AvatarService() { Url = $"http://{Host}/ar-api/avatar/iaw"; }
 
-        public static AvatarService Start()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return new AvatarService(port);
-        }
+        public static AvatarService Start() => new AvatarService();
 
-        public void Dispose() => listener.Close();
-
-        async Task Accept()
+        protected override void Serve(HttpListenerContext context)
         {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                string reply;
-                try { reply = Answer(new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd()); }
-                catch (Exception e) { reply = JsonConvert.SerializeObject(new Dictionary<string, object> { ["err_msg"] = "bad request: " + e.Message, ["result"] = "" }); }
-                var bytes = Encoding.UTF8.GetBytes(reply);
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
+            string reply;
+            try { reply = Answer(new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd()); }
+            catch (Exception e) { reply = JsonConvert.SerializeObject(new Dictionary<string, object> { ["err_msg"] = "bad request: " + e.Message, ["result"] = "" }); }
+            var bytes = Encoding.UTF8.GetBytes(reply);
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
         }
 
         /// <summary>The reply to one request: {"err_msg":"success","result":"{\"data\":{…}}"}.</summary>

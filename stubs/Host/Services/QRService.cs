@@ -6,53 +6,25 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using LitJson;
 using QRCoder;
 
 namespace Baidu.VR.Zion.Server
 {
-    public sealed class QRService : IDisposable
+    public sealed class QRService : LocalService
     {
-        readonly HttpListener listener = new HttpListener();
 
         /// <summary>The address to give HttpProtocol.QRCODE_URL.</summary>
         public string Url { get; }
         /// <summary>The texts encoded, in order.</summary>
         public List<string> Encoded { get; } = new List<string>();
 
-        QRService(int port)
-        {
-            Url = $"http://127.0.0.1:{port}/qrcode/api/v1/qrcode/genqrcode";
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            Accept();
-        }
+        QRService() { Url = $"http://{Host}/qrcode/api/v1/qrcode/genqrcode"; }
 
-        public static QRService Start()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return new QRService(port);
-        }
+        public static QRService Start() => new QRService();
 
-        public void Dispose() => listener.Close();
-
-        async void Accept()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                Serve(context);
-            }
-        }
-
-        void Serve(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             var response = context.Response;
             string reply;

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading.Tasks;
@@ -14,10 +13,9 @@ using LitJson;
 
 namespace Baidu.VR.Zion.Server
 {
-    public sealed class SpeechService : IDisposable
+    public sealed class SpeechService : LocalService
     {
         const int Rate = 16000, FrameSamples = Rate / 25, FramesPerChar = 5;
-        readonly HttpListener listener = new HttpListener();
         readonly List<WebSocket> sockets = new List<WebSocket>();
 
         /// <summary>The address to give WebSocketLink.Url.</summary>
@@ -25,41 +23,17 @@ namespace Baidu.VR.Zion.Server
         /// <summary>The actions received, in order.</summary>
         public List<string> Received { get; } = new List<string>();
 
-        SpeechService(int port)
-        {
-            Url = $"ws://127.0.0.1:{port}/digitalhuman-ws";
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            Accept();
-        }
+        SpeechService() { Url = $"ws://{Host}/digitalhuman-ws"; }
 
-        public static SpeechService Start()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return new SpeechService(port);
-        }
+        public static SpeechService Start() => new SpeechService();
 
-        public void Dispose()
+        public override void Dispose()
         {
-            listener.Close();
+            base.Dispose();
             lock (sockets) foreach (var ws in sockets) ws.Abort();
         }
 
-        async void Accept()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                Serve(context);
-            }
-        }
-
-        async void Serve(HttpListenerContext context)
+        protected override async void Serve(HttpListenerContext context)
         {
             if (!context.Request.IsWebSocketRequest)
             {

@@ -7,15 +7,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using LitJson;
 
 namespace Baidu.VR.Zion.Server
 {
-    public sealed class VoteService : IDisposable
+    public sealed class VoteService : LocalService
     {
-        readonly HttpListener listener = new HttpListener();
         readonly HashSet<long> voted = new HashSet<long>();
 
         /// <summary>The address to give HttpProtocol.VoteUrl.</summary>
@@ -23,37 +21,11 @@ namespace Baidu.VR.Zion.Server
         /// <summary>The votes by vote id.</summary>
         public Dictionary<long, int> Votes { get; } = new Dictionary<long, int>();
 
-        VoteService(int port)
-        {
-            Url = $"http://127.0.0.1:{port}";
-            listener.Prefixes.Add(Url + "/");
-            listener.Start();
-            Accept();
-        }
+        VoteService() { Url = $"http://{Host}"; }
 
-        public static VoteService Start()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return new VoteService(port);
-        }
+        public static VoteService Start() => new VoteService();
 
-        public void Dispose() => listener.Close();
-
-        async void Accept()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                Serve(context);
-            }
-        }
-
-        void Serve(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             var request = context.Request;
             string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
