@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Baidu.VR;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Global.Event.UI;
@@ -7,7 +6,6 @@ using Baidu.VR.Zion.Server;
 using Baidu.Zion.Internal.UI;
 using com.ootii.Messages;
 using Hotfix;
-using Hotfix.Standard;
 using UnityEngine;
 using Xunit;
 using GlobalType = Baidu.VR.Zion.Global.Message.Type;
@@ -22,8 +20,6 @@ namespace Game.Tests.Startup
         public GlobalCommandTests()
         {
             PlayerLoop.Reset();
-            // The sound player keeps its pool of sources (destroyed by the reset) in a static for the program's run.
-            typeof(AudioEffectPlayer).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             GameServer.Start();
             DllMain.DllLoaded();
             DllMain.Main(4);
