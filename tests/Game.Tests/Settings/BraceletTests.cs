@@ -50,6 +50,17 @@ namespace Game.Tests.Settings
             Assert.Equal(3, GuideManager.Instance.currStep);
             Assert.Equal("1，2，3，茄子~", World.Text(root, "PupWindowParent/VRGuidePupWindow/Title"));
             Assert.False(menu.activeSelf);
+            // Step 4: the first photo with the bracelet's camera ends the guide; the handle tips show for 10 s.
+            var camera = World.Shown("CameraShootPanel");
+            World.Click(camera, "CameraBtn");
+            PlayerLoop.Run(5);
+            Assert.Equal("vr_guide_step_3", root.GetComponentInChildren<AudioTTS>().TTSKey);
+            Assert.False(GuideManager.Instance.isGuideMode || camera.activeInHierarchy);
+            var tips = World.Find(root, "PupWindowParent/HandleTips");
+            var trigger = World.Find(root, "Model").GetComponent<Collider>();
+            Assert.True(tips.activeSelf && !trigger.enabled);
+            PlayerLoop.Run(10);
+            Assert.False(tips.activeSelf || !trigger.enabled);
             Assert.True(World.Find(Bracelet.OpenMenu(), "Btns/Buttons/Setting").GetComponent<Button>().interactable);
 
             World.Event(menu, "Btns/Buttons/Friend", "friend");
@@ -79,6 +90,10 @@ namespace Game.Tests.Settings
             bool radio = RadioManager.Instance.GetPlayStatus();
             World.Event(Bracelet.OpenMenu(), "Btns/Buttons/Radio", "diantai");
             Assert.NotEqual(radio, RadioManager.Instance.GetPlayStatus());
+            World.Event(Bracelet.OpenMenu(), "Btns/Buttons/Album", "album");
+            World.Shown("panel_PhotoAlbum");
+            World.Event(Bracelet.OpenMenu(), "Btns/Buttons/Emoji", "emoji");
+            World.Shown("Emoji");
 
             Bracelet.OpenMenu();
             menu.GetComponent<TeleportEventListener>().OnHoverEnter(Teleport.GazeType.RightHand);
