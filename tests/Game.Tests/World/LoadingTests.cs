@@ -41,8 +41,6 @@ ElevatorLoading
             Assert.Equal(new[] { "", "下载中 0%", "下载中 50%", "下载中 100%", "下载完成 100%", "加载中 0%", "加载中 50%", "加载中 100%", "加载完成 100%" }, texts);
             Assert.Null(Object.FindObjectOfType<LoadingPanel>());
 
-            // CGPlayer's last scene is static (a test before may have left a lift): the player comes from a scene without one.
-            typeof(DllMain).Assembly.GetType("Hotfix.Standard.CGPlayer").GetField("lastSceneName").SetValue(null, null);
             var floors = new List<string>();
             string title = null;
             GameServer.Instance.Execute("enter 城市露观景台");
