@@ -84,7 +84,8 @@ namespace Baidu.VR.Zion.Server
             Listen(Type.GET_ROLES, m =>
             {
                 if (Session == null) Send(CoreEventType.ROLE_LIST_FAILED, "未登录");
-                else Send(CoreEventType.ROLE_LIST, Roles.Where(r => Session.roles.Contains(r.id)).ToArray(), Session.name);
+                else Send(CoreEventType.ROLE_LIST, Roles.Where(r => Session.roles.Contains(r.id)).Select(r => new Role { id = r.id, name = r.name, staticid = r.staticid,
+                    gender = r.gender, faces = r.faces, equipment = r.equipment, faceModeId = r.faceModeId }).ToArray(), Session.name);
             });
             Listen(Type.SEND_WORLD_LIST, m =>
             {
