@@ -56,7 +56,7 @@ namespace UnityEngine
         static string persistent, temporary;
         public static string persistentDataPath
         {
-            get { if (persistent == null) { persistent = Path.Combine(Path.GetTempPath(), "unity-persistent-" + Environment.ProcessId); Directory.CreateDirectory(persistent); } return persistent; }
+            get { if (persistent == null) persistent = Directory.CreateTempSubdirectory("unity-persistent-").FullName; return persistent; }
             set => persistent = value;
         }
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Assets");
