@@ -43,7 +43,7 @@ namespace Game.Tests.Hud
         {
             var data = JObject.Parse(File.ReadAllText(GameServer.DefaultDataFile));
             data["hud"]["bans"] = new JObject { ["1001"] = 3725 };
-            var file = Path.Combine(Path.GetTempPath(), "hud-banned.json");
+            var file = Path.Combine(Path.GetTempPath(), $"hud-banned{Environment.ProcessId}.json");
             File.WriteAllText(file, data.ToString());
 
             var output = HostAppRun.Run($"--platform 4 --data \"{file}\"",

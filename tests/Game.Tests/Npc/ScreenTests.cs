@@ -17,7 +17,7 @@ namespace Game.Tests.Npc
         public void W4_MediaVarsPutAnImageOrAVideoOnTheCurvedScreen()
         {
             NpcScene.Boot();
-            var png = Path.Combine(Path.GetTempPath(), "npc-screen.png");
+            var png = Path.Combine(Path.GetTempPath(), $"npc-screen{Environment.ProcessId}.png");
             File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAQAAAACCAYAAAB/qH1jAAAAEklEQVR42mP4z8DwHxkzoAsAAA8hD/H+RRRjAAAAAElFTkSuQmCC"));
             var screen = PrefabFile.Parse("Screen\n  : NetworkObject Id=501\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.NPC.NPCCurvedScreen ExtralDatas=[@., @Player, @Video, @Image]\n  Player\n    : MediaPlayerCtrl\n  Video\n  Image\n    : MeshRenderer").transform;
             var player = screen.Find("Player").GetComponent<MediaPlayerCtrl>();

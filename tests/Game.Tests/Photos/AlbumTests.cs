@@ -32,7 +32,7 @@ namespace Game.Tests.Photos
                 },
                 shares = new JObject { ["1001"] = JArray.FromObject(new[] { new { id = "s1", from = 1005 }, new { id = "s2", from = 1005 } }) },
             });
-            var file = Path.Combine(Path.GetTempPath(), "photos-album.json");
+            var file = Path.Combine(Path.GetTempPath(), $"photos-album{System.Environment.ProcessId}.json");
             File.WriteAllText(file, data.ToString());
             return file;
         }
