@@ -1,7 +1,7 @@
 // Stand-in for the game server, login area: the server's room and its queue, accounts, their
 // roles, the worlds and their spaces (sections "server", "accounts", "roles", "worlds" of
-// ServerData.json). Answers APPLY_LOGIN, LOGIN_SUCCESS (a guest looks around), GET_ROLES,
-// SEND_WORLD_LIST and SEND_SPACE_LIST.
+// ServerData.json). Answers APPLY_LOGIN, LOGIN_SUCCESS and SkipSMSAuthRequest (a guest looks around),
+// GET_ROLES, SEND_WORLD_LIST and SEND_SPACE_LIST.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,16 +71,19 @@ namespace Baidu.VR.Zion.Server
             if (AccountName == null && Accounts.Count > 0) AccountName = Accounts[0].name;
 
             Listen(Type.APPLY_LOGIN, m => Run(Login()));
-            Listen(Type.LOGIN_SUCCESS, m =>
+            // Looking around (the welcome window, or the login window's visitor button): an anonymous
+            // session with a guest role of its own.
+            System.Action<com.ootii.Messages.IMessage> lookAround = m =>
             {
-                // Looking around: an anonymous session with a guest role of its own.
                 if (Session != null) return;
                 var guest = new Role { id = 900000 + (ulong)Roles.Count, name = "游客" };
                 Roles.Add(guest);
                 var account = new Account { name = "guest" + guest.id, roles = { guest.id } };
                 Later(() => StartSession(account, true));
                 Send(CoreEventType.ANONYMOUSE_LOGIN_SUCCEED, null, account.name);
-            });
+            };
+            Listen(Type.LOGIN_SUCCESS, lookAround);
+            Listen(Type.SkipSMSAuthRequest, lookAround);
             Listen(Type.GET_ROLES, m =>
             {
                 if (Session == null) Send(CoreEventType.ROLE_LIST_FAILED, "未登录");

@@ -31,7 +31,7 @@ namespace Game.Tests.Onboarding
         static string[] Then(string[] first, params string[] more) => first.Concat(more).ToArray();
 
         [Fact]
-        public void O1_WelcomeLogsInThroughTheQrPage_OrLooksAroundAsAGuest()
+        public void O1_WelcomeLogsInThroughTheQrPage_OrLooksAroundAsAGuest_AsTheLoginWindowsVisitorButtonDoes()
         {
             var login = Run("--platform 4 --account nobody", "click " + W + "WelcomeSpeechWindow/Login", "wait 3", Balcony, "wait 1",
                 "show " + W + "LoginWindow", "server qrlogin newcomer", "wait 2", "show " + Name + "Title");
@@ -42,6 +42,10 @@ namespace Game.Tests.Onboarding
             var guest = Run("--platform 4 --account nobody", "click " + W + "WelcomeSpeechWindow/LookAround", "wait 8");
             Assert.Contains("[Server] ANONYMOUSE_LOGIN_SUCCEED", guest);
             Assert.DoesNotContain("NewPlayer", guest);
+
+            var visitor = Run("--platform 1 --account nobody", "click " + W + "WelcomeSpeechWindow/Login", "wait 3", Balcony, "wait 1",
+                "click " + Login + "Visitor", "wait 8");
+            Assert.Matches(@"\[Server\] LOGIN guest\d+", visitor);
         }
 
         [Fact]
