@@ -29,7 +29,8 @@ namespace Hotfix.Standard
         {
             /// <summary>
             /// The names are sent as message strings, so renaming a member changes what listeners
-            /// must subscribe to. ElevatorArriveAndActive is never sent here.
+            /// must subscribe to. ElevatorArriveAndActive is sent when the player, having arrived,
+            /// steps out and is activated.
             /// </summary>
             ElevatorLeave = 0,
             ElevatorArrive,
@@ -452,12 +453,13 @@ namespace Hotfix.Standard
             
             showUI(false);
 
-            // The first exit after an arrival clears the arrived state and deactivates, so later
-            // exits skip this.
+            // The first exit after an arrival clears the arrived state, asks for activation where
+            // the player stands and tells the scene, so later exits skip this.
             if (arrive)
             {
                 isArrive = false;
                 DllMain.ApplyActive(false);
+                MessageDispatcher.SendMessage(ElevatorEvent.ElevatorArriveAndActive.ToString(), 0f);
             }
         }
         

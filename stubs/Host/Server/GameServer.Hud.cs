@@ -1,6 +1,7 @@
 // Stand-in for the game server, HUD and notices area (section "hud" of ServerData.json): the
 // connection's latency and the voice bans as the host's ClientManager holds them, the server's
-// notices (NOTIFY_MSG for the HUD, MARQUEE_MESSAGE for the bracelet) and the invite-code gate.
+// notices (NOTIFY_MSG for the HUD, MARQUEE_MESSAGE for the bracelet), the invite-code gate, and the
+// special windows the client hands the host (Global ShowSpecialWindow, opened through UI_OPEN).
 // The server refuses every invite code: the check stays in force. Answers MSG_NET_INVITECODE_BIND;
 // commands `latency MS`, `ban SECONDS [ROLE]`, `notice NAME [DESC…]`; role command `walk X Z`.
 using System.Collections.Generic;
@@ -12,6 +13,7 @@ using Object = UnityEngine.Object;
 using Baidu.VR.Zion.Internal.Message;
 using CoreEvent = Baidu.VR.Zion.Global.Message.CoreEvent;
 using Type = Baidu.VR.Zion.Internal.Message.Type;
+using GlobalType = Baidu.VR.Zion.Global.Message.Type;
 
 namespace Baidu.VR.Zion.Server
 {
@@ -39,6 +41,8 @@ namespace Baidu.VR.Zion.Server
 
             Listen(Type.MSG_NET_INVITECODE_BIND, m =>
                 Send(CoreEventType.INVITECODE_UPDATE_MESSAGE_FAILED, null, $"\"{(m.Data as InviteCodeBind)?.code}\" refused"));
+            // The host shows a special window the client hands it as it shows any window: UI_OPEN.
+            Listen(GlobalType.ShowSpecialWindow, m => MessageDispatcher.SendMessageData(GlobalType.UI_OPEN.ToString(), m.Data));
 
             Command("latency", a =>
             {

@@ -48,12 +48,29 @@ Elevator
       Close
         : Button";
 
+        // The chip hall of the XinPian scene, which greets the player stepping out of the car on arrival.
+        const string Hall = @"
+XinPian
+  : NetworkCustomStatus Id=801
+  : XRBehaviourUnity scriptClassName=Hotfix.Custom.WorldCongress.XinPian ExtralDatas=[@Video, @RenZhi, @GanZhi, @DaNao, @Brain]
+  Video
+    : XinpianVideoController
+  RenZhi
+    : TeleportEventListener
+  GanZhi
+    : TeleportEventListener
+  DaNao
+    : TeleportEventListener
+  Brain
+    : baidu_danao_controller";
+
         static Transform Find(string path) => GameObject.Find(path).transform;
 
         [Fact]
         public void W6_CabinPanelRidesToTheChosenFloor_TheLiftDialogMovesThePlayerUpAndDown()
         {
-            Start(null, null, "Balcony", Elevator, "XinPian", Elevator);
+            Start(null, null, "Balcony", Elevator);
+            Holds("XinPian", () => { PrefabFile.Parse(Elevator); PrefabFile.Parse(Hall); });
             var body = new GameObject("Body");
             body.transform.SetParent(Player.Instance.transform, false);
             var collider = body.AddComponent<CapsuleCollider>();
@@ -82,6 +99,9 @@ Elevator
             Assert.Equal(15f, Find("Elevator/Car").position.y, 3);
             Assert.Null(Player.Instance.transform.parent);
             Assert.False(ClientManager.Instance.CGPlaying);
+            // Stepping out after the arrival: the hall's first-visit notice opens on the window canvas.
+            Find("Elevator").SendMessage("OnTriggerExit", collider);
+            Assert.True(Until(() => GameObject.Find("Window/ShellActive(Clone)") != null, 3));
 
             // The lift: up from the ground to 20, then down from 20 to 5, each ride over frames after "是".
             PrefabFile.Parse("Lift\n  : Transform localPosition=40,0,0\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.BigWorld.Elevator.ElevatorTrigger ExtralDatas=[@., @Platform] OtherData=20\n  Platform");
