@@ -1,7 +1,7 @@
 // Stand-in for the game server, settings area: each account's coins and package (section "settings"
 // of ServerData.json), the role's name and looks, the voice session and leaving the login.
 // Answers RoleLightChangeName (ChangeRoleRename), RoleLightChangeAvatar and ChangeRole (ChangeRole),
-// START_VOICE and ExitsLogin (Global LOGIN_OUT); command `coins N` (the account's balance).
+// START_VOICE, ExitsLogin and Logout (Global LOGIN_OUT); command `coins N` (the account's balance).
 using System.Collections.Generic;
 using System.Linq;
 using Baidu.VR.Zion.Internal.Message;
@@ -59,13 +59,16 @@ namespace Baidu.VR.Zion.Server
                 ClientManager.Instance.SetMicrophoneEnable(voice.enableMic);
                 ClientManager.Instance.GetRtcClient().SetSpeakerEnable(voice.enableSpeaker);
             });
-            Listen(Type.ExitsLogin, m =>
+            // The settings' exit login and the develop build's scene list both log the account out.
+            System.Action<com.ootii.Messages.IMessage> logout = m =>
             {
                 if (Session == null) return;
                 string account = Session.name;
                 EndSession();
                 Send(GlobalMessage.CoreEventType.LOGIN_OUT, null, account);
-            });
+            };
+            Listen(Type.ExitsLogin, logout);
+            Listen(Type.Logout, logout);
 
             Command("coins", a =>
             {

@@ -96,7 +96,7 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
-        public void O5_FromNoRoleToTheWorld_OnTheDesktopAndTheHeadset_ADevelopBuildListsTheSpaces()
+        public void O5_FromNoRoleToTheWorld_OnTheDesktopAndTheHeadset_ADevelopBuildListsTheSpacesAndLogsOut()
         {
             const string Guide = W + "BeginnerGuideWindow2/";
             var desktop = Run("--platform 4 --account newcomer", Then(ToThePact("新人甲", "Confirm"),
@@ -120,6 +120,9 @@ namespace Game.Tests.Onboarding
             var develop = Run("--platform 4 --build develop", Balcony, "wait 2", "show " + W + "ChooseScene/List", "click " + W + "ChooseScene/List/芯片", "wait 4");
             Assert.Contains("ChooseScene(Clone)/List/创作者之家/Label: 创作者之家", develop);
             Assert.Contains("[Server] scene \"XinPian\" loading \"\" space 5", develop);
+
+            var logout = Run("--platform 4 --build develop", Balcony, "wait 2", "click " + W + "ChooseScene/Logout", "wait 1");
+            Assert.Contains("[Server] LOGIN_OUT explorer", logout);
         }
 
         [Fact]
