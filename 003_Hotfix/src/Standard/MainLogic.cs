@@ -11,8 +11,8 @@ namespace Hotfix.Standard
 {
     /// <summary>
     /// Lives across scenes from start-up (DllMain.InitMainLogic). Once the player has entered a world
-    /// space and no onboarding guide is running, it puts up the main UI once: the bracelet on the VR
-    /// headset, else the MainUIPanel HUD with the move joystick on phones and Windows.
+    /// space and no onboarding guide is running, it puts up the main UI once: the bracelet and the radio
+    /// on the VR headset, else the MainUIPanel HUD with the move joystick on phones and Windows.
     /// </summary>
     public class MainLogic : XRBehaviour
     {
@@ -67,6 +67,9 @@ namespace Hotfix.Standard
             if (DllMain.curPlatform == DllMain.PLATFORM_VR)
             {
                 DllMain.InitBraceletModel();
+                // The headset has no HUD radio button (StatusAllatro opens the radio there): the radio
+                // starts with the bracelet, whose menu shows its state.
+                RadioManager.Instance.Open();
                 return;
             }
             InternalAddressable.InstantiateAsync(AssetsCenter.Instance.GetAssetsPath("UI/MainUIPanel.prefab"), instantiateInWorldSpace: false).Completed += (AsyncOperationHandle<GameObject> obj) =>

@@ -107,6 +107,14 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
+        public void H17_TheHeadsetStartsTheRadioWithTheBracelet()
+        {
+            World.Start(1);
+            PlayerLoop.Run(2);
+            Assert.Contains(Object.FindObjectsOfType<MediaPlayerCtrl>(), p => p.m_strFileName == "http://127.0.0.1:8600/radio/live.m3u8" && p.enabled);
+        }
+
+        [Fact]
         public void H17_RadioConfig_StreamUrl_Toggle_ChoiceKept_RetriedAfterAFailedFetch()
         {
             World.Start(4);
