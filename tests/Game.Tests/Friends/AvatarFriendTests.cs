@@ -73,7 +73,7 @@ namespace Game.Tests.Friends
 
             Click();
             var panel = Object.FindObjectsOfType<XRBehaviourUnity>(true).Single(x => x.scriptClassName == "Hotfix.Standard.FriendAddUI").transform;
-            bool Shows(string part) => panel.localScale.x > 0 && panel.Find(part).localScale == Vector3.one;
+            bool Shows(string part) => panel.gameObject.activeInHierarchy && panel.localScale.x > 0 && panel.Find(part).localScale == Vector3.one;
             Assert.True(PlayerLoop.RunUntil(() => Shows("Apply"), 2));
             panel.Find("Apply").GetComponent<Button>().onClick.Invoke();
             Assert.True(Shows("Sent"));
