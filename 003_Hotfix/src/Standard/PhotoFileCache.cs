@@ -216,7 +216,7 @@ namespace Hotfix.Standard
                 }
                 if (isUploadError)
                 {
-                    return PhotoItemStatus.LoadingError;
+                    return PhotoItemStatus.UploadError;
                 }
                 if (isDowload == true && isUpload == true)
                 {
@@ -360,7 +360,7 @@ namespace Hotfix.Standard
             else
             {
                 // On failure the cloud record and pending callbacks are kept. Status reports
-                // LoadingError unless an upload state applies.
+                // UploadError unless an upload state applies.
                 isUploadError = true;
                 Debug.Log("[Zion][PhotoFileCache][UploadRespones]文件上传失败!code:" + code);
             }

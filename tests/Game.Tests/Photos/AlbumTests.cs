@@ -81,7 +81,7 @@ namespace Game.Tests.Photos
 
         // A tile asks for the thumbnail of a local video that was never uploaded: it is uploaded once, and then counts as uploaded.
         [Fact]
-        public void LocalVideoTileUploadsItOnce()
+        public void LocalVideoTileUploadsItOnce_AnEmptyOneFailsItsUpload()
         {
             PlayerLoop.Reset();
             GameServer.Start();
@@ -97,6 +97,14 @@ namespace Game.Tests.Photos
 
             Assert.Single(GameServer.Instance.Materials.albums[1001], m => m.type == MaterialType.VIDEO);
             Assert.Equal(PhotoItemStatus.UploadOver, cache.Status);
+
+            // An empty file is refused: its tile offers the retry (PhotoInfo shows UploadError).
+            var empty = Path.Combine(PathUtils.VideosFolderPath, "empty.mp4");
+            File.WriteAllBytes(empty, new byte[0]);
+            var failed = new PhotoFileCache(new FileInfo(empty));
+            failed.SetThumbImg(t => { });
+            PlayerLoop.Step(10);
+            Assert.Equal(PhotoItemStatus.UploadError, failed.Status);
         }
     }
 }
