@@ -27,5 +27,24 @@ namespace Game.Tests.Photos
             Assert.Contains("[Server] 1004 shares: p3 from 1001", output);
             Assert.Equal("[Server] 1002 shares: ", HostAppRun.Lines(output, "[Server] 1002 shares:").Single());
         }
+
+        // The headset's picker (ShareFriendWindow, from the preview of a friend's share): a row's tap and its
+        // Selected/UnSelected marks pick and unpick the friend as they show, then the send shares and tips.
+        [Fact]
+        public void H12_HeadsetPickerRowsAndMarksPickAsTheyShow()
+        {
+            const string Album = "Canvas/Panel/panel_PhotoAlbum/", Window = "Canvas/Window/PhotoShoreFriendListBG/", Row = Window + "List/Content/Friend[0]";
+            var output = HostAppRun.Run("--platform 1",
+                "point Player/LeftHand/Bracelet/Model", "frames 3", "ui album Player/LeftHand/Bracelet/PupWindowParent/BraceletMainPanel", "frames 10",
+                $"click {Album}Top/Friend", "frames 5", $"click {Album}CreateView/FriendShareView/Viewport/Content/p4", "frames 5",
+                $"click {Album}Preview/ShareOrDelete/Share", "frames 5", $"click {Row}", $"look {Window}Count",
+                $"click {Row}/Selected", $"look {Window}Count", $"click {Row}/UnSelected", $"click {Window}Send", "frames 5",
+                $"look {Window}HeadTips/Text", "server as 1005 shares");
+
+            Assert.Equal(new[] { "1", "0" }, HostAppRun.Lines(output, "[Look] " + Window + "Count:").Select(l => l.Split(' ')[4]));
+            Assert.Contains("[Server] MATERIAL_SHARE p4 to 1005 shared", output);
+            Assert.EndsWith("shown \"分享成功\"", HostAppRun.Lines(output, "[Look] " + Window + "HeadTips/Text:").Single());
+            Assert.Contains("[Server] 1005 shares: p4 from 1001", output);
+        }
     }
 }

@@ -168,13 +168,13 @@ namespace Hotfix.Standard.UI
                     {
                         Selected.gameObject.SetActive(false);
                         UnSelected.gameObject.SetActive(true);
-                        SelectFriendToggleEvent(true, item);
+                        SelectFriendToggleEvent(false, item);
                     });
                     UnSelected.onClick.AddListener(() =>
                     {
                         Selected.gameObject.SetActive(true);
                         UnSelected.gameObject.SetActive(false);
-                        SelectFriendToggleEvent(false, item);
+                        SelectFriendToggleEvent(true, item);
                     });
                     //防止外溢的点击事件，不是每个人都能点击到外部区域
                     item.GetComponent<Button>().onClick.AddListener(() =>
