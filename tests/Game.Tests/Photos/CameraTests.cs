@@ -24,7 +24,7 @@ namespace Game.Tests.Photos
         {
             var output = HostAppRun.Run("--platform 4",
                 "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Camera", "frames 2", $"click {Camera}CameraBtn", "wait 2",
-                $"click {Share}Platforms/WeixinQR", $"look {Share}Platforms/Weixin/QR", $"look {Share}Platforms/Weixin/QR/Cover", $"click {Share}Friends/Friend1", "frames 1", $"click {Share}Friends/Send", "frames 3",
+                $"click {Share}Platforms/WeixinQR", $"look {Share}Platforms/Weixin/QR", $"look {Share}Platforms/Weixin/QR/Cover", "frames 1", $"click {Share}Platforms/Weixin/QR", $"look {Share}Platforms/Weixin/QR", $"click {Share}Friends/Friend1", "frames 1", $"click {Share}Friends/Send", "frames 3",
                 "server as 1001 album", "server as 1005 shares");
 
             string file = HostAppRun.Lines(output, "[UploadFile]path：").Single().Split('：')[1];
@@ -34,7 +34,8 @@ namespace Game.Tests.Photos
             Assert.Contains("[Server] 1001 album: p1 PHOTO, p2 PHOTO, p3 PHOTO, m5 PHOTO", output);
             // The share panel waited for the upload; then the QR code replaced the cover.
             Assert.Single(HostAppRun.Lines(output, "是否同步完成 : True"));
-            Assert.EndsWith("Platforms/Weixin/QR: shown", HostAppRun.Lines(output, "[Look] " + Share + "Platforms/Weixin/QR:").Single());
+            // A click on the code closes it again.
+            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + Share + "Platforms/Weixin/QR:").Select(l => l.Split(' ').Last()));
             Assert.EndsWith("Platforms/Weixin/QR/Cover: hidden", HostAppRun.Lines(output, "[Look] " + Share + "Platforms/Weixin/QR/Cover:").Single());
             Assert.Contains("[Server] 1005 shares: m5 from 1001", output);
         }
