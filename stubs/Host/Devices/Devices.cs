@@ -135,14 +135,23 @@ namespace Baidu.VR.Zion
 
 namespace Baidu.VR.Zion.Global
 {
-    /// <summary>Text to speech of a prepared text (TTSKey), heard through the object's AudioSource when it has one.</summary>
+    /// <summary>Text to speech of a prepared text (TTSKey), heard through the object's AudioSource when it has one; the text
+    /// spoken goes to OnTTSStringComplete (the subtitle). With playOnAwake (set in the prefab) it speaks its text on start.</summary>
     public class AudioTTS : MonoBehaviour
     {
         public string TTSKey;
+        public bool playOnAwake;
         public bool IsPlaying;
         public Action<string> OnTTSStringComplete;
 
-        public void Play() { IsPlaying = true; GetComponent<AudioSource>()?.Play(); }
+        void Start() { if (playOnAwake) Play(); }
+
+        public void Play()
+        {
+            IsPlaying = true;
+            GetComponent<AudioSource>()?.Play();
+            if (!string.IsNullOrEmpty(TTSKey)) OnTTSStringComplete?.Invoke(Baidu.VR.Internal.Core.Utils.Lang.Instance.FormatString(TTSKey));
+        }
         public void Stop() { IsPlaying = false; GetComponent<AudioSource>()?.Stop(); }
     }
 

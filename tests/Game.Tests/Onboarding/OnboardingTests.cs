@@ -33,8 +33,9 @@ namespace Game.Tests.Onboarding
         [Fact]
         public void O1_WelcomeLogsInThroughTheQrPage_OrLooksAroundAsAGuest_AsTheLoginWindowsVisitorButtonDoes()
         {
-            var login = Run("--platform 4 --account nobody", "click " + W + "WelcomeSpeechWindow/Login", "wait 3", Balcony, "wait 1",
+            var login = Run("--platform 4 --account nobody", "show " + W + "WelcomeSpeechWindow/Text", "click " + W + "WelcomeSpeechWindow/Login", "wait 3", Balcony, "wait 1",
                 "show " + W + "LoginWindow", "server qrlogin newcomer", "wait 2", "show " + Name + "Title");
+            Assert.Contains("WelcomeSpeechWindow(Clone)/Text: welcome_speech", login);
             Assert.Contains("[Server] scene \"NewPlayer\" loading \"\" space 0", login);
             Assert.Contains("[Server] LOGIN_ZIONWEB_SUCCESS newcomer", login);
             Assert.Contains("CreateNameWindow(Clone)/Title: createname_title", login);
