@@ -148,8 +148,8 @@ namespace Baidu.VR.Zion.Internal.Message
 
     public enum Gender { m = 0, f = 1 }
 
-    /// <summary>Client platforms, on the program's platform table (1 VR, 2 Android, 3 iOS, 4 Windows, 0 other).</summary>
-    public enum ClientPlatformType { wasm = 0, pico4 = 1, android = 2, iOS = 3, win64 = 4 }
+    /// <summary>Client platforms, on the program's platform table (1 VR, 2 Android, 3 iOS, 4 Windows, 5 the other desktop's web build).</summary>
+    public enum ClientPlatformType { pico4 = 1, android = 2, iOS = 3, win64 = 4, wasm = 5 }
 
     public enum ClientVersionChannelType
     {

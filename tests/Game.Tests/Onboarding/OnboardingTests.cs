@@ -144,7 +144,8 @@ namespace Game.Tests.Onboarding
         [Fact]
         public void O7_CreateNameSendsOnlyAValidFreeName()
         {
-            var output = Run("--platform 4 --account newcomer", Balcony, "wait 1",
+            // On the second desktop (the other platforms name their role in O5, O10, O13).
+            var output = Run("--platform 5 --account newcomer", Balcony, "wait 1",
                 "type " + Name + "Input a b", "click " + Name + "Next", "type " + Name + "Input", "click " + Name + "Next", "wait 1",
                 "show " + Name + "Tips", "type " + Name + "Input 小度同学", "click " + Name + "Next", "wait 1", "show " + Name + "Tips",
                 "type " + Name + "Input 新人甲", "click " + Name + "Next", "wait 1", "show " + W + "ChooseGenderWindow/Title");
