@@ -33,6 +33,12 @@ namespace Game.Tests.Npc
             Assert.True(PlayerLoop.RunUntil(() => player.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING, 2));
             Assert.True(player.enabled);
             Assert.Equal("https://cdn.expo.example/keynote.mp4", player.m_strFileName);
+
+            // A live stream after an image plays too (the image turned the player off).
+            GameServer.Instance.Execute($"var 501 usr.media.type image usr.media.uri {new Uri(png).AbsoluteUri}");
+            Assert.True(PlayerLoop.RunUntil(() => !player.enabled, 2));
+            GameServer.Instance.Execute("var 501 usr.media.type live usr.media.uri https://live.expo.example/hall.m3u8");
+            Assert.True(PlayerLoop.RunUntil(() => player.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING, 2));
         }
 
         [Fact]

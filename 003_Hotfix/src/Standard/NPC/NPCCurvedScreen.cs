@@ -138,6 +138,7 @@ namespace Hotfix.Standard.NPC
             }
             else if (curMediaType == "live")
             {
+                mpc.enabled = true;
                 mpc.Load(curMediaUri);
                 mpc.Play();
             }
