@@ -1,5 +1,6 @@
 using System.Linq;
 using Baidu.VR;
+using Baidu.VR.Zion.Global.Event;
 using Baidu.VR.Zion.Server;
 using UnityEngine;
 using UnityEngine.UI;
@@ -56,6 +57,19 @@ namespace Game.Tests.Props
             Assert.False(big.gameObject.activeInHierarchy);
             Press(mini.Find("Open"));
             Assert.True(Until(() => big.gameObject.activeInHierarchy));
+        }
+
+        [Fact]
+        public void OnTheHeadsetTheBraceletsMapShowsTheAreas_AndOpensTheBigMap()
+        {
+            Boot(1);
+            var bracelet = Object.FindObjectsOfType<Transform>().Single(t => t.name == "Bracelet");
+            bracelet.Find("Model").GetComponent<TeleportEventListener>().OnHoverEnter(Teleport.GazeType.RightHand);
+            var menu = bracelet.Find("PupWindowParent/BraceletMainPanel");
+            Baidu.VR.Zion.Internal.ILRuntimeAddition.UIEventSender.Send(menu.Find("Btns/OpenMap").gameObject, "Open_map");
+            Assert.True(Until(() => Areas(menu.Find("Map/Mask/Map")).Length == 3));
+            Press(menu.Find("OpenBigMap"));
+            Assert.True(Until(() => GameObject.Find("BigMap(Clone)")?.activeInHierarchy == true));
         }
 
         [Fact]
