@@ -31,8 +31,15 @@ namespace Game.Tests.Settings
             Assert.Equal(new[] { "头像框" }, Names(lists.GetChild(2).gameObject));
 
             UIEventSenderSend(tabs.GetChild(0).gameObject);
-            var shells = lists.GetChild(0).Find("Viewport/Content").GetChild(0).gameObject;
-            UIEventSenderSend(shells);
+            var content = lists.GetChild(0).Find("Viewport/Content");
+            // The badge is new: a click on its cell clears its marker and the tab's unread mark.
+            var badge = content.GetChild(1).gameObject;
+            Assert.True(World.Find(badge, "New").activeSelf && World.Find(tabs.GetChild(0).gameObject, "Read").activeSelf);
+            World.Click(badge, "");
+            PlayerLoop.Step(2);
+            Assert.False(World.Find(badge, "New").activeSelf || World.Find(tabs.GetChild(0).gameObject, "Read").activeSelf);
+            var shells = content.GetChild(0).gameObject;
+            World.Click(shells, "");
             PlayerLoop.Step(2);
             var details = World.Find(window, "ItemDetails(Clone)");
             Assert.Equal("捡到的贝壳，可以兑换礼品", World.Text(details, "Details"));
