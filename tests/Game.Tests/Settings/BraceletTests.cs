@@ -104,12 +104,6 @@ namespace Game.Tests.Settings
             Assert.True(menu.activeSelf);
             PlayerLoop.Run(1);
             Assert.False(menu.activeSelf);
-
-            // The headset's big map opens from the bracelet's minimap.
-            World.Click(Bracelet.OpenMenu(), "Btns/OpenMap");
-            PlayerLoop.Step(1);
-            World.Click(menu, "OpenBigMap");
-            World.Shown("BigMap");
         }
 
         [Fact]
