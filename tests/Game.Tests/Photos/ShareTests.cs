@@ -28,19 +28,23 @@ namespace Game.Tests.Photos
             Assert.Equal("[Server] 1002 shares: ", HostAppRun.Lines(output, "[Server] 1002 shares:").Single());
         }
 
-        // The headset's picker (ShareFriendWindow, from the preview of a friend's share): a row's tap and its
-        // Selected/UnSelected marks pick and unpick the friend as they show, then the send shares and tips.
+        // The headset's album preview steps to the next photo and names it (H11); its picker (ShareFriendWindow,
+        // from the preview of a friend's share): a row's tap and its Selected/UnSelected marks pick and unpick
+        // the friend as they show, then the send shares and tips.
         [Fact]
-        public void H12_HeadsetPickerRowsAndMarksPickAsTheyShow()
+        public void H11_H12_HeadsetPreviewStepsAndNames_PickerRowsAndMarksPickAsTheyShow()
         {
             const string Album = "Canvas/Panel/panel_PhotoAlbum/", Window = "Canvas/Window/PhotoShoreFriendListBG/", Row = Window + "List/Content/Friend[0]";
             var output = HostAppRun.Run("--platform 1",
                 "point Player/LeftHand/Bracelet/Model", "frames 3", "ui album Player/LeftHand/Bracelet/PupWindowParent/BraceletMainPanel", "frames 10",
-                $"click {Album}Top/Friend", "frames 5", $"click {Album}CreateView/FriendShareView/Viewport/Content/p4", "frames 5",
+                $"click {Album}CreateView/MyAlbumView/Viewport/Content/p3", "frames 5", $"look {Album}Preview/Name", $"click {Album}Preview/Last", "frames 3",
+                $"look {Album}Preview/Name", $"click {Album}Preview/Return", "frames 1", $"click {Album}Top/Friend", "frames 5", $"click {Album}CreateView/FriendShareView/Viewport/Content/p4", "frames 5",
                 $"click {Album}Preview/ShareOrDelete/Share", "frames 5", $"click {Row}", $"look {Window}Count",
                 $"click {Row}/Selected", $"look {Window}Count", $"click {Row}/UnSelected", $"click {Window}Send", "frames 5",
                 $"look {Window}HeadTips/Text", "server as 1005 shares");
 
+            var names = HostAppRun.Lines(output, "[Look] " + Album + "Preview/Name:");
+            Assert.Equal(2, names.Select(n => n.Split(": shown ")[1]).Distinct().Count());
             Assert.Equal(new[] { "1", "0" }, HostAppRun.Lines(output, "[Look] " + Window + "Count:").Select(l => l.Split(' ')[4]));
             Assert.Contains("[Server] MATERIAL_SHARE p4 to 1005 shared", output);
             Assert.EndsWith("shown \"分享成功\"", HostAppRun.Lines(output, "[Look] " + Window + "HeadTips/Text:").Single());

@@ -516,8 +516,8 @@ namespace Hotfix.Standard.UI
         private void VRLast()
         {
             // LAST moves to a higher slot index and NEXT to a lower one. Both are clamped to the
-            // valid range. Neither changes item selection, so videos are not started or stopped
-            // here.
+            // valid range, and select the slide they move to as a swipe does.
+            XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(CurrentIndex)).SetSelected(false);
             CurrentIndex += 1;
 
 
@@ -525,6 +525,7 @@ namespace Hotfix.Standard.UI
             {
                 CurrentIndex = posList.Count - 1;
             }
+            var _temp = XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(CurrentIndex)); _temp.SetSelected(true); ChangPreviceInfo(_temp.Record_photoFileCache);
             DOTween.To(() => { return scrollRect.horizontalNormalizedPosition; },
                   x => { scrollRect.horizontalNormalizedPosition = x; },
                    posList[CurrentIndex],
@@ -533,11 +534,13 @@ namespace Hotfix.Standard.UI
 
         private void VRNext()
         {
+            XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(CurrentIndex)).SetSelected(false);
             CurrentIndex -= 1;
             if (CurrentIndex < 0)
             {
                 CurrentIndex = 0;
             }
+            var _temp = XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(CurrentIndex)); _temp.SetSelected(true); ChangPreviceInfo(_temp.Record_photoFileCache);
             DOTween.To(() => { return scrollRect.horizontalNormalizedPosition; },
                    x => { scrollRect.horizontalNormalizedPosition = x; },
                     posList[CurrentIndex],
