@@ -16,6 +16,7 @@ namespace Game.Tests.Photos
                 "server as 1004 apply 1001", "server as 1001 reply 1004 yes",
                 "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Album", "frames 10", $"click {Album}MyAlbumView/Viewport/Content/p3", "frames 3",
                 $"click {Album}Preview/Share", "frames 5", $"click {Window}Send", "frames 3",
+                $"click {Window}Platforms/WeiboQR", "frames 1", $"look {Window}Platforms/Weibo/QR", $"click {Window}Platforms/Weibo/QR", $"look {Window}Platforms/Weibo/QR",
                 $"click {Window}List/Content/Friend[0]", $"click {Window}List/Content/Friend[1]", $"look {Window}Count", $"click {Window}Send", "frames 5",
                 "show Canvas/Tips", "server as 1005 shares", "server as 1004 shares", "server as 1002 shares");
 
@@ -26,6 +27,8 @@ namespace Game.Tests.Photos
             Assert.Contains("[Server] 1005 shares: p3 from 1001", output);
             Assert.Contains("[Server] 1004 shares: p3 from 1001", output);
             Assert.Equal("[Server] 1002 shares: ", HostAppRun.Lines(output, "[Server] 1002 shares:").Single());
+            // A QR code opens, and a click on it closes it.
+            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + Window + "Platforms/Weibo/QR:").Select(l => l.Split(' ').Last()));
         }
 
         // The headset's album preview steps to the next photo and names it (H11); its picker (ShareFriendWindow,
