@@ -150,12 +150,14 @@ namespace Game.Tests.Hud
             var output = HostAppRun.Run("--platform 4 --account invitee",
                 $"look {panel}Confirm", $"type {panel}Code abc", $"type {panel}Code ", $"look {panel}Confirm",
                 $"type {panel}Code XR-2023", $"click {panel}Confirm", "frames 2", $"look {panel}ErrorTips",
-                "wait 2.1", $"look {panel}ErrorTips", $"click {panel}Back", "frames 9");
+                "wait 2.1", $"look {panel}ErrorTips", $"click {panel}Confirm", "frames 2", $"look {panel}ErrorTips",
+                $"click {panel}ErrorTips", $"look {panel}ErrorTips", $"click {panel}Back", "frames 9");
 
             Assert.DoesNotContain("[Server] LOGIN", output);
             Assert.All(HostAppRun.Lines(output, "[Look] " + panel + "Confirm"), l => Assert.EndsWith("disabled", l));
-            Assert.Single(HostAppRun.Lines(output, "[Server] INVITECODE_UPDATE_MESSAGE_FAILED \"XR-2023\" refused"));
-            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + panel + "ErrorTips").Select(l => l.Split(' ')[2]));
+            Assert.Equal(2, HostAppRun.Count(output, "[Server] INVITECODE_UPDATE_MESSAGE_FAILED \"XR-2023\" refused"));
+            // The tip hides itself after 2 s, or at once when clicked.
+            Assert.Equal(new[] { "shown", "hidden", "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + panel + "ErrorTips").Select(l => l.Split(' ')[2]));
             Assert.DoesNotContain("> frames 9", output);
         }
     }
