@@ -3,6 +3,7 @@ using Baidu.VR;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Global;
 using Baidu.VR.Zion.Global.Event;
+using Baidu.VR.Zion.Server;
 using Baidu.Zion.Internal.UI;
 using Hotfix.Core;
 using Hotfix.Standard.BigWorld.DeerApple;
@@ -59,7 +60,18 @@ Park
   DeerManage
     : XRBehaviourUnity scriptClassName=Hotfix.Standard.BigWorld.DeerApple.DeerManage ExtralDatas=[@DeerManage/Near, @DeerManage/Far]"
                 + Deer("Near", "100,0,8").Replace("\n  ", "\n    ") + Deer("Far", "100,0,60").Replace("\n  ", "\n    ")
-                + Tree("Tree1", "100,0,0") + Tree("Tree2", "100,0,70"));
+                + Tree("Tree1", "100,0,0") + Tree("Tree2", "100,0,70") + @"
+  Seat
+    : XRBehaviourUnity scriptClassName=Hotfix.Standard.BigWorld.Apollo.Apollo_YunDaiJia ExtralDatas=[@Seat/Video, @Seat/Anchor, @Seat/Sit, @Seat/Stand]
+    Video
+      : VideoPlayer
+      : NetworkObject Id=951
+    Anchor
+      : Transform localPosition=-20,0,5 localRotation=0,90,0
+    Sit
+      : TeleportEventListener
+    Stand
+      : TeleportEventListener");
             var fox = park.Find("Fox");
             var car = park.Find("Car");
             PlayerLoop.Run(7.5f);
@@ -87,6 +99,14 @@ Park
             Click(park.Find("Tree2"));
             Assert.True(Until(() => Playing(far, "chi"), 10));
             Assert.Equal(2, park.Find("DeerManage").GetXRComponent<DeerManage>().deerList.Count);
+
+            // The car seat: sitting faces the player as the seat faces and plays the promo of its media vars.
+            GameServer.Instance.Execute("var 951 usr.media.type video usr.media.uri https://cdn.expo.example/car.mp4");
+            PlayerLoop.Step(2);
+            Click(park.Find("Seat/Sit"));
+            Assert.Equal(new Vector3(-20, 0, 5), Player.Instance.feetPositionGuess);
+            Assert.True(Vector3.Distance(Vector3.right, Player.Instance.trackingOriginTransform.forward) < 0.01f);
+            Assert.True(park.Find("Seat/Video").GetComponent<UnityEngine.Video.VideoPlayer>().isPlaying);
         }
 
         static CommonRemindWindow Window(string title) =>

@@ -120,7 +120,7 @@ namespace Hotfix.Standard.BigWorld.Apollo
             anchor_stand = Player.Instance.feetPositionGuess;
 
             Vector3 anchorPos = anchor_sitdown.position;
-            Vector3 anchorRot = anchor_sitdown.eulerAngles;
+            Vector3 anchorRot = anchor_sitdown.forward;
             Player.Instance.SetFeetPositionAndLookDirection(anchorPos, anchorRot);
             Player.Instance.GetComponentInChildren<Animator>().SetBool("isSitdown", true);
             Debug.Log("[ApolloPark] 玩家坐下到 5G云驾驶");
