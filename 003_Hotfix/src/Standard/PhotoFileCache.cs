@@ -349,6 +349,8 @@ namespace Hotfix.Standard
                 Debug.Log("[Zion][PhotoFileCache][UploadRespones]上传成功 ");
                 Debug.Log("上传完成 : list_img_url " + temp.list_img_url);
                 isUploadError = false;
+                // A tile waiting on a local video's thumbnail gets it from the synced record.
+                if (uploadcallback != null) PhotoDefine.GetMaterialList(type, 1, 0, UploadCallBack);
                 // This runs after userMaterial is replaced, so ShareDowloadPath resolves to the
                 // new cloud URLs. The callback is cleared so it fires once.
                 if (sharePathback != null)

@@ -79,7 +79,8 @@ namespace Game.Tests.Photos
             Assert.Contains($"[Look] {Album}Loading: hidden", output);
         }
 
-        // A tile asks for the thumbnail of a local video that was never uploaded: it is uploaded once, and then counts as uploaded.
+        // A tile asks for the thumbnail of a local video that was never uploaded: it is uploaded once, then counts as
+        // uploaded, and the tile gets its thumbnail.
         [Fact]
         public void LocalVideoTileUploadsItOnce_AnEmptyOneFailsItsUpload()
         {
@@ -92,8 +93,10 @@ namespace Game.Tests.Photos
             File.WriteAllBytes(file, new byte[] { 0, 0, 0, 8, (byte)'f', (byte)'r', (byte)'e', (byte)'e' });
 
             var cache = new PhotoFileCache(new FileInfo(file));
-            cache.SetThumbImg(t => { });
+            Texture2D thumb = null;
+            cache.SetThumbImg(t => thumb = t);
             PlayerLoop.Step(10);
+            Assert.NotNull(thumb);
 
             Assert.Single(GameServer.Instance.Materials.albums[1001], m => m.type == MaterialType.VIDEO);
             Assert.Equal(PhotoItemStatus.UploadOver, cache.Status);
