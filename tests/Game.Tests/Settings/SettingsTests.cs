@@ -184,7 +184,7 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
-        public void H14_Headset_StatusTabShowsClockAndBattery()
+        public void H14_Headset_StatusTabShowsClockAndBattery_RedoAvatarOffersItsTip()
         {
             World.Start(1);
             Baidu.VR.Zion.Internal.Core.Native.ZionDeviceInterface.Instance.Battery = 0.57f;
@@ -195,6 +195,9 @@ namespace Game.Tests.Settings
             Assert.Matches(@"^\d\d:\d\d$", World.Text(window, "StatusTab/Time"));
             Assert.Equal("57%", World.Text(window, "StatusTab/ElectricTxt"));
             Assert.True(World.Find(window, "StatusTab/Electric/Level3").activeSelf);
+            // The redo-avatar button offers its tip on the headset too (O12 starts from there).
+            World.Event(window, "MineTab/RedoAvatar", "Open_RedoAvatar");
+            Assert.True(World.Find(window, "RedoAvatarTips").activeSelf);
         }
     
         static void Name(string name)

@@ -1288,15 +1288,15 @@ namespace Hotfix.Standard.UI.Settings
             }
             else if (EventType == "Open_RedoAvatar")
             {
-                // Nothing happens on cloud phones. On the headset the guest check is not applied
-                // before the bracelet panel is hidden.
+                // Nothing happens on cloud phones. On the headset the bracelet panel is hidden
+                // first; then guests are stopped and others get the redo tip.
                 if (ClientManager.Instance.CloudPhone == false)
                 {
                     if (DllMain.curPlatform == MixedReality.VRHEADSET_PLATFORM)
                     {
                         BraceletModel.Instance.BaseMono.transform.Find("PupWindowParent/BraceletMainPanel").gameObject.SetActive(false);
                     }
-                    else if (GuestLogic.NeedGuestLogic)
+                    if (GuestLogic.NeedGuestLogic)
                     {
                         MessageDispatcher.SendMessage("StopGusetLogic");
                         return false;
