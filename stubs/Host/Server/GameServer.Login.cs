@@ -30,6 +30,8 @@ namespace Baidu.VR.Zion.Server
             public string name;
             /// <summary>Ids of the account's roles (section "roles").</summary>
             public List<ulong> roles = new List<ulong>();
+            /// <summary>This device's guest account: looking around logs in as it.</summary>
+            public bool anonymous;
         }
 
         public class WorldData
@@ -72,13 +74,13 @@ namespace Baidu.VR.Zion.Server
 
             Listen(Type.APPLY_LOGIN, m => Run(Login()));
             // Looking around (the welcome window, or the login window's visitor button): an anonymous
-            // session with a guest role of its own.
+            // session, as the device's guest account when it has one (with the role it made before),
+            // else as a new guest account without a role, who creates one in the NewPlayer scene.
             System.Action<com.ootii.Messages.IMessage> lookAround = m =>
             {
                 if (Session != null) return;
-                var guest = new Role { id = 900000 + (ulong)Roles.Count, name = "游客" };
-                Roles.Add(guest);
-                var account = new Account { name = "guest" + guest.id, roles = { guest.id } };
+                var account = Accounts.FirstOrDefault(a => a.anonymous);
+                if (account == null) Accounts.Add(account = new Account { name = "游客" + (900000 + Accounts.Count), anonymous = true });
                 Later(() => StartSession(account, true));
                 Send(CoreEventType.ANONYMOUSE_LOGIN_SUCCEED, null, account.name);
             };

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using Baidu.VR.Zion.Server;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static Game.Tests.HostAppRun;
 
@@ -46,7 +48,7 @@ namespace Game.Tests.Onboarding
 
             var visitor = Run("--platform 1 --account nobody", "click " + W + "WelcomeSpeechWindow/Login", "wait 3", Balcony, "wait 1",
                 "click " + Login + "Visitor", "wait 8");
-            Assert.Matches(@"\[Server\] LOGIN guest\d+", visitor);
+            Assert.Contains("[Server] LOGIN 游客900004", visitor);
         }
 
         [Fact]
@@ -155,6 +157,22 @@ namespace Game.Tests.Onboarding
             Assert.Contains("[Server] MODIFY_PROFILE OP_DONE 新人甲", output);
             Assert.Equal(2, Count(output, "[Server] MODIFY_PROFILE"));
             Assert.Contains("ChooseGenderWindow(Clone)/Title: choosegender_title", output);
+        }
+
+        [Fact]
+        public void O7_AFirstTimeGuestsTakenNameIsRegenerated()
+        {
+            // Without the device's guest account the guest has no role; the name it is offered is still the old guest
+            // role's, so the server refuses it.
+            var data = JObject.Parse(File.ReadAllText(GameServer.DefaultDataFile));
+            data["accounts"].Where(a => (bool?)a["anonymous"] == true).ToList().ForEach(a => a.Remove());
+            var file = Path.Combine(Path.GetTempPath(), $"first-guest{Environment.ProcessId}.json");
+            File.WriteAllText(file, data.ToString());
+            var output = Run($"--platform 4 --account nobody --data \"{file}\"", "click " + W + "WelcomeSpeechWindow/LookAround", "wait 8", Balcony,
+                "wait 1", "click " + Name + "Next", "wait 1", "show " + Name + "Tips", "click " + Name + "Next", "wait 1");
+            Assert.Contains("[Server] MODIFY_PROFILE ROLE_NAME_EXISTS 游客900004", output);
+            Assert.Contains("CreateNameWindow(Clone)/Tips: 真遗憾！您的游客名被抢用了。", output);
+            Assert.Matches(@"\[Server\] MODIFY_PROFILE OP_DONE 游客\d{13}", output);
         }
 
         [Fact]
