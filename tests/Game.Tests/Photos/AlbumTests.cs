@@ -12,14 +12,15 @@ using Xunit;
 namespace Game.Tests.Photos
 {
     // H11: the album on a phone lists the own photos and pages on scroll, deletes and saves a multi-selection,
-    // previews with next/prev; the friends' shares are deleted from their own list; an empty album says so.
+    // previews with next/prev; the friends' shares page on scroll too and are deleted from their own list; an
+    // empty album says so.
     public class AlbumTests
     {
         const string Album = "Canvas/Panel/panel_PhotoAlbum/";
         const string Mine = Album + "MyAlbumView/";
         const string Friends = Album + "FriendShareView/";
 
-        // The seed with 25 own photos (p1 oldest) and two shared by a friend.
+        // The seed with 25 own photos (p1 oldest) and 22 shared by a friend (s1 oldest).
         static string Data()
         {
             var data = JObject.Parse(File.ReadAllText(GameServer.DefaultDataFile));
@@ -28,9 +29,9 @@ namespace Game.Tests.Photos
                 albums = new JObject
                 {
                     ["1001"] = new JArray(Enumerable.Range(1, 25).Select(i => JObject.FromObject(new { id = "p" + i, time = 1700000000000L + i * 60000, location = "芯片" }))),
-                    ["1005"] = JArray.FromObject(new[] { new { id = "s1", time = 1700000000000L }, new { id = "s2", time = 1700000060000L } }),
+                    ["1005"] = new JArray(Enumerable.Range(1, 22).Select(i => JObject.FromObject(new { id = "s" + i, time = 1700000000000L + i * 60000 }))),
                 },
-                shares = new JObject { ["1001"] = JArray.FromObject(new[] { new { id = "s1", from = 1005 }, new { id = "s2", from = 1005 } }) },
+                shares = new JObject { ["1001"] = new JArray(Enumerable.Range(1, 22).Select(i => JObject.FromObject(new { id = "s" + i, from = 1005 }))) },
             });
             var file = Path.Combine(Path.GetTempPath(), $"photos-album{System.Environment.ProcessId}.json");
             File.WriteAllText(file, data.ToString());
@@ -46,7 +47,7 @@ namespace Game.Tests.Photos
                 $"click {Mine}MultipleChoice/Save", "frames 5", $"click {Mine}MultipleChoice/Delete", "frames 1", $"click {Album}DeleteConfirm/Confirm", "frames 5",
                 $"click {Mine}Viewport/Content/p20", "frames 3", $"look {Album}Preview/MyTop/Name",
                 $"click {Album}Preview/Last", $"click {Album}Preview/Save", "frames 3", $"click {Album}Preview/Next", $"click {Album}Preview/Next", $"click {Album}Preview/Save", "frames 3",
-                $"click {Album}Preview/Return", $"click {Album}Tabs/Friend", "frames 5", $"click {Friends}MultiSelect", "frames 1", $"click {Friends}Viewport/Content/s2",
+                $"click {Album}Preview/Return", $"click {Album}Tabs/Friend", "frames 5", $"scroll {Friends} 0", "frames 5", $"click {Friends}MultiSelect", "frames 1", $"click {Friends}Viewport/Content/s2",
                 $"click {Friends}MultipleChoice/Delete", "frames 1", $"click {Album}DeleteConfirm/Confirm", "frames 3",
                 $"click {Friends}Viewport/Content/s1", "frames 3", $"click {Album}Preview/Delete", "frames 1", $"click {Album}Preview/DeleteConfirm/Confirm", "frames 3",
                 "server as 1001 album", "server as 1001 shares");
@@ -64,7 +65,8 @@ namespace Game.Tests.Photos
             Assert.Contains($"[Look] {Album}Preview/MyTop/Name: shown \"芯片\"", output);
             // A friend's share leaves only the own share list, from the grid and from the preview alike.
             Assert.Equal(new[] { "[Server] SHARE_MATERIAL_DELETE s2 deleted", "[Server] SHARE_MATERIAL_DELETE s1 deleted" }, HostAppRun.Lines(output, "MATERIAL_DELETE s"));
-            Assert.Equal("[Server] 1001 shares: ", HostAppRun.Lines(output, "[Server] 1001 shares:").Single());
+            Assert.Equal(new[] { "[Server] GET_MATERIAL_SHARE_LIST 20 of 22 from 0", "[Server] GET_MATERIAL_SHARE_LIST 2 of 22 from 20" }, HostAppRun.Lines(output, "GET_MATERIAL_SHARE_LIST"));
+            Assert.Equal(20, HostAppRun.Lines(output, "[Server] 1001 shares:").Single().Split(',').Length);
             Assert.Equal(23, HostAppRun.Lines(output, "[Server] 1001 album:").Single().Split(',').Length);
             Assert.DoesNotContain("[Exception]", output.Substring(output.IndexOf("> click")));
         }

@@ -200,11 +200,12 @@ namespace Hotfix.Standard.UI
             tog_FriendShare.onValueChanged.AddListener(OnFriendShareValueChange); ;
 
             //添加滑动按键
-            myAlbumView.GetComponent<ScrollRect>().onValueChanged.AddListener((Vector2 f) =>
+            foreach (var view in new[] { myAlbumView, friendShareView })
+            view.GetComponent<ScrollRect>().onValueChanged.AddListener((Vector2 f) =>
             {
                 // A normalized position of 0 means the list is scrolled to the bottom. Only then
                 // is the next page requested.
-                if (myAlbumView.GetComponent<ScrollRect>().verticalNormalizedPosition <= 0.0f)
+                if (view.GetComponent<ScrollRect>().verticalNormalizedPosition <= 0.0f)
                 {
                     // Paging starts only after a first page exists, so an empty list never
                     // requests page two.
