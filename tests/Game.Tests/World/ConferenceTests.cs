@@ -151,6 +151,15 @@ Hall
             int ticks = othersTicks;
             PlayerLoop.Step(2);
             Assert.Equal(ticks + 2, othersTicks);
+
+            // Left by the return to the spawn point: the conference ends too (its HUD goes, the own avatar shows again).
+            Enter("主会场");
+            PlayerLoop.Step(2);
+            DllMain.ResetScene();
+            Dialog(3).confirmBtn.onClick.Invoke();
+            Assert.True(Until(() => Scene() == "BigWorld", 10));
+            Assert.False(ClientManager.Instance.GetRtcManager().InConference);
+            Assert.True(GlobalData.Instance.Me.Avatar.gameObject.activeSelf && GameObject.Find("WigwamMain(Clone)") == null);
         }
     }
 }
