@@ -22,7 +22,7 @@ namespace Game.Tests.Friends
                 $"click {p}RequestView/Content/Request/Refuse", "wait 1", $"click {p}Tabs/List", "wait 1", "show " + p + "ListView",
                 $"click {p}Tabs/Add", "frames 1", $"type {add}Find 不存在", $"click {add}FindButton", "wait 1", "show " + add,
                 $"type {add}Find 星河", $"click {add}FindButton", "wait 1", $"click {add}AddView/Content/Found/Add", "wait 1", "show " + add,
-                $"click {p}Tabs/List", "wait 1", $"click {p}ListView/Content/Friend/Buttons/Call", "wait 1", "show Canvas/Window",
+                $"click {add}FindButton", "wait 1", "show " + add, $"click {p}Tabs/List", "wait 1", $"click {p}ListView/Content/Friend/Buttons/Call", "wait 1", "show Canvas/Window",
                 "server as 1002 answer yes", "wait 2", "show Canvas/Window", "click Canvas/Window/VoiceCallPanel/HangUp", "wait 1",
                 menu, "wait 1", $"click {p}ListView/Content/Friend/Buttons/Delete", "frames 1",
                 $"click {p}ListView/Content/Friend/Confirm/Yes", "wait 1", "show " + p + "ListView",
@@ -38,7 +38,8 @@ namespace Game.Tests.Friends
             Assert.Matches(new Regex(@"Friend\(Clone\)/Name: 小度同学\n.*Online: 在线\n.*Friend\(Clone\)/Name: 云端旅行家\n.*Offline: 离线"), output);
             Assert.Contains("AddRoot/NoResult: 未找到该用户", output);
             Assert.Contains("[Server] 云端探索者 applies to 星河漫游者", output);
-            Assert.Contains("Found(Clone)/Sent: 已发送", output);
+            // Sent, and found again while the request waits.
+            Assert.Equal(2, Count(output, "Found(Clone)/Sent: 已发送"));
             Assert.Contains("[Server] 云端探索者 calls 小度同学: PAS_Calling", output);
             // The call view names the friend called while it waits.
             Assert.Matches(new Regex(@"VoiceCallPanel\(Clone\)/Name: 小度同学\n.*VoiceCallPanel\(Clone\)/Wait: 等待对方接听"), output);

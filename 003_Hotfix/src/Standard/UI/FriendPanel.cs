@@ -356,8 +356,8 @@ namespace Hotfix.Standard.UI
             {
                 if (!tempHistoryIdDic.TryGetValue(data.id, out var applyTime))
                 {
-                    // 如果为同意 则加入
-                    if (data.status == FriendApplyStatus.PassStatus)
+                    // 如果为申请中 则加入
+                    if (data.status == FriendApplyStatus.INIT)
                     {
                         tempHistoryIdDic.Add(data.id, data.applyTimeSnamp);
                     }
@@ -367,7 +367,7 @@ namespace Hotfix.Standard.UI
                     // 如果applytime小于当前id (id,历史最大时间戳)
                     if (applyTime < data.applyTimeSnamp)
                     {
-                        if (data.status == FriendApplyStatus.PassStatus)
+                        if (data.status == FriendApplyStatus.INIT)
                         {
                             tempHistoryIdDic[data.id] = data.applyTimeSnamp;
                         }
