@@ -228,6 +228,8 @@ Halls
             Assert.True(halls.Find("XinPian/Video").GetComponent<XinpianVideoController>().Playing);
             Click(halls.Find("XinPian/GanZhi"));
             Assert.Equal("GanZhiJiShu", Last("XinPian/Brain"));
+            PlayerLoop.Step();
+            Assert.Equal("GanZhiJiShu", GameServer.Instance.Props.statuses[801]);
 
             Assert.Null(Last("YouYongGuan/Diver"));
             Enter(halls.Find("XinPian/Trigger"));

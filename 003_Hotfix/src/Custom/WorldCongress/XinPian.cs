@@ -71,16 +71,19 @@ namespace Hotfix.Custom.WorldCongress
         private void OnRenZhiButtonClick(Teleport.GazeType type)
         {
             baiduDanaoCtrl.OnClickRenZhiJiShu();
+            SetNewStatus();
         }
 
         private void OnGanZhiButtonClick(Teleport.GazeType type)
         {
             baiduDanaoCtrl.OnClickGanZhiJiShu();
+            SetNewStatus();
         }
 
         private void OnDaNaoButtonClick(Teleport.GazeType type)
         {
             baiduDanaoCtrl.OnClickBaiDuDaNao();
+            SetNewStatus();
         }
 
         private void OnStatusUpdated(string status, float process)
