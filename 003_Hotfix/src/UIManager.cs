@@ -6,7 +6,8 @@ namespace Hotfix
 {
     /// <summary>
     /// Panels that register themselves by name (MainUIPanel, InviteCodePanel) so other code can find,
-    /// open and close them. A destroyed panel reads as null.
+    /// show and hide them in place (the canvas's panel stack keeps its order: the camera panel shows the
+    /// HUD again and then closes itself). A destroyed panel reads as null.
     /// </summary>
     public class UIManager
     {
@@ -42,7 +43,7 @@ namespace Hotfix
             GameObject panel = GetPanel(name);
             if (panel != null)
             {
-                Zion.Instance.uiCanvas.Open(panel);
+                panel.SetActive(true);
             }
         }
 
@@ -51,7 +52,7 @@ namespace Hotfix
             GameObject panel = GetPanel(name);
             if (panel != null)
             {
-                Zion.Instance.uiCanvas.Close(panel);
+                panel.SetActive(false);
             }
         }
     }

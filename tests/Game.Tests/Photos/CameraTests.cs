@@ -25,7 +25,7 @@ namespace Game.Tests.Photos
             var output = HostAppRun.Run("--platform 4",
                 "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Camera", "frames 2", $"click {Camera}CameraBtn", "wait 2",
                 $"click {Share}Platforms/WeixinQR", $"look {Share}Platforms/Weixin/QR", $"look {Share}Platforms/Weixin/QR/Cover", "frames 1", $"click {Share}Platforms/Weixin/QR", $"look {Share}Platforms/Weixin/QR", $"click {Share}Friends/Friend1", "frames 1", $"click {Share}Friends/Send", "frames 3",
-                "server as 1001 album", "server as 1005 shares");
+                "server as 1001 album", "server as 1005 shares", $"click {Camera}CloseBtn", "frames 2", "look Canvas/Panel/CameraShootPanel");
 
             string file = HostAppRun.Lines(output, "[UploadFile]path：").Single().Split('：')[1];
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
@@ -38,6 +38,8 @@ namespace Game.Tests.Photos
             Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + Share + "Platforms/Weixin/QR:").Select(l => l.Split(' ').Last()));
             Assert.EndsWith("Platforms/Weixin/QR/Cover: hidden", HostAppRun.Lines(output, "[Look] " + Share + "Platforms/Weixin/QR/Cover:").Single());
             Assert.Contains("[Server] 1005 shares: m5 from 1001", output);
+            // Its close button closes it (it shows the HUD again first).
+            Assert.EndsWith("CameraShootPanel: hidden", HostAppRun.Lines(output, "[Look] Canvas/Panel/CameraShootPanel").Single());
         }
 
         [Fact]
