@@ -64,6 +64,9 @@ Npc{id}
 
             var patrol = Place(2, new Vector3(-10, 0, 0), "\n    P0\n    P1\n      : Transform localPosition=4,0,0\n    P2\n      : Transform localPosition=4,0,4");
             var walker = patrol.transform.Find("MoveNPC");
+            // The second marker's action shows bubble 4 for its reading time (12 / 8 + 2 s) before the walk there.
+            Assert.True(PlayerLoop.RunUntil(() => Bubble(patrol) == "我在这里巡逻，有事叫我。", 1));
+            Assert.False(PlayerLoop.RunUntil(() => walker.position != new Vector3(-10, 0, 0), 3.4f));
             Assert.True(PlayerLoop.RunUntil(() => walker.position == new Vector3(-6, 0, 0), 4));
             Assert.True(PlayerLoop.RunUntil(() => walker.position == new Vector3(-6, 0, 4), 3));
             Assert.True(walker.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("run"));

@@ -151,9 +151,7 @@ namespace Hotfix.Standard.NPC
                                 throw;
                             }
 
-                            // The bubble's audio plays but its text is not shown here, and no time
-                            // is waited.
-                            temp = 0;
+                            temp = ShowTime(tempText);
 
                         }
                         catch (Exception)
