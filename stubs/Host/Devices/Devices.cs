@@ -73,8 +73,8 @@ namespace Baidu.VR.Zion.Internal.Core.Native
         public string GetAppVersion() => AppVersion;
         public float GetDeviceElectricQuantity() => Battery;
         public bool DeviceIsCharging() => Charging;
-        /// <summary>Battery percent of a controller (0 left, 1 right).</summary>
-        public int GetHandElectricQuantity(int hand) => (int)(Battery * 100);
+        /// <summary>Battery level of a controller (0 left, 1 right): its charge in fifths, 0..5.</summary>
+        public int GetHandElectricQuantity(int hand) => (int)(Battery * 5);
         public NetworkReachability CheckNet() => Reachability;
         public bool HasUserAuthorizedPermission(PermissionType type) => Granted.Contains(type);
 

@@ -195,6 +195,7 @@ namespace Game.Tests.Settings
             Assert.Matches(@"^\d\d:\d\d$", World.Text(window, "StatusTab/Time"));
             Assert.Equal("57%", World.Text(window, "StatusTab/ElectricTxt"));
             Assert.True(World.Find(window, "StatusTab/Electric/Level3").activeSelf);
+            Assert.True(World.Find(window, "StatusTab/LeftHandElectric/Level2").activeSelf);
             // The redo-avatar button offers its tip on the headset too (O12 starts from there).
             World.Event(window, "MineTab/RedoAvatar", "Open_RedoAvatar");
             Assert.True(World.Find(window, "RedoAvatarTips").activeSelf);
