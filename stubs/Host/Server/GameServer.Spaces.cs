@@ -165,7 +165,7 @@ namespace Baidu.VR.Zion.Server
             }
             var me = Me;
             if (space != null && me != null)
-                GlobalData.Instance.Me = new NetworkPlayer { NetworkId = me.id, name = me.name, faces = me.faces, equipment = me.equipment };
+                GlobalData.Instance.Me = new NetworkPlayer { NetworkId = me.id, name = me.name, faces = me.faces, equipment = me.equipment, AppealNO = (long)me.id };
             EnterSpace(space);
             SceneManager.LoadScene(load.targetScene ?? "");
             Later(() => Debug.Log($"[Server] scene \"{load.targetScene}\" loading \"{load.loadingScene}\" space {msg.spaceId}"));

@@ -152,6 +152,7 @@ namespace Game.Tests.Settings
             typeof(DllMain).Assembly.GetType("Hotfix.Standard.UI.Role.CreateName").GetField("roleName").SetValue(null, "旧名字");
             var window = OpenSettings(2);
             Assert.Equal("1280", World.Text(window, "MineTab/CoinNum"));
+            Assert.Equal("希壤1001号探险者", World.Text(window, "MineTab/AppealidText"));
             GameServer.Instance.Execute("coins 1500");
             PlayerLoop.Step(2);
             Assert.Equal("1500", World.Text(window, "MineTab/CoinNum"));
