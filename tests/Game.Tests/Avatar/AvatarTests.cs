@@ -22,7 +22,7 @@ namespace Game.Tests.Avatar
         {
             var output = Run("--platform 4 --account newcomer", Named("新人乙",
                 "click " + W + "ChooseGenderWindow/Girl", "click " + W + "ChooseGenderWindow/Confirm", "wait 2",
-                "click " + W + "AutoCreateAvatar/ToEdit", "wait 2", "show " + E + "Parts",
+                "click " + W + "AutoCreateAvatar/ToEdit", "wait 2", "show " + E + "Parts", "show " + E,
                 "click " + E + "Parts/PartsItem[2]", "frames 1", "click " + E + "Icons/CharacterIcon[3]", "frames 1",
                 "click " + E + "Parts/PartsItem[0]", "frames 1", "click " + E + "Colors/List/SkinItem[2]", "frames 1",
                 "click " + E + "Tabs/Acc", "frames 1", "show " + E + "Parts",
@@ -31,6 +31,7 @@ namespace Game.Tests.Avatar
                 "click " + E + "Store", "wait 2"));
             Assert.Contains("Parts/PartsItem(Clone)/Selected: 脸型", output);
             Assert.Contains("Parts/PartsItem(Clone)/Normal: 眼睛", output);
+            Assert.DoesNotContain("Retry/Label", output); // the desktop editor has no retry (only the headset's binds it)
             Assert.Contains("Parts/PartsItem(Clone)/Selected: 发型", output);
             var stored = Lines(output, "[Server] UDPATE_ROLE_SUCCESS");
             Assert.Single(stored);
