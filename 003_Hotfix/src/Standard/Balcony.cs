@@ -300,7 +300,7 @@ namespace Hotfix.Standard
                     }
                     else if (ChooseGender.select == "OneWordCreate")
                     {
-                        takePhotoStepFinished = false;
+                        takePhotoStepFinished = IsToAuto = false;
                         yield return new CheckOneWordCreatEditor(this);
                         // On standalone, choosing Auto from the one-word window keeps the inner
                         // loop running so the user returns to gender choice with IsToAuto set,

@@ -61,5 +61,23 @@ namespace Game.Tests.Avatar
             Assert.Contains("faces Eye_L 0,0,0|0,0,0|0.2,0.2,0.2; Mouth 0,0,0|0,0,0|-0.2,-0.2,-0.2", stored[0]);
             Assert.DoesNotContain("[Exception]", output);
         }
+
+        [Fact]
+        public void O11_O12_OnTheHeadsetASentenceAfterGoingBackToTheAutoChoiceStillReachesTheEditor()
+        {
+            // "自己捏脸" in the one-sentence window goes back to the gender window; a second try by sentence goes on to the
+            // editor, in the NewPlayer scene and in the settings' redo wizard (the bracelet's role button opens it).
+            var sentenceAfterAuto = new[] { "click " + W + "ChooseGenderWindow/OneWordCreate", "wait 2", "click " + O + "SpeakBG/ToAuto", "wait 1",
+                "click " + W + "ChooseGenderWindow/OneWordCreate", "wait 2", "click " + O + "SpeakBG/Speak", "wait 1", "click " + W + "ServiceRetaining/Confirm",
+                "click " + O + "SpeakBG/Speak", "say 我是女生，长头发", "wait 3", "click " + O + "Create/ToEdit", "wait 2", "click " + E + "Store", "wait 2" };
+            var output = Run("--platform 1 --account newcomer", Named("新人甲", sentenceAfterAuto));
+            Assert.Single(Lines(output, "[Server] UDPATE_ROLE_SUCCESS"));
+
+            const string B = "Player/LeftHand/Bracelet/", S = W + "SettingsWindow/";
+            var redo = Run("--platform 1", new[] { "point " + B + "Model", "wait 1", "ui Open_Image " + B + "PupWindowParent/BraceletMainPanel/Btns/Buttons/Setting",
+                "wait 2", "ui Open_RedoAvatar " + S + "MineTab/RedoAvatar", "frames 2", "ui RedoAvatar " + S + "RedoAvatarTips/Confirm", "wait 2",
+                "type " + W + "CreateNameWindow/Input 重塑者", "click " + W + "CreateNameWindow/Next", "wait 1" }.Concat(sentenceAfterAuto).ToArray());
+            Assert.Contains("[Server] ChangeRole 1001 \"重塑者\"", redo);
+        }
     }
 }

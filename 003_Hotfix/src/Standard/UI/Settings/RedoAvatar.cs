@@ -181,7 +181,7 @@ namespace Hotfix.Standard.UI.Settings
           }
           else if (Hotfix.Standard.UI.Role.ChooseGender.select == "OneWordCreate")
           {
-            takePhotoStepFinished = false;
+            takePhotoStepFinished = IsToAuto = false;
             yield return new CheckOneWordCreatEditor(this);
             if (DllMain.curPlatform == RuntimePlatformType.WindowsEditor)
             {
