@@ -44,7 +44,8 @@ namespace Game.Tests.Photos
                 $"look {Album}Preview/Name", $"click {Album}Preview/Return", "frames 1", $"click {Album}Top/Friend", "frames 5", $"click {Album}CreateView/FriendShareView/Viewport/Content/p4", "frames 5",
                 $"click {Album}Preview/ShareOrDelete/Share", "frames 5", $"click {Row}", $"look {Window}Count",
                 $"click {Row}/Selected", $"look {Window}Count", $"click {Row}/UnSelected", $"click {Window}Send", "frames 5",
-                $"look {Window}HeadTips/Text", "server as 1005 shares");
+                $"look {Window}HeadTips/Text", "server as 1005 shares", $"click {Album}Preview/Return", "frames 1", $"click {Album}Top/Mine", "frames 5",
+                $"click {Album}CreateView/MyAlbumView/Viewport/Content/p3", "frames 5", $"look {Album}Preview/ShareOrDelete/Share");
 
             var names = HostAppRun.Lines(output, "[Look] " + Album + "Preview/Name:");
             Assert.Equal(2, names.Select(n => n.Split(": shown ")[1]).Distinct().Count());
@@ -52,6 +53,8 @@ namespace Game.Tests.Photos
             Assert.Contains("[Server] MATERIAL_SHARE p4 to 1005 shared", output);
             Assert.EndsWith("shown \"分享成功\"", HostAppRun.Lines(output, "[Look] " + Window + "HeadTips/Text:").Single());
             Assert.Contains("[Server] 1005 shares: p4 from 1001", output);
+            // An own photo's preview after a share's offers no share again.
+            Assert.EndsWith("Share: hidden", HostAppRun.Lines(output, "[Look] " + Album + "Preview/ShareOrDelete/Share:").Single());
         }
     }
 }

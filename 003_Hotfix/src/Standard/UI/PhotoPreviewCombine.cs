@@ -373,7 +373,7 @@ namespace Hotfix.Standard.UI
             }
             PhotoPreviewPage.SetActive(true);
             IsShare = isShare;
-            if (IsShare && DllMain.curPlatform == PlatformPath.VR)
+            if (DllMain.curPlatform == PlatformPath.VR)
             {
                 Public_shareBtn.SetActive(IsShare);
             }
