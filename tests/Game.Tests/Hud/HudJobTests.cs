@@ -130,10 +130,12 @@ namespace Game.Tests.Hud
             var output = HostAppRun.Run("--platform 4",
                 "server as 1002 join", "frames 2", "server as 1002 walk 3 3", "point Avatar 小度同学", "click Canvas/Panel/MainUIPanel/HitAvatarBlocker",
                 "frames 3", $"look {pin}/Name", "look Avatar 小度同学/PlayerCollider/circular", $"click {pin}/AddFriend", "frames 3",
-                $"look {pin}/SentAddFriend", $"click {pin}/Mute", $"look {pin}/Unmute", "wait 13.5", $"look {pin}", "wait 1.5", $"look {pin}");
+                $"look {pin}/SentAddFriend", $"click {pin}/Mute", $"look {pin}/Unmute", "wait 13.5", $"look {pin}", "wait 1.5", $"look {pin}",
+                "look Avatar 小度同学/PlayerCollider/circular");
 
             Assert.EndsWith("shown \"Avatar 小度同学\"", Look(output, pin + "/Name"));
-            Assert.EndsWith("shown", Look(output, "Avatar 小度同学/PlayerCollider/circular"));
+            // The halo marks the avatar while its panel shows, and goes with it.
+            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] Avatar 小度同学/PlayerCollider/circular:").Select(l => l.Split(' ').Last()));
             Assert.Single(HostAppRun.Lines(output, "[Server] 云端探索者 applies to 小度同学"));
             Assert.EndsWith("shown", Look(output, pin + "/SentAddFriend"));
             // The other player is muted, not the own microphone.

@@ -109,7 +109,7 @@ namespace Hotfix.Custom.UI
                 yield return new WaitForSeconds(1);
                 globalCountDownTime--;
             }
-            avatarMutePin.BaseMono.gameObject.SetActive(false);
+            avatarMutePin.Close();
             hittedAvatar = null;
         }
         
