@@ -52,6 +52,7 @@ namespace Game.Tests.Onboarding
                 Start(1);
                 var guide1 = new CheckGuide1Complete();
                 PlayerLoop.Run(1);
+                Assert.Null(Find("BeginnerGuideWindow1(Clone)/Skip")); // only the desktops wire skip
                 Click("BeginnerGuideWindow1(Clone)/Next");
                 Assert.True(Done(guide1));
                 var guide2 = new CheckGuide2Complete();
