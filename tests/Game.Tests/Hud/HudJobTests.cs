@@ -20,9 +20,10 @@ namespace Game.Tests.Hud
         [Fact]
         public void H1_ClockLatencyAndMicrophoneWithItsPermission()
         {
-            var output = HostAppRun.Run("--platform 4",
+            // On a phone, where the camera panel hides the HUD while it shows.
+            var output = HostAppRun.Run("--platform 2",
                 "wait 3.5", $"look {Bar}Clock", $"look {Bar}Delay", $"look {Bar}Signal/Wifi3",
-                "server latency 250", "wait 3", $"look {Bar}Delay", $"look {Bar}Signal/Wifi2", $"look {Bar}Signal/Wifi3",
+                $"click {Menu}Camera", "frames 3", "click Canvas/Panel/CameraShootPanel/CloseBtn", "frames 2", "server latency 250", "wait 3", $"look {Bar}Delay", $"look {Bar}Signal/Wifi2", $"look {Bar}Signal/Wifi3",
                 $"look {Bar}MicMuted", $"click {Bar}MicMuted", "frames 2", $"click {Dialog}Confirm", "frames 2", $"look {Bar}MicOpen",
                 $"click {Bar}MicOpen", "frames 2", $"look {Bar}MicOpen", $"click {Bar}MicMuted", "frames 2");
 

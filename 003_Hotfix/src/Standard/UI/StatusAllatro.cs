@@ -342,6 +342,17 @@ namespace Hotfix.Standard.UI
             _tipsAllatro.SetActive(false);
         }
 
+        // Hiding the HUD (the camera panel on phones, HIDE_MAIN_UI) stops the clock and signal loops
+        // of its object; they start again when it shows (the first time Start starts them).
+        public override void OnEnable()
+        {
+            if (_digitalClock != null)
+            {
+                BaseMono.StartCoroutine(updateEvery3s());
+                BaseMono.StartCoroutine(updateEvery500ms());
+            }
+        }
+
         public override void OnDestroy()
         {
             if (settingsUIObject != null)
