@@ -200,6 +200,13 @@ namespace Game.Tests.Settings
             // The redo-avatar button offers its tip on the headset too (O12 starts from there).
             World.Event(window, "MineTab/RedoAvatar", "Open_RedoAvatar");
             Assert.True(World.Find(window, "RedoAvatarTips").activeSelf);
+            // The tip hides the avatar; its cancel, or the window's next show, brings the avatar back.
+            World.Event(window, "RedoAvatarTips/Cancel", "Close_RedoAvatar");
+            Assert.True(World.Find(window, "MineTab/Role").activeSelf);
+            World.Event(window, "MineTab/RedoAvatar", "Open_RedoAvatar");
+            World.Event(window, "Close", "Close");
+            World.Event(Bracelet.OpenMenu(), "Btns/Buttons/Setting", "open_setting");
+            Assert.True(World.Find(window, "MineTab/Role").activeSelf && !World.Find(window, "RedoAvatarTips").activeSelf);
         }
     
         static void Name(string name)

@@ -194,6 +194,7 @@ namespace Hotfix.Standard.UI.Settings
                 if (redoAvatarTips != null && redoAvatarTips.gameObject.activeSelf)
                 {
                     redoAvatarTips.gameObject.SetActive(false);
+                    Role?.gameObject.SetActive(true);
                 }
             }
 
@@ -1311,6 +1312,7 @@ namespace Hotfix.Standard.UI.Settings
             else if (EventType == "Close_RedoAvatar")
             {
                 redoAvatarTips.gameObject.SetActive(false);
+                Role?.gameObject.SetActive(true);
             }
             else if (EventType == "RedoAvatar")
             {
