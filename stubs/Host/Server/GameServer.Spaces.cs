@@ -28,6 +28,7 @@ namespace Baidu.VR.Zion.Server
         /// <summary>The space the own player is in (after its scene loaded).</summary>
         public SpaceData CurrentSpace { get; private set; }
         bool enteredSinceLogin;
+        string playerCG; // the own player's CG (#playCG), kept for its next entry; an entry without one plays none
         readonly Dictionary<ulong, HashSet<int>> pickedCoupons = new Dictionary<ulong, HashSet<int>>();
         readonly Dictionary<string, Func<SyncObject, string[], (NetworkErrorCode, string)>> syncCommands =
             new Dictionary<string, Func<SyncObject, string[], (NetworkErrorCode, string)>>();
@@ -61,7 +62,7 @@ namespace Baidu.VR.Zion.Server
             SyncCommand("#playCG", (msg, a) =>
             {
                 if (a.Length < 1 || Me == null) return (NetworkErrorCode.FAILED, "");
-                if (msg.instanceIds.Count == 0 || msg.instanceIds.Contains(Me.id)) ClientManager.Instance.CurPlayerCG = a[0];
+                if (msg.instanceIds.Count == 0 || msg.instanceIds.Contains(Me.id)) ClientManager.Instance.CurPlayerCG = playerCG = a[0];
                 return (NetworkErrorCode.OP_DONE, a[0]);
             });
             SyncCommand("#cliAddCoupon", (msg, a) =>
@@ -131,6 +132,8 @@ namespace Baidu.VR.Zion.Server
                 return error;
             }
             enteredSinceLogin = true;
+            ClientManager.Instance.CurPlayerCG = playerCG;
+            playerCG = null;
             Send(CoreEventType.ENTER_WORLD_SPACE_SUCCESSED, info, space.name);
             return "entering " + space.name;
         }

@@ -119,6 +119,12 @@ XinPian
                 Assert.True(Until(() => Player.Instance.transform.parent == null, 5));
                 Assert.Equal(to, Player.Instance.transform.position.y, 3);
             }
+
+            // Back to the balcony later, not by the car: no arrival ride, the player stands at the scene's spawn.
+            Enter("希壤大世界");
+            Enter("城市露观景台");
+            PlayerLoop.Step(2);
+            Assert.Null(Player.Instance.transform.parent);
         }
     }
 }
