@@ -83,6 +83,7 @@ Road
                 taxi.SendMessage("OnTriggerExit", player);
                 PlayerLoop.Run(3);
             }
+            NextWindowTakesItsBackdrop();
         }
 
         [Fact]
@@ -92,6 +93,16 @@ Road
             Assert.True(Ride(() => Player.Instance.transform.parent == null, 1));
             Assert.Equal(new Vector3(10, -0.5f, -10), Player.Instance.transform.position);
             Assert.Equal(new Vector3(10, 0, 0), taxi.transform.position);
+            NextWindowTakesItsBackdrop();
+        }
+
+        // The stop window was closed as a window: the next one opened and closed takes its backdrop with it.
+        static void NextWindowTakesItsBackdrop()
+        {
+            var next = PrefabFile.Parse("Next\n  : RectTransform\n  : ZionBaseUI uiMode=WINDOW hasModel=true");
+            Hotfix.Standard.Zion.Instance.uiCanvas.Open(next);
+            Hotfix.Standard.Zion.Instance.uiCanvas.Close(next);
+            Assert.False(next.transform.parent.GetComponent<Image>().enabled);
         }
     }
 }

@@ -103,6 +103,7 @@ namespace Hotfix.Standard.Taxi
 
                 GetData(StationData.getLuoBoPath(StationData.targetName));
 
+                Zion.Instance.uiCanvas.Close(BaseMono.gameObject);
                 UnityEngine.Object.Destroy(this.BaseMono.gameObject);
 
             }
@@ -124,6 +125,7 @@ namespace Hotfix.Standard.Taxi
             {
                 BaseMono.gameObject.transform.parent.GetComponent<Image>().enabled = false;
             }
+            Zion.Instance.uiCanvas.Close(BaseMono.gameObject);
             UnityEngine.Object.Destroy(this.BaseMono.gameObject);
         }
 
