@@ -86,6 +86,15 @@ namespace Game.Tests.Props
             Assert.True(Until(() => Areas(map).SequenceEqual(new[] { "101", "102", "103" }), 20));
             PlayerLoop.Step();
             Assert.Equal(4, map.childCount);
+
+            // The big map, opened in the big world, shows the next space's own areas there.
+            static string[] BigMapAreas() => GameObject.Find("BigMap(Clone)") is GameObject big && big.activeInHierarchy && big.transform.parent?.name == "Window" ? Areas(big.transform.Find("Map")) : new string[0];
+            Press(mini.Find("Open"));
+            Assert.True(Until(() => BigMapAreas().Length == 3));
+            GameServer.Instance.Execute("enter 三星堆");
+            Assert.True(Until(() => Areas(map).SequenceEqual(new[] { "301", "302" }), 20));
+            Press(mini.Find("Open"));
+            Assert.True(Until(() => BigMapAreas().SequenceEqual(new[] { "301", "302" })));
         }
     }
 }

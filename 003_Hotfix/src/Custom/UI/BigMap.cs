@@ -75,6 +75,7 @@ namespace Hotfix.Custom.UI
                 mapRender.rectTransform.sizeDelta = map.rectTransform.sizeDelta;
                 mapRender.texture = render;
                 camera.GetComponent<Camera>().targetTexture = render;
+                Standard.Zion.Instance.uiCanvas.Open(BaseMono.gameObject);
             }
         }
 

@@ -211,7 +211,7 @@ namespace Hotfix.Custom.UI
         {
             if (hasMap)
             {
-                if (bigMap != null) Zion.Instance.uiCanvas.Close(bigMap);
+                if (bigMap != null) { Zion.Instance.uiCanvas.Close(bigMap); Object.Destroy(bigMap); }
                 ShowMap(false);
                 // Destroys the loaded map texture, so the next space must load its own.
                 Object.Destroy(map.texture);
