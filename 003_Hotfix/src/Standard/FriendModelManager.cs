@@ -116,6 +116,8 @@ namespace Hotfix.Standard {
         public override void Update() {
             base.Update();
 
+            // The avatar it was shown over is gone (it left, or the space changed): the panel goes with it.
+            if (_curTarget == null) _isShow = false;
             if (_uiNode) {
                 if (_isShow && !_frientaddUI.IsWait) {
                     // The panel is hidden by scaling to zero instead of being deactivated, and

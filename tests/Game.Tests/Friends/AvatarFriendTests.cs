@@ -95,6 +95,19 @@ namespace Game.Tests.Friends
             Input.mousePosition = Vector3.zero;
             PlayerLoop.Step();
             Assert.False(avatar.GetComponent<Highlighter>().IsOn);
+
+            // Off to another space: the panel goes with the avatar it was over, and the next avatar's click shows it.
+            GameServer.Instance.Execute("enter 芯片");
+            Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "XinPian" && avatar == null, 30));
+            PlayerLoop.Step();
+            Assert.False(Shows("Apply"));
+            new GameObject("EventSystem").AddComponent<LaserPointerInputModule>();
+            at = head.position + head.forward * 3;
+            PrefabFile.Parse($"星河漫游者\n  : Transform localPosition={at.x},{at.y},{at.z}\n  : BoxCollider\n  : NetworkAvatar Id=1004\n  : TeleportEventListener\n  : Highlighter\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.FriendMutualComponent");
+            Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
+            PlayerLoop.Run(0.5f);
+            Click();
+            Assert.True(PlayerLoop.RunUntil(() => Shows("Apply"), 2));
         }
     }
 }
