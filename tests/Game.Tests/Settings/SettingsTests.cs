@@ -227,7 +227,7 @@ namespace Game.Tests.Settings
             World.Click(World.Shown("ChooseGenderWindow"), "Return");
             Name("重塑者");
             var gender = World.Shown("ChooseGenderWindow");
-            World.Click(gender, "Girl");
+            World.Click(gender, "Man");
             World.Click(gender, "Confirm");
             World.Event(World.Shown("AutoCreateAvatar"), "ToEdit", "toEdit");
             World.Click(World.Shown("CharacterEditorPanel"), "Store");
@@ -236,7 +236,9 @@ namespace Game.Tests.Settings
             bool listed = false;
             MessageDispatcher.AddListener(InternalType.CORE_EVENT.ToString(), m => listed |= ((CoreEvent)m.Data).type == "ROLE_LIST", true);
             dialog.confirmBtn.onClick.Invoke();
-            Assert.Equal(("重塑者", 1), (GameServer.Instance.Me.name, GameServer.Instance.Me.gender));
+            Assert.Equal(("重塑者", 0), (GameServer.Instance.Me.name, GameServer.Instance.Me.gender));
+            // The mine tab shows the redone avatar (its model was the old role's, and stayed after the restart).
+            Assert.Equal("Male_5_20k(Clone)", World.Find(window, "MineTab/Role").transform.GetChild(0).name);
             Assert.False(NetworkManager.Instance.Networker.Connected);
             // The restart logs in again: the role list names the changed role.
             Assert.True(PlayerLoop.RunUntil(() => listed, 15));

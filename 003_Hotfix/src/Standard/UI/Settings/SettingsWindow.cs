@@ -1450,6 +1450,8 @@ namespace Hotfix.Standard.UI.Settings
                 Debug.LogError("ChangeRole " + errorCode);
                 if (errorCode == NetworkErrorCode.OP_DONE.ToString())
                 {
+                    // A redone avatar (no pending name) may be another model: it is loaded anew.
+                    bool redone = string.IsNullOrEmpty(changeRoleName);
                     if (DllMain.roles != null && DllMain.roles.Length > 0)
                     {
                         // Name precedence: the pending changeRoleName wins when it is set. Otherwise
@@ -1468,6 +1470,12 @@ namespace Hotfix.Standard.UI.Settings
                     }
 
 
+                    if (redone)
+                    {
+                        Destroy(curAvatarModel.BaseMono.gameObject);
+                        UnityEngine.Resources.LoadAsync<GameObject>(AvatarModelManager.GetModelName((int)AvatarModelManager.Instance.GetSelfAvatarStaticId())).completed += OnModelLoadComplete;
+                    }
+                    else
                     // false keeps the model's current face and equipment instead of reloading them
                     // from GlobalData, which may not be updated yet.
                     SetCurAvatarModelToUI(false);
