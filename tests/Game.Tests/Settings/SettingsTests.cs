@@ -108,6 +108,12 @@ namespace Game.Tests.Settings
             Assert.False(enabled.activeSelf);
             World.Click(window, "SettingTab/Micophone/Disabled");
             Assert.True(client.GetMicrophoneEnable() && enabled.activeSelf);
+            // The HUD mutes the mic while the window is closed: its next show says so.
+            World.Event(window, "Close", "Close");
+            client.SetMicrophoneEnable(false);
+            Hotfix.Standard.Zion.Instance.uiCanvas.Open(window);
+            Assert.False(enabled.activeSelf);
+            World.Click(window, "SettingTab/Micophone/Disabled");
             GameServer.Instance.Execute("ban 30");
             PlayerLoop.Run(1.1f);
             Assert.StartsWith("voice_forbid 00:00:", World.Text(window, "SettingTab/Micophone/Forbid"));

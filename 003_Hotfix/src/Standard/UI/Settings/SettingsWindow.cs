@@ -177,9 +177,9 @@ namespace Hotfix.Standard.UI.Settings
             }
 
 
-            // Headset only: the mic state, the status refresh and the mute countdown are restarted
-            // on every show.
-            if (DllMain.curPlatform == MixedReality.VRHEADSET_PLATFORM)
+            // Headset and desktops (whose OnDisable stops them): the mic state, the status refresh
+            // and the mute countdown are restarted on every show.
+            if (DllMain.curPlatform == MixedReality.VRHEADSET_PLATFORM || DllMain.curPlatform == DESKTOP_PLATFORM_A || DllMain.curPlatform == DESKTOP_PLATFORM_B)
             {
                 SetMicophoneToggle();
                 // UpdateTabStatus does nothing until InitTabStatus has set _initStatus.
