@@ -245,6 +245,7 @@ namespace Game.Tests.Settings
             Assert.Equal(("重塑者", 0), (GameServer.Instance.Me.name, GameServer.Instance.Me.gender));
             // The mine tab shows the redone avatar (its model was the old role's, and stayed after the restart).
             Assert.Equal("Male_5_20k(Clone)", World.Find(window, "MineTab/Role").transform.GetChild(0).name);
+            Assert.True(World.Find(window, "MineTab/Role").activeSelf);
             Assert.False(NetworkManager.Instance.Networker.Connected);
             // The restart logs in again: the role list names the changed role.
             Assert.True(PlayerLoop.RunUntil(() => listed, 15));

@@ -530,7 +530,7 @@ namespace Hotfix.Standard.UI.Settings
 
                 // Each platform hid the settings UI differently, so each undoes it differently. On
                 // Android the background is destroyed, on XR/WindowsVr it is only hidden, and in
-                // the editor the Role object is shown again.
+                // the editor (and on Android) the Role object is shown again.
                 if (DllMain.curPlatform == RuntimePlatformType.AndroidVr || DllMain.curPlatform == RuntimePlatformType.AndroidMobile)
                 {
                   if (settingsWindow.canvasGroup != null)
@@ -541,6 +541,7 @@ namespace Hotfix.Standard.UI.Settings
                   }
                   Zion.Instance.uiCanvas.Close(settingsWindow.redoBG);
                   GameObject.Destroy(settingsWindow.redoBG);
+                  settingsWindow.Role.gameObject.SetActive(true);
                 }
                 else if (DllMain.curPlatform == RuntimePlatformType.XR || DllMain.curPlatform == RuntimePlatformType.WindowsVr)
                 {
