@@ -45,6 +45,8 @@ namespace Hotfix.Standard
         private void OnInternalCoreEvent(IMessage rMessage)
         {
             CoreEvent msg = rMessage.Data as CoreEvent;
+            // A login starts with no guides running: a restart cut off the ones it interrupted (Balcony sets the flag again).
+            if (msg != null && msg.type == CoreEventType.LOGIN.ToString()) waitInitMainUI = false;
             if (msg != null && msg.type == CoreEventType.ENTER_WORLD_SPACE_SUCCESSED.ToString())
             {
                 enteredWorld = true;

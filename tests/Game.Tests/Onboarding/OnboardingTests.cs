@@ -183,10 +183,12 @@ namespace Game.Tests.Onboarding
                 "click " + P + "Sign", "click " + P + "Consent", "click " + P + "Signature", "frames 2", "type " + P + "Contract/NameInput 新人 甲",
                 "click " + P + "Signature", "frames 2", "show " + P + "Contract/Name", "click " + P + "Sign", "wait 1", "show " + P + "Contract/Name",
                 "click " + P + "Signature", "frames 2", "type " + P + "Contract/NameInput 新人甲", "click " + P + "Signature", "frames 2",
-                "click " + P + "Sign", "wait 2", "show " + W + "BeginnerGuideWindow1/Title"));
+                "click " + P + "Sign", "wait 2", "show " + W + "BeginnerGuideWindow1/Title", "server otherslogin", "wait 12", "look Canvas/Panel/MainUIPanel"));
             Assert.Equal(2, Count(output, "PactWindow(Clone)/Contract/Name: 新人 甲"));
             Assert.True(At(output, "> type " + P + "Contract/NameInput 新人甲") < At(output, "hideWindow.......PactWindow(Clone)"));
             Assert.Contains("BeginnerGuideWindow1(Clone)/Title: 欢迎光临", output);
+            // A restart during the guides (the account logs in elsewhere) enters the world with its HUD all the same.
+            Assert.Contains("[Look] Canvas/Panel/MainUIPanel: shown", output);
         }
     }
 }
