@@ -120,8 +120,11 @@ XinPian
                 Assert.Equal(to, Player.Instance.transform.position.y, 3);
             }
 
+            // The player rig, a root again after the lifts, stays across the next scene loads.
+            var rig = Player.Instance;
             // Back to the balcony later, not by the car: no arrival ride, the player stands at the scene's spawn.
             Enter("希壤大世界");
+            Assert.True(rig != null && rig == Player.Instance);
             Enter("城市露观景台");
             PlayerLoop.Step(2);
             Assert.Null(Player.Instance.transform.parent);

@@ -86,6 +86,7 @@ namespace Hotfix.Standard.BigWorld.Elevator
                         IsCanJump = true;
                     }
                 }
+                if (!is_transfer) DontDestroyOnLoad(player_transform.gameObject);
             }
         }
 
