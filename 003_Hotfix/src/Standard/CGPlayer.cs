@@ -372,6 +372,7 @@ namespace Hotfix.Standard
             // Read by the next scene's Start, so this must run before that scene loads.
             lastSceneName = curSceneName;
             curSceneName = "";
+            if (thirdCamera != null) thirdCamera.MAX_PLAYERTHIRDCAMERA_DISTANCE = 10;
 
             // The gotoPritaLor and close listeners are not removed here.
             gotoBalcony?.onClick.RemoveAllListeners();

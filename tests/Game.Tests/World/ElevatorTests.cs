@@ -128,6 +128,16 @@ XinPian
             Enter("城市露观景台");
             PlayerLoop.Step(2);
             Assert.Null(Player.Instance.transform.parent);
+
+            // In the cabin, then back to the spawn point instead of a ride: the camera's reach in the big world is
+            // the usual one again, not the cabin's.
+            Find("Elevator").SendMessage("OnTriggerEnter", collider);
+            var camera = Player.Instance.GetComponent<PlayerThirdCamera>();
+            Assert.Equal(1.2f, camera.MAX_PLAYERTHIRDCAMERA_DISTANCE);
+            Hotfix.DllMain.ResetScene();
+            Dialog().confirmBtn.onClick.Invoke();
+            Assert.True(Until(() => Scene() == "BigWorld", 10));
+            Assert.Equal(10f, camera.MAX_PLAYERTHIRDCAMERA_DISTANCE);
         }
     }
 }
