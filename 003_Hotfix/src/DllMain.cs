@@ -697,7 +697,7 @@ namespace Hotfix
                 GuestLogic.NeedGuestLogic = ClientManager.Instance.AnonymousLogin;
 
                 //初始化访客登录
-                if (GuestLogic.NeedGuestLogic)
+                if (GuestLogic.NeedGuestLogic && guestLogic == null)
                 {
                     guestLogic = new GuestLogic();
                 }

@@ -19,6 +19,8 @@ namespace Game.Tests
             Drop("Hotfix.Standard.AudioEffectPlayer", "_instance");
             // The elevator's OnDestroy (run by the reset) writes the scene it stood in as the one the player comes from.
             Drop("Hotfix.Standard.CGPlayer", "lastSceneName");
+            // The guest logic, made once per run, lost its listener with the reset.
+            Drop("Hotfix.DllMain", "guestLogic");
         };
 
         static void Drop(string type, string field) =>

@@ -22,8 +22,8 @@ namespace Hotfix.Standard
         NetworkAvatar networkAvatar;
         public GuestLogic() : base()
         {
-            // The listener is registered per instance, so every live instance opens its own window
-            // when the message arrives.
+            // The listener is registered per instance and outlives it (see the finalizer), so DllMain
+            // makes one instance and keeps it for the later guest logins of the session.
             MessageDispatcher.AddListener("StopGusetLogic", OnStopGusetLogic);
         }
 

@@ -72,9 +72,13 @@ namespace Game.Tests.Startup
         [Fact]
         public void AGuestWhoLooksAroundRestartsOnce()
         {
-            var output = Run("--platform 4 --account nobody", "click " + Welcome + "/LookAround", "wait 8");
+            var output = Run("--platform 4 --account nobody", "click " + Welcome + "/LookAround", "wait 8", "server down 芯片", "server enter 芯片",
+                "wait 2", "server up 芯片", "click " + Dialog + "/Confirm", "wait 10", "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Friend", "wait 1");
             Assert.Contains("[Server] ANONYMOUSE_LOGIN_SUCCEED", output);
-            Assert.Equal(1, Count(output, "[Server] ENTER_WORLD_SPACE_SUCCESSED"));
+            Assert.Equal(1, Count(output.Substring(0, output.IndexOf("> server down")), "[Server] ENTER_WORLD_SPACE_SUCCESSED"));
+            // After a restart of the guest's session (a failed space), a guest's press opens one invitation.
+            Assert.Equal(2, Count(output, "[Server] LOGIN 游客"));
+            Assert.Equal(1, Count(output, "[Dialog] 探索邀请"));
         }
     }
 }
