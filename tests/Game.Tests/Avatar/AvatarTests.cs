@@ -73,10 +73,17 @@ namespace Game.Tests.Avatar
             var output = Run("--platform 1 --account newcomer", Named("新人甲", sentenceAfterAuto));
             Assert.Single(Lines(output, "[Server] UDPATE_ROLE_SUCCESS"));
 
+            // It is the session's second redo: the first went back to the auto choice and ended there, and the second starts
+            // from the name again.
             const string B = "Player/LeftHand/Bracelet/", S = W + "SettingsWindow/";
-            var redo = Run("--platform 1", new[] { "point " + B + "Model", "wait 1", "ui Open_Image " + B + "PupWindowParent/BraceletMainPanel/Btns/Buttons/Setting",
-                "wait 2", "ui Open_RedoAvatar " + S + "MineTab/RedoAvatar", "frames 2", "ui RedoAvatar " + S + "RedoAvatarTips/Confirm", "wait 2",
-                "type " + W + "CreateNameWindow/Input 重塑者", "click " + W + "CreateNameWindow/Next", "wait 1" }.Concat(sentenceAfterAuto).ToArray());
+            var openRedo = new[] { "mouse 1 1", "point " + B + "Model", "wait 1", "ui Open_Image " + B + "PupWindowParent/BraceletMainPanel/Btns/Buttons/Setting",
+                "wait 2", "ui Open_RedoAvatar " + S + "MineTab/RedoAvatar", "frames 2", "ui RedoAvatar " + S + "RedoAvatarTips/Confirm", "wait 2" };
+            var autoAfterSentence = new[] { "type " + W + "CreateNameWindow/Input 初塑者", "click " + W + "CreateNameWindow/Next", "wait 1",
+                "click " + W + "ChooseGenderWindow/OneWordCreate", "wait 2", "click " + O + "SpeakBG/ToAuto", "wait 1", "click " + W + "ChooseGenderWindow/Auto",
+                "wait 3", "click " + W + "AutoCreateAvatar/ToEdit", "wait 2", "click " + E + "Store", "wait 2", "click " + W + "ServiceRetaining/Confirm", "wait 12" };
+            var redo = Run("--platform 1", openRedo.Concat(autoAfterSentence).Concat(openRedo).Concat(new[] {
+                "type " + W + "CreateNameWindow/Input 重塑者", "click " + W + "CreateNameWindow/Next", "wait 1" }).Concat(sentenceAfterAuto).ToArray());
+            Assert.Contains("[Server] ChangeRole 1001 \"初塑者\"", redo);
             Assert.Contains("[Server] ChangeRole 1001 \"重塑者\"", redo);
         }
     }

@@ -87,7 +87,7 @@ namespace Hotfix.Standard.UI.Settings
     private IEnumerator CreateRole()
     {
       settingsWindow.curAvatarModel.BaseMono.gameObject.SetActive(false);
-      takePhotoStepFinished = false;
+      takePhotoStepFinished = IsToAuto = false;
       while (takePhotoStepFinished == false)
       {
         // When IsToAuto is set, the name step is skipped on later passes, so the user goes
