@@ -178,8 +178,8 @@ namespace Hotfix
                 StepFinished = false;
                 MessageDispatcher.SendMessageData(Message.Type.APPLY_LOGIN.ToString());
                 // Waits with ignoreNetwork set, so this wait ends only when StepFinished is set
-                // and not when the connection drops: on LOGIN, LOGIN_FAILED or NETWORK_DISCONNECT
-                // while not logged in.
+                // and not when the connection drops: on LOGIN, or NETWORK_DISCONNECT while not
+                // logged in. LOGIN_FAILED sets no flag: its dialog's retry restarts the login.
                 yield return WaitStepFinished(true);
 
                 if (!ClientManager.Instance.IsLogin)
@@ -705,7 +705,6 @@ namespace Hotfix
             else if (msg.type == CoreEventType.LOGIN_FAILED.ToString())
             {
                 errorMessage = (string)msg.data;
-                StepFinished = true;
 
                 var go = Addressables.LoadAssetAsync<GameObject>(AssetsCenter.Instance.GetAssetsPath("UI/ServiceRetaining.prefab"));
                 go.Completed += obj =>

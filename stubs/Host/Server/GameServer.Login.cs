@@ -1,7 +1,8 @@
 // Stand-in for the game server, login area: the server's room and its queue, accounts, their
 // roles, the worlds and their spaces (sections "server", "accounts", "roles", "worlds" of
-// ServerData.json). Answers APPLY_LOGIN, LOGIN_SUCCESS and SkipSMSAuthRequest (a guest looks around),
-// GET_ROLES, SEND_WORLD_LIST and SEND_SPACE_LIST.
+// ServerData.json). Answers APPLY_LOGIN (LOGIN; NETWORK_DISCONNECT for a device without an account;
+// LOGIN_FAILED while the login service is down: `down`/`up` without a space), LOGIN_SUCCESS and
+// SkipSMSAuthRequest (a guest looks around), GET_ROLES, SEND_WORLD_LIST and SEND_SPACE_LIST.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +21,8 @@ namespace Baidu.VR.Zion.Server
         {
             public int capacity;
             public int online;
+            /// <summary>The login service is down (`server down`): every login fails.</summary>
+            public bool down;
         }
 
         /// <summary>Seconds between two steps of the login queue (one player ahead leaves).</summary>
@@ -155,10 +158,16 @@ namespace Baidu.VR.Zion.Server
                 Send(CoreEventType.ENTER_ROOM_SUCCEED);
             }
             // A guest's anonymous session logs in again as it is.
+            if (Room.down)
+            {
+                Send(CoreEventType.LOGIN_FAILED, "服务器维护中", AccountName);
+                yield break;
+            }
             var account = client.AnonymousLogin && Session != null ? Session : Accounts.FirstOrDefault(a => a.name == AccountName);
             if (account == null)
             {
-                Send(CoreEventType.LOGIN_FAILED, "账号不存在: " + AccountName, AccountName);
+                // No account on this device (not logged in): the client shows its welcome.
+                Send(CoreEventType.NETWORK_DISCONNECT, null, "no account " + AccountName);
                 yield break;
             }
             if (InviteGate(account)) yield break;

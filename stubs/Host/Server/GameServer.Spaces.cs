@@ -102,8 +102,13 @@ namespace Baidu.VR.Zion.Server
 
         string SetDown(string[] a, bool down)
         {
-            var space = a.Length < 1 ? null : SpaceByName(a[0]);
-            if (space == null) return "no space " + (a.Length < 1 ? "" : a[0]);
+            if (a.Length < 1)
+            {
+                Room.down = down;
+                return "login " + (down ? "is down" : "is up");
+            }
+            var space = SpaceByName(a[0]);
+            if (space == null) return "no space " + a[0];
             space.down = down;
             return space.name + (down ? " is down" : " is up");
         }

@@ -41,6 +41,7 @@ namespace Game.Tests.Onboarding
             Assert.Contains("[Server] scene \"NewPlayer\" loading \"\" space 0", login);
             Assert.Contains("[Server] LOGIN_ZIONWEB_SUCCESS newcomer", login);
             Assert.Contains("CreateNameWindow(Clone)/Title: createname_title", login);
+            Assert.DoesNotContain("[Dialog]", login);
 
             var guest = Run("--platform 4 --account nobody", "click " + W + "WelcomeSpeechWindow/LookAround", "wait 8");
             Assert.Contains("[Server] ANONYMOUSE_LOGIN_SUCCEED", guest);

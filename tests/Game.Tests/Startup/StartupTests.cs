@@ -52,11 +52,9 @@ namespace Game.Tests.Startup
         [Fact]
         public void S3_FailureDialogsRestart_OthersLoginRestarts_TheQueueWindowCountsDown()
         {
-            var login = Run("--platform 4 --account nobody",
-                "click " + Welcome + "/Login", "wait 1", "server register nobody", "click " + Dialog + "/Confirm", "wait 8");
-            Assert.Contains("[Dialog] error_prompt: 账号不存在: nobody [retry]", login);
-            Assert.Contains("[Server] LOGIN nobody", login);
-            Assert.Equal(2, Count(login, "[Server] scene \"NewPlayer\""));
+            var login = Run("--platform 4", "server down", "server otherslogin", "wait 8", "server up", "click " + Dialog + "/Confirm", "wait 8");
+            Assert.Contains("[Dialog] error_prompt: 服务器维护中 [retry]", login);
+            Assert.True(Count(login, "[Server] LOGIN explorer") == 2 && Count(login, "[Zion] ClientInit End") == 2);
 
             var world = Run("--platform 4",
                 "server down 芯片", "server enter 芯片", "wait 1", "server up 芯片", "server online 501",
