@@ -147,6 +147,17 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
+        public void H5_AGuestsTapOnAnAvatarInvitesToLogIn_ALaterTapOnNothingDoesNot()
+        {
+            var output = HostAppRun.Run("--platform 4 --account nobody",
+                "click Canvas/Window/WelcomeSpeechWindow/LookAround", "wait 8", "server as 1002 join", "frames 2", "server as 1002 walk 3 3",
+                "point Avatar 小度同学", "click Canvas/Panel/MainUIPanel/HitAvatarBlocker", "frames 3", $"click {Dialog}Cancel", "frames 2",
+                "mouse 5 5", "click Canvas/Panel/MainUIPanel/HitAvatarBlocker", "frames 3");
+
+            Assert.Single(HostAppRun.Lines(output, "[Dialog] 探索邀请"));
+        }
+
+        [Fact]
         public void S5_InviteCodeIsRefusedAndBackQuits()
         {
             const string panel = "Canvas/Window/InviteCodePanel/";

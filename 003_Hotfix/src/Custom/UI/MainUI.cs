@@ -64,13 +64,12 @@ namespace Hotfix.Custom.UI
                     hittedAvatar = hit.transform.GetComponentInParent<NetworkAvatar>();
                 }
                 
-                // hittedAvatar is not cleared when the ray hits nothing, so a stale avatar can
-                // reopen the panel.
                 if (hittedAvatar != null)
                 {
                     if (GuestLogic.NeedGuestLogic)
                     {
                         MessageDispatcher.SendMessage("StopGusetLogic" , 0);
+                        hittedAvatar = null;
                     }
                     else
                     {
