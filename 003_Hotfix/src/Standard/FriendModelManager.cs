@@ -201,7 +201,7 @@ namespace Hotfix.Standard {
                 bool isFriend = false;
                 foreach (var item in reponse.data.friends) {
 
-                    if (item.id == _networkAvatar.Id) {
+                    if (item.id == _networkAvatar.Id && item.status == FriendApplyStatus.INIT) {
                         isFriend = true;
                     }
                 }

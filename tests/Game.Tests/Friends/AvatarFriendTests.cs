@@ -91,6 +91,11 @@ namespace Game.Tests.Friends
             Assert.True(Shows("Apply"));
             PlayerLoop.Step(2);
             Assert.DoesNotContain(GameServer.Instance.Friends.friends, f => f.Other(1001) == 1002);
+            // Opened again, it offers to apply again: the answered application of the history is no request waiting.
+            Click();
+            Click();
+            PlayerLoop.Run(1);
+            Assert.True(Shows("Apply"));
 
             Input.mousePosition = Vector3.zero;
             PlayerLoop.Step();
