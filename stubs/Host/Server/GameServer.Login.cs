@@ -79,9 +79,10 @@ namespace Baidu.VR.Zion.Server
             // Looking around (the welcome window, or the login window's visitor button): an anonymous
             // session, as the device's guest account when it has one (with the role it made before),
             // else as a new guest account without a role, who creates one in the NewPlayer scene.
+            // A guest's own visitor button (the login window of its invitation) looks around again.
             System.Action<com.ootii.Messages.IMessage> lookAround = m =>
             {
-                if (Session != null) return;
+                if (Session != null && !Session.anonymous) return;
                 var account = Accounts.FirstOrDefault(a => a.anonymous);
                 if (account == null) Accounts.Add(account = new Account { name = "游客" + (900000 + Accounts.Count), anonymous = true });
                 Later(() => StartSession(account, true));

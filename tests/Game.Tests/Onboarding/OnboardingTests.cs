@@ -56,10 +56,13 @@ namespace Game.Tests.Onboarding
         public void O2_AGuestsControllerButtonOpensTheInvitation_LoginEndsGuestMode()
         {
             var output = Run("--platform 1 --account nobody --build develop", "click " + W + "WelcomeSpeechWindow/LookAround", "wait 8",
+                Balcony, "wait 2", "button ABtn", "wait 1", "click " + W + "ServiceRetaining/Confirm", "wait 1", "click " + Login + "Visitor", "wait 8",
                 Balcony, "wait 2", "button ABtn", "wait 1", "click " + W + "ServiceRetaining/Confirm", "wait 1",
                 "type " + Login + "PhoneNumberRoot/PhoneNumber 13900000000", "frames 2", "click " + Login + "GetVerifyNumberRoot/GetVerifyNumber", "wait 1",
                 "type " + Login + "VerifyNumberRoot/VerifyNumber 135790", "frames 2", "click " + Login + "Login", "wait 2", "button ABtn", "wait 1");
-            Assert.Equal(1, Count(output, "[Dialog] 探索邀请"));
+            // The invitation's login window's visitor button goes on looking around (the guest's session again).
+            Assert.Equal(2, Count(output, "[Server] LOGIN 游客"));
+            Assert.Equal(2, Count(output, "[Dialog] 探索邀请"));
             Assert.True(At(output, "[Dialog] 探索邀请") < At(output, "[Server] TransferSMSAuthResponse"));
             Assert.Contains("[Server] LOGIN_ZIONWEB_SUCCESS explorer", output);
         }
