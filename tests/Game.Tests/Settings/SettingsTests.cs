@@ -227,6 +227,11 @@ namespace Game.Tests.Settings
         public void O12_RedoAvatar_NameGenderPreviewEditor_ChangeRole_Restart_ReturnGoesBackOnce()
         {
             var window = OpenSettings(2);
+            // A rename the server refused (a taken name) leaves no pending name behind for the redo's ChangeRole.
+            World.Click(window, "MineTab/Editor");
+            World.Find(window, "MineTab/NameInputField").GetComponent<InputField>().text = "小度同学";
+            World.Click(window, "MineTab/Confirm");
+            PlayerLoop.Step(3);
             World.Event(window, "MineTab/RedoAvatar", "Open_RedoAvatar");
             World.Event(window, "RedoAvatarTips/Confirm", "RedoAvatar");
             Name("重塑者");
@@ -246,6 +251,7 @@ namespace Game.Tests.Settings
             // The mine tab shows the redone avatar (its model was the old role's, and stayed after the restart).
             Assert.Equal("Male_5_20k(Clone)", World.Find(window, "MineTab/Role").transform.GetChild(0).name);
             Assert.True(World.Find(window, "MineTab/Role").activeSelf);
+            Assert.Equal("重塑者", World.Text(window, "MineTab/Editor/Text"));
             Assert.False(NetworkManager.Instance.Networker.Connected);
             // The restart logs in again: the role list names the changed role.
             Assert.True(PlayerLoop.RunUntil(() => listed, 15));

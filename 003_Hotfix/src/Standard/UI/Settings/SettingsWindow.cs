@@ -1442,6 +1442,7 @@ namespace Hotfix.Standard.UI.Settings
                     // A failed rename keeps the editor open and shows the localised error for the
                     // returned code.
                     Tips.text = Lang.Instance.FormatErrorString(errorCode, "ChangeNameErrorTips");
+                    changeRoleName = "";
                 }
             }
             else if (evt.type == Message.CoreEventType.ChangeRole.ToString())
