@@ -80,12 +80,14 @@ namespace Baidu.VR.Zion.Server
             });
         }
 
-        /// <summary>The passport logged the client in as account name (registered when new): the web login succeeds, then the game login.</summary>
+        /// <summary>The passport logged the client in as account name (registered when new): the web login succeeds, then the game login
+        /// (an account without its invite code is asked for one instead, as on APPLY_LOGIN).</summary>
         void PassportLogin(string name)
         {
             var account = Accounts.FirstOrDefault(x => x.name == name);
             if (account == null) Accounts.Add(account = new Account { name = name });
             AccountName = name;
+            if (InviteGate(account)) return;
             StartSession(account, false);
             Send(CoreEventType.LOGIN, account.name, account.name);
             Send(CoreEventType.LOGIN_ZIONWEB_SUCCESS, account.name, account.name);

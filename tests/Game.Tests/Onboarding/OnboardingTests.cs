@@ -36,7 +36,10 @@ namespace Game.Tests.Onboarding
         public void O1_WelcomeLogsInThroughTheQrPage_OrLooksAroundAsAGuest_AsTheLoginWindowsVisitorButtonDoes()
         {
             var login = Run("--platform 4 --account nobody", "show " + W + "WelcomeSpeechWindow/Text", "click " + W + "WelcomeSpeechWindow/Login", "wait 3", Balcony, "wait 1",
-                "show " + W + "LoginWindow", "server qrlogin newcomer", "wait 2", "show " + Name + "Title");
+                "show " + W + "LoginWindow", "server qrlogin invitee", "wait 2", "server qrlogin newcomer", "wait 2", "show " + Name + "Title");
+            // The passport's login keeps the invite-code check: an account without its code is asked for one and not logged in.
+            Assert.Contains("[Server] REQUEST_SHOW_INVITECODE_PACKET invitee", login);
+            Assert.DoesNotContain("[Server] LOGIN invitee", login);
             Assert.Contains("WelcomeSpeechWindow(Clone)/Text: welcome_speech", login);
             Assert.Contains("[Server] scene \"NewPlayer\" loading \"\" space 0", login);
             Assert.Contains("[Server] LOGIN_ZIONWEB_SUCCESS newcomer", login);
