@@ -47,7 +47,7 @@ namespace Baidu.VR.Zion.Server
         {
             Coupons = Section<List<Coupon>>("coupons");
 
-            Listen(Type.APPLY_ENTER_WORLD_SPACE, m => ApplyEnter(((ApplyEnterWorldSpace)m.Data).spaceId));
+            Listen(Type.APPLY_ENTER_WORLD_SPACE, m => ApplyEnter(((ApplyEnterWorldSpace)m.Data).spaceId, true));
             Listen(Type.SWITCH_SPACE, m => Run(SwitchSpace((SwitchSpace)m.Data)));
             Listen(GlobalMessage.Type.SYNC_CMD, m => Sync((SyncObject)m.Data));
 
@@ -113,8 +113,8 @@ namespace Baidu.VR.Zion.Server
             return space.name + (down ? " is down" : " is up");
         }
 
-        /// <summary>APPLY_ENTER_WORLD_SPACE: id 0 lets the server pick the world's first space.</summary>
-        string ApplyEnter(ulong id)
+        /// <summary>APPLY_ENTER_WORLD_SPACE: id 0 lets the server pick the world's first space; ownAsk: the client asked.</summary>
+        string ApplyEnter(ulong id, bool ownAsk = false)
         {
             var world = CurrentWorld;
             string error = Session == null ? "未登录" : Me == null ? "没有角色" : world == null ? "世界不存在" : null;
@@ -136,6 +136,9 @@ namespace Baidu.VR.Zion.Server
                 Send(CoreEventType.ENTER_WORLD_SPACE_FAILED, info, error);
                 return error;
             }
+            // As for "#leaveScn", the client's own ask to go into another space (the return to the spawn point) brings
+            // the sky of that space first: the hall's HUD ends the conference on it.
+            if (ownAsk && CurrentSpace != null && space != CurrentSpace) Send(GlobalMessage.CoreEventType.SkyboxData, space.name, space.name);
             enteredSinceLogin = true;
             ClientManager.Instance.CurPlayerCG = playerCG;
             playerCG = null;

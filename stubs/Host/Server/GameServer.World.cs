@@ -3,7 +3,7 @@
 // leaving it by SceneChange or BCP "#leaveScn") and the cross-screen shows (CROSS_SCREEN_MSG:
 // fireworks, red envelopes whose subtype is a coupon type of section "coupons").
 // Answers EnterConference, SceneChange and BCP; sends CreateNetworkPlayer/RemoveNetworkPlayer, and SkyboxData
-// when the own player goes from one space into another.
+// when the own player goes from one space into another (here for "#leaveScn", in ApplyEnter for its own ask).
 // Commands: `fireworks SUBTYPE SECONDS`, `redenvelope COUPON SECONDS`; role commands `join`, `leave`.
 using System.Collections.Generic;
 using System.Linq;
@@ -34,14 +34,6 @@ namespace Baidu.VR.Zion.Server
             });
             Listen(GlobalMessage.Type.SceneChange, m => Leave((SyncObject)m.Data));
             Listen(GlobalMessage.Type.BCP, m => Leave((SyncObject)m.Data));
-            // As for "#leaveScn", the client's own ask to go into another space (the return to the spawn point) brings the
-            // sky of that space first: the hall's HUD ends the conference on it.
-            Listen(Type.APPLY_ENTER_WORLD_SPACE, m =>
-            {
-                var id = ((ApplyEnterWorldSpace)m.Data).spaceId;
-                var to = CurrentWorld?.spaces.FirstOrDefault(s => id == 0 || s.id == id);
-                if (to != null && CurrentSpace != null && to != CurrentSpace) Send(GlobalMessage.CoreEventType.SkyboxData, to.name, to.name);
-            });
 
             RoleCommand("join", (role, a) =>
             {
