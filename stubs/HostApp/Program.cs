@@ -151,11 +151,21 @@ namespace HostApp
                     Input.SetAxis(axis, 0);
                     break;
                 case "button":
-                    var button = (KeyEnums)Enum.Parse(typeof(KeyEnums), rest, true);
+                    // A motion-controller button: pressed for a frame, then released for a frame (`down` or `up`: only that).
+                    var button = (KeyEnums)Enum.Parse(typeof(KeyEnums), first, true);
+                    var controller = UnityEngine.Object.FindObjectOfType<DeviceInputController>();
+                    if (second != "up")
+                    {
+                        controller?.Press(button);
+                        PlayerLoop.Step();
+                    }
+                    if (second == "down") break;
+                    controller?.Release(button);
                     MotionController.Released.Add(button);
                     PlayerLoop.Step();
                     MotionController.Released.Remove(button);
                     break;
+                case "aim": Aim(first == "left" ? Player.Instance.leftHand : Player.Instance.rightHand, Find(second)); break;
                 default: Debug.LogError("HostApp: unknown input " + command); break;
             }
         }
@@ -200,6 +210,16 @@ namespace HostApp
             var cam = PlayerCamera();
             var body = go.GetComponentInChildren<Collider>();
             Input.mousePosition = cam.WorldToScreenPoint(body != null ? body.bounds.center : go.transform.position);
+            PlayerLoop.Step();
+        }
+
+        /// <summary>Turns a hand (its laser) onto an object, at its body's centre or its rectangle's, for one frame.</summary>
+        static void Aim(Hand hand, GameObject go)
+        {
+            var body = go.GetComponentInChildren<Collider>();
+            var rect = go.transform as RectTransform;
+            var at = body != null ? body.bounds.center : rect != null ? rect.TransformPoint(rect.rect.center) : go.transform.position;
+            hand.transform.rotation = Quaternion.LookRotation(at - hand.transform.position);
             PlayerLoop.Step();
         }
 

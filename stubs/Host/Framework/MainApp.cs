@@ -1,6 +1,7 @@
 // Stand-in for the main app's own start-up, before it loads the hot-fix: the per-frame pump of
 // the avatar parts' UpdateManager, the load of the face-node table that avatars are built on,
-// and the VR pointer's input module (004), which aims and clicks the registered laser pointers.
+// and the VR pointer's input module (004), which aims and clicks the registered laser pointers
+// (on the headset with its controllers' input, Baidu.VR.DeviceInputController).
 // HostApp calls MainApp.Boot() before DllMain.DllLoaded().
 using UnityEngine;
 using ALLATRO.Nuwa;
@@ -15,6 +16,7 @@ namespace Baidu.VR.Zion.Internal
             DontDestroyOnLoad(go);
             var app = go.AddComponent<MainApp>();
             go.AddComponent<LaserPointerInputModule>();
+            if (AssetsCenter.Platform == 1) go.AddComponent<DeviceInputController>();
             app.StartCoroutine(InnerClassSingleton<NodeInfoDataManager>.GetInstance().UnityWebRequestReadLitJsonData());
             return app;
         }

@@ -110,6 +110,43 @@ SmartHome
         }
 
         [Fact]
+        public void From_HostApp_a_hand_trigger_clicks_the_bracelet_a_window_and_a_seat_but_not_off_its_press()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"seat{System.Environment.ProcessId}.prefab");
+            System.IO.File.WriteAllText(file, @"
+Seat
+  : Transform localPosition=0,0,6
+  : XRBehaviourUnity scriptClassName=Hotfix.Standard.BigWorld.Apollo.Apollo_YunDaiJia ExtralDatas=[@Video, @Anchor, @Sit, @Stand]
+  Video
+    : Transform localPosition=0,3,0
+    : VideoPlayer
+  Anchor
+    : Transform localPosition=-2,0,0
+  Sit
+    : Transform localPosition=0,1,0
+    : BoxCollider
+    : TeleportEventListener
+  Stand
+    : Transform localPosition=0,1,0
+    : BoxCollider
+    : TeleportEventListener
+");
+            const string Bracelet = "Player/LeftHand/Bracelet/", Friends = "Canvas/Window/FriendPanel/";
+
+            string output = HostAppRun.Run("--platform 1", "place " + file,
+                "aim right " + Bracelet + "Model", "aim right " + Bracelet + "PupWindowParent/BraceletMainPanel/Btns/Buttons/Friend", "button TRIGGER_R",
+                "frames 3", "aim left " + Friends + "Tabs/Add", "button Trigger", "look " + Friends + "AddPage",
+                "aim right Seat/Sit", "button RightTrigger",
+                "aim right Seat/Stand", "button RightTrigger down", "aim right Seat/Video", "button RightTrigger up", "aim right Seat/Stand", "button RightTrigger");
+
+            Assert.Contains("ShowFriendPanel", output);
+            Assert.Contains("[Look] " + Friends + "AddPage: shown", output);
+            Assert.Contains("[ApolloPark] 玩家坐下到 5G云驾驶", output);
+            // A press on the stand button released off it clicks nothing; a press released on it stands.
+            Assert.True(output.IndexOf("[ApolloPark] 玩家站起") > output.LastIndexOf("> aim right Seat/Stand"), output);
+        }
+
+        [Fact]
         public void Hover_and_trigger_click_reach_the_hot_fix_buttons()
         {
             new GameObject("StartPoint");
