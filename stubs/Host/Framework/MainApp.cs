@@ -1,6 +1,7 @@
 // Stand-in for the main app's own start-up, before it loads the hot-fix: the per-frame pump of
 // the avatar parts' UpdateManager, the load of the face-node table that avatars are built on,
-// and the VR pointer's input module (004), which aims and clicks the registered laser pointers.
+// the VR pointer's input module (004), which aims and clicks the registered laser pointers, and the
+// host's own pages (FlutterHost).
 // HostApp calls MainApp.Boot() before DllMain.DllLoaded().
 using UnityEngine;
 using ALLATRO.Nuwa;
@@ -16,6 +17,7 @@ namespace Baidu.VR.Zion.Internal
             var app = go.AddComponent<MainApp>();
             go.AddComponent<LaserPointerInputModule>();
             app.StartCoroutine(InnerClassSingleton<NodeInfoDataManager>.GetInstance().UnityWebRequestReadLitJsonData());
+            FlutterHost.Start(AssetsCenter.Platform);
             return app;
         }
 

@@ -88,9 +88,12 @@ namespace Baidu.VR.Zion.Server
             if (account == null) Accounts.Add(account = new Account { name = name });
             AccountName = name;
             if (InviteGate(account)) return;
+            bool guest = Session != null && Session.anonymous;
             StartSession(account, false);
             Send(CoreEventType.LOGIN, account.name, account.name);
             Send(CoreEventType.LOGIN_ZIONWEB_SUCCESS, account.name, account.name);
+            // A guest session's login: the host hands the hot-fix the login status change (it restarts into the account).
+            if (guest) Later(FlutterHost.LoginStatusChanged);
         }
     }
 }

@@ -82,6 +82,17 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
+        public void H1_OnAPhoneTheBackpackIsTheHostsCouponCentre_AGuestsInvitationItsLoginPage()
+        {
+            var output = HostAppRun.Run("--platform 2 --account nobody", "click Canvas/Window/WelcomeSpeechWindow/LookAround", "wait 8",
+                $"click {Menu}Backpack", "wait 1", $"click {Dialog}Confirm", "wait 1", "server qrlogin explorer", "wait 10", $"click {Menu}Backpack", "wait 1");
+            Assert.Single(HostAppRun.Lines(output, "[Dialog] 探索邀请"));
+            Assert.Contains("[Flutter] page login", output);
+            Assert.Contains("[Server] ROLE_LIST explorer", output);
+            Assert.EndsWith("[Flutter] page entryCouponCenter", HostAppRun.Lines(output, "[Flutter]").Last());
+        }
+
+        [Fact]
         public void H3_MapActivityNoticeScrollsOnTheBarAndPopsUpOnTheBracelet()
         {
             const string marquee = "Canvas/Panel/MainUIPanel/StatusAllatro/Marquee";

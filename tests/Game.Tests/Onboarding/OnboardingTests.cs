@@ -71,6 +71,35 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
+        public void O2_AGuestsLoginRestartsIntoTheAccount_ItsWorldOrItsNewPlayerScene()
+        {
+            const string Bar = "Canvas/Panel/MainUIPanel/StatusAllatro/TopRight/";
+            var world = Run("--platform 4 --account nobody", "click " + W + "WelcomeSpeechWindow/LookAround", "wait 8", "click " + Bar + "MicMuted",
+                "wait 1", "click " + W + "ServiceRetaining/Confirm", "wait 2", "server qrlogin explorer", "wait 10", "click " + Bar + "Role", "frames 3",
+                "show " + W + "SettingsWindow/MineTab/Editor", "click " + Bar + "MicMuted", "wait 1");
+            Assert.Contains("[Server] ROLE_LIST explorer", world);
+            Assert.Equal(2, Count(world, "[Server] scene \"BigWorld\""));
+            Assert.Contains("MineTab/Editor/Text: 云端探索者", world);
+            Assert.Single(Lines(world, "[Dialog] 探索邀请"));
+
+            // A first-time guest names its role in the NewPlayer scene; its login restarts there as the account, which names its own.
+            var data = JObject.Parse(File.ReadAllText(GameServer.DefaultDataFile));
+            data["accounts"].Where(a => (bool?)a["anonymous"] == true).ToList().ForEach(a => a.Remove());
+            var file = Path.Combine(Path.GetTempPath(), $"first-guest-login{Environment.ProcessId}.json");
+            File.WriteAllText(file, data.ToString());
+            var newPlayer = Run($"--platform 1 --account nobody --data \"{file}\"", Then(new[] { "click " + W + "WelcomeSpeechWindow/LookAround", "wait 8",
+                Balcony, "wait 1", "button ABtn", "wait 1", "click " + W + "ServiceRetaining/Confirm", "wait 1",
+                "type " + Login + "PhoneNumberRoot/PhoneNumber 13800000000", "frames 2", "click " + Login + "GetVerifyNumberRoot/GetVerifyNumber", "wait 1",
+                "type " + Login + "VerifyNumberRoot/VerifyNumber 135790", "frames 2", "click " + Login + "Login", "wait 10" }, Then(ToThePact("新人甲", "Auto"),
+                "click " + W + "PactWindow/Select", "frames 2", "click " + W + "PactWindow/Sign", "wait 2", "click " + W + "BeginnerGuideWindow1/Next", "wait 1",
+                "click " + W + "BeginnerGuideWindow2/Skip", "wait 1", "click " + W + "XiaoduGuideWindow/XiaoduParts/Permission/Ask",
+                "click " + W + "XiaoduGuideWindow/AskPermission/PermitAndClose", "wait 5")));
+            Assert.Equal(2, Count(newPlayer, "[Server] scene \"NewPlayer\""));
+            Assert.Matches(@"\[Server\] UDPATE_ROLE_SUCCESS role \d+ 新人甲", newPlayer);
+            Assert.Contains("[Server] scene \"BigWorld\" loading \"Loading\" space 1", newPlayer);
+        }
+
+        [Fact]
         public void O3_SmsLoginCountsDownRefusesAWrongCodeAndSendsNothingForAnEmptyNumber()
         {
             var output = Run("--platform 1 --account nobody", "click " + W + "WelcomeSpeechWindow/Login", "wait 3", Balcony, "wait 1",

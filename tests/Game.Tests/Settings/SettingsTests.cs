@@ -152,6 +152,14 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
+        public void H14_OnAPhoneTheMineLinkIsTheHostsMinePage()
+        {
+            var output = HostAppRun.Run("--platform 2", "click Canvas/Panel/MainUIPanel/StatusAllatro/TopRight/Role", "frames 3",
+                "click Canvas/Window/SettingsWindow/MineTab/MyAccount", "frames 2");
+            Assert.Contains("[Flutter] page entryMine", output);
+        }
+
+        [Fact]
         public void H14_MineTab_ShowsCoins_RefusesAnEmptyName_RenameKeepsTheNewName()
         {
             // A name made at the role's creation is still in CreateName.roleName; the rename must not fall back to it.
