@@ -39,6 +39,21 @@ namespace Game.Tests.Friends
         }
 
         [Fact]
+        public void H7_ACallFromTheHeadsetFriendWindowShowsOneTimedView_MinimizedOneMiniView_TheFriendsHangUpClosesBoth()
+        {
+            const string B = "Player/LeftHand/Bracelet/PupWindowParent/";
+            var output = Run("--platform 1",
+                "server as 1004 apply 1001", "wait 1", "click " + B + "BraceletAgreePanel/Agree", "wait 1", "point Player/LeftHand/Bracelet/Model",
+                "frames 3", "click " + B + "BraceletMainPanel/Btns/Buttons/Friend", "wait 1", "click Canvas/Window/FriendPanel/ListView/Content/Friend/Call",
+                "wait 1", "server as 1004 answer", "wait 2", "show Canvas", "click Canvas/Window/VoiceCallPanel/Minimize", "wait 2", "show Canvas",
+                "server as 1004 hangup", "wait 1", "show Canvas");
+            // The call manager's view alone, then its mini view alone, counting on; the friend list's own call page stays shut.
+            Assert.Matches(new Regex(@"> show Canvas\n.*Window/VoiceCallPanel\(Clone\)/Name: 星河漫游者\n.*VoiceCallPanel\(Clone\)/Time: 00:02\n>"), output);
+            Assert.Matches(new Regex(@"> show Canvas\n.*Tips/MiniVoiceCall\(Clone\)/Name: 星河漫游者\n.*MiniVoiceCall\(Clone\)/Time: 00:04\n>"), output);
+            Assert.Empty(Lines(output.Substring(output.LastIndexOf("> show Canvas")), "[Show]"));
+        }
+
+        [Fact]
         public void H10_DesktopNoticesAndReplyTip_CallAnsweredTimedSwitched_ASecondCallDeclinedKeepsTheFirst()
         {
             const string notices = "Canvas/Tips/FriendRequest/AddFriend_ScrollView/Content/1002/Group/", prompt = "Canvas/Tips/VoiceCallRequest";

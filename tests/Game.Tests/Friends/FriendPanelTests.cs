@@ -86,9 +86,6 @@ namespace Game.Tests.Friends
             Assert.Contains("ListView/Content/Friend(Clone)/Name: 小度同学", output);
             Assert.Contains("[Server] 云端探索者 calls 小度同学: PAS_Calling", output);
             Assert.Contains("VoiceCallPanel(Clone)/Name: 小度同学", output);
-            // The friend's answer opens the list's call page; the hang-up closes it.
-            Assert.Contains("Window/CallPanel/Name: 小度同学", output);
-            Assert.Contains("hideWindow.......CallPanel", output);
             Assert.DoesNotContain("[Exception]", output.Substring(output.IndexOf("> place")));
         }
 

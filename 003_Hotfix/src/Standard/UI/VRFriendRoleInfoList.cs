@@ -68,9 +68,6 @@ namespace Hotfix.Standard.UI
 
             AffrimDeleteRoot = BaseMono.ExtralDatas[8].parama.gameObject;
             AffrimDeleteRoot.SetActive(false);
-            FriendDefine.onPhoneAnswerUpd += PhoneAnswerUpd;
-            FriendDefine.onPhoneHungUpUpd += PhoneHungUp;
-            FriendDefine.onPhoneAbortUpd += PhoneAbortUdp;
         }
 
         /// <summary>
@@ -193,9 +190,6 @@ namespace Hotfix.Standard.UI
         public override void OnDestroy()
         {
             base.OnDestroy();
-            FriendDefine.onPhoneAnswerUpd -= PhoneAnswerUpd;
-            FriendDefine.onPhoneHungUpUpd -= PhoneHungUp;
-            FriendDefine.onPhoneAbortUpd -= PhoneAbortUdp;
         }
 
         void PhoneHungUp(Phone phone)
