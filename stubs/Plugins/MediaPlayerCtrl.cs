@@ -68,6 +68,11 @@ public class MediaPlayerCtrl : MonoBehaviour
 
     public MEDIAPLAYER_STATE GetCurrentState() => state;
 
+    // Turning the component off pauses what plays, and turning it on again plays on.
+    void OnDisable() { if (state == MEDIAPLAYER_STATE.PLAYING) Pause(); }
+
+    void OnEnable() { if (state == MEDIAPLAYER_STATE.PAUSED) Play(); }
+
     public int GetDuration() => durationMs;
 
     public int GetSeekPosition() => positionMs;

@@ -6,6 +6,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using com.ootii.Messages;
 using Baidu.VR.Zion.Internal;
@@ -99,7 +100,7 @@ namespace Baidu.VR.Zion
     /// <summary>Platform kinds, on the program's platform table (1 VR, 2–3 phones, 4–5 desktops).</summary>
     public enum PlatformType { VR = 1, Mobile = 2, Water = 3, HandsetVR = 3, PC = 4, StandTV = 5, Console = 5 }
 
-    /// <summary>The voice assistant (Xiaodu): its window, whether it listens, and the place tags it knows.</summary>
+    /// <summary>The voice assistant (Xiaodu): its window, whether it listens, and the place tags it knows (the log tells when they change).</summary>
     public class VoiceCheck : MonoBehaviour
     {
         public static VoiceCheck Instance => Singleton2<VoiceCheck>.Instance;
@@ -110,7 +111,11 @@ namespace Baidu.VR.Zion
         public void OpenWindow() => WindowOpen = true;
         public void StartXiaodu() => Listening = true;
         public void CloseXiaoDu() { Listening = false; WindowOpen = false; }
-        public void UpdateXiaoduTags(string[] tags) => XiaoduTags = tags;
+        public void UpdateXiaoduTags(string[] tags)
+        {
+            if (XiaoduTags == null || !tags.SequenceEqual(XiaoduTags)) Debug.Log("[Voice] tags " + string.Join(", ", tags));
+            XiaoduTags = tags;
+        }
     }
 
     /// <summary>Speech recognition: a recording waits until the device hands it a sentence.</summary>

@@ -102,7 +102,7 @@ namespace Baidu.Zion.Internal.UI
         }
     }
 
-    /// <summary>An embedded web page: keeps the address it loads; its close button raises closeClickEvent.</summary>
+    /// <summary>An embedded web page: keeps (and logs) the address it loads; its close button raises closeClickEvent.</summary>
     public class CommonWebView : MonoBehaviour
     {
         public Button closeBtn;
@@ -114,7 +114,11 @@ namespace Baidu.Zion.Internal.UI
             if (closeBtn != null) closeBtn.onClick.AddListener(() => closeClickEvent?.Invoke());
         }
 
-        public void LoadUrl(string url) => Url = url;
+        public void LoadUrl(string url)
+        {
+            Url = url;
+            Debug.Log("[WebView] " + url);
+        }
     }
 }
 

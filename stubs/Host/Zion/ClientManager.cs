@@ -54,7 +54,11 @@ namespace Baidu.VR.Zion
         public bool GetMicrophoneEnable() => rtcClient.GetMicrophoneEnable();
         public void SetMicrophoneEnable(bool enable) => rtcClient.SetMicrophoneEnable(enable);
         public float GetVoiceRange() => voiceRange;
-        public void SetVoiceRange(float range) => voiceRange = range;
+        public void SetVoiceRange(float range)
+        {
+            if (voiceRange != range) Debug.Log(System.FormattableString.Invariant($"[Rtc] voice range {range:0.##}"));
+            voiceRange = range;
+        }
         public void Shutdown() => IsShutdown = true;
     }
 
