@@ -13,6 +13,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using TMPro;
 using Baidu.VR;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal;
@@ -124,6 +125,8 @@ namespace HostApp
                     field.onEndEdit.Invoke(field.text);
                     break;
                 case "scroll": Find(first).GetComponent<ScrollRect>().verticalNormalizedPosition = float.Parse(second, CultureInfo.InvariantCulture); break;
+                case "slide": Slide(Find(first), float.Parse(second, CultureInfo.InvariantCulture)); break;
+                case "drag": Drag(Find(first), second.Split(' ').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray()); break;
                 case "enter": Trigger("OnTriggerEnter", Find(first), second); break;
                 case "exit": Trigger("OnTriggerExit", Find(first), second); break;
                 case "say": ASRHelper.Instance.Recognize(rest); break;
@@ -181,18 +184,28 @@ namespace HostApp
             return found.gameObject;
         }
 
-        /// <summary>What the screen shows of an object: whether it is shown, its text, whether its button takes clicks.</summary>
+        /// <summary>What the screen shows of an object: whether it is shown, its text, whether its button takes clicks, where it
+        /// sits (a world object: its place, turn and scale in its parent), the texture it shows and its media player's file and state.</summary>
         static void Look(string path)
         {
             GameObject go;
             try { go = Find(path, true); }
             catch (ArgumentException) { Debug.Log($"[Look] {path}: none"); return; }
-            var text = go.GetComponent<InputField>()?.text ?? go.GetComponent<Text>()?.text;
+            var text = go.GetComponent<InputField>()?.text ?? go.GetComponent<Text>()?.text ?? go.GetComponent<TMP_Text>()?.text;
             var button = go.GetComponent<Button>();
-            var at = (go.transform as RectTransform)?.anchoredPosition ?? Vector2.zero;
+            var t = go.transform;
+            var at = (t as RectTransform)?.anchoredPosition ?? Vector2.zero;
+            var texture = go.GetComponent<RawImage>()?.texture ?? go.GetComponent<Renderer>()?.sharedMaterial?.mainTexture;
+            var media = go.GetComponent<MediaPlayerCtrl>();
             Debug.Log($"[Look] {path}: {(go.activeInHierarchy ? "shown" : "hidden")}{(text == null ? "" : $" \"{text}\"")}" +
-                $"{(button != null && !button.interactable ? " disabled" : "")}{(at == Vector2.zero ? "" : $" at {at.x:0.#},{at.y:0.#}")}");
+                $"{(button != null && !button.interactable ? " disabled" : "")}{(at == Vector2.zero ? "" : $" at {at.x:0.#},{at.y:0.#}")}" +
+                (t is RectTransform ? "" : (t.localPosition == Vector3.zero ? "" : $" at {Xyz(t.localPosition)}") +
+                    (t.localRotation == Quaternion.identity ? "" : $" turned {Xyz(t.localEulerAngles)}") + (t.localScale == Vector3.one ? "" : $" scale {Xyz(t.localScale)}")) +
+                (texture == null ? "" : $" texture {(texture.name != "" ? texture.name : $"{texture.width}x{texture.height}")}") +
+                (media == null ? "" : $" media {(media.m_strFileName == "" ? "" : media.m_strFileName + " ")}{media.GetCurrentState()}"));
         }
+
+        static string Xyz(Vector3 v) => FormattableString.Invariant($"{v.x:0.###},{v.y:0.###},{v.z:0.###}");
 
         /// <summary>The pointer onto an object in the world, where the player's camera shows it (its body's centre), for one frame.</summary>
         static void Point(GameObject go)
@@ -211,8 +224,9 @@ namespace HostApp
         static void Show(GameObject go)
         {
             var roots = go != null ? new[] { go.transform } : UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray();
-            foreach (var text in roots.SelectMany(r => r.GetComponentsInChildren<Text>()).Where(t => !string.IsNullOrEmpty(t.text)))
-                Debug.Log($"[Show] {PathOf(text.transform)}: {text.text}");
+            foreach (var (graphic, text) in roots.SelectMany(r => r.GetComponentsInChildren<Graphic>())
+                .Select(g => (g, (g as Text)?.text ?? (g as TMP_Text)?.text)).Where(g => !string.IsNullOrEmpty(g.Item2)))
+                Debug.Log($"[Show] {PathOf(graphic.transform)}: {text}");
         }
 
         static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
@@ -226,6 +240,25 @@ namespace HostApp
             foreach (var h in handlers.OfType<IPointerDownHandler>()) h.OnPointerDown(click);
             foreach (var h in handlers.OfType<IPointerUpHandler>()) h.OnPointerUp(click);
             foreach (var h in handlers.OfType<IPointerClickHandler>()) h.OnPointerClick(click);
+        }
+
+        /// <summary>A drag of the slider at go to value: its drag starts, its value moves (its handlers hear it), its drag ends.</summary>
+        static void Slide(GameObject go, float value)
+        {
+            var drag = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(drag);
+            go.GetComponent<Slider>().value = value;
+            foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(drag);
+        }
+
+        /// <summary>A drag on go by delta (screen pixels): its handlers hear the drag start, one move by delta, and its end.</summary>
+        static void Drag(GameObject go, float[] delta)
+        {
+            var drag = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, delta = new Vector2(delta[0], delta[1]) };
+            if (!go.GetComponents<IDragHandler>().Any()) throw new ArgumentException("HostApp: nothing to drag on " + go.name);
+            foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(drag);
+            foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(drag);
+            foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(drag);
         }
 
         static void UIEvent(string eventType, GameObject go)

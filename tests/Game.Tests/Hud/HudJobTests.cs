@@ -121,7 +121,7 @@ namespace Game.Tests.Hud
                 "look Player/HMD/Love(Clone)", "wait 4.8", "look Player/HMD/Love(Clone)", "wait 0.3", "look Player/HMD/Love(Clone)");
 
             var looks = HostAppRun.Lines(output, "[Look] Player/HMD/Love(Clone):");
-            Assert.Equal(new[] { "shown", "shown", "none" }, looks.Select(l => l.Split(' ').Last()));
+            Assert.Equal(new[] { "shown", "shown", "none" }, looks.Select(l => l.Split(": ")[1].Split(' ')[0]));
         }
 
         [Fact]
@@ -136,7 +136,7 @@ namespace Game.Tests.Hud
 
             Assert.EndsWith("shown \"Avatar 小度同学\"", Look(output, pin + "/Name"));
             // The halo marks the avatar while its panel shows, and goes with it.
-            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] Avatar 小度同学/PlayerCollider/circular:").Select(l => l.Split(' ').Last()));
+            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] Avatar 小度同学/PlayerCollider/circular:").Select(l => l.Split(": ")[1].Split(' ')[0]));
             Assert.Single(HostAppRun.Lines(output, "[Server] 云端探索者 applies to 小度同学"));
             Assert.EndsWith("shown", Look(output, pin + "/SentAddFriend"));
             // The other player is muted, not the own microphone.
