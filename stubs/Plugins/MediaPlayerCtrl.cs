@@ -68,6 +68,11 @@ public class MediaPlayerCtrl : MonoBehaviour
 
     public MEDIAPLAYER_STATE GetCurrentState() => state;
 
+    // Its callers turn the component off to stop what plays (RadioManager) and on again to play on.
+    void OnDisable() { if (state == MEDIAPLAYER_STATE.PLAYING) Pause(); }
+
+    void OnEnable() { if (state == MEDIAPLAYER_STATE.PAUSED) Play(); }
+
     public int GetDuration() => durationMs;
 
     public int GetSeekPosition() => positionMs;
