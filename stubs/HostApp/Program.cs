@@ -237,13 +237,8 @@ namespace HostApp
 
         static void Trigger(string message, GameObject go, string otherPath)
         {
-            Collider other;
-            if (otherPath != null) other = Find(otherPath).GetComponentInChildren<Collider>();
-            else
-            {
-                var player = Player.Instance.gameObject;
-                other = player.GetComponentInChildren<Collider>() ?? player.AddComponent<CapsuleCollider>();
-            }
+            // Another object's collider, or the player rig's body.
+            var other = otherPath != null ? Find(otherPath).GetComponentInChildren<Collider>() : Player.Instance.transform.Find("PlayerCollider").GetComponent<Collider>();
             go.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
         }
     }

@@ -12,7 +12,10 @@ namespace Baidu.VR
         public LaserPointer LaserPointer;
     }
 
-    /// <summary>The player rig: tracking origin (this object), head camera (the main camera) and two hands with lasers.</summary>
+    /// <summary>
+    /// The player rig: tracking origin (this object), its body collider (PlayerCollider, right under the rig, where the
+    /// scene's triggers look for the Player as the collider's parent), head camera (the main camera) and two hands with lasers.
+    /// </summary>
     public class Player : MonoBehaviour
     {
         public enum Origin { ROOM, LOBBY }
@@ -28,6 +31,13 @@ namespace Baidu.VR
         void Awake()
         {
             if (trackingOriginTransform == null) trackingOriginTransform = transform;
+            if (transform.Find("PlayerCollider") == null)
+            {
+                var body = new GameObject("PlayerCollider");
+                body.transform.SetParent(transform, false);
+                body.transform.localPosition = new Vector3(0, 1, 0);
+                body.AddComponent<CapsuleCollider>();
+            }
             if (hmdTransform == null)
             {
                 var head = new GameObject("HMD");

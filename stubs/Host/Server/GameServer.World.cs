@@ -122,7 +122,8 @@ namespace Baidu.VR.Zion.Server
             model.transform.SetParent(go.transform, false);
             model.AddComponent<Animator>();
             model.AddComponent<GPUSkinningPlayerMono>();
-            // The body that pointers and rays hit (the avatar panel's halo sits on it).
+            // The body that pointers and rays hit (the avatar panel's halo sits on it); the own avatar's is the rig's.
+            if (parent != null) return avatar;
             var body = new GameObject("PlayerCollider");
             body.transform.SetParent(go.transform, false);
             body.transform.localPosition = new Vector3(0, 1, 0);

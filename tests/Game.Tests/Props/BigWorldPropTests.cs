@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Baidu.VR;
 using Baidu.VR.Zion;
@@ -117,16 +118,7 @@ Park
         public void W14_TheBoothCountsDownToACouponOnce_TheGreetersReactToTheVisitor()
         {
             Boot();
-            var booth = Place(@"
-Booth
-  : BoxCollider isTrigger=true
-  : XRBehaviourUnity scriptClassName=Hotfix.Standard.BigWorld.DuHeadset.DuHeadsetItem ExtralDatas=[@Headset, @Bubble/Text, @Bubble, @Audio]
-  Headset
-  Bubble
-    Text
-      : Text
-  Audio
-    : AudioSource");
+            var booth = Place(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Props", "Scenes", "Booth.prefab")));
             foreach (var (result, coupons) in new[] { ("恭喜获得小度主动降噪耳机超值优惠券！\n快去背包查看吧！", 1), ("抱歉，没有更多优惠券了。", 1) })
             {
                 Enter(booth);
@@ -162,8 +154,14 @@ Greeters
     : XRBehaviourUnity scriptClassName=Hotfix.Custom.NpcHi ExtralDatas=[@Hi/Npc] OtherData=wave
     Npc
       : Transform localPosition=5,0,5
-      : Animator");
-            foreach (var name in new[] { "XiaoDu", "Xiaohesang", "Hi" }) Enter(greeters.Find(name));
+      : Animator
+  SpiderMan
+    : XRBehaviourUnity scriptClassName=Hotfix.Standard.NPC.NPCSpiderMan ExtralDatas=[@SpiderMan/Body, @SpiderMan/Name, @SpiderMan/Bubble] OtherData=dance
+    Body
+      : Animator
+    Name
+    Bubble");
+            foreach (var name in new[] { "XiaoDu", "Xiaohesang", "Hi", "SpiderMan" }) Enter(greeters.Find(name));
             var tip = greeters.Find("XiaoDu/Tip/Text").GetComponent<Text>().text;
             Assert.True(greeters.Find("XiaoDu/Tip").gameObject.activeSelf);
             Assert.Equal(tip.StartsWith("树林") || tip.StartsWith("这里好神奇") ? "Zhishifangxiang" : "Dazhaohu",
@@ -179,6 +177,10 @@ Greeters
             foreach (var name in new[] { "XiaoDu", "Xiaohesang" }) Exit(greeters.Find(name));
             Assert.False(greeters.Find("XiaoDu/Tip").gameObject.activeSelf || greeters.Find("Xiaohesang/Panel").gameObject.activeSelf);
             Assert.False(greeters.Find("Xiaohesang/Body").GetComponent<Animator>().GetBool("hello"));
+            // The spider-man dances 4 s after the visitor came, its name and bubble hidden meanwhile.
+            PlayerLoop.Run(4.1f);
+            Assert.True(Playing(greeters.Find("SpiderMan/Body"), "dance"));
+            Assert.False(greeters.Find("SpiderMan/Name").gameObject.activeSelf || greeters.Find("SpiderMan/Bubble").gameObject.activeSelf);
         }
     }
 }

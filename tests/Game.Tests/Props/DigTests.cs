@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Baidu.VR;
 using TMPro;
@@ -82,23 +83,7 @@ Site
         public void W13_TheShowStartsOnlyInsideItsTimeWindows()
         {
             PlayerLoop.Reset();
-            var stage = Place(@"
-Stage
-  : XRBehaviourUnity scriptClassName=Hotfix.Jalribex.ShowTimeControl ExtralDatas=[@Left, @Right, @Singer, @Audio, @LeftBg1, @LeftBg2, @RightBg1, @RightBg2]
-  Left
-    : Text text=古蜀
-  Right
-    : Text text=乐队
-  !Singer
-  Audio
-    : AudioSource
-  LeftBg1
-  !LeftBg2
-  RightBg1
-  !RightBg2
-  Zone
-    : BoxCollider isTrigger=true
-    : XRBehaviourUnity scriptClassName=Hotfix.Jalribex.JalribexTriggerItem ExtralDatas=[@.]");
+            var stage = Place(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Props", "Scenes", "Stage.prefab")));
             // The windows are the wall clock's minutes 55 to 5 and 25 to 35.
             int minute = DateTime.Now.Minute;
             bool open = minute >= 55 || minute <= 5 || (minute >= 25 && minute <= 35);

@@ -60,15 +60,8 @@ namespace Game.Tests.Props
             return go.transform;
         }
 
-        // The player's body: a collider under the rig, as the scene's triggers see it.
-        public static Collider Body()
-        {
-            var body = Player.Instance.transform.Find("Body");
-            if (body != null) return body.GetComponent<Collider>();
-            body = new GameObject("Body").transform;
-            body.SetParent(Player.Instance.transform, false);
-            return body.gameObject.AddComponent<CapsuleCollider>();
-        }
+        // The player's body: the rig's collider, as the scene's triggers see it.
+        public static Collider Body() => Player.Instance.GetComponentInChildren<Collider>();
 
         public static void Enter(Transform trigger) => trigger.gameObject.SendMessage("OnTriggerEnter", Body());
         public static void Exit(Transform trigger) => trigger.gameObject.SendMessage("OnTriggerExit", Body());

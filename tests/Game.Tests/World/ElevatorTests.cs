@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Baidu.VR;
 using Baidu.VR.Zion;
@@ -71,9 +73,7 @@ XinPian
         {
             Start(null, null, "Balcony", Elevator);
             Holds("XinPian", () => { PrefabFile.Parse(Elevator); PrefabFile.Parse(Hall); });
-            var body = new GameObject("Body");
-            body.transform.SetParent(Player.Instance.transform, false);
-            var collider = body.AddComponent<CapsuleCollider>();
+            var collider = Player.Instance.GetComponentInChildren<Collider>();
             Enter("城市露观景台");
 
             Find("Elevator").SendMessage("OnTriggerEnter", collider);
@@ -104,10 +104,9 @@ XinPian
             Assert.True(Until(() => GameObject.Find("Window/ShellActive(Clone)") != null, 3));
 
             // The lift: up from the ground to 20, then down from 20 to 5, each ride over frames after "是".
-            PrefabFile.Parse("Lift\n  : Transform localPosition=40,0,0\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.BigWorld.Elevator.ElevatorTrigger ExtralDatas=[@., @Platform] OtherData=20\n  Platform");
-            PrefabFile.Parse("LiftTop\n  : Transform localPosition=40,20,0\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.BigWorld.Elevator.ElevatorTrigger ExtralDatas=[@., @Platform] OtherData=5\n  Platform");
+            PrefabFile.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "World", "Scenes", "Lifts.prefab")));
             PlayerLoop.Step();
-            foreach (var (lift, text, from, to) in new[] { ("Lift", "是否前往上一层", 0f, 20f), ("LiftTop", "是否前往下一层", 20f, 5f) })
+            foreach (var (lift, text, from, to) in new[] { ("Lifts/Lift", "是否前往上一层", 0f, 20f), ("Lifts/LiftTop", "是否前往下一层", 20f, 5f) })
             {
                 Find(lift).SendMessage("OnTriggerEnter", collider);
                 var dialog = Dialog();
