@@ -72,10 +72,20 @@ namespace HostApp
             CallHotfix("Main", platform);
             Settle();
             // The mouse's laser from the player's camera: `mouse` and `point` lines aim and press it through 004's input module.
+            // It hangs beside the camera, on a pivot in the camera's place, as the rig's first child: a taxi ride takes the
+            // camera's first child for its fade shade, and the rig's last child for the avatar it hides.
+            var camera = PlayerCamera();
+            var pivot = new GameObject("Mouse").transform;
+            pivot.SetParent(camera.transform.parent, false);
+            pivot.SetAsFirstSibling();
+            pivot.localPosition = camera.transform.localPosition;
+            pivot.localRotation = camera.transform.localRotation;
             var laser = new GameObject("MouseLaser");
             laser.SetActive(false);
-            laser.transform.SetParent(PlayerCamera().transform, false);
-            laser.AddComponent<LaserPointer>().gazeType = Teleport.GazeType.Mouse;
+            laser.transform.SetParent(pivot, false);
+            var pointer = laser.AddComponent<LaserPointer>();
+            pointer.gazeType = Teleport.GazeType.Mouse;
+            pointer.head = camera;
             laser.SetActive(true);
 
             string line;
@@ -124,8 +134,8 @@ namespace HostApp
                     field.onEndEdit.Invoke(field.text);
                     break;
                 case "scroll": Find(first).GetComponent<ScrollRect>().verticalNormalizedPosition = float.Parse(second, CultureInfo.InvariantCulture); break;
-                case "enter": Trigger("OnTriggerEnter", Find(first), second); break;
-                case "exit": Trigger("OnTriggerExit", Find(first), second); break;
+                case "enter": Physics.MoveIn(Find(first), Body(second)); break;
+                case "exit": Physics.MoveOut(Find(first), Body(second)); break;
                 case "say": ASRHelper.Instance.Recognize(rest); break;
                 case "mouse":
                     // The pointer in screen pixels (origin bottom left), or its button; one frame reads it.
@@ -235,11 +245,8 @@ namespace HostApp
             Debug.LogWarning("HostApp: nobody handled the UI event " + eventType);
         }
 
-        static void Trigger(string message, GameObject go, string otherPath)
-        {
-            // Another object's collider, or the player rig's body.
-            var other = otherPath != null ? Find(otherPath).GetComponentInChildren<Collider>() : Player.Instance.transform.Find("PlayerCollider").GetComponent<Collider>();
-            go.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
-        }
+        // The collider of the object at the path, or the player rig's body.
+        static Collider Body(string otherPath) =>
+            otherPath != null ? Find(otherPath).GetComponentInChildren<Collider>() : Player.Instance.transform.Find("PlayerCollider").GetComponent<Collider>();
     }
 }

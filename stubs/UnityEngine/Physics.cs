@@ -1,5 +1,6 @@
 // Stands in for Unity's physics queries: raycasts and overlaps against the scene's colliders with real geometry
-// (box, sphere, capsule; a mesh collider counts as its mesh's bounding box). There is no simulation.
+// (box, sphere, capsule; a mesh collider counts as its mesh's bounding box). There is no simulation: a collider is
+// moved into a trigger (Physics.MoveIn) and out of it by a test or HostApp, and stays there, getting OnTriggerStay each frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -194,5 +195,32 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Raycast(new Ray(origin, direction), out _, maxDistance, layerMask, q);
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
             Candidates(layerMask, q).Where(c => c.DistanceTo(position) <= radius).ToArray();
+
+        // The colliders that whoever moves them (a test, HostApp's `enter`) put inside triggers: as at Unity's physics
+        // step, each gets OnTriggerStay every frame until it is moved out or either object is gone (none while inactive).
+        static readonly List<(GameObject trigger, Collider other)> inside = new List<(GameObject, Collider)>();
+
+        /// <summary>Moves other into the trigger object: OnTriggerEnter now, then OnTriggerStay each frame until MoveOut.</summary>
+        public static void MoveIn(GameObject trigger, Collider other)
+        {
+            if (!inside.Any(e => ReferenceEquals(e.trigger, trigger) && ReferenceEquals(e.other, other))) inside.Add((trigger, other));
+            trigger.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+        }
+
+        /// <summary>Moves other out of the trigger object: OnTriggerExit, and no more stays.</summary>
+        public static void MoveOut(GameObject trigger, Collider other)
+        {
+            inside.RemoveAll(e => ReferenceEquals(e.trigger, trigger) && ReferenceEquals(e.other, other));
+            trigger.SendMessage("OnTriggerExit", other, SendMessageOptions.DontRequireReceiver);
+        }
+
+        internal static void SendStays()
+        {
+            inside.RemoveAll(e => e.trigger == null || e.other == null);
+            foreach (var (trigger, other) in inside.ToArray())
+                if (trigger != null && other != null && trigger.activeInHierarchy && other.gameObject.activeInHierarchy && other.enabled)
+                    trigger.SendMessage("OnTriggerStay", other, SendMessageOptions.DontRequireReceiver);
+        }
+        internal static void ResetTriggers() => inside.Clear();
     }
 }

@@ -53,6 +53,7 @@ namespace UnityEngine
                 }
                 var bs = live.ToArray();
                 foreach (var b in bs) if (b.started && b.isActiveAndEnabled) Messages.Call(b, "FixedUpdate");
+                Physics.SendStays();
                 foreach (var b in bs)
                     if (!b.started && b.isActiveAndEnabled) { b.started = true; Messages.Call(b, "Start"); }
                 foreach (var b in bs) if (b.started && b.isActiveAndEnabled) Messages.Call(b, "Update");
@@ -72,6 +73,7 @@ namespace UnityEngine
             for (int guard = 0; guard < 10 && GameObject.sceneRoots.Count > 0; guard++)
                 foreach (var r in GameObject.sceneRoots.ToArray()) { try { r.DestroyNow(); } catch (Exception e) { Debug.LogException(e); } GameObject.sceneRoots.Remove(r); }
             live.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
+            Physics.ResetTriggers();
             lock (pollers) pollers.Clear();
             MainThreadContext.Instance.Clear();
             Time.ResetClock();

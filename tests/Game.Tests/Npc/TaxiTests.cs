@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using Baidu.VR;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,28 +11,15 @@ namespace Game.Tests.Npc
     // W8: the robotaxi at the TechnologyCenter stop, placed under a road object off the origin as the scene does.
     public class TaxiTests
     {
+        static readonly string Scene = Path.Combine(AppContext.BaseDirectory, "Npc", "Scenes", "Taxi.prefab");
         readonly GameObject taxi;
         readonly Collider player;
 
         public TaxiTests()
         {
             NpcScene.Boot();
-            player = Player.Instance.gameObject.AddComponent<CapsuleCollider>();
-            taxi = PrefabFile.Parse(@"
-Road
-  : Transform localPosition=10,0,0
-  Taxi
-    : BoxCollider isTrigger=true
-    : AudioTTS
-    : XRBehaviourUnity scriptClassName=Hotfix.Standard.Taxi.TaxiController ExtralDatas=[@Taxi/Car, @Taxi/Car/Panel/Button, @Taxi/Car/Panel, @Taxi/Car/Seat, @Taxi/Car/VRSeat] OtherData=0
-    Car
-      : Animator
-      Panel
-        : Canvas
-        Button
-          : Button
-      Seat
-      VRSeat").transform.Find("Taxi").gameObject;
+            player = Player.Instance.GetComponentInChildren<Collider>();
+            taxi = PrefabFile.Parse(File.ReadAllText(Scene)).transform.Find("Taxi").gameObject;
             PlayerLoop.Step();
         }
 
@@ -38,24 +27,15 @@ Road
         Transform Board()
         {
             Player.Instance.transform.position = new Vector3(10, 0, -2);
-            taxi.SendMessage("OnTriggerEnter", player);
+            Physics.MoveIn(taxi, player);
             GameObject window = null;
             Assert.True(PlayerLoop.RunUntil(() => (window = GameObject.Find("TaxiGetOnWindow(Clone)")) != null, 3));
             Assert.False(window.transform.Find("Stations/TechnologyCenter").gameObject.activeSelf);
             return window.transform;
         }
 
-        // The player sits in the taxi while it drives: the trigger stays on each frame until done.
-        bool Ride(Func<bool> done, float seconds)
-        {
-            for (float t = 0; t < seconds; t += PlayerLoop.FrameTime)
-            {
-                taxi.SendMessage("OnTriggerStay", player);
-                PlayerLoop.Step();
-                if (done()) return true;
-            }
-            return false;
-        }
+        // The player sits in the taxi while it drives (the engine sends the trigger's stays each frame) until done.
+        static bool Ride(Func<bool> done, float seconds) => PlayerLoop.RunUntil(done, seconds);
 
         static void Click(Transform window, string path) => window.Find(path).GetComponent<Button>().onClick.Invoke();
 
@@ -80,7 +60,7 @@ Road
                 Assert.Equal(at, Player.Instance.transform.position);
                 Assert.Equal(new Vector3(10, 0, 0), taxi.transform.position);
                 Assert.Contains(PlayerJoystickController.UserInteractionOperationSet.Move, Player.Instance.GetComponent<PlayerJoystickController>().opSet);
-                taxi.SendMessage("OnTriggerExit", player);
+                Physics.MoveOut(taxi, player);
                 PlayerLoop.Run(3);
             }
             NextWindowTakesItsBackdrop();
@@ -94,6 +74,20 @@ Road
             Assert.Equal(new Vector3(10, -0.5f, -10), Player.Instance.transform.position);
             Assert.Equal(new Vector3(10, 0, 0), taxi.transform.position);
             NextWindowTakesItsBackdrop();
+        }
+
+        // From HostApp, whose mouse laser hangs by the player's camera: the ride fades (the shade under the camera) and
+        // drops the player at the stop, where the minimap now centres (200,-10 at its scale).
+        [Fact]
+        public void W8_FromHostAppTheRideFadesAndDropsThePlayerAtTheStop()
+        {
+            const string Window = "Canvas/Window/TaxiGetOnWindow/", Shade = "Road/Taxi/Seat/Player/ThirdCamera/CameraShade/Shade";
+            var output = HostAppRun.Run("--platform 4", "place " + Scene, "frames 1", "enter Road/Taxi", "wait 2.5",
+                $"click {Window}Stations/DigitalIPStreet", $"click {Window}Confirm", "wait 6", "look " + Shade, "wait 10", "look Player",
+                "look Canvas/Panel/MainUIPanel/MiniMap/Mask/Map");
+            Assert.Contains($"[Look] {Shade}: shown", output);
+            Assert.Contains("[Look] Player: shown", output);
+            Assert.Contains("[Look] Canvas/Panel/MainUIPanel/MiniMap/Mask/Map: shown at -1,0.1", output);
         }
 
         // The stop window was closed as a window: the next one opened and closed takes its backdrop with it.

@@ -99,7 +99,7 @@ Site
             Assert.True(Until(() => !singer.activeSelf, 2));
             Assert.True(stage.Find("LeftBg1").gameObject.activeSelf && !stage.Find("RightBg2").gameObject.activeSelf);
             // Once a quarter of an hour: staying on does not start it again.
-            stage.Find("Zone").gameObject.SendMessage("OnTriggerStay", Body());
+            PlayerLoop.Step();
             Assert.False(singer.activeSelf);
         }
 

@@ -63,8 +63,8 @@ namespace Game.Tests.Props
         // The player's body: the rig's collider, as the scene's triggers see it.
         public static Collider Body() => Player.Instance.GetComponentInChildren<Collider>();
 
-        public static void Enter(Transform trigger) => trigger.gameObject.SendMessage("OnTriggerEnter", Body());
-        public static void Exit(Transform trigger) => trigger.gameObject.SendMessage("OnTriggerExit", Body());
+        public static void Enter(Transform trigger) => Physics.MoveIn(trigger.gameObject, Body());
+        public static void Exit(Transform trigger) => Physics.MoveOut(trigger.gameObject, Body());
 
         // A pointer click (trigger) on the object's listener.
         public static void Click(Transform target) => target.GetComponentInChildren<TeleportEventListener>(true).OnTriggerClick(Teleport.GazeType.RightHand);

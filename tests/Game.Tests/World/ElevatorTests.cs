@@ -76,7 +76,7 @@ XinPian
             var collider = Player.Instance.GetComponentInChildren<Collider>();
             Enter("城市露观景台");
 
-            Find("Elevator").SendMessage("OnTriggerEnter", collider);
+            Physics.MoveIn(Find("Elevator").gameObject, collider);
             var panel = Find("Elevator/UI/CanvasMobile");
             Assert.True(panel.gameObject.activeSelf);
             Assert.Equal(new[] { false, true, true, true }, new[] { "btnBalcony", "btnGarroRel", "btnWorldMeeting", "btnPritaLor" }
@@ -100,7 +100,7 @@ XinPian
             Assert.Null(Player.Instance.transform.parent);
             Assert.False(ClientManager.Instance.CGPlaying);
             // Stepping out after the arrival: the hall's first-visit notice opens on the window canvas.
-            Find("Elevator").SendMessage("OnTriggerExit", collider);
+            Physics.MoveOut(Find("Elevator").gameObject, collider);
             Assert.True(Until(() => GameObject.Find("Window/ShellActive(Clone)") != null, 3));
 
             // The lift: up from the ground to 20, then down from 20 to 5, each ride over frames after "是".
@@ -108,7 +108,7 @@ XinPian
             PlayerLoop.Step();
             foreach (var (lift, text, from, to) in new[] { ("Lifts/Lift", "是否前往上一层", 0f, 20f), ("Lifts/LiftTop", "是否前往下一层", 20f, 5f) })
             {
-                Find(lift).SendMessage("OnTriggerEnter", collider);
+                Physics.MoveIn(Find(lift).gameObject, collider);
                 var dialog = Dialog();
                 Assert.Equal("欢迎乘坐电梯", dialog.title.text);
                 Assert.Equal(text, dialog.content.text);
@@ -130,7 +130,7 @@ XinPian
 
             // In the cabin, then back to the spawn point instead of a ride: the camera's reach in the big world is
             // the usual one again, not the cabin's.
-            Find("Elevator").SendMessage("OnTriggerEnter", collider);
+            Physics.MoveIn(Find("Elevator").gameObject, collider);
             var camera = Player.Instance.GetComponent<PlayerThirdCamera>();
             Assert.Equal(1.2f, camera.MAX_PLAYERTHIRDCAMERA_DISTANCE);
             Hotfix.DllMain.ResetScene();
