@@ -74,6 +74,9 @@ public class MediaPlayerCtrl : MonoBehaviour
 
     public void SetVolume(float fVolume) => volume = fVolume;
 
+    // The media the scene sets on the player loads as it starts (and plays with m_bAutoPlay).
+    void Start() { if (state == MEDIAPLAYER_STATE.NOT_READY && !loading && m_strFileName != "") Load(m_strFileName); }
+
     // One frame after Load the media is ready (or in error when a local file is missing); then playing advances the position.
     void Update()
     {

@@ -38,6 +38,8 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(address)) return null;
             type ??= typeof(Object);
+            // A render texture asset (Unity's ".renderTexture" file) is one RenderTexture, whichever texture member takes it.
+            if (address.EndsWith(".renderTexture", StringComparison.OrdinalIgnoreCase) && type.IsAssignableFrom(typeof(RenderTexture))) type = typeof(RenderTexture);
             var file = FindFile(address, type);
             var key = (file ?? address) + "|" + type.FullName;
             lock (cache) if (cache.TryGetValue(key, out var hit) && hit != null) return hit;

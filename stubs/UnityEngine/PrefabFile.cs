@@ -3,7 +3,8 @@
 // Component lines ": Type key=value key=\"quoted\" list=[a, b]"; ": GameObject tag=… layer=…" sets the object's own values.
 // Values: numbers, bools, enum names ("A|B" for flags), vectors/quaternions (euler) "x,y,z", colours "r,g,b,a" or #RRGGBB(AA),
 // "@path" (a reference inside the prefab, "@." the root), asset addresses for asset-typed members, and lists "[a, b]"
-// (vector items in a list are written "(x,y,z)"). Keys may be dotted ("padding.left=4") to reach a member's member.
+// (vector items in a list are written "(x,y,z)"). Keys may be dotted ("padding.left=4") to reach a member's member, and
+// a number is an item of a list ("AnimGos.0.animName=idle"). An address ending ".renderTexture" is a RenderTexture asset.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -117,26 +118,40 @@ namespace UnityEngine
         }
 
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        static void SetMember(object target, string[] path, int idx, string value, bool quoted, GameObject root)
+        // Sets the member at path[idx..] and returns target (a new array when an index grows one). A number in the path is
+        // an item of a list or array ("AnimGos.0.animName=idle"), made when missing.
+        static object SetMember(object target, string[] path, int idx, string value, bool quoted, GameObject root)
         {
             var type = target.GetType();
             var name = path[idx];
+            bool last = idx == path.Length - 1;
+            if (target is IList list && int.TryParse(name, out int index))
+            {
+                var et = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                if (type.IsArray && index >= list.Count) { var grown = Array.CreateInstance(et, index + 1); ((Array)target).CopyTo(grown, 0); target = list = grown; }
+                while (list.Count <= index) list.Add(et.IsValueType ? New(et) : null);
+                list[index] = last ? Convert(value, et, quoted, root) : SetMember(list[index] ?? New(et), path, idx + 1, value, quoted, root);
+                return target;
+            }
             var prop = type.GetProperties(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(x => x.Name == name && x.GetIndexParameters().Length == 0);
             FieldInfo field = null;
             for (var t = type; field == null && t != null; t = t.BaseType) field = t.GetField(name, All | BindingFlags.DeclaredOnly);
             if (prop == null && field == null) throw new MissingMemberException(type.Name + " has no member " + name);
             var mtype = prop != null ? prop.PropertyType : field.FieldType;
             object v;
-            if (idx < path.Length - 1)
-            {
-                v = prop != null ? prop.GetValue(target) : field.GetValue(target);
-                if (v == null) v = Activator.CreateInstance(mtype, true);
-                SetMember(v, path, idx + 1, value, quoted, root);
-            }
+            if (!last) v = SetMember((prop != null ? prop.GetValue(target) : field.GetValue(target)) ?? New(mtype), path, idx + 1, value, quoted, root);
             else v = Convert(value, mtype, quoted, root);
             if (prop != null && prop.CanWrite) prop.SetValue(target, v);
             else if (field != null) field.SetValue(target, v);
-            else if (mtype.IsValueType || idx == path.Length - 1) throw new MissingMemberException(name + " is read-only");
+            else if (mtype.IsValueType || last) throw new MissingMemberException(name + " is read-only");
+            return target;
+        }
+
+        // A member's object as Unity deserializes it: a class without a parameterless constructor is made without one.
+        static object New(Type t)
+        {
+            try { return Activator.CreateInstance(t, true); }
+            catch (MissingMethodException) { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
         }
 
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
@@ -207,7 +222,7 @@ namespace UnityEngine
                 return go.GetComponent(t) ?? throw new ArgumentException("@" + path + " has no " + t.Name);
             if (t.IsClass && !typeof(Object).IsAssignableFrom(t))
             {
-                var o = Activator.CreateInstance(t, true);
+                var o = New(t);
                 var f = t.GetFields(All).FirstOrDefault(x => typeof(Object).IsAssignableFrom(x.FieldType));
                 if (f == null) throw new ArgumentException(t.Name + " has no field for a reference");
                 f.SetValue(o, Reference(path, f.FieldType, root));

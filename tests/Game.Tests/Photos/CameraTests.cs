@@ -69,30 +69,15 @@ namespace Game.Tests.Photos
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(album.Last().file).Take(4));
             Assert.True(panel.transform.Find("ScreenShootIcon").gameObject.activeSelf);
 
-            // The in-world camera as the scene places it: the countdown animation calls back at its end.
-            var go = PrefabFile.Parse(@"
-VRCamera
-  : XRBehaviourUnity scriptClassName=Hotfix.Standard.TakePhoto ExtralDatas=[@CountDown, @Shutter, @Lens, @Store, @., @Shutter]
-  CountDown
-    : Animation playAutomatically=false
-    : UIEventSender eventType=CountDownComplete
-  Shutter
-    : Button
-    : AudioSource
-  Lens
-    : RawImage
-  Store
-    : RawImage");
-            var clip = new AnimationClip { name = "CountDown", length = 3 };
-            clip.AddEvent(new AnimationEvent { time = 3, functionName = "Send" });
-            go.transform.Find("CountDown").GetComponent<Animation>().clip = clip;
-            go.transform.Find("Lens").GetComponent<RawImage>().texture = new RenderTexture(64, 36, 24);
+            // The in-world camera as the scene places it: the countdown animation calls back at its end, the lens shows
+            // the camera's render texture.
+            var go = PrefabFile.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Photos", "Scenes", "VRCamera.prefab")));
             go.transform.Find("Shutter").GetComponent<Button>().onClick.Invoke();
             PlayerLoop.Run(2.5f);
             Assert.Equal(4, album.Count);
             PlayerLoop.Run(1f);
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(album.Last().file).Take(2));
-            Assert.Equal(64, go.transform.Find("Store").GetComponent<RawImage>().texture.width);
+            Assert.Equal(go.transform.Find("Lens").GetComponent<RawImage>().texture.width, go.transform.Find("Store").GetComponent<RawImage>().texture.width);
             Assert.Single(Singleton2<ZionDeviceInterface>.Instance.SavedImages, s => s.StartsWith("xirang/"));
         }
     }

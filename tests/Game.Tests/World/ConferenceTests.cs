@@ -1,5 +1,7 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Baidu.VR;
 using Baidu.VR.Zion;
@@ -7,7 +9,6 @@ using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Baidu.VR.Zion.Server;
 using com.ootii.Messages;
 using Hotfix;
-using Hotfix.Standard.NPC.Conference;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -19,56 +20,8 @@ namespace Game.Tests.World
     // screen relaying the conference script to PtsController), entered from the big world through the game server.
     public class ConferenceTests
     {
-        const string Hall = @"
-Hall
-  : XRBehaviourUnity scriptClassName=Hotfix.Standard.Wigwam.WigwamController ExtralDatas=[@Seats, @SingleMain, @PartMain, @Stage, @FlyFrom, @FlyTo, @Screen, @PartScreen, @Video]
-  Seats
-    : SeatsPool
-    Seat0
-      : Transform localPosition=-2,0,10
-      Billboard
-    Seat1
-      : Transform localPosition=0,0,10
-      Billboard
-    Seat2
-      : Transform localPosition=2,0,10
-      Billboard
-  SingleMain
-    : Transform localPosition=0,5,30
-  PartMain
-    : Transform localPosition=0,5,-30
-  Stage
-    : Transform localPosition=0,0,40
-  FlyFrom
-    : Transform localPosition=0,20,20
-  FlyTo
-    : Transform localPosition=0,20,60
-  Screen
-    : MediaPlayerCtrl
-    : NetworkObject
-    : XRBehaviourUnity scriptClassName=Hotfix.Standard.NPC.Conference.EasyMovieTexturePlayerController ExtralDatas=[@Screen]
-  PartScreen
-    : MediaPlayerCtrl
-  Video
-    : XRBehaviourUnity scriptClassName=Hotfix.Standard.Wigwam.WigwamPlayer ExtralDatas=[@Screen, @PartScreen, @Pts]
-  !Pts
-    : XRBehaviourUnity scriptClassName=Hotfix.Standard.NPC.Conference.PtsController ExtralDatas=[@Anims]
-  Anims
-    : AnimCtrlStore TimeGranularity=0.1
-    Idle
-      : Animator";
-
-        static readonly string[] Modes = { "singleMode", "meetingMode", "flyingMode", "leaveConference" };
-
-        // The hall as its scene holds it; the store's animation list is filled as the scene's inspector would.
-        static void BuildHall()
-        {
-            var hall = PrefabFile.Parse(Hall).transform;
-            var store = hall.Find("Anims").GetComponent<AnimCtrlStore>();
-            store.AnimGos = Modes.Select(m => new AnimGo(m, store.gameObject)).ToList();
-            store.defaultAnim = new AnimCtrl("idle", hall.Find("Anims/Idle").gameObject, false, true);
-            hall.Find("Pts").gameObject.SetActive(true);
-        }
+        // The hall as its scene holds it, the store's animation lists included.
+        static readonly string Hall = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "World", "Scenes", "ConferenceHall.prefab"));
 
         // The meeting starts on the screen, and the screen's object receives the conference script (ms of the video).
         static void Meeting(string script)
@@ -90,7 +43,7 @@ Hall
         public void W5_PlayersTakeSeats_TheScriptRunsImmersionFlightsAndTheForcedLeave_AnEarlyConfirmStopsTheCountdown()
         {
             Start(null, null);
-            Holds("ConferenceHall", BuildHall);
+            Holds("ConferenceHall", Hall);
             Holds("ConferenceHallLoading", "Loading\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.ConferenceHallLoading");
             var leaves = new List<string>();
             MessageDispatcher.AddListener("BCP", m => leaves.Add(((SyncObject)m.Data).cmd), true);
