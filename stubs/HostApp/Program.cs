@@ -87,6 +87,7 @@ namespace HostApp
             var pointer = laser.AddComponent<LaserPointer>();
             pointer.gazeType = Teleport.GazeType.Mouse;
             pointer.head = camera;
+            pointer.layerMask = Physics.DefaultRaycastLayers;
             laser.SetActive(true);
 
             string line;

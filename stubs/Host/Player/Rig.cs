@@ -37,6 +37,8 @@ namespace Baidu.VR
                 body.transform.SetParent(transform, false);
                 body.transform.localPosition = new Vector3(0, 1, 0);
                 body.AddComponent<CapsuleCollider>();
+                // On the Ignore Raycast layer: the player's own rays and pointer (MainUI's tap on an avatar) pass it.
+                body.layer = 2;
             }
             if (hmdTransform == null)
             {

@@ -104,7 +104,8 @@ SmartHome
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"hall{System.Environment.ProcessId}.prefab");
             System.IO.File.WriteAllText(file, Hall.Replace("  : NetworkCustomStatus", "  : AnimatorManager\n  : NetworkCustomStatus Id=803") + "  StartPoint\n");
 
-            string output = HostAppRun.Run("--platform 1", "place " + file, "point SmartHome/Rest", "mouse down", "mouse up");
+            // On the desktop the third-person camera's ray to the button passes through the player's own body, which it ignores.
+            string output = HostAppRun.Run("--platform 4", "place " + file, "point SmartHome/Rest", "mouse down", "mouse up");
 
             Assert.Contains("[Server] status 803 Rest", output);
         }
