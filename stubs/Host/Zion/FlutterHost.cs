@@ -31,13 +31,5 @@ namespace Baidu.VR.Zion
             Debug.Log("[Flutter] " + msg);
             XRBehaviourUnity.FindClass("Hotfix.DllMain")?.GetMethod("OnMsgFromFlutter")?.Invoke(null, new object[] { new Letter { Data = msg } });
         }
-
-        sealed class Letter : IMessage
-        {
-            public string Type { get; set; }
-            public object Data { get; set; }
-            public object Sender { get; set; }
-            public float Delay { get; set; }
-        }
     }
 }

@@ -16,7 +16,7 @@ namespace com.ootii.Messages
     }
 
     // Not named Message: hot-fix files that import this namespace write Message.Type for the host's message enums.
-    sealed class Letter : IMessage
+    public sealed class Letter : IMessage
     {
         public string Type { get; set; }
         public object Data { get; set; }
