@@ -152,7 +152,8 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
-        public int depth { get { int d = 0; for (var t = transform; t != null; t = t.parent) d = d * 64 + t.GetSiblingIndex(); return d; } }
+        // Its place in the canvas's drawing order (the hierarchy's order; later draws on top), -1 outside a canvas.
+        public int depth { get { var c = canvas; return c == null ? -1 : Array.IndexOf(c.GetComponentsInChildren<Transform>(), transform); } }
         public virtual void SetNativeSize() { }
         public virtual void Rebuild(CanvasUpdate update) { }
         public virtual void LayoutComplete() { }

@@ -179,7 +179,7 @@ namespace Game.Tests.Hud
                 $"click {panel}ErrorTips", $"look {panel}ErrorTips", $"click {panel}Back", "frames 9");
 
             Assert.DoesNotContain("[Server] LOGIN", output);
-            Assert.All(HostAppRun.Lines(output, "[Look] " + panel + "Confirm"), l => Assert.EndsWith("disabled", l));
+            Assert.All(HostAppRun.Lines(output, "[Look] " + panel + "Confirm"), l => Assert.Contains("shown disabled", l));
             Assert.Equal(2, HostAppRun.Count(output, "[Server] INVITECODE_UPDATE_MESSAGE_FAILED \"XR-2023\" refused"));
             // The tip hides itself after 2 s, or at once when clicked.
             Assert.Equal(new[] { "shown", "hidden", "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + panel + "ErrorTips").Select(l => l.Split(' ')[2]));

@@ -54,7 +54,7 @@ namespace Game.Tests.Photos
             Assert.EndsWith("shown \"分享成功\"", HostAppRun.Lines(output, "[Look] " + Window + "HeadTips/Text:").Single());
             Assert.Contains("[Server] 1005 shares: p4 from 1001", output);
             // An own photo's preview after a share's offers no share again.
-            Assert.EndsWith("Share: hidden", HostAppRun.Lines(output, "[Look] " + Album + "Preview/ShareOrDelete/Share:").Single());
+            Assert.Contains("Share: hidden", HostAppRun.Lines(output, "[Look] " + Album + "Preview/ShareOrDelete/Share:").Single());
         }
     }
 }

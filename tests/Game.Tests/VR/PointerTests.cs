@@ -148,6 +148,33 @@ Seat
         }
 
         [Fact]
+        public void From_HostApp_the_hands_alone_open_the_big_map_and_a_building_press_the_settings_window_and_the_camera_shutter()
+        {
+            const string Menu = "Player/LeftHand/Bracelet/PupWindowParent/BraceletMainPanel/", Settings = "Canvas/Window/SettingsWindow/";
+
+            string output = HostAppRun.Run("--platform 1", "aim right Player/LeftHand/Bracelet/Model", "wait 1",
+                "aim right " + Menu + "Btns/OpenMap", "button RightTrigger", "aim right " + Menu + "OpenBigMap", "button RightTrigger", "frames 3",
+                "aim right Canvas/Window/BigMap/Map/101", "button RightTrigger", "frames 3",
+                "aim right Canvas/Window/ActivityPage/Page/Back", "button RightTrigger", "aim right Canvas/Window/BigMap/Close", "button RightTrigger",
+                "aim right " + Menu + "Btns/Buttons/Setting", "button RightTrigger", "frames 3",
+                "aim right " + Settings + "SettingTab/ExitLogin", "button RightTrigger", "frames 3",
+                "aim right Canvas/Window/ServiceRetaining/Cancel", "button RightTrigger", "frames 3",
+                "aim right " + Settings + "Close", "button RightTrigger down", "aim right " + Settings + "Title", "button RightTrigger up",
+                "look Canvas/Window/SettingsWindow", "aim right " + Settings + "Close", "button RightTrigger", "look Canvas/Window/SettingsWindow",
+                "aim right Player/LeftHand/Bracelet/Model", "wait 1", "aim right " + Menu + "Btns/Buttons/Camera", "button RightTrigger", "frames 3",
+                "aim right Canvas/Panel/CameraShootPanel/CameraBtn", "button RightTrigger", "wait 5");
+
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("[Server] GetActivityList space 1 area 101", output);
+            Assert.Contains("[Dialog] warm_prompt: settings_prompt_exitLogin", output);
+            Assert.Contains("hideWindow.......ServiceRetaining", output);
+            // The press on Close released off it leaves the window open; the next press closes it.
+            Assert.Contains("[Look] Canvas/Window/SettingsWindow: shown", output);
+            Assert.Contains("[Look] Canvas/Window/SettingsWindow: hidden", output);
+            Assert.Contains("[Server] MATERIAL_UPLOAD", output);
+        }
+
+        [Fact]
         public void Hover_and_trigger_click_reach_the_hot_fix_buttons()
         {
             new GameObject("StartPoint");

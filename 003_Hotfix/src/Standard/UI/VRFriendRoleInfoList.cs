@@ -219,9 +219,8 @@ namespace Hotfix.Standard.UI
         void PhoneAnswerUpd(Phone phone)
         {
             Debug.Log(string.Format("VRFriendRoleInfoList PhoneAnswerUpd phone.id={0} roleData.id={1}", phone.id, roleData.id));
-            // Answer updates can be for any friend; only the row whose id matches reacts, and only
-            // when the friend took the call.
-            if (phone.id == roleData.id && phone.status == PhoneAnswerStatus.PAS_Accept)
+            // Answer updates can be for any friend; only the row whose id matches reacts.
+            if (phone.id == roleData.id)
             {
                 // The talk-time widgets change only while the row is visible, but the call page
                 // opens in either case.

@@ -156,8 +156,8 @@ namespace Baidu.VR
 
         /// <summary>
         /// Casts through the centre of the pointer's event camera: the canvases take that camera
-        /// as theirs first. The nearest hit wins, unless it lets the laser through to a farther
-        /// one it lists.
+        /// as theirs first. The nearest hit wins (of a canvas's graphics, the one on top), unless it
+        /// lets the laser through to a farther one it lists.
         /// </summary>
         bool Raycast(LaserPointer lp)
         {
@@ -179,7 +179,8 @@ namespace Baidu.VR
             {
                 return false;
             }
-            results.Sort((a, b) => a.distance.CompareTo(b.distance));
+            // Graphics of one canvas lie at one distance: the one drawn on top (the greater depth) is hit.
+            results.Sort((a, b) => Mathf.Abs(a.distance - b.distance) > 0.001f ? a.distance.CompareTo(b.distance) : b.depth.CompareTo(a.depth));
             RaycastResult hit = results[0];
             LaserThroughObject through = hit.gameObject.GetLaserThroughObject();
             for (int i = 1; through != null && i < results.Count; ++i)
