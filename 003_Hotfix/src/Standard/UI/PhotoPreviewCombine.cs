@@ -198,22 +198,7 @@ namespace Hotfix.Standard.UI
                     // stopMove below restarts that ease.
                     targethorizontal = posList[_index];
                     CurrentIndex = _index;
-                    // Exactly one item stays selected. Selecting the new item starts its video,
-                    // and deselecting the others unloads theirs.
-                    for (int i = 0; i < previewGameContent.ItemList.Count; i++)
-                    {
-                        if (i == CurrentIndex)
-                        {
-                            var _temp = XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(CurrentIndex));
-                            _temp.SetSelected(true);
-
-                            ChangPreviceInfo(_temp.Record_photoFileCache);
-                        }
-                        else
-                        {
-                            XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(i)).SetSelected(false);
-                        }
-                    }
+                    SelectCurrent();
                     isDrag = false;
                     startTime = 0;
                     stopMove = false;
@@ -513,11 +498,32 @@ namespace Hotfix.Standard.UI
 
 
 
+        /// <summary>
+        /// Exactly one item stays selected. Selecting the new item starts its video,
+        /// and deselecting the others unloads theirs.
+        /// </summary>
+        private void SelectCurrent()
+        {
+            for (int i = 0; i < previewGameContent.ItemList.Count; i++)
+            {
+                if (i == CurrentIndex)
+                {
+                    var _temp = XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(CurrentIndex));
+                    _temp.SetSelected(true);
+
+                    ChangPreviceInfo(_temp.Record_photoFileCache);
+                }
+                else
+                {
+                    XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(i)).SetSelected(false);
+                }
+            }
+        }
+
         private void VRLast()
         {
             // LAST moves to a higher slot index and NEXT to a lower one. Both are clamped to the
             // valid range, and select the slide they move to as a swipe does.
-            XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(CurrentIndex)).SetSelected(false);
             CurrentIndex += 1;
 
 
@@ -525,7 +531,7 @@ namespace Hotfix.Standard.UI
             {
                 CurrentIndex = posList.Count - 1;
             }
-            var _temp = XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(CurrentIndex)); _temp.SetSelected(true); ChangPreviceInfo(_temp.Record_photoFileCache);
+            SelectCurrent();
             DOTween.To(() => { return scrollRect.horizontalNormalizedPosition; },
                   x => { scrollRect.horizontalNormalizedPosition = x; },
                    posList[CurrentIndex],
@@ -534,13 +540,12 @@ namespace Hotfix.Standard.UI
 
         private void VRNext()
         {
-            XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(CurrentIndex)).SetSelected(false);
             CurrentIndex -= 1;
             if (CurrentIndex < 0)
             {
                 CurrentIndex = 0;
             }
-            var _temp = XRGameObjectExtral.GetXRComponent<PreviewGame>(previewGameContent.GetItem(CurrentIndex)); _temp.SetSelected(true); ChangPreviceInfo(_temp.Record_photoFileCache);
+            SelectCurrent();
             DOTween.To(() => { return scrollRect.horizontalNormalizedPosition; },
                    x => { scrollRect.horizontalNormalizedPosition = x; },
                     posList[CurrentIndex],
