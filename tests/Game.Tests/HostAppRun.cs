@@ -53,6 +53,10 @@ namespace Game.Tests
         public static string[] Lines(string output, string text) =>
             output.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Contains(text)).ToArray();
 
+        /// <summary>What each `look PATH` line of the output tells of the object at path: shown, hidden or none.</summary>
+        public static string[] Looks(string output, string path) =>
+            Lines(output, "[Look] " + path + ":").Select(l => l.Split(": ")[1].Split(' ')[0]).ToArray();
+
         /// <summary>How many lines of the output contain text.</summary>
         public static int Count(string output, string text) => Lines(output, text).Length;
     }

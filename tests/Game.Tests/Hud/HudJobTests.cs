@@ -131,8 +131,7 @@ namespace Game.Tests.Hud
                 $"click {Menu}Emoji", "frames 12", "click Canvas/Panel/EmojiPanel/Emojis/Love", "frames 2",
                 "look Player/HMD/Love(Clone)", "wait 4.8", "look Player/HMD/Love(Clone)", "wait 0.3", "look Player/HMD/Love(Clone)");
 
-            var looks = HostAppRun.Lines(output, "[Look] Player/HMD/Love(Clone):");
-            Assert.Equal(new[] { "shown", "shown", "none" }, looks.Select(l => l.Split(": ")[1].Split(' ')[0]));
+            Assert.Equal(new[] { "shown", "shown", "none" }, HostAppRun.Looks(output, "Player/HMD/Love(Clone)"));
         }
 
         [Fact]
@@ -147,7 +146,7 @@ namespace Game.Tests.Hud
 
             Assert.EndsWith("shown \"Avatar 小度同学\"", Look(output, pin + "/Name"));
             // The halo marks the avatar while its panel shows, and goes with it.
-            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] Avatar 小度同学/PlayerCollider/circular:").Select(l => l.Split(": ")[1].Split(' ')[0]));
+            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Looks(output, "Avatar 小度同学/PlayerCollider/circular"));
             Assert.Single(HostAppRun.Lines(output, "[Server] 云端探索者 applies to 小度同学"));
             Assert.EndsWith("shown", Look(output, pin + "/SentAddFriend"));
             // The other player is muted, not the own microphone.
@@ -182,7 +181,7 @@ namespace Game.Tests.Hud
             Assert.All(HostAppRun.Lines(output, "[Look] " + panel + "Confirm"), l => Assert.Contains("shown disabled", l));
             Assert.Equal(2, HostAppRun.Count(output, "[Server] INVITECODE_UPDATE_MESSAGE_FAILED \"XR-2023\" refused"));
             // The tip hides itself after 2 s, or at once when clicked.
-            Assert.Equal(new[] { "shown", "hidden", "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + panel + "ErrorTips").Select(l => l.Split(' ')[2]));
+            Assert.Equal(new[] { "shown", "hidden", "shown", "hidden" }, HostAppRun.Looks(output, panel + "ErrorTips"));
             Assert.DoesNotContain("> frames 9", output);
         }
     }

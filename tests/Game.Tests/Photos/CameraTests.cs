@@ -35,7 +35,7 @@ namespace Game.Tests.Photos
             // The share panel waited for the upload; then the QR code replaced the cover.
             Assert.Single(HostAppRun.Lines(output, "是否同步完成 : True"));
             // A click on the code closes it again.
-            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + Share + "Platforms/Weixin/QR:").Select(l => l.Split(": ")[1].Split(' ')[0]));
+            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Looks(output, Share + "Platforms/Weixin/QR"));
             Assert.EndsWith("Platforms/Weixin/QR/Cover: hidden", HostAppRun.Lines(output, "[Look] " + Share + "Platforms/Weixin/QR/Cover:").Single());
             Assert.Contains("[Server] 1005 shares: m5 from 1001", output);
             // Its close button closes it (it shows the HUD again first).

@@ -28,7 +28,7 @@ namespace Game.Tests.Photos
             Assert.Contains("[Server] 1004 shares: p3 from 1001", output);
             Assert.Equal("[Server] 1002 shares: ", HostAppRun.Lines(output, "[Server] 1002 shares:").Single());
             // A QR code opens, and a click on it closes it.
-            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + Window + "Platforms/Weibo/QR:").Select(l => l.Split(": ")[1].Split(' ')[0]));
+            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Looks(output, Window + "Platforms/Weibo/QR"));
         }
 
         // The headset's album preview steps to the next photo and names it (H11); its picker (ShareFriendWindow,
