@@ -174,6 +174,36 @@ Seat
             Assert.Contains("[Server] MATERIAL_UPLOAD", output);
         }
 
+        // A list's rows lie one under another, so the hand presses the row it aims at (the last row drawn took every press).
+        [Fact]
+        public void From_HostApp_the_hands_press_a_lists_own_row_in_the_friend_window_the_share_picker_and_the_avatar_editor()
+        {
+            const string Bracelet = "Player/LeftHand/Bracelet/", Menu = Bracelet + "PupWindowParent/BraceletMainPanel/Btns/Buttons/";
+            const string Friends = "Canvas/Window/FriendPanel/", Album = "Canvas/Panel/panel_PhotoAlbum/", Picker = "Canvas/Window/PhotoShoreFriendListBG/";
+            static string[] Press(params string[] paths) => paths.SelectMany(p => new[] { "aim right " + p, "button RightTrigger", "wait 1" }).ToArray();
+            string[] open = { "aim right " + Bracelet + "Model", "wait 1" };
+
+            string friends = HostAppRun.Run("--platform 1", open.Concat(Press(Menu + "Friend", Friends + "Tabs/Add"))
+                .Append($"type {Friends}AddPage/Find/Name 星河").Concat(Press(Friends + "AddPage/Find/Search", Friends + "AddPage/AddView/Content/Found[0]/Add"))
+                .Concat(new[] { "server as 1003 apply 1001", "server as 1002 apply 1001", "wait 1" })
+                .Concat(Press(Friends + "Tabs/Request", Friends + "RequestView/Content/Request[0]/Agree", Friends + "Tabs/List", Friends + "ListView/Content/Friend[0]/Call")).ToArray());
+            Assert.Contains("[Server] 云端探索者 applies to 星河漫游者", friends);
+            // The latest request and the online friend come first.
+            Assert.Contains("[Server] 云端探索者 accepts 小度同学", friends);
+            Assert.Contains("[Server] 云端探索者 calls 小度同学", friends);
+
+            string share = HostAppRun.Run("--platform 1", new[] { "server as 1004 apply 1001", "server as 1001 reply 1004 yes" }.Concat(open)
+                .Concat(Press(Menu + "Album", Album + "Top/Friend", Album + "CreateView/FriendShareView/Viewport/Content/p4", Album + "Preview/ShareOrDelete/Share",
+                    Picker + "List/Content/Friend[0]", Picker + "Send")).ToArray());
+            Assert.Contains("[Server] MATERIAL_SHARE p4 to 1005 shared", share);
+
+            const string W = "Canvas/Window/", Editor = W + "CharacterEditorPanel/";
+            string avatar = HostAppRun.Run("--platform 1 --account newcomer", new[] { "place " + System.IO.Path.Combine(System.AppContext.BaseDirectory, "Onboarding", "Scenes", "Balcony.prefab"),
+                "wait 1", "type " + W + "CreateNameWindow/Input 新人乙", "click " + W + "CreateNameWindow/Next", "wait 1", "click " + W + "ChooseGenderWindow/Auto", "wait 3",
+                "click " + W + "AutoCreateAvatar/ToEdit", "wait 2" }.Concat(Press(Editor + "Parts/PartsItem[2]", Editor + "Icons/CharacterIcon[1]", Editor + "Store")).ToArray());
+            Assert.Contains("\"EYE\":1}", HostAppRun.Lines(avatar, "[Server] UDPATE_ROLE_SUCCESS").Single());
+        }
+
         [Fact]
         public void Hover_and_trigger_click_reach_the_hot_fix_buttons()
         {
