@@ -14,7 +14,7 @@ namespace Game.Tests.Avatar
         static readonly string Balcony = "place " + Path.Combine(AppContext.BaseDirectory, "Onboarding", "Scenes", "Balcony.prefab");
 
         // The Balcony flow up to the gender window, with a name, then the lines given.
-        static string[] Named(string name, params string[] then) => new[]
+        internal static string[] Named(string name, params string[] then) => new[]
             { Balcony, "wait 1", "type " + W + "CreateNameWindow/Input " + name, "click " + W + "CreateNameWindow/Next", "wait 1" }.Concat(then).ToArray();
 
         [Fact]

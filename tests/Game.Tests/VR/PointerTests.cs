@@ -198,9 +198,8 @@ Seat
             Assert.Contains("[Server] MATERIAL_SHARE p4 to 1005 shared", share);
 
             const string W = "Canvas/Window/", Editor = W + "CharacterEditorPanel/";
-            string avatar = HostAppRun.Run("--platform 1 --account newcomer", new[] { "place " + System.IO.Path.Combine(System.AppContext.BaseDirectory, "Onboarding", "Scenes", "Balcony.prefab"),
-                "wait 1", "type " + W + "CreateNameWindow/Input 新人乙", "click " + W + "CreateNameWindow/Next", "wait 1", "click " + W + "ChooseGenderWindow/Auto", "wait 3",
-                "click " + W + "AutoCreateAvatar/ToEdit", "wait 2" }.Concat(Press(Editor + "Parts/PartsItem[2]", Editor + "Icons/CharacterIcon[1]", Editor + "Store")).ToArray());
+            string avatar = HostAppRun.Run("--platform 1 --account newcomer", Game.Tests.Avatar.AvatarTests.Named("新人乙", "click " + W + "ChooseGenderWindow/Auto", "wait 3",
+                "click " + W + "AutoCreateAvatar/ToEdit", "wait 2").Concat(Press(Editor + "Parts/PartsItem[2]", Editor + "Icons/CharacterIcon[1]", Editor + "Store")).ToArray());
             Assert.Contains("\"EYE\":1}", HostAppRun.Lines(avatar, "[Server] UDPATE_ROLE_SUCCESS").Single());
         }
 
