@@ -45,18 +45,15 @@ namespace ALLATRO.Avatariaw.XS
 
         protected void CreateDownloadRequest()
         {
-            // A request still in flight is reused and only gets a new upload body. Error is
-            // cleared in both cases.
-            if (m_downloadRequest == null || m_downloadRequest.isDone)
-            {
-                m_downloadHandler = new DownloadHandlerBuffer();
+            // A new request is created for every call, since a sent request cannot take a new
+            // upload body. Error is cleared.
+            m_downloadHandler = new DownloadHandlerBuffer();
 
-                m_downloadRequest = new UnityWebRequest(DownloadUri.AbsoluteUri, UnityWebRequest.kHttpVerbPOST)
-                {
-                    timeout = 60,
-                    downloadHandler = m_downloadHandler
-                };
-            }
+            m_downloadRequest = new UnityWebRequest(DownloadUri.AbsoluteUri, UnityWebRequest.kHttpVerbPOST)
+            {
+                timeout = 60,
+                downloadHandler = m_downloadHandler
+            };
             Error = null;
         }
 
@@ -103,7 +100,7 @@ namespace ALLATRO.Avatariaw.XS
                     UnityEngine.Debug.Log("语言生成形象的结果数据：" + result);
 
                     JsonData jdNetwork = JsonMapper.ToObject(result);
-                    jdNetwork = jdNetwork["data"];
+                    jdNetwork = jdNetwork != null && jdNetwork.IsObject && jdNetwork.Keys.Contains("data") ? jdNetwork["data"] : null;
                     if (jdNetwork == null)
                     {
                         Error = "result data is empty, ERROR.";
