@@ -138,9 +138,9 @@ namespace ALLATRO.Nuwa
                         // path differs from m_uri, so the bytes are kept.
                         yield return AssetsLoad(new Uri(Path.Combine(path, FileName)));
 
-                        // Written after the coroutine finishes; this runs even when that load set
-                        // m_isError.
-                        File.WriteAllBytes(m_uri.AbsolutePath, m_bytes);
+                        // Written after the coroutine finishes; skipped when that load set
+                        // m_isError or produced no bytes.
+                        if (!m_isError && null != m_bytes) File.WriteAllBytes(m_uri.AbsolutePath, m_bytes);
                     }
                     else
                     {
