@@ -148,7 +148,7 @@ namespace BonePointMethodsA
                     }
                     else if (AxisXYZType.Y == xyz)
                     {
-                        return -value + m_startLocalEulerAnglesLeft.y;
+                        return -value - m_startLocalEulerAnglesLeft.y;
                     }
                     else
                     {
