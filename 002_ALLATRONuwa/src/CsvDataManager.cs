@@ -30,6 +30,8 @@ namespace ALLATRO.Nuwa
         protected Dictionary<string, int> m_TitleName = new Dictionary<string, int>();
         // 数据 一行 存储到一个 string[]
         protected List<string[]> m_DataListArr = new List<string[]>();
+        // 读取时跳过的行，保存时原样写回
+        private List<string> m_SkipLineList = new List<string>();
 
         //受保护的构造函数
         protected CsvDataManager(string filename, int interval = 0)
@@ -50,6 +52,8 @@ namespace ALLATRO.Nuwa
             m_Count = 0;
             m_TitleName.Clear();
             m_DataListArr.Clear();
+            m_SkipLineList.Clear();
+            m_TitleArr = null;
             if (string.IsNullOrEmpty(m_ExlceFileName))
                 return null;
             string path = GetFilePath(m_ExlceFileName);
@@ -69,7 +73,7 @@ namespace ALLATRO.Nuwa
             {
                 // With m_Interval 2, lines 0 and 1 are skipped, line 2 is the header and lines
                 // from 3 on are data. A 10-line file therefore gives 7 rows and Count 10.
-                if (m_Interval > m_Count) { /*普通模式 跳过 interval 行*/ }
+                if (m_Interval > m_Count) { m_SkipLineList.Add(readStr); /*普通模式 跳过 interval 行*/ }
                 else if (m_Interval == m_Count)
                 {
                     //导入列名
@@ -128,29 +132,33 @@ namespace ALLATRO.Nuwa
         }
 
         /// <summary>
-        /// Needs m_TitleArr from a read that reached the header line. The file is deleted first, so
-        /// append mode starts empty. Every cell, the last included, is followed by a comma, and
-        /// each row ends with CRLF. Lines skipped by m_Interval are not written back.
+        /// Does nothing unless a read reached the header line. The file is deleted first, so
+        /// append mode starts empty. Cells are separated by commas, and
+        /// each row ends with CRLF. Lines skipped by m_Interval are written back first.
         /// </summary>
         public virtual void SaveData()
         {
-            if (string.IsNullOrEmpty(m_ExlceFileName)) return;
+            if (string.IsNullOrEmpty(m_ExlceFileName) || m_TitleArr == null) return;
             string path = GetFilePath(m_ExlceFileName);
             if (File.Exists(path))
             {
                 File.Delete(path);
             }
             var s = new StreamWriter(path, true, Encoding.UTF8);
+            for (int k = 0; k < m_SkipLineList.Count; k++)
+            {
+                s.Write(m_SkipLineList[k] + "\r\n");
+            }
             for (int i = 0; i < m_TitleArr.Length; i++)
             {
-                s.Write(m_TitleArr[i] + ",");
+                s.Write((i > 0 ? "," : "") + m_TitleArr[i]);
             }
             s.Write("\r\n");
             for (int r = 0; r < m_DataListArr.Count; r++)
             {
                 for (int c = 0; c < m_DataListArr[r].Length; c++)
                 {
-                    s.Write(m_DataListArr[r][c] + ",");
+                    s.Write((c > 0 ? "," : "") + m_DataListArr[r][c]);
                 }
                 s.Write("\r\n");
             }
