@@ -294,7 +294,7 @@ namespace Hotfix.Custom.UI
             
             // The headshot is only loaded when the user is already in the cached friend list,
             // since that is the only source of an icon path here.
-            if (VoiceCallManager.inst.cachedFriends.TryGetValue(current_userId, out Friend fr))
+            if (DllMain.curPlatform != (int)PLATFORM.QUEST && VoiceCallManager.inst.cachedFriends.TryGetValue(current_userId, out Friend fr))
             {
                 CoroutineZion.Instance.StartCoroutine(DownLoadHeadPicture(current_userId, fr.icon));
             }
