@@ -63,6 +63,7 @@ namespace Hotfix.Custom.UI.BeginnerGuide
         private HashSet<partActivated> guideCompletedPartSet = new HashSet<partActivated>();
         private HashSet<Button> waitStarted = new HashSet<Button>(); //每个按钮只启动一次延时激活/监听
         private GameObject pupWindow;
+        private bool statusWindowRequested = false;
         /***声明结束***/
 
         private bool beginnerGuideOpenWithSetting = false;
@@ -172,6 +173,13 @@ namespace Hotfix.Custom.UI.BeginnerGuide
 
 
             nextBtn_Look.onClick.AddListener(() =>
+            {
+                mouseRightBtnGuide.SetActive(false);
+                mouseScrollBtnGuide.SetActive(true);
+                Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitActive(nextBtn_Zoom));
+            });
+
+            nextBtn_Zoom.onClick.AddListener(() =>
             {
                 audioTTS.TTSKey = "pc_guide_step_2";
                 audioTTS.Play();
@@ -305,7 +313,11 @@ namespace Hotfix.Custom.UI.BeginnerGuide
             nextBtn_VoiceTip.onClick.RemoveAllListeners();
             // Runs on the shared coroutine host because this object is being destroyed and could
             // not run its own coroutine.
-            Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitStatusAllatroActive());
+            if (!statusWindowRequested)
+            {
+                statusWindowRequested = true;
+                Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitStatusAllatroActive());
+            }
 
             playerJoystickController.opSet.Add(PlayerJoystickController.UserInteractionOperationSet.LocationTranslate);
             playerJoystickController.opSet.Add(PlayerJoystickController.UserInteractionOperationSet.RotationAround);
@@ -631,8 +643,12 @@ namespace Hotfix.Custom.UI.BeginnerGuide
         /// </summary>
         public void onXiaoduAwake()
         {
+            if (!statusWindowRequested)
+            {
+                statusWindowRequested = true;
+                Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitStatusAllatroActive());
+            }
             onComplete?.Invoke();
-            Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitStatusAllatroActive());
         }
 
 
