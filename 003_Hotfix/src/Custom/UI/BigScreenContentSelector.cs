@@ -64,8 +64,12 @@ namespace Hotfix.Custom.UI
             // The template must be active while it is cloned, so that the clones start out active;
             // it is hidden again afterwards.
             selectButton.gameObject.SetActive(true);
-            // allButtons is not cleared here, so calling this again adds a second set of buttons
-            // to the all view.
+            // Buttons from an earlier call are destroyed, so that only the new set is shown.
+            foreach (var bt in allButtons)
+            {
+                UnityEngine.Object.Destroy(bt.gameObject);
+            }
+            allButtons.Clear();
             pptButtons.Clear();
             imageButtons.Clear();
             videoButtons.Clear();
