@@ -24,6 +24,8 @@ namespace Hotfix.Custom.UI
         
         private static int globalCountDownTime = 0;
 
+        private static int autoCloseGeneration = 0;
+
         private NetworkAvatar hittedAvatar;
         public override void Awake()
         {
@@ -76,8 +78,8 @@ namespace Hotfix.Custom.UI
                         MessageDispatcher.SendMessageData("OnTouchAvatar", hittedAvatar, 0f);
                         avatarMutePin.BaseMono.gameObject.SetActive(true);
                         avatarMutePin.Open(hittedAvatar);
-                        // Each tap starts another coroutine; all of them share one static
-                        // countdown, so a new tap resets the time for every running one.
+                        // Each tap starts another coroutine on one static countdown; a new tap
+                        // resets the time and earlier coroutines stop counting.
                         CoroutineZion.Instance.StartCoroutine(WaitForAutoCloseAvatarMutePin(5));
                         hittedAvatar = null;
                     }
@@ -102,10 +104,12 @@ namespace Hotfix.Custom.UI
         {
             // Restarts the shared countdown; when it reaches 0 the panel hides after about
             // waitTime seconds, longer if ShowTimeExtraTime adds time.
+            int generation = ++autoCloseGeneration;
             globalCountDownTime = waitTime;
             while (globalCountDownTime>0)
             {
                 yield return new WaitForSeconds(1);
+                if (generation != autoCloseGeneration) yield break;
                 globalCountDownTime--;
             }
             avatarMutePin.Close();
