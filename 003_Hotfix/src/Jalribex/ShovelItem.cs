@@ -145,6 +145,7 @@ namespace Hotfix.Jalribex
                     }
                     else
                     {
+                        ui_doMore.gameObject.SetActive(false);
                         ui_findoutNull.gameObject.SetActive(true);
                     }
                 }
