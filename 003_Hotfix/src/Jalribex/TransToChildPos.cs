@@ -35,15 +35,18 @@ namespace Hotfix.Jalribex
         }
 
         /// <summary>
-        /// Checks once, half a second after Awake; a player who walks in range later is not moved.
+        /// Checks every half second after Awake; a player who walks in range is moved.
         /// </summary>
         public IEnumerator CheckNear()
         {
-            yield return new WaitForSeconds(0.5f);
-            // The target is the first child of the given transform.
-            if (Vector3.Distance(m_Myself.position, m_Player.feetPositionGuess) <= distance && !veryNear)
+            while (true)
             {
-                m_Player.SetFeetPosition(m_EndPos.position);
+                yield return new WaitForSeconds(0.5f);
+                // The target is the first child of the given transform.
+                if (Vector3.Distance(m_Myself.position, m_Player.feetPositionGuess) <= distance && !veryNear)
+                {
+                    m_Player.SetFeetPosition(m_EndPos.position);
+                }
             }
         }
     }
