@@ -62,14 +62,14 @@ namespace Hotfix.Standard.BigWorld.AnimalAI
                 //run
                 animal_animator.Play("run");
                 Vector3 direction = (dir - animal.position);
-                // Movement uses fixedDeltaTime from Update, so speed per frame ignores the actual
+                // Movement uses deltaTime from Update, so speed per frame follows the actual
                 // frame time.
-                animal.Translate(direction.normalized * Time.fixedDeltaTime * move_speed, Space.World);
+                animal.Translate(direction.normalized * Time.deltaTime * move_speed, Space.World);
                 float angle = Vector3.Angle(animal.forward, direction);
                 float side = Vector3.Cross(animal.forward, direction).y >= 0 ? 1 : -1;
-                // The turn rate is 5 times the remaining angle per fixed step, signed toward the
+                // The turn rate is 5 times the remaining angle per second, signed toward the
                 // target.
-                animal.Rotate(animal.up, angle * Time.fixedDeltaTime * 5 * side, Space.World);
+                animal.Rotate(animal.up, angle * Time.deltaTime * 5 * side, Space.World);
             }
             else
             {
@@ -140,10 +140,10 @@ namespace Hotfix.Standard.BigWorld.AnimalAI
                 //run
                 animal_animator.Play("run");
                 Vector3 direction = (dir - animal.position);
-                animal.Translate(direction.normalized * Time.fixedDeltaTime * move_speed, Space.World);
+                animal.Translate(direction.normalized * Time.deltaTime * move_speed, Space.World);
                 float angle = Vector3.Angle(animal.forward, direction);
                 float side = Vector3.Cross(animal.forward, direction).y >= 0 ? 1 : -1;
-                animal.Rotate(animal.up, angle * Time.fixedDeltaTime * 5 * side, Space.World);
+                animal.Rotate(animal.up, angle * Time.deltaTime * 5 * side, Space.World);
             }
             else
             {
@@ -229,10 +229,10 @@ namespace Hotfix.Standard.BigWorld.AnimalAI
                 //run
                 animal_animator.Play("run");
                 Vector3 direction = (dir - animal.position);
-                animal.Translate(direction.normalized * Time.fixedDeltaTime * move_speed, Space.World);
+                animal.Translate(direction.normalized * Time.deltaTime * move_speed, Space.World);
                 float angle = Vector3.Angle(animal.forward, direction);
                 float side = Vector3.Cross(animal.forward, direction).y >= 0 ? 1 : -1;
-                animal.Rotate(animal.up, angle * Time.fixedDeltaTime * 5 * side, Space.World);
+                animal.Rotate(animal.up, angle * Time.deltaTime * 5 * side, Space.World);
             }
             else
             {
