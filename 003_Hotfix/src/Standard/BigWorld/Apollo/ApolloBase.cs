@@ -32,8 +32,8 @@ namespace Hotfix.Standard.BigWorld.Apollo
         }
 
         /// <summary>
-        /// Instances are never removed from this static list, so it keeps references after the
-        /// objects are destroyed.
+        /// Instances whose objects have been destroyed are removed from this static list when it
+        /// is iterated.
         /// </summary>
         public readonly static List<ApolloBase> cars = new List<ApolloBase>();
 
@@ -69,8 +69,13 @@ namespace Hotfix.Standard.BigWorld.Apollo
         /// </summary>
         public void StopLastPlayingTTS()
         {
-            for(int i = 0; i < cars.Count; ++i)
+            for(int i = cars.Count - 1; i >= 0; --i)
             {
+                if(cars[i].BaseMono == null)
+                {
+                    cars.RemoveAt(i);
+                    continue;
+                }
                 if(cars[i].isPlaying)
                 {
                     cars[i].StopTTS();
