@@ -220,8 +220,8 @@ namespace Hotfix.Standard.BigWorld.DeerApple
         }
 
         /// <summary>
-        /// An even coin flip. Heads idles. Tails walks, and only when coming from idle does it draw
-        /// a fresh target and play run.
+        /// An even coin flip. Heads idles. Tails walks and plays run, and only when coming from
+        /// idle does it draw a fresh target.
         /// </summary>
         private void ChangeState()
         {
@@ -230,6 +230,7 @@ namespace Hotfix.Standard.BigWorld.DeerApple
             if (isRandomMove)
             {
                 isWalk = false;
+                deer_animator.Play("idle");
             }
             else
             {
@@ -242,7 +243,7 @@ namespace Hotfix.Standard.BigWorld.DeerApple
                 else
                 {
 
-                    deer_animator.Play("idle");
+                    deer_animator.Play("run");
 
                 }
                 isWalk = true;
