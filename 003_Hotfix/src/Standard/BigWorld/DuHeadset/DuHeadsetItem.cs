@@ -129,8 +129,8 @@ namespace Hotfix.Standard.BigWorld.DuHeadset
                 window_charging.Init("充电中", "入耳即安静 智能更贴心" + "\n" + "小度主动降噪耳机屏蔽一切纷扰" + "\n" + "(" + chargeTime + ")", RemindWindowType.None, "", "");
                 Zion.Instance.uiCanvas.Open(window_charging.gameObject);
             }
-            // Started right away while the first load may still be pending; the first text update
-            // runs a second later and needs window_charging set by then.
+            // Started right away while the first load may still be pending; each text update
+            // waits until window_charging is set.
             countDownCoroutine = CoroutineZion.Instance.StartCoroutine(OnStartHeadsetCountDown());
         }
 
@@ -140,6 +140,10 @@ namespace Hotfix.Standard.BigWorld.DuHeadset
             while (_index > 0)
             {
                 yield return _wfs_1;
+                while (window_charging == null)
+                {
+                    yield return null;
+                }
                 _index--;
                 window_charging.content.text = "入耳即安静 智能更贴心" + "\n" + "小度主动降噪耳机屏蔽一切纷扰" + "\n" + "(" + _index + ")";
             }
@@ -223,6 +227,10 @@ namespace Hotfix.Standard.BigWorld.DuHeadset
         public override void OnTriggerExit(Collider other)
         {
             base.OnTriggerExit(other);
+            if (other.transform.parent == null || other.transform.parent.GetComponent<Baidu.VR.Player>() == null)
+            {
+                return;
+            }
             isEnter = false;
 
             audioSource.Stop();
