@@ -63,6 +63,9 @@ namespace Hotfix.Standard.BigWorld.Firework
         {
             PlayParticle();
             yield return new WaitForSeconds(dur);
+            // The item may have been destroyed while waiting.
+            if (particleSystems.Length > 0 && particleSystems[0] == null)
+                yield break;
             StopParticle();
             overCallBack?.Invoke();
         }
