@@ -97,7 +97,7 @@ namespace Hotfix.Standard
             doors[2] = BaseMono.ExtralDatas[8].parama.gameObject;
             doors[3] = BaseMono.ExtralDatas[9].parama.gameObject;
 
-            canvasMobile = uiRoot?.transform.Find("CanvasMobile").GetComponent<Canvas>();
+            canvasMobile = uiRoot?.transform.Find("CanvasMobile")?.GetComponent<Canvas>();
             audioSource = collider.GetComponent<AudioSource>();
 
             // Platforms 2 to 5 share the third-person camera and the mobile canvas; every other
