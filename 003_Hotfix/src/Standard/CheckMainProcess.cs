@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 
 namespace Hotfix.Standard
 {
@@ -40,7 +41,7 @@ namespace Hotfix.Standard
         public void OnFinishCallback()
         {
             Debug.LogError("[Zion] FINISHED");
-            SetFinish();
+            CoroutineZion.Instance.StartCoroutine(SetFinish());
             m_isDone = true;
         }
 
