@@ -135,7 +135,14 @@ namespace Hotfix.Standard.Core
             // instead of being appended.
             if (BaseMono.isActiveAndEnabled)
             {
-                ItemList.Add(clone);
+                if (index == -1)
+                {
+                    ItemList.Add(clone);
+                }
+                else
+                {
+                    ItemList.Insert(index, clone);
+                }
             }
             else
             {
@@ -179,11 +186,17 @@ namespace Hotfix.Standard.Core
             item.transform.SetParent(null);
 
             m_data.RemoveAtIndex(Index);
-            // Only the value equal to Index is removed; indexes above it keep their old numbers
-            // after the shift.
-            if (item.GetXRComponent<ItemBase>().selected && _selectedIndexList != null && _selectedIndexList.Count - 1 >= Index)
+            // The value equal to Index is removed; indexes above it are shifted down by one.
+            if (_selectedIndexList != null)
             {
                 _selectedIndexList.Remove(Index);
+                for (int i = 0; i < _selectedIndexList.Count; i++)
+                {
+                    if (_selectedIndexList[i] > Index)
+                    {
+                        _selectedIndexList[i]--;
+                    }
+                }
             }
 
             if (item != null)
