@@ -33,10 +33,10 @@ namespace Hotfix.Standard
             quence.Append(saucer.DOLocalMove(altitudePos.localPosition, 5));
             quence.AppendCallback(() =>
             {
-                // The angle is truncated to whole degrees. Vector3.Angle is unsigned, so the turn
-                // is always added to the current yaw, never subtracted.
-                var angle = (int)Vector3.Angle(saucer.forward, endPos.localPosition - saucer.localPosition);
-                var playerRotationY = saucer.GetChild(saucer.childCount - 1).localEulerAngles.y;
+                // The angle is truncated to whole degrees. It is a signed yaw in world space, so the
+                // turn goes left or right toward the end point.
+                var angle = (int)Vector3.SignedAngle(Vector3.ProjectOnPlane(saucer.forward, Vector3.up), Vector3.ProjectOnPlane(endPos.position - saucer.position, Vector3.up), Vector3.up);
+                var playerRotationY = saucer.GetChild(saucer.childCount - 1).eulerAngles.y;
                 quence.Append(saucer.Find("feichuan_zhenghe_low").DORotate(new Vector3(0, playerRotationY + angle, 0), 1f));
             });
             // Leaves time for the 1 s rotation started in the callback above.
