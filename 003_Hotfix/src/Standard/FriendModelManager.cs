@@ -70,6 +70,10 @@ namespace Hotfix.Standard {
         private void InitFrientaddUI() {
             // _isInit stops repeated hovers from starting another instantiation while the first is
             // still loading.
+            if (_frientaddUI != null && _uiNode == null) {
+                _frientaddUI = null;
+                _isInit = false;
+            }
             if (_frientaddUI == null&&!_isInit) {
                 _isInit = true;
                 InternalAddressable.InstantiateAsync("Assets/Prefabs/VR/UI/ApplyforFriendPanel.prefab").Completed += OnFriendAddUI;
@@ -88,7 +92,8 @@ namespace Hotfix.Standard {
             _isOnclick = true;
 
             // Requires _uiNode and _frientaddUI to be set by the panel load, started on hover; a
-            // click before it completes throws.
+            // click before it completes is ignored.
+            if (_uiNode == null || _frientaddUI == null) return;
             if (target != null && target != Baidu.VR.Player.Instance.transform.gameObject) {
                 if (_curTarget == null) _curTarget = target;
 
