@@ -22,14 +22,13 @@ namespace Hotfix.Standard
         NetworkAvatar networkAvatar;
         public GuestLogic() : base()
         {
-            // The listener is registered per instance and outlives it (see the finalizer), so DllMain
-            // makes one instance and keeps it for the later guest logins of the session.
+            // The listener is registered per instance and removed by Dispose; DllMain makes one
+            // instance and keeps it for the later guest logins of the session.
             MessageDispatcher.AddListener("StopGusetLogic", OnStopGusetLogic);
         }
 
         /// <summary>
-        /// The finalizer runs only when the garbage collector gets to it, so this listener can stay
-        /// registered and keep firing after the object is no longer used.
+        /// The dispatcher holds the listener, so the finalizer cannot run before Dispose removes it.
         /// </summary>
         ~GuestLogic()
         {
@@ -104,6 +103,7 @@ namespace Hotfix.Standard
         /// </summary>
         public void Dispose()
         {
+            MessageDispatcher.RemoveListener("StopGusetLogic", OnStopGusetLogic);
             Singleton<GlobalData>.Instance.Me = null;
             if (playerColliderObj != null)
             {
