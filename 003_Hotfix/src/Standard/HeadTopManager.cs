@@ -35,9 +35,11 @@ namespace Hotfix.Standard
 
             if (DllMain.curPlatform == DllMain.PLATFORM_VR)
             {
-                // The camera is set only on VR; on other platforms it stays null and the distance
-                // check would throw once any tag is registered.
                 PlayerThird = Singleton2<Player>.Instance.hmdTransform.GetComponent<Camera>();
+            }
+            else
+            {
+                PlayerThird = Singleton2<Player>.Instance.GetComponent<PlayerThirdCamera>().GetThirdCamera();
             }
         }
         /// <summary>
