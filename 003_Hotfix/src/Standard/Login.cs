@@ -756,8 +756,11 @@ namespace Hotfix.Standard
                         result = result.Substring(0, 6);
                     }
                 }
-                // This assumes a field is selected when recognition returns.
-                itemInputField.text = result;
+                // The result is written only if a field is still selected when recognition returns.
+                if (itemInputField != null)
+                {
+                    itemInputField.text = result;
+                }
             }
             else
             {
