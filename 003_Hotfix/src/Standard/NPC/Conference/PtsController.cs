@@ -125,7 +125,7 @@ namespace Hotfix.Standard.NPC.Conference
                         {
                             animCtrls[i].animCtrl.animGo.SetActive(false);
                         }
-                        else if (animCtrls[i].animCtrl.animName != "leaveConference" && !animCtrls[i].animCtrl.on)
+                        else if (animCtrls[i].animCtrl.animName != "leaveConference" && animCtrls[i].animCtrl.on)
                         {
                             // EndAim destroys the animated object, so the same object cannot be
                             // replayed later in this script.
@@ -249,9 +249,9 @@ namespace Hotfix.Standard.NPC.Conference
                 if (ani != null)
                 {
                     ani.enabled = true;
-                    // Playback is started before Play so the state begins from normalized time 0
+                    // Playback mode is left before Play so the state begins from normalized time 0
                     // at speed 1.
-                    ani.StartPlayback();
+                    ani.StopPlayback();
                     ani.speed = 1;
                     ani.Play(animatorGo.animName, 0, 0);
                 }
