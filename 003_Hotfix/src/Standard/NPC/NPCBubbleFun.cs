@@ -66,11 +66,10 @@ namespace Hotfix.Standard.NPC
                 for (int i = 0; i < bubbleIDArr.Length; i++)
                 {
                     NpcBubble bubble = XRnpc.GetInstance().GetBubbleData(bubbleIDArr[i]);
-                    // A missing bubble id ends Start early, so the click listener and the facing
-                    // coroutine are never attached for this NPC.
+                    // A missing bubble id is skipped and the remaining bubbles are still read.
                     if (bubble == null)
                     {
-                        return;
+                        continue;
                     }
                     if (bubble.Type == 0)
                     {
