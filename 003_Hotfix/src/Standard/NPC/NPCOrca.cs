@@ -80,7 +80,7 @@ namespace Hotfix.Standard.NPC
                 float time = sqrnumber / sp;
 
                 _anim.SetBool("isSwimming", true);
-                npc.DOLookAt(rangePos, 1f);
+                npc.DOLookAt(npc.parent.TransformPoint(rangePos), 1f);
                 // Uses local space here, unlike the world-space move to markers, so the random
                 // square is relative to the parent.
                 npc.DOLocalMove(rangePos, 10f).OnComplete(() =>
