@@ -166,8 +166,9 @@ namespace Hotfix.Standard
                 UserMaterialList remote = response.data;                
                 // The server returns the next offset, and the "more" requests send it back
                 // unchanged. No offset is computed on the client.
-                hasMorePhoto = response.data.has_next;
-                photoPageOffset = response.data.offset;
+                hasMorePhoto = remote != null && remote.has_next;
+                if (remote != null)
+                    photoPageOffset = remote.offset;
 
                 if (remote != null && remote.list != null)
                 {
@@ -198,8 +199,9 @@ namespace Hotfix.Standard
 
             UserMaterialListResponse response = (UserMaterialListResponse) data;
             UserMaterialList remote = response.data;
-            hasMorePhoto = response.data.has_next;
-            photoPageOffset = response.data.offset;
+            hasMorePhoto = remote != null && remote.has_next;
+            if (remote != null)
+                photoPageOffset = remote.offset;
 
             if (remote == null || remote.list == null)
             {
@@ -230,8 +232,9 @@ namespace Hotfix.Standard
 
             UserMaterialListResponse response = (UserMaterialListResponse) data;
             UserMaterialList remote = response.data;
-            hasMoreFriendSharePhoto = response.data.has_next;
-            friendSharePhotoPageOffset = response.data.offset;
+            hasMoreFriendSharePhoto = remote != null && remote.has_next;
+            if (remote != null)
+                friendSharePhotoPageOffset = remote.offset;
 
             if (remote == null || remote.list == null)
             {
@@ -262,8 +265,9 @@ namespace Hotfix.Standard
 
             UserMaterialListResponse response = (UserMaterialListResponse) data;
             UserMaterialList remote = response.data;
-            hasMoreFriendSharePhoto = response.data.has_next;
-            friendSharePhotoPageOffset = response.data.offset;
+            hasMoreFriendSharePhoto = remote != null && remote.has_next;
+            if (remote != null)
+                friendSharePhotoPageOffset = remote.offset;
 
             if (remote == null || remote.list == null)
             {
