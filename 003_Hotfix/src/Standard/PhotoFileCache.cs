@@ -191,7 +191,7 @@ namespace Hotfix.Standard
         {
             get
             {
-                if (isDowload && dowload > 0f)
+                if (!isDowload && dowload > 0f && dowload < 1f)
                 {
                     return true;
                 }
@@ -551,13 +551,16 @@ namespace Hotfix.Standard
         /// <param name="callback"></param>
         public void GetLocalSharePath(Action<string> callback)
         {
-            // The callback may run at once with the local path. It is also stored in
-            // sharePathback, so a later successful upload calls it again with the cloud URL.
+            // The callback runs at once with the local path. Without a local file it is stored in
+            // localSharePathback, so the finished download reports the local path.
             if (fileInfo != null)
             {
                 callback(fileInfo.FullName);
             }
-            this.sharePathback = callback;
+            else
+            {
+                this.localSharePathback = callback;
+            }
             // Passing false keeps the file out of the device album.
             this.LocalFileMapping(false);
         }
