@@ -36,6 +36,11 @@ namespace Hotfix.Standard
             MessageDispatcher.AddListener("UpdateShellCount", OnUpdateShellEvent);
         }
 
+        public override void OnDestroy()
+        {
+            MessageDispatcher.RemoveListener("UpdateShellCount", OnUpdateShellEvent);
+        }
+
         public void OnUpdateShellEvent(IMessage rMessage)
         {
             UpdateShellNum();
