@@ -163,8 +163,8 @@ namespace Hotfix.Standard.Taxi
                 this._animator.ResetTrigger("close");
                 this._animator.SetTrigger("open");
                 this.LastName = "open";
-                // After two seconds the "open" branch seats the player and opens the destination
-                // window.
+                // After two seconds, if the door was not closed meanwhile, the "open" branch seats
+                // the player and opens the destination window.
                 BaseMono.StartCoroutine(playAnimatonState(LastName, this._Canvas));
             }
             
@@ -420,7 +420,10 @@ namespace Hotfix.Standard.Taxi
             if (_ani == "open")
             {
                 yield return new WaitForSeconds(2);
-                GetOnTaxi();
+                if (LastName == "open")
+                {
+                    GetOnTaxi();
+                }
 
                 BaseMono.StopCoroutine(playAnimatonState(_ani, _Canvas));
             }
