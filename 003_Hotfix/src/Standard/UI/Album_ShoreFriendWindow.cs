@@ -138,8 +138,8 @@ namespace Hotfix.Standard.UI
         }
 
         /// <summary>
-        /// Preferred overload: it keeps the cache that ShareImage needs. The list overload leaves
-        /// cache unset, and ShareImage reads cache.type.
+        /// Preferred overload: it keeps the cache that ShareImage uses. The list overload leaves
+        /// cache unset, and ShareImage then shares SendShareResource[0].
         /// </summary>
         public void SetSendShareResource(PhotoFileCache cache)
         {
@@ -298,7 +298,7 @@ namespace Hotfix.Standard.UI
             // Videos are first resolved to a local share path. Only Weibo and WeChat are handled
             // inside the callback, and the usage report is sent from the callback too. The early
             // return skips the report at the end, so it is sent only once.
-            if(cache.type == Internal.Message.MaterialType.VIDEO)
+            if(cache != null && cache.type == Internal.Message.MaterialType.VIDEO)
             {
                 cache.GetLocalSharePath((str) => {
 
@@ -323,7 +323,7 @@ namespace Hotfix.Standard.UI
                 });
                 return;
             }
-            else if (cache.fileInfo !=null && cache.fileInfo.Exists)
+            else if (cache != null && cache.fileInfo !=null && cache.fileInfo.Exists)
             {
                 ShareTool.ShareImage(go, cache.fileInfo.FullName, type);
             }
@@ -332,7 +332,7 @@ namespace Hotfix.Standard.UI
                 ShareTool.ShareImage(go, SendShareResource[0], type, false);
             }
             #region 分享渠道统计上报
-            PhotoDefine.SendMaterialShareOutside(type, cache.type, (responseCode, info) => { });
+            PhotoDefine.SendMaterialShareOutside(type, cache != null ? cache.type : (isPhoto ? Internal.Message.MaterialType.PHOTO : Internal.Message.MaterialType.VIDEO), (responseCode, info) => { });
             #endregion
         }
         public override bool OnUIEventListener(string EventType, GameObject go)
