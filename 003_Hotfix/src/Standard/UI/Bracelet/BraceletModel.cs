@@ -103,8 +103,13 @@ namespace Hotfix.Standard.UI.Bracelet
                 UnityEngine.Object.Destroy(guideTips);
             }
 
-            // This listener is added here but never removed in the shown code.
+            // This listener is added here and removed in OnDestroy.
             MessageDispatcher.AddListener(Type.MARQUEE_MESSAGE.ToString(), OnMarqueeMessage);
+        }
+
+        public override void OnDestroy()
+        {
+            MessageDispatcher.RemoveListener(Type.MARQUEE_MESSAGE.ToString(), OnMarqueeMessage);
         }
 
         public override void Update()
