@@ -224,6 +224,7 @@ namespace Hotfix.Standard.UI.Bracelet
         {
             if (string.IsNullOrEmpty(path))
             {
+                headSprite = null;
                 SetHeadPortrait(null, phone);
                 yield break;
             }
