@@ -91,6 +91,9 @@ namespace Hotfix.Standard.UI
         private CameraMode cameraMode = CameraMode.Shoot;
         private bool isStartRecord = false;
 
+        // identifies the current recording countdown; a stop makes pending countdowns stale
+        private int recordCountdownId = 0;
+
         // Video duration's counter
         private float timer = 0f;
 
@@ -583,8 +586,10 @@ namespace Hotfix.Standard.UI
                 _videoBtn_Stop.SetActive(true);
                 // Windows recording starts only after the 3 s countdown, so isStartRecord and the
                 // timer stay off until then.
+                int countdownId = ++recordCountdownId;
                 Timer.DelayInvoke(3f, () =>
                 {
+                    if (countdownId != recordCountdownId) return;
                     _breathLight.SetActive(true);
                     _breathLight.GetComponent<Image>().DOFade(endValue: 0.5f, duration: 1f).SetLoops(-1,LoopType.Yoyo);
 
@@ -619,6 +624,7 @@ namespace Hotfix.Standard.UI
             activeCaptureModeButton(true);
 
             isStartRecord = false; 
+            recordCountdownId++;
             // Duration is the timer truncated to whole seconds, e.g. 42.7 s is stored as 42; it is
             // captured before the timer is reset.
             lastVideoRecordsDuration = (long)timer;
@@ -628,6 +634,7 @@ namespace Hotfix.Standard.UI
             if(DllMain.curPlatform == PLATFORM_WINDOWS)
             {
                 _VR_Camera.targetTexture = renderTexture;
+                _countDownAnim.gameObject.SetActive(false);
 
                 _breathLight.GetComponent<Image>().DOKill();
                 _breathLight.GetComponent<Image>().DOFade(endValue: 1f, duration: 0f);
