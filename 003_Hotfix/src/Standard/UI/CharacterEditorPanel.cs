@@ -230,7 +230,7 @@ namespace Hotfix.Standard.UI
 			{
 				_storeBtn.gameObject.SetActive(!setShowRetry);
 				_storeBtn2.gameObject.SetActive(setShowRetry);
-				_retryBtn.gameObject.SetActive(setShowRetry);
+				_retryBtn.gameObject.SetActive(setShowRetry && !Baidu.VR.Singleton2<ClientManager>.Instance.CloudPhone);
 			}
 			// 模型初始化
 
