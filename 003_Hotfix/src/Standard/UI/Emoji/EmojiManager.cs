@@ -32,7 +32,7 @@ namespace Hotfix.Standard.UI.Emoji
             close.onClick.AddListener(CloseEmojiPanel);
 
             // The three effect prefabs load asynchronously; clicking before a load completes
-            // leaves the field null for Instantiate.
+            // shows no effect.
             Addressables.LoadAssetAsync<GameObject>("Emoji/particle effects/prefaber/Wonderful").Completed += LoadWonderfulSuccess;
             Addressables.LoadAssetAsync<GameObject>("Emoji/particle effects/prefaber/Love").Completed += LoadLoveObjSuccess;
             Addressables.LoadAssetAsync<GameObject>("Emoji/particle effects/prefaber/Fireworks").Completed += LoadFireworksSuccess;
@@ -46,6 +46,7 @@ namespace Hotfix.Standard.UI.Emoji
             {
                 Debug.Log("发射一堆爱心");
                 GameObject emojiObj = CreateEmojiObj(LoveObj);
+                if (emojiObj == null) return false;
                 // The head-top manager is given the object after its scale is set to 0.2 of the
                 // prefab.
                 emojiObj.transform.position = new Vector3(0f, 0f, 0f);
@@ -58,6 +59,7 @@ namespace Hotfix.Standard.UI.Emoji
             {
                 Debug.Log("给你点个赞");
                 GameObject emojiObj = CreateEmojiObj(Wonderfulobj);
+                if (emojiObj == null) return false;
                 emojiObj.transform.position = new Vector3(0f, 0f, 0f);
                 emojiObj.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
                 Zion.Instance.headTopManager.Show(Player.Instance.hmdTransform, emojiObj, HeadTopShowType.Effect);
@@ -67,6 +69,7 @@ namespace Hotfix.Standard.UI.Emoji
             {
                 Debug.Log("来几发烟花");
                 GameObject emojiObj = CreateEmojiObj(FireworksObj);
+                if (emojiObj == null) return false;
                 emojiObj.transform.position = new Vector3(0f, 0f, 0f);
                 emojiObj.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
                 Zion.Instance.headTopManager.Show(Player.Instance.hmdTransform, emojiObj, HeadTopShowType.Effect);
@@ -81,6 +84,7 @@ namespace Hotfix.Standard.UI.Emoji
 
         private GameObject CreateEmojiObj(GameObject emojiObj)
         {
+            if (emojiObj == null) return null;
             GameObject obj = GameObject.Instantiate(emojiObj);
             return obj;
         }
