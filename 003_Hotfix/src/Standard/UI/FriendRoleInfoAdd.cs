@@ -106,6 +106,7 @@ namespace Hotfix.Standard.UI
                 case AffrimdCancel:
                     Debug.Log("二次事件取消");
                     CloseOrOpenAffrimCheckRoot(false);
+                    CloseOrOpenDeleteFriendBtn(true);
                     return false;
                 case AffrimdDelete:
                     // The owner's callback runs before the delete is sent to the server.
