@@ -195,9 +195,12 @@ namespace Hotfix.Standard.UI
             Debug.Log(string.Format("[Zion][PreviewGame][DownLoadVideo]~~~当前窗口的宽高为 : {0} :  {1}", Screen.width,
                  Screen.height));
             video_MediaPlayer.Load(playPath);
-            // This yields a bool for one frame and does not wait for READY. The code below runs on
-            // the next frame whatever the player state is.
-            yield return video_MediaPlayer.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.READY;
+            // Waits frame by frame while the player loads; a deselect ends the wait.
+            while (video_MediaPlayer.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.NOT_READY)
+            {
+                if (!selected) yield break;
+                yield return null;
+            }
             Debug.Log("[Zion][PreviewGame][DownLoadVideo]视频ready");
             // Pausing first, then calling PlayOrPauseVideo(true), leaves the buttons showing pause
             // while the video plays.
