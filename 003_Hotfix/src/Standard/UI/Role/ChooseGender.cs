@@ -211,8 +211,8 @@ namespace Hotfix.Standard.UI.Role
                         }
                     }
                     break;
-                // Unlike Start, this branch never hides MBackground. The Man branch likewise
-                // leaves GBackground as it is.
+                // Like Start, this branch hides MBackground. The Man branch likewise
+                // hides GBackground.
                 case "Girl":
                     girl.color = Color.white;
                     man.color = Color.gray;
@@ -220,6 +220,7 @@ namespace Hotfix.Standard.UI.Role
                     mantgl.isOn = false;
                     girltgl.isOn = true;
                     girltgl.transform.Find("GBackground").gameObject.SetActive(true);
+                    mantgl.transform.Find("MBackground").gameObject.SetActive(false);
                     // In cloud-phone mode a gender tap stands in for the hidden Auto button.
                     // select is rewritten so callers see "Auto" instead of "Girl".
                     if (cloudphone)
@@ -239,6 +240,7 @@ namespace Hotfix.Standard.UI.Role
                         girltgl.isOn = false;
                         mantgl.isOn = true;
                         mantgl.transform.Find("MBackground").gameObject.SetActive(true);
+                        girltgl.transform.Find("GBackground").gameObject.SetActive(false);
                         // Same shortcut as the Girl branch: the tap is reported as "Auto".
                         if (cloudphone)
                         {
