@@ -165,8 +165,8 @@ namespace Hotfix.Standard.UI
             loadingImage = BaseMono.ExtralDatas[15].parama.GetComponent<Image>();
             if (DllMain.curPlatform != 1)
             {
-                // headTips and headTipsText stay null on platform 1, so ShowTips, and SendShare
-                // through it, would throw there.
+                // headTips and headTipsText stay null on platform 1, so ShowTips and HieShareTips
+                // skip the tip there.
                 headTips = BaseMono.ExtralDatas[16].parama;
                 headTipsText = headTips.Find("Text").GetComponent<Text>();
                 headTips.gameObject.SetActive(false);
@@ -451,14 +451,17 @@ namespace Hotfix.Standard.UI
         /// </summary>
         public void ShowTips(string content = "")
         {
-            headTips.gameObject.SetActive(true);
-            if (content != "")
+            if (headTips != null)
             {
-                headTipsText.text = content;
-            }
-            else
-            {
-                headTipsText.text = "分享成功";
+                headTips.gameObject.SetActive(true);
+                if (content != "")
+                {
+                    headTipsText.text = content;
+                }
+                else
+                {
+                    headTipsText.text = "分享成功";
+                }
             }
             if (HieTips == null)
             {
@@ -476,7 +479,10 @@ namespace Hotfix.Standard.UI
             // When the timer ends the whole panel closes and is destroyed, whether the tip
             // reported success or failure.
             yield return new WaitForSeconds(3.0f);
-            headTips.gameObject.SetActive(false);
+            if (headTips != null)
+            {
+                headTips.gameObject.SetActive(false);
+            }
             Zion.Instance.uiCanvas.Close(BaseMono.gameObject);
             GameObject.Destroy(BaseMono.gameObject);
         }
