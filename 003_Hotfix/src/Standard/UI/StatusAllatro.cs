@@ -364,6 +364,7 @@ namespace Hotfix.Standard.UI
             // dispatcher keeps calling into a destroyed allatro.
             MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.REQUEST_PERMISSION_RESULT.ToString(), OnPermissionResult, true);
             MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.NOTIFY_MSG.ToString(), OnMarqueeMessage);
+            MessageDispatcher.RemoveListener("openPickShellTip", ShowFirstPickShellAllatro);
         }
 
         /// <summary>
