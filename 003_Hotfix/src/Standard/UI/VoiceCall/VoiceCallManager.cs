@@ -653,7 +653,7 @@ namespace Hotfix.Standard.UI.VoiceCall
             }
 
             // This notice has no id-based name and no friendID entry. When its turn comes in
-            // FriendRequstQueueDeq, ulong.Parse is called on the prefab clone's name.
+            // FriendRequstQueueDeq, the prefab clone's name does not parse as an id.
             var instance = UnityEngine.Object.Instantiate(friendRequestTipsPrefab, addFriend_ScrollViewContent);
             instance.transform.Find("Group/Consent").gameObject.SetActive(false);
             instance.transform.Find("Group/Refuse").gameObject.SetActive(false);
@@ -823,20 +823,20 @@ namespace Hotfix.Standard.UI.VoiceCall
                         friendRequstQueue.Dequeue();
                         continue;
                     }
-                    // Each queued notice is named after the sender's id in FriendRequest, and
-                    // Parse relies on that name being numeric.
-                    var id = ulong.Parse(gameObject.name);
+                    // Friend-request notices are named after the sender's id in FriendRequest.
+                    // Other notices have non-numeric names and are removed on their turn.
+                    var isId = ulong.TryParse(gameObject.name, out ulong id);
                     // A notice stays at the head of the queue until its id has lived 5 seconds in
                     // friendID. Because this breaks instead of skipping, a young notice at the
                     // head also holds back every notice behind it.
-                    if (friendID.TryGetValue(id, out float time) && time < 5)
+                    if (isId && friendID.TryGetValue(id, out float time) && time < 5)
                     {
                         break;
                     }
                     else
                     {
                         friendRequstQueue.Dequeue();
-                        friendID.Remove(id);
+                        if (isId) friendID.Remove(id);
                         UnityEngine.Object.Destroy(gameObject);
                     }
                 }
