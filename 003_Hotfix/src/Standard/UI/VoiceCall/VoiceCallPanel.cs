@@ -144,9 +144,10 @@ namespace Hotfix.Standard.UI.VoiceCall
             {
                 if (!callTime.gameObject.activeSelf)
                 {
-                    // This line needs waitReceive. On the platform-1 small layout it is null, so
-                    // it throws the first time a playing call ticks there.
-                    waitReceive.gameObject.SetActive(false);
+                    if (waitReceive != null)
+                    {
+                        waitReceive.gameObject.SetActive(false);
+                    }
                     callTime.gameObject.SetActive(true);
                 }
             }
@@ -172,12 +173,18 @@ namespace Hotfix.Standard.UI.VoiceCall
             }
             if (isWait)
             {
-                waitReceive.gameObject.SetActive(true);
+                if (waitReceive != null)
+                {
+                    waitReceive.gameObject.SetActive(true);
+                }
                 callTime.gameObject.SetActive(false);
             }
             else
             {
-                waitReceive.gameObject.SetActive(false);
+                if (waitReceive != null)
+                {
+                    waitReceive.gameObject.SetActive(false);
+                }
                 callTime.gameObject.SetActive(true);
             }
         }
