@@ -148,8 +148,8 @@ namespace Hotfix.Standard.BigWorld.DeerApple
         }
 
         /// <summary>
-        /// This steps the deer toward apple_position at move_speed units per fixed step. It turns
-        /// by half of 10 times the angle per fixed step toward the apple, signed by the cross
+        /// This steps the deer toward apple_position at move_speed units per second. It turns
+        /// by half of 10 times the angle per second toward the apple, signed by the cross
         /// product's y.
         /// </summary>
         private void DeerMove()
@@ -160,12 +160,10 @@ namespace Hotfix.Standard.BigWorld.DeerApple
             deer_boxColler.isTrigger = false;
             deer_animator.Play("run");
             Vector3 direction = (apple_position - _deer.position);
-            // Time.fixedDeltaTime is used though this runs from Update, so the speed per frame
-            // does not follow the frame rate.
-            _deer.Translate(direction.normalized * Time.fixedDeltaTime * move_speed, Space.World);
+            _deer.Translate(direction.normalized * Time.deltaTime * move_speed, Space.World);
             float angle = Vector3.Angle(_deer.forward, direction);
             float side = Vector3.Cross(_deer.forward, direction).y >= 0 ? 1 : -1;
-            _deer.Rotate(_deer.transform.up, angle * Time.fixedDeltaTime * 10*0.5f * side, Space.World);
+            _deer.Rotate(_deer.transform.up, angle * Time.deltaTime * 10*0.5f * side, Space.World);
             // Within 2 units counts as arrived. The eat animation plays and the fallen apple
             // object is destroyed.
             if (Vector3.Distance(_deer.position, apple_position) <= 2f)
@@ -201,10 +199,10 @@ namespace Hotfix.Standard.BigWorld.DeerApple
                 deer_boxColler.isTrigger = false;
                 move_end = false;
                 Vector3 direction = (dir - _deer.position);
-                _deer.Translate(direction.normalized * Time.fixedDeltaTime * move_speed, Space.World);
+                _deer.Translate(direction.normalized * Time.deltaTime * move_speed, Space.World);
                 float angle = Vector3.Angle(_deer.forward, direction);
                 float side = Vector3.Cross(_deer.forward, direction).y >= 0 ? 1 : -1;
-                _deer.Rotate(_deer.transform.up, angle * Time.fixedDeltaTime * 10*0.5f * side, Space.World);
+                _deer.Rotate(_deer.transform.up, angle * Time.deltaTime * 10*0.5f * side, Space.World);
             }
             else
             {

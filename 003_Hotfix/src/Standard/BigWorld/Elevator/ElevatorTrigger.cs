@@ -55,9 +55,7 @@ namespace Hotfix.Standard.BigWorld.Elevator
                 // level only releases the player, below moves down.
                 if(local_v3.y > 0)
                 {
-                    // Uses fixedDeltaTime inside Update, so the speed is 16 units per fixed step,
-                    // per frame, and depends on frame rate.
-                    temp_player_parent.Translate(Vector3.up.normalized * Time.fixedDeltaTime * move_speed);
+                    temp_player_parent.Translate(Vector3.up.normalized * Time.deltaTime * move_speed);
                     if (temp_player_parent.localPosition.y >= local_v3.y)
                     {
                         is_transfer = false;
@@ -77,7 +75,7 @@ namespace Hotfix.Standard.BigWorld.Elevator
                 }
                 else
                 {
-                    temp_player_parent.Translate(Vector3.down.normalized * Time.fixedDeltaTime * move_speed);
+                    temp_player_parent.Translate(Vector3.down.normalized * Time.deltaTime * move_speed);
                     if (temp_player_parent.localPosition.y <= local_v3.y)
                     {
                         is_transfer = false;
