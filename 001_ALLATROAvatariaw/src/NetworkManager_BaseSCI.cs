@@ -42,15 +42,17 @@ namespace ALLATRO.Avatariaw
 
         protected virtual IEnumerator StartNetwork()
         {
-            yield return m_downloadRequest.SendWebRequest();
+            // A later call may replace m_downloadRequest while this one is in flight.
+            UnityWebRequest request = m_downloadRequest;
+            yield return request.SendWebRequest();
 
-            if (m_downloadRequest.isNetworkError || m_downloadRequest.isHttpError)
+            if (request.isNetworkError || request.isHttpError)
             {
-                Error = m_downloadRequest.error;
+                Error = request.error;
                 Debug.LogWarning("一句话服务器请求失败：" + Error);
                 yield break;
             }
-            ParseDownload(m_downloadRequest.downloadHandler.data);
+            ParseDownload(request.downloadHandler.data);
         }
 
         protected virtual void ParseDownload(byte[] resultBytes)

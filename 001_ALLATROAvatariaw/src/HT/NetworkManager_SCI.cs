@@ -29,23 +29,14 @@ namespace ALLATRO.Avatariaw.HT
 
         protected void CreateDownloadRequest(WWWForm wwwForm)
         {
-            // A request still in flight is reused rather than replaced, so a second call before it
-            // finishes does not post the new form.
-            if (null == m_downloadRequest || m_downloadRequest.isDone)
-            {
-                m_downloadRequest = UnityWebRequest.Post(DownloadUri.AbsoluteUri, wwwForm);
-            }
-            // Error is cleared even when the existing request is kept, so a stale error from the
-            // last run never survives a new call.
+            // A new request is made for every call, since a sent request cannot be sent again.
+            m_downloadRequest = UnityWebRequest.Post(DownloadUri.AbsoluteUri, wwwForm);
             Error = null;
         }
 
         private void CreateDownloadRequest(Dictionary<string, string> formFields)
         {
-            if (null == m_downloadRequest || m_downloadRequest.isDone)
-            {
-                m_downloadRequest = UnityWebRequest.Post(DownloadUri.AbsoluteUri, formFields);
-            }
+            m_downloadRequest = UnityWebRequest.Post(DownloadUri.AbsoluteUri, formFields);
             Error = null;
         }
 
@@ -79,7 +70,7 @@ namespace ALLATRO.Avatariaw.HT
                 return;
             }
 
-            JsonData data = m_receiveData["data"];
+            JsonData data = m_receiveData.ContainsKey("data") ? m_receiveData["data"] : null;
             if (null == data)
             {
                 Error = "result is empty, ERROR.";
