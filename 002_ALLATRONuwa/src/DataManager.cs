@@ -93,9 +93,8 @@ namespace ALLATRO.Nuwa
                         Directory.CreateDirectory(outFileDirectory);
                     }
                     yield return UnityWebRequestReadLitJsonData(m_uri.AbsoluteUri);
-                    // Writes whatever was downloaded, so after a failed request this may cache an
-                    // empty or error body as the file.
-                    File.WriteAllBytes(m_path, m_request.downloadHandler.data);
+                    // Written only when the read succeeded, so a failed read caches nothing.
+                    if (!m_request.isNetworkError && !m_request.isHttpError) File.WriteAllBytes(m_path, m_request.downloadHandler.data);
                 }
                 else
                 {
