@@ -76,6 +76,9 @@ namespace Hotfix.Standard.BigWorld.Firework
         System.Collections.IEnumerator OnStartWaitTime(Baidu.VR.Zion.RedEnvelopeMsg _redmsg,float waitTime)
         {
             yield return new WaitForSeconds(waitTime);
+            // The scene may have been left while waiting.
+            if (BaseMono == null)
+                yield break;
             particleItem?.OnStartPlayParticle(_redmsg.data.duration, () =>
             {
                 //结束回调
