@@ -484,6 +484,7 @@ namespace Hotfix.Standard.UI.VoiceCall
         {
             if (string.IsNullOrEmpty(path))
             {
+                headSprite = null;
                 SetHeadPortrait(null, phone, true);
                 yield break;
             }
