@@ -68,6 +68,15 @@ namespace Game.Tests.Photos
             PlayerLoop.Run(2.5f);
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(album.Last().file).Take(4));
             Assert.True(panel.transform.Find("ScreenShootIcon").gameObject.activeSelf);
+            // A video stopped during its countdown is not recorded afterwards.
+            foreach (var b in new[] { "Modes/Video", "VideoNode/Record", "VideoNode/Stop" })
+            {
+                panel.transform.Find(b).GetComponent<Button>().onClick.Invoke();
+                PlayerLoop.Run(1);
+            }
+            PlayerLoop.Run(4);
+            Assert.False(panel.transform.Find("BreathLight").gameObject.activeSelf);
+            Assert.Equal("00:00", panel.transform.Find("VideoDuration").GetComponent<Text>().text);
 
             // The in-world camera as the scene places it: the countdown animation calls back at its end, the lens shows
             // the camera's render texture.

@@ -104,7 +104,7 @@ Site
         }
 
         [Fact]
-        public void ATeleportPointGoneBeforeItsCheckMovesNoOne()
+        public void ATeleportPointMovesNoOneOnceGoneAndWhoeverWalksInRangeLater()
         {
             PlayerLoop.Reset();
             var rig = Player.Instance.transform;
@@ -113,6 +113,10 @@ Site
             PlayerLoop.Run(1);
             Assert.Equal(Vector3.zero, rig.position);
             Place(Point);
+            PlayerLoop.Run(1);
+            Assert.Equal(20f, rig.position.z, 3);
+            // A player who walks into range later is moved too.
+            rig.position = Vector3.forward;
             PlayerLoop.Run(1);
             Assert.Equal(20f, rig.position.z, 3);
         }
