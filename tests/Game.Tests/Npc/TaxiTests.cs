@@ -76,6 +76,17 @@ namespace Game.Tests.Npc
             NextWindowTakesItsBackdrop();
         }
 
+        // Walking out before the door has been open for 2 s seats nobody.
+        [Fact]
+        public void W8_LeavingBeforeTheDoorOpensSeatsNobody()
+        {
+            Physics.MoveIn(taxi, player);
+            PlayerLoop.Run(1);
+            Physics.MoveOut(taxi, player);
+            PlayerLoop.Run(2);
+            Assert.Null(Player.Instance.transform.parent);
+        }
+
         // From HostApp, whose mouse laser hangs by the player's camera: the ride fades (the shade under the camera) and
         // drops the player at the stop, where the minimap now centres (200,-10 at its scale).
         [Fact]

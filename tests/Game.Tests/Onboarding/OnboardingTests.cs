@@ -99,10 +99,14 @@ namespace Game.Tests.Onboarding
             Assert.Contains("[Server] scene \"BigWorld\" loading \"Loading\" space 1", newPlayer);
         }
 
+        // Speech heard after a tap on the background (no field selected) writes nowhere and ends the listening.
         [Fact]
         public void O3_SmsLoginCountsDownRefusesAWrongCodeAndSendsNothingForAnEmptyNumber()
         {
+            const string Asr = W + "LoginWindow/Input/";
             var output = Run("--platform 1 --account nobody", "click " + W + "WelcomeSpeechWindow/Login", "wait 3", Balcony, "wait 1",
+                "click " + Login + "PhoneNumberRoot/PhoneNumber", "click " + Asr + "SwitchASR", "click " + W + "LoginWindow/LoginUI/LoginPanel",
+                "say 13800000000", "click " + Login + "PhoneNumberRoot/PhoneNumber", "look " + Asr + "ASR/Listening",
                 "click " + Login + "GetVerifyNumberRoot/GetVerifyNumber", "type " + Login + "PhoneNumberRoot/PhoneNumber 23800000000", "frames 2",
                 "show " + W + "LoginWindow/Tips", "type " + Login + "PhoneNumberRoot/PhoneNumber 13800000000", "frames 2",
                 "click " + Login + "GetVerifyNumberRoot/GetVerifyNumber", "wait 1.5", "show " + Login + "GetVerifyNumberRoot",
@@ -110,6 +114,7 @@ namespace Game.Tests.Onboarding
                 "show " + W + "LoginWindow/Tips", "wait 60", "show " + Login + "GetVerifyNumberRoot",
                 "click " + Login + "GetVerifyNumberRoot/GetVerifyNumber", "wait 1", "type " + Login + "VerifyNumberRoot/VerifyNumber 246802",
                 "frames 2", "click " + Login + "Login", "wait 6");
+            Assert.Contains($"[Look] {Asr}ASR/Listening: hidden", output);
             Assert.Contains("PhoneError/Text: 手机号格式错误", output);
             Assert.True(At(output, "> type " + Login + "PhoneNumberRoot/PhoneNumber 1380") < At(output, "[Server] TransferSMSAuthResponse code 135790"));
             Assert.Contains("GetVerifyNumber/Label: 验证码已发送（59）", output);
