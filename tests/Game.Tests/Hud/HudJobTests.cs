@@ -142,7 +142,8 @@ namespace Game.Tests.Hud
                 "server as 1002 join", "frames 2", "server as 1002 walk 3 3", "point Avatar 小度同学", "click Canvas/Panel/MainUIPanel/HitAvatarBlocker",
                 "frames 3", $"look {pin}/Name", "look Avatar 小度同学/PlayerCollider/circular", $"click {pin}/AddFriend", "frames 3",
                 $"look {pin}/SentAddFriend", $"click {pin}/Mute", $"look {pin}/Unmute", "wait 13.5", $"look {pin}", "wait 1.5", $"look {pin}",
-                "look Avatar 小度同学/PlayerCollider/circular");
+                "look Avatar 小度同学/PlayerCollider/circular", "click Canvas/Panel/MainUIPanel/HitAvatarBlocker", "wait 3",
+                "click Canvas/Panel/MainUIPanel/HitAvatarBlocker", "wait 3.5", $"look {pin}");
 
             Assert.EndsWith("shown \"Avatar 小度同学\"", Look(output, pin + "/Name"));
             // The halo marks the avatar while its panel shows, and goes with it.
@@ -152,8 +153,8 @@ namespace Game.Tests.Hud
             // The other player is muted, not the own microphone.
             Assert.Single(HostAppRun.Lines(output, "[Rtc] 1002 muted"));
             Assert.EndsWith("shown", Look(output, pin + "/Unmute"));
-            // 5 s, and 5 more for each button used.
-            Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Lines(output, "[Look] " + pin + ":").Select(l => l.Split(' ').Last()));
+            // 5 s, and 5 more for each button used; a new tap starts the 5 s again.
+            Assert.Equal(new[] { "shown", "hidden", "shown" }, HostAppRun.Lines(output, "[Look] " + pin + ":").Select(l => l.Split(' ').Last()));
         }
 
         [Fact]

@@ -154,6 +154,19 @@ namespace Game.Tests.Onboarding
             Assert.Contains("Xiaodu/XiaoduGuide: 按Q键唤醒小度", desktop);
             Assert.Contains("[Server] scene \"BigWorld\" loading \"Loading\" space 1", desktop);
 
+            // On the second desktop by the mouse: the look step's Next shows the zoom step, whose Next shows the walk;
+            // closing the guide leaves one settings hint under the status bar.
+            const string Mouse = Guide + "Look/MouseGuide/";
+            var mouse = Run("--platform 5 --account newcomer", Then(ToThePact("新人甲", "Confirm"),
+                "click " + W + "PactWindow/Consent", "frames 2", "click " + W + "PactWindow/Sign", "wait 2",
+                "click " + W + "BeginnerGuideWindow1/Next", "wait 2.5", "key Return", "key Mouse1", "wait 2.5",
+                "click " + Mouse + "MouseRightBtnGuide/NextButton", "look " + Mouse + "MouseScrollBtnGuide", "axis Mouse ScrollWheel 1", "wait 2.5",
+                "click " + Mouse + "MouseScrollBtnGuide/NextButton", "look " + Guide + "Move", "click " + Guide + "Move/WASDGuide/CloseButton", "wait 1",
+                "show Canvas/Panel/MainUIPanel/StatusAllatro"));
+            Assert.Equal(new[] { "shown" }, Looks(mouse, Mouse + "MouseScrollBtnGuide"));
+            Assert.Equal(new[] { "shown" }, Looks(mouse, Guide + "Move"));
+            Assert.Single(Lines(mouse, "StatusAllatro/TopRight/SettingsPart(Clone)"));
+
             var headset = Run("--platform 1 --account newcomer", Then(ToThePact("新人乙", "Auto"),
                 "click " + W + "PactWindow/Select", "frames 2", "click " + W + "PactWindow/Sign", "wait 2",
                 "click " + W + "BeginnerGuideWindow1/Next", "wait 1", "click " + Guide + "Skip", "wait 1",
