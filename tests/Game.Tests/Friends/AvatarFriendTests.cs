@@ -114,5 +114,19 @@ namespace Game.Tests.Friends
             Click();
             Assert.True(PlayerLoop.RunUntil(() => Shows("Apply"), 2));
         }
+
+        // On the desktop, from HostApp: the head-top tags follow the third-person camera each frame.
+        [Fact]
+        public void H8_OnTheDesktop_AClickedAvatarsPanelSitsOverItsHead_WithoutAnException()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"avatar{System.Environment.ProcessId}.prefab");
+            System.IO.File.WriteAllText(file, "AvatarA\n  : Transform localPosition=0,1,4\n  : BoxCollider\n  : NetworkAvatar Id=1002\n  : TeleportEventListener\n  : Highlighter\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.FriendMutualComponent\n");
+            const string Panel = "NameManager/Namecanvas/NameRoot/ApplyforFriendPanel";
+
+            string output = HostAppRun.Run("--platform 4", "place " + file, "point AvatarA", "mouse down", "mouse up", "wait 1", "look " + Panel);
+
+            Assert.Empty(HostAppRun.Lines(output, "[Exception]"));
+            Assert.EndsWith(": shown at 0.6,2.5", HostAppRun.Lines(output, "[Look] " + Panel).Single());
+        }
     }
 }

@@ -38,6 +38,12 @@ namespace Game.Tests.Settings
             World.Click(badge, "");
             PlayerLoop.Step(2);
             Assert.False(World.Find(badge, "New").activeSelf || World.Find(tabs.GetChild(0).gameObject, "Read").activeSelf);
+            // Used up, the badge leaves the list, and the shells that stay are selected and used as before.
+            World.Click(badge, "More");
+            PlayerLoop.Step(1);
+            World.Click(badge, "UseBtns/Use");
+            PlayerLoop.Step(1);
+            Assert.Equal(new[] { "贝壳" }, Names(lists.GetChild(0).gameObject));
             var shells = content.GetChild(0).gameObject;
             World.Click(shells, "");
             PlayerLoop.Step(2);
