@@ -6,7 +6,7 @@ using static Game.Tests.HostAppRun;
 
 namespace Game.Tests.Avatar
 {
-    // O10 and O11 from HostApp, through the NewPlayer scene's Balcony (placed as the scene holds it): the avatar editor,
+    // From HostApp, through the NewPlayer scene's Balcony (placed as the scene holds it): the avatar editor,
     // and the one-sentence window against the avatar service stand-in, each ending in the role update on the server.
     public class AvatarTests
     {
@@ -18,7 +18,7 @@ namespace Game.Tests.Avatar
             { Balcony, "wait 1", "type " + W + "CreateNameWindow/Input " + name, "click " + W + "CreateNameWindow/Next", "wait 1" }.Concat(then).ToArray();
 
         [Fact]
-        public void O10_EditorTabsPartsIconsAndSkinAreStored_IconZeroRemovesGlassesButNotHair()
+        public void EditorTabsPartsIconsAndSkinAreStored_IconZeroRemovesGlassesButNotHair()
         {
             var output = Run("--platform 4 --account newcomer", Named("新人乙",
                 "click " + W + "ChooseGenderWindow/Girl", "click " + W + "ChooseGenderWindow/Confirm", "wait 2",
@@ -40,7 +40,7 @@ namespace Game.Tests.Avatar
         }
 
         [Fact]
-        public void O11_ASentenceGivesGenderPartsAndFace_NothingHeardOrNotUnderstoodShowsTheTipAndSendsNoAvatar()
+        public void ASentenceGivesGenderPartsAndFace_NothingHeardOrNotUnderstoodShowsTheTipAndSendsNoAvatar()
         {
             var output = Run("--platform 2 --account newcomer", Named("新人甲",
                 "click " + W + "ChooseGenderWindow/OneWordCreate", "wait 2",
@@ -63,7 +63,7 @@ namespace Game.Tests.Avatar
         }
 
         [Fact]
-        public void O11_O12_OnTheHeadsetASentenceAfterGoingBackToTheAutoChoiceStillReachesTheEditor()
+        public void OnTheHeadsetASentenceAfterGoingBackToTheAutoChoiceStillReachesTheEditor()
         {
             // "自己捏脸" in the one-sentence window goes back to the gender window; a second try by sentence goes on to the
             // editor, in the NewPlayer scene and in the settings' redo wizard (the bracelet's role button opens it).

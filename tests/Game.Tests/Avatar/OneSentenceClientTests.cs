@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Avatar
 {
-    // A1: the one-sentence client (001's XS NetworkManager_SCI through the concrete NetworkManager_SCI) against the
+    // The one-sentence client (001's XS NetworkManager_SCI through the concrete NetworkManager_SCI) against the
     // avatar service stand-in: the sentence goes out in the Base64 envelope, the reply comes back parsed.
     public class OneSentenceClientTests
     {
@@ -27,7 +27,7 @@ namespace Game.Tests.Avatar
         }
 
         [Fact]
-        public void A1_SentenceGivesGenderPartsAndFace_AnEditKeepsTheRest_AStoppedServiceIsAnError()
+        public void SentenceGivesGenderPartsAndFace_AnEditKeepsTheRest_AStoppedServiceIsAnError()
         {
             PlayerLoop.Reset();
             var service = AvatarService.Start();

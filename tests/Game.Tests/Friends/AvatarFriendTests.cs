@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Game.Tests.Friends
 {
-    // H8 in-process on the headset: the program started into the big world, another player's avatar placed as the
+    // In-process on the headset: the program started into the big world, another player's avatar placed as the
     // main app puts it in the space (FriendMutualComponent with its pointer listener and highlight), and the
     // headset's mouse laser pointing at it: hover → the friend panel over its head → apply → (accepted) → delete.
     public class AvatarFriendTests : System.IDisposable
@@ -37,7 +37,7 @@ namespace Game.Tests.Friends
         }
 
         [Fact]
-        public void H8_HoverAnAvatar_ApplyFromItsPanel_DeleteTheFriendItBecame()
+        public void HoverAnAvatar_ApplyFromItsPanel_DeleteTheFriendItBecame()
         {
             PlayerLoop.Reset();
             // As a fresh load of the hot-fix would: the friend hub listens anew (the reset dropped its listener), and the
@@ -117,7 +117,7 @@ namespace Game.Tests.Friends
 
         // On the desktop, from HostApp: the head-top tags follow the third-person camera each frame.
         [Fact]
-        public void H8_OnTheDesktop_AClickedAvatarsPanelSitsOverItsHead_WithoutAnException()
+        public void OnTheDesktop_AClickedAvatarsPanelSitsOverItsHead_WithoutAnException()
         {
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"avatar{System.Environment.ProcessId}.prefab");
             System.IO.File.WriteAllText(file, "AvatarA\n  : Transform localPosition=0,1,4\n  : BoxCollider\n  : NetworkAvatar Id=1002\n  : TeleportEventListener\n  : Highlighter\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.FriendMutualComponent\n");

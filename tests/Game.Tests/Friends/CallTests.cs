@@ -4,14 +4,14 @@ using static Game.Tests.HostAppRun;
 
 namespace Game.Tests.Friends
 {
-    // H9 and H10 from HostApp: voice calls on the headset (PhoneListenerManager, BraceletCallPanel, the call views) and on
+    // From HostApp: voice calls on the headset (PhoneListenerManager, BraceletCallPanel, the call views) and on
     // a desktop (VoiceCallManager on the HUD: call prompt, call views, friend-request notices and the reply tip).
     public class CallTests
     {
         const string Ring = "Player/LeftHand/Bracelet/PupWindowParent/BraceletCallPanel";
 
         [Fact]
-        public void H9_HeadsetCallRingsIsAnsweredTimedSwitchedAndHungUp_ASecondCallTimesFromZero_ACallIsRefused()
+        public void HeadsetCallRingsIsAnsweredTimedSwitchedAndHungUp_ASecondCallTimesFromZero_ACallIsRefused()
         {
             var output = Run("--platform 1",
                 "server as 1002 call 1001", "wait 1", "show " + Ring, "click " + Ring + "/Answer", "wait 3", "show Canvas",
@@ -39,7 +39,7 @@ namespace Game.Tests.Friends
         }
 
         [Fact]
-        public void H7_ACallFromTheHeadsetFriendWindowShowsOneTimedView_MinimizedOneMiniView_TheFriendsHangUpClosesBoth()
+        public void ACallFromTheHeadsetFriendWindowShowsOneTimedView_MinimizedOneMiniView_TheFriendsHangUpClosesBoth()
         {
             const string B = "Player/LeftHand/Bracelet/PupWindowParent/";
             var output = Run("--platform 1",
@@ -54,7 +54,7 @@ namespace Game.Tests.Friends
         }
 
         [Fact]
-        public void H10_DesktopNoticesAndReplyTip_CallAnsweredTimedSwitched_ASecondCallDeclinedKeepsTheFirst()
+        public void DesktopNoticesAndReplyTip_CallAnsweredTimedSwitched_ASecondCallDeclinedKeepsTheFirst()
         {
             const string notices = "Canvas/Tips/FriendRequest/AddFriend_ScrollView/Content/1002/Group/", prompt = "Canvas/Tips/VoiceCallRequest";
             const string friends = "Canvas/Window/FriendPanel/", add = friends + "AddRoot/";

@@ -6,13 +6,13 @@ using static Game.Tests.HostAppRun;
 
 namespace Game.Tests.Friends
 {
-    // H6 and H7 from HostApp: the friends window on a desktop (FriendPanel, opened from the HUD menu) and on the
+    // From HostApp: the friends window on a desktop (FriendPanel, opened from the HUD menu) and on the
     // headset (VRFriendPanel, placed from its view as the bracelet menu's load would build it), against the
     // friends area of the game-server stand-in; `server as ROLE` lines are the other players.
     public class FriendPanelTests
     {
         [Fact]
-        public void H6_DesktopListRequestsSearchAddCallDelete()
+        public void DesktopListRequestsSearchAddCallDelete()
         {
             const string p = "Canvas/Window/FriendPanel/", add = p + "AddRoot/", menu = "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Friend";
             var output = Run("--platform 4",
@@ -55,7 +55,7 @@ namespace Game.Tests.Friends
         }
 
         [Fact]
-        public void H7_HeadsetListDeleteSearchAddRequestsCall()
+        public void HeadsetListDeleteSearchAddRequestsCall()
         {
             const string p = "FriendPanel/", add = p + "AddPage/";
             var output = Run("--platform 1",
@@ -90,7 +90,7 @@ namespace Game.Tests.Friends
         }
 
         [Fact]
-        public void H7_ARefusedCallOpensNoCallPage_LoggedOutTheListsFailQuietly()
+        public void ARefusedCallOpensNoCallPage_LoggedOutTheListsFailQuietly()
         {
             const string p = "FriendPanel/";
             string view = Path.Combine(AppContext.BaseDirectory, "Assets", "VR", "UI", "FriendPanel.prefab");

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests.Hud
 {
-    // The HUD, its notices, the avatar panel and the invite-code gate, run from HostApp (H1, H3, H4, H5, S5).
+    // The HUD, its notices, the avatar panel and the invite-code gate, run from HostApp.
     public class HudJobTests
     {
         const string Bar = "Canvas/Panel/MainUIPanel/StatusAllatro/TopRight/";
@@ -18,7 +18,7 @@ namespace Game.Tests.Hud
         static string Look(string output, string path) => HostAppRun.Lines(output, "[Look] " + path + ":").Single();
 
         [Fact]
-        public void H1_ClockLatencyAndMicrophoneWithItsPermission()
+        public void ClockLatencyAndMicrophoneWithItsPermission()
         {
             // On a phone, where the camera panel hides the HUD while it shows.
             var output = HostAppRun.Run("--platform 2",
@@ -40,7 +40,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H1_BanCountsDownAndKeepsTheMicrophoneShut()
+        public void BanCountsDownAndKeepsTheMicrophoneShut()
         {
             var data = JObject.Parse(File.ReadAllText(GameServer.DefaultDataFile));
             data["hud"]["bans"] = new JObject { ["1001"] = 3725 };
@@ -60,7 +60,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H1_MenuButtonsOpenTheirWindows()
+        public void MenuButtonsOpenTheirWindows()
         {
             const string settings = "Canvas/Window/SettingsWindow/";
             var output = HostAppRun.Run("--platform 4",
@@ -82,7 +82,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H1_OnAPhoneTheBackpackIsTheHostsCouponCentre_AGuestsInvitationItsLoginPage()
+        public void OnAPhoneTheBackpackIsTheHostsCouponCentre_AGuestsInvitationItsLoginPage()
         {
             var output = HostAppRun.Run("--platform 2 --account nobody", "click Canvas/Window/WelcomeSpeechWindow/LookAround", "wait 8",
                 $"click {Menu}Backpack", "wait 1", $"click {Dialog}Confirm", "wait 1", "server qrlogin explorer", "wait 10", $"click {Menu}Backpack", "wait 1");
@@ -93,7 +93,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H3_MapActivityNoticeScrollsOnTheBarAndPopsUpOnTheBracelet()
+        public void MapActivityNoticeScrollsOnTheBarAndPopsUpOnTheBracelet()
         {
             const string marquee = "Canvas/Panel/MainUIPanel/StatusAllatro/Marquee";
             var output = HostAppRun.Run("--platform 4",
@@ -112,7 +112,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H3_MarqueeRowsLiveTheirOwnTimeNotItSquared()
+        public void MarqueeRowsLiveTheirOwnTimeNotItSquared()
         {
             // Three rows at once: the last one's timer ends 7.2 + 3 × 10 s later (not 7.2 + 3 × 30 s), so it no
             // longer clears a notice that comes a minute later.
@@ -125,7 +125,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H4_EmojiShowsOverTheHeadForFiveSeconds()
+        public void EmojiShowsOverTheHeadForFiveSeconds()
         {
             var output = HostAppRun.Run("--platform 4",
                 $"click {Menu}Emoji", "frames 12", "click Canvas/Panel/EmojiPanel/Emojis/Love", "frames 2",
@@ -135,7 +135,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H5_TapAnAvatar_AddAsFriend_MuteIt_ThePanelHides()
+        public void TapAnAvatar_AddAsFriend_MuteIt_ThePanelHides()
         {
             const string pin = "Canvas/Panel/MainUIPanel/AvatarMutePin";
             var output = HostAppRun.Run("--platform 4",
@@ -158,7 +158,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H5_AGuestsTapOnAnAvatarInvitesToLogIn_ALaterTapOnNothingDoesNot()
+        public void AGuestsTapOnAnAvatarInvitesToLogIn_ALaterTapOnNothingDoesNot()
         {
             var output = HostAppRun.Run("--platform 4 --account nobody",
                 "click Canvas/Window/WelcomeSpeechWindow/LookAround", "wait 8", "server as 1002 join", "frames 2", "server as 1002 walk 3 3",
@@ -169,7 +169,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void S5_InviteCodeIsRefusedAndBackQuits()
+        public void InviteCodeIsRefusedAndBackQuits()
         {
             const string panel = "Canvas/Window/InviteCodePanel/";
             var output = HostAppRun.Run("--platform 4 --account invitee",

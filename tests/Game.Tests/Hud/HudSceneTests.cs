@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Game.Tests.Hud
 {
-    // The toast and the UI stack (H2), the Xiaodu tags (H18) and HUD parts that a scene or a test builds.
+    // The toast and the UI stack, the Xiaodu tags and HUD parts that a scene or a test builds.
     public class HudSceneTests
     {
         // The hot-fix's start as far as the HUD needs it: the canvas, the name tags and the config tables.
@@ -41,7 +41,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H2_ToastShowsAndGoes_CanvasStacksPanelsAndWindows()
+        public void ToastShowsAndGoes_CanvasStacksPanelsAndWindows()
         {
             Boot(4);
             Tips.ShowTips("恭喜你!    贝壳+1");
@@ -82,7 +82,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H18_PlaceTagsAreReportedEveryTwoSeconds()
+        public void PlaceTagsAreReportedEveryTwoSeconds()
         {
             Boot(4);
             TagManager(new Vector3(5, 0, 45));
@@ -96,7 +96,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H18_WithoutTagsOnlyTheCommonTagIsReportedEveryTwoSeconds()
+        public void WithoutTagsOnlyTheCommonTagIsReportedEveryTwoSeconds()
         {
             Boot(4);
             XiaoDuTags.items.Clear();
@@ -110,7 +110,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H1_BadgesCountAgainAfterTheirReset()
+        public void BadgesCountAgainAfterTheirReset()
         {
             Boot(4);
             Object.Instantiate(AssetDatabaseFiles.Load<GameObject>("UI/MainUIPanel.prefab"));
@@ -127,7 +127,7 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void H3_VRMarqueeListenerSkipsThePopupRightAfterTheServersMessage()
+        public void VRMarqueeListenerSkipsThePopupRightAfterTheServersMessage()
         {
             Boot(1);
             var listener = new GameObject("MarqueeListenerManager");

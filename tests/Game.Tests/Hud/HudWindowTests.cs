@@ -18,7 +18,7 @@ using static Game.Tests.Hud.HudSceneTests;
 
 namespace Game.Tests.Hud
 {
-    // H19: the windows and steps that nothing in the code opens each do their one job once built and opened.
+    // The windows and steps that nothing in the code opens each do their one job once built and opened.
     public class HudWindowTests
     {
         static Button Confirm() => GameObject.Find("Canvas(Clone)/Window/ServiceRetaining(Clone)/Confirm").GetComponent<Button>();

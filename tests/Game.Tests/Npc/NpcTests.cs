@@ -44,7 +44,7 @@ Npc{id}
         static string Bubble(GameObject npc) => npc.transform.Find("MoveNPC/BubbleDialog").GetComponentInChildren<Text>().text;
 
         [Fact]
-        public void W1_ConfigNpcsGetTheirBubblesNameSpinPathAndOrca()
+        public void ConfigNpcsGetTheirBubblesNameSpinPathAndOrca()
         {
             NpcScene.Boot();
             var player = Player.Instance.transform;
@@ -82,7 +82,7 @@ Npc{id}
         }
     
         [Fact]
-        public void W2_WebNpcOpensItsPage_PostersCountVoteAndCancelOnTheirOwnVotes()
+        public void WebNpcOpensItsPage_PostersCountVoteAndCancelOnTheirOwnVotes()
         {
             NpcScene.Boot();
             using var service = VoteService.Start();
@@ -116,7 +116,7 @@ Npc{id}
         }
 
         [Fact]
-        public void W2_TeleportNpcShowsTheNoticeOffItsPlatforms_ElseItsRequestTransfers()
+        public void TeleportNpcShowsTheNoticeOffItsPlatforms_ElseItsRequestTransfers()
         {
             NpcScene.Boot();
             var player = Player.Instance.gameObject.AddComponent<CapsuleCollider>();
@@ -143,7 +143,7 @@ Npc{id}
         static int Tips() => Object.FindObjectsOfType<Transform>().Count(t => t.name == "MeetingTips(Clone)");
 
         [Fact]
-        public void W3_MeetingGuideOpensTheHallWindow_AHallLaterOnIsRefused_TheOpenHallTransfers()
+        public void MeetingGuideOpensTheHallWindow_AHallLaterOnIsRefused_TheOpenHallTransfers()
         {
             NpcScene.Boot();
             var player = Player.Instance.gameObject.AddComponent<CapsuleCollider>();
@@ -167,7 +167,7 @@ Npc{id}
         }
 
         [Fact]
-        public void W3_EachRefusedMainHallTransferShowsOneTip()
+        public void EachRefusedMainHallTransferShowsOneTip()
         {
             NpcScene.Boot();
             var player = Player.Instance.gameObject.AddComponent<CapsuleCollider>();

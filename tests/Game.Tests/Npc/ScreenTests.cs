@@ -10,11 +10,11 @@ using Xunit;
 
 namespace Game.Tests.Npc
 {
-    // W4: the networked curved screen, and the hall's conference script played by the meeting video's time.
+    // The networked curved screen, and the hall's conference script played by the meeting video's time.
     public class ScreenTests
     {
         [Fact]
-        public void W4_MediaVarsPutAnImageOrAVideoOnTheCurvedScreen()
+        public void MediaVarsPutAnImageOrAVideoOnTheCurvedScreen()
         {
             NpcScene.Boot();
             var png = Path.Combine(Path.GetTempPath(), $"npc-screen{Environment.ProcessId}.png");
@@ -42,7 +42,7 @@ namespace Game.Tests.Npc
         }
 
         [Fact]
-        public void W4_TheConferenceScriptRunsItsAnimationsByTheMeetingVideosTime()
+        public void TheConferenceScriptRunsItsAnimationsByTheMeetingVideosTime()
         {
             NpcScene.Boot();
             var hall = PrefabFile.Parse(@"

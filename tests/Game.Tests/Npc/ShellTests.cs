@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Game.Tests.Npc
 {
-    // W9: shells as the scene places them, the hand's shell count, another player's avatar, and the event's notice.
+    // Shells as the scene places them, the hand's shell count, another player's avatar, and the event's notice.
     public class ShellTests
     {
         static GameObject Shell(int id, Vector3 at) => PrefabFile.Parse($@"
@@ -33,7 +33,7 @@ Shell{id}
         static Transform Flying() => Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "Baidu_Ani(Clone)" && t.gameObject.activeSelf);
 
         [Fact]
-        public void W9_APickCountsOneWithItsTip_AgainItIsAlreadyPicked_ARemotePickFliesToThatAvatar()
+        public void APickCountsOneWithItsTip_AgainItIsAlreadyPicked_ARemotePickFliesToThatAvatar()
         {
             NpcScene.Boot();
             PickShellManager._instance = null;
@@ -86,7 +86,7 @@ Avatar1002
         }
 
         [Fact]
-        public void W9_ShellNoticeShowsItsTextsAndOpensTheRules()
+        public void ShellNoticeShowsItsTextsAndOpensTheRules()
         {
             NpcScene.Boot();
             GameObject notice = null;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests.Npc
 {
-    // W8: the robotaxi at the TechnologyCenter stop, placed under a road object off the origin as the scene does.
+    // The robotaxi at the TechnologyCenter stop, placed under a road object off the origin as the scene does.
     public class TaxiTests
     {
         static readonly string Scene = Path.Combine(AppContext.BaseDirectory, "Npc", "Scenes", "Taxi.prefab");
@@ -40,7 +40,7 @@ namespace Game.Tests.Npc
         static void Click(Transform window, string path) => window.Find(path).GetComponent<Button>().onClick.Invoke();
 
         [Fact]
-        public void W8_BoardChooseAStopRideAndGetDroppedThere_TheNextRideFadesToo()
+        public void BoardChooseAStopRideAndGetDroppedThere_TheNextRideFadesToo()
         {
             foreach (var (stop, at) in new[] { ("DigitalIPStreet", new Vector3(200, -0.5f, -10)), ("HomeOfCreators", new Vector3(10, -0.5f, 190)) })
             {
@@ -67,7 +67,7 @@ namespace Game.Tests.Npc
         }
 
         [Fact]
-        public void W8_CancelGetsOut()
+        public void CancelGetsOut()
         {
             Click(Board(), "Cancel");
             Assert.True(Ride(() => Player.Instance.transform.parent == null, 1));
@@ -78,7 +78,7 @@ namespace Game.Tests.Npc
 
         // Walking out before the door has been open for 2 s seats nobody.
         [Fact]
-        public void W8_LeavingBeforeTheDoorOpensSeatsNobody()
+        public void LeavingBeforeTheDoorOpensSeatsNobody()
         {
             Physics.MoveIn(taxi, player);
             PlayerLoop.Run(1);
@@ -90,7 +90,7 @@ namespace Game.Tests.Npc
         // From HostApp, whose mouse laser hangs by the player's camera: the ride fades (the shade under the camera) and
         // drops the player at the stop, where the minimap now centres (200,-10 at its scale).
         [Fact]
-        public void W8_FromHostAppTheRideFadesAndDropsThePlayerAtTheStop()
+        public void FromHostAppTheRideFadesAndDropsThePlayerAtTheStop()
         {
             const string Window = "Canvas/Window/TaxiGetOnWindow/", Shade = "Road/Taxi/Seat/Player/ThirdCamera/CameraShade/Shade";
             var output = HostAppRun.Run("--platform 4", "place " + Scene, "frames 1", "enter Road/Taxi", "wait 2.5",

@@ -13,9 +13,9 @@ using Xunit;
 
 namespace Game.Tests.Onboarding
 {
-    // In-process once the UI canvas is up. O6: the tutorial steps that Balcony yields (CheckGuide1/2/XiaoduComplete), on
+    // In-process once the UI canvas is up: the tutorial steps that Balcony yields (CheckGuide1/2/XiaoduComplete), on
     // the VR headset, a phone and a desktop, and the "Course" mark that keeps a finished tutorial from showing again.
-    // O9: the automatic avatar preview that Balcony's AutoCreateEdit opens.
+    // And the automatic avatar preview that Balcony's AutoCreateEdit opens.
     public class InProcessTests
     {
         const string W = "Canvas(Clone)/Window/";
@@ -45,7 +45,7 @@ namespace Game.Tests.Onboarding
         static bool Done(CustomYieldInstruction step) => PlayerLoop.RunUntil(() => !step.keepWaiting, 10);
 
         [Fact]
-        public void O6_TutorialsOnTheHeadsetThePhoneAndTheDesktop()
+        public void TutorialsOnTheHeadsetThePhoneAndTheDesktop()
         {
             try
             {
@@ -115,7 +115,7 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
-        public void O9_ThePreviewSwitchesStyleTurnsAndFramesHalfOrFull()
+        public void ThePreviewSwitchesStyleTurnsAndFramesHalfOrFull()
         {
             var models = AvatarModelManager.Instance;
             try

@@ -8,7 +8,7 @@ using static Game.Tests.HostAppRun;
 
 namespace Game.Tests.Onboarding
 {
-    // O1–O9, O13 from HostApp: the welcome window, guest mode, the logins, and the Balcony flow of the NewPlayer scene
+    // From HostApp: the welcome window, guest mode, the logins, and the Balcony flow of the NewPlayer scene
     // (its Balcony object is placed with HostApp's `place` line, as the scene would hold it).
     public class OnboardingTests
     {
@@ -33,7 +33,7 @@ namespace Game.Tests.Onboarding
         static string[] Then(string[] first, params string[] more) => first.Concat(more).ToArray();
 
         [Fact]
-        public void O1_WelcomeLogsInThroughTheQrPage_OrLooksAroundAsAGuest_AsTheLoginWindowsVisitorButtonDoes()
+        public void WelcomeLogsInThroughTheQrPage_OrLooksAroundAsAGuest_AsTheLoginWindowsVisitorButtonDoes()
         {
             var login = Run("--platform 4 --account nobody", "show " + W + "WelcomeSpeechWindow/Text", "click " + W + "WelcomeSpeechWindow/Login", "wait 3", Balcony, "wait 1",
                 "show " + W + "LoginWindow", "server qrlogin invitee", "wait 2", "server qrlogin newcomer", "wait 2", "show " + Name + "Title");
@@ -56,7 +56,7 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
-        public void O2_AGuestsControllerButtonOpensTheInvitation_LoginEndsGuestMode()
+        public void AGuestsControllerButtonOpensTheInvitation_LoginEndsGuestMode()
         {
             var output = Run("--platform 1 --account nobody --build develop", "click " + W + "WelcomeSpeechWindow/LookAround", "wait 8",
                 Balcony, "wait 2", "button ABtn", "wait 1", "click " + W + "ServiceRetaining/Confirm", "wait 1", "click " + Login + "Visitor", "wait 8",
@@ -71,7 +71,7 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
-        public void O2_AGuestsLoginRestartsIntoTheAccount_ItsWorldOrItsNewPlayerScene()
+        public void AGuestsLoginRestartsIntoTheAccount_ItsWorldOrItsNewPlayerScene()
         {
             const string Bar = "Canvas/Panel/MainUIPanel/StatusAllatro/TopRight/";
             var world = Run("--platform 4 --account nobody", "click " + W + "WelcomeSpeechWindow/LookAround", "wait 8", "click " + Bar + "MicMuted",
@@ -101,7 +101,7 @@ namespace Game.Tests.Onboarding
 
         // Speech heard after a tap on the background (no field selected) writes nowhere and ends the listening.
         [Fact]
-        public void O3_SmsLoginCountsDownRefusesAWrongCodeAndSendsNothingForAnEmptyNumber()
+        public void SmsLoginCountsDownRefusesAWrongCodeAndSendsNothingForAnEmptyNumber()
         {
             const string Asr = W + "LoginWindow/Input/";
             var output = Run("--platform 1 --account nobody", "click " + W + "WelcomeSpeechWindow/Login", "wait 3", Balcony, "wait 1",
@@ -126,7 +126,7 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
-        public void O4_TheIntroAsksForPrivacyThenWelcomes_RefusingTwiceQuits()
+        public void TheIntroAsksForPrivacyThenWelcomes_RefusingTwiceQuits()
         {
             var agreed = Run("--platform 4", Intro, "wait 2", "click " + W + "PrivacyProtection/Disagree", "wait 1",
                 "click " + W + "ServiceRetaining/Confirm", "click " + W + "PrivacyProtection/Agree", "wait 3",
@@ -140,7 +140,7 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
-        public void O5_FromNoRoleToTheWorld_OnTheDesktopAndTheHeadset_ADevelopBuildListsTheSpacesAndLogsOut()
+        public void FromNoRoleToTheWorld_OnTheDesktopAndTheHeadset_ADevelopBuildListsTheSpacesAndLogsOut()
         {
             const string Guide = W + "BeginnerGuideWindow2/";
             var desktop = Run("--platform 4 --account newcomer", Then(ToThePact("新人甲", "Confirm"),
@@ -183,7 +183,7 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
-        public void O8_ReturnGoesBackToTheName_APhotoNeedsTheCameraNotice()
+        public void ReturnGoesBackToTheName_APhotoNeedsTheCameraNotice()
         {
             const string G = W + "ChooseGenderWindow/";
             var output = Run("--platform 1 --account newcomer", Balcony, "wait 1", "type " + Name + "Input 新人丙", "click " + Name + "Next", "wait 1",
@@ -198,9 +198,9 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
-        public void O7_CreateNameSendsOnlyAValidFreeName()
+        public void CreateNameSendsOnlyAValidFreeName()
         {
-            // On the second desktop (the other platforms name their role in O5, O10, O13).
+            // On the second desktop (the other platforms name their role in the other tests).
             var output = Run("--platform 5 --account newcomer", Balcony, "wait 1",
                 "type " + Name + "Input a b", "click " + Name + "Next", "type " + Name + "Input", "click " + Name + "Next", "wait 1",
                 "show " + Name + "Tips", "type " + Name + "Input 小度同学", "click " + Name + "Next", "wait 1", "show " + Name + "Tips",
@@ -214,7 +214,7 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
-        public void O7_AFirstTimeGuestsTakenNameIsRegenerated()
+        public void AFirstTimeGuestsTakenNameIsRegenerated()
         {
             // Without the device's guest account the guest has no role; the name it is offered is still the old guest
             // role's, so the server refuses it.
@@ -230,7 +230,7 @@ namespace Game.Tests.Onboarding
         }
 
         [Fact]
-        public void O13_TheSignatureNeedsConsentAndANameWithoutSpaces()
+        public void TheSignatureNeedsConsentAndANameWithoutSpaces()
         {
             const string P = W + "PactWindow/";
             var output = Run("--platform 4 --account newcomer", Then(ToThePact("新人甲", "Confirm"),

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Parts
 {
-    // A3 face-bone shaping and A4 part swap and colour (002 FigureObject, FigurePoint, FigureMeshPart).
+    // Face-bone shaping and part swap and colour (002 FigureObject, FigurePoint, FigureMeshPart).
     public class FigureTests
     {
         const string Skeleton = @"

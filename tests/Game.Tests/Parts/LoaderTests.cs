@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Parts
 {
-    // A5 loaders and data, timers and the event bus (002).
+    // Loaders and data, timers and the event bus (002).
     public class LoaderTests : IDisposable
     {
         static readonly string Data = Path.Combine(AppContext.BaseDirectory, "Parts", "Data");

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.Parts
 {
-    // A6 toggle grid (002 ToggleItemManager): the smallest subclass a caller would write.
+    // Toggle grid (002 ToggleItemManager): the smallest subclass a caller would write.
     public class ToggleGridTests
     {
         class Tab : ToggleItem

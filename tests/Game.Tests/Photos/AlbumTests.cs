@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests.Photos
 {
-    // H11: the album on a phone lists the own photos and pages on scroll, deletes and saves a multi-selection,
+    // The album on a phone lists the own photos and pages on scroll, deletes and saves a multi-selection,
     // previews with next/prev; the friends' shares page on scroll too and are deleted from their own list; an
     // empty album says so.
     public class AlbumTests
@@ -39,7 +39,7 @@ namespace Game.Tests.Photos
         }
 
         [Fact]
-        public void H11_AlbumPagesDeletesSavesAndPreviews()
+        public void AlbumPagesDeletesSavesAndPreviews()
         {
             var output = HostAppRun.Run($"--platform 2 --data \"{Data()}\"",
                 "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Album", "frames 10", $"scroll {Mine} 0", "frames 10", $"look {Mine}Viewport/Content/p1",
@@ -72,7 +72,7 @@ namespace Game.Tests.Photos
         }
 
         [Fact]
-        public void H11_EmptyAlbumShowsTheEmptyPanel()
+        public void EmptyAlbumShowsTheEmptyPanel()
         {
             var output = HostAppRun.Run("--platform 4 --account xiaodu",
                 "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Album", "frames 10", $"look {Album}Null", $"look {Album}Loading");

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests.Photos
 {
-    // H13: the camera panel shoots, writes the picture, uploads it and opens the share panel, which shares it with a
+    // The camera panel shoots, writes the picture, uploads it and opens the share panel, which shares it with a
     // quick friend (desktop); the headset's in-world camera counts down, captures its lens, uploads the JPEG and
     // saves it to the gallery.
     public class CameraTests
@@ -20,7 +20,7 @@ namespace Game.Tests.Photos
         const string Share = "Canvas/Window/PhotoSharePanel/";
 
         [Fact]
-        public void H13_DesktopPhotoIsWrittenUploadedOnceAndShared()
+        public void DesktopPhotoIsWrittenUploadedOnceAndShared()
         {
             var output = HostAppRun.Run("--platform 4",
                 "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Camera", "frames 2", $"click {Camera}CameraBtn", "wait 2",
@@ -43,7 +43,7 @@ namespace Game.Tests.Photos
         }
 
         [Fact]
-        public void H13_HeadsetCamerasCountDownThenCaptureUploadAndKeepTheShot()
+        public void HeadsetCamerasCountDownThenCaptureUploadAndKeepTheShot()
         {
             PlayerLoop.Reset();
             GameServer.Start();

@@ -4,12 +4,12 @@ using Xunit;
 
 namespace Game.Tests.Photos
 {
-    // H12: a photo of the album shared with two friends lands in both their share lists; a send with nobody
+    // A photo of the album shared with two friends lands in both their share lists; a send with nobody
     // picked sends nothing.
     public class ShareTests
     {
         [Fact]
-        public void H12_AlbumPhotoSharedWithTwoFriends()
+        public void AlbumPhotoSharedWithTwoFriends()
         {
             const string Album = "Canvas/Panel/panel_PhotoAlbum/", Window = "Canvas/Window/Album_ShoreFriendListWindow/";
             var output = HostAppRun.Run("--platform 4",
@@ -31,11 +31,11 @@ namespace Game.Tests.Photos
             Assert.Equal(new[] { "shown", "hidden" }, HostAppRun.Looks(output, Window + "Platforms/Weibo/QR"));
         }
 
-        // The headset's album preview steps to the next photo and names it (H11); its picker (ShareFriendWindow,
+        // The headset's album preview steps to the next photo and names it; its picker (ShareFriendWindow,
         // from the preview of a friend's share): a row's tap and its Selected/UnSelected marks pick and unpick
         // the friend as they show, then the send shares and tips.
         [Fact]
-        public void H11_H12_HeadsetPreviewStepsAndNames_PickerRowsAndMarksPickAsTheyShow()
+        public void HeadsetPreviewStepsAndNames_PickerRowsAndMarksPickAsTheyShow()
         {
             const string Album = "Canvas/Panel/panel_PhotoAlbum/", Window = "Canvas/Window/PhotoShoreFriendListBG/", Row = Window + "List/Content/Friend[0]";
             var output = HostAppRun.Run("--platform 1",

@@ -15,7 +15,7 @@ using static Game.Tests.Props.PropsScene;
 
 namespace Game.Tests.Props
 {
-    // W14: the big world's props: animals, Apollo cars, the deer and the apples, the headset booth, the greeters.
+    // The big world's props: animals, Apollo cars, the deer and the apples, the headset booth, the greeters.
     public class BigWorldPropTests
     {
         static string Car(string name, string x) => $@"
@@ -46,7 +46,7 @@ namespace Game.Tests.Props
         static bool Playing(Transform t, string state) => t.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
 
         [Fact]
-        public void W14_AnAnimalWanders_ApolloCarsDriveTheirPathAndTalkWhenClicked_AnAppleBringsTheNearestDeer()
+        public void AnAnimalWanders_ApolloCarsDriveTheirPathAndTalkWhenClicked_AnAppleBringsTheNearestDeer()
         {
             Boot();
             var park = Place(@"
@@ -115,7 +115,7 @@ Park
                 ? Object.FindObjectsOfType<CommonRemindWindow>().First(w => w.gameObject.activeInHierarchy && w.title.text == title) : null;
 
         [Fact]
-        public void W14_TheBoothCountsDownToACouponOnce_TheGreetersReactToTheVisitor()
+        public void TheBoothCountsDownToACouponOnce_TheGreetersReactToTheVisitor()
         {
             Boot();
             var booth = Place(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Props", "Scenes", "Booth.prefab")));

@@ -10,7 +10,7 @@ using static Game.Tests.Props.PropsScene;
 
 namespace Game.Tests.Props
 {
-    // W13: the Sanxingdui dig site (three clicks give a prize or nothing) and the band's show in its time windows.
+    // The Sanxingdui dig site (three clicks give a prize or nothing) and the band's show in its time windows.
     public class DigTests
     {
         static string Spot(string name) => $@"
@@ -25,7 +25,7 @@ namespace Game.Tests.Props
     doMore";
 
         [Fact]
-        public void W13_ThreeDigsGiveTheSpotsArtifactOrNothing_LeavingStartsOver()
+        public void ThreeDigsGiveTheSpotsArtifactOrNothing_LeavingStartsOver()
         {
             PlayerLoop.Reset();
             Player.Instance.transform.position = Vector3.zero;
@@ -80,7 +80,7 @@ Site
         }
 
         [Fact]
-        public void W13_TheShowStartsOnlyInsideItsTimeWindows()
+        public void TheShowStartsOnlyInsideItsTimeWindows()
         {
             PlayerLoop.Reset();
             var stage = Place(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Props", "Scenes", "Stage.prefab")));

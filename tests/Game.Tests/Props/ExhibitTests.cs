@@ -8,7 +8,7 @@ using static Game.Tests.Props.PropsScene;
 
 namespace Game.Tests.Props
 {
-    // W12: the art show's story (GarroRel), the bottling tour (PritaLor), the World Congress halls, the portals.
+    // The art show's story (GarroRel), the bottling tour (PritaLor), the World Congress halls, the portals.
     public class ExhibitTests
     {
         const string Story = @"
@@ -63,7 +63,7 @@ ICONS  GuideFan
         static bool Collides(Transform t, string path) => t.Find(path).GetComponent<Collider>().enabled;
 
         [Fact]
-        public void W12_TheArtShowsFourSteps_TriggersAndTheCupChoiceLeadTheVisitorThrough()
+        public void TheArtShowsFourSteps_TriggersAndTheCupChoiceLeadTheVisitorThrough()
         {
             PlayerLoop.Reset();
             var logs = Logs();
@@ -108,7 +108,7 @@ ICONS  GuideFan
         }
 
         [Fact]
-        public void W12_TheBottlingTourTakesGlassThenBottleThenSeal()
+        public void TheBottlingTourTakesGlassThenBottleThenSeal()
         {
             PlayerLoop.Reset();
             var bottles = string.Concat(Enumerable.Range(0, 21).Select(i => $"    B{i}\n      : Animator\n"));
@@ -159,7 +159,7 @@ PritaLor
         }
 
         [Fact]
-        public void W12_EachHallPlaysOnItsTriggerAndButtons_AndFollowsTheSharedStatus()
+        public void EachHallPlaysOnItsTriggerAndButtons_AndFollowsTheSharedStatus()
         {
             PlayerLoop.Reset();
             GameServer.Start();
@@ -271,7 +271,7 @@ Portal
       : Camera";
 
         [Fact]
-        public void W12_APortalTakesTheVisitorIntoItsSpace()
+        public void APortalTakesTheVisitorIntoItsSpace()
         {
             Boot();
             var portal = Place(Portal);
@@ -284,7 +284,7 @@ Portal
         }
 
         [Fact]
-        public void W12_AGuestAtAPortalIsAskedToLogIn()
+        public void AGuestAtAPortalIsAskedToLogIn()
         {
             BootGuest();
             var portal = Place(Portal);

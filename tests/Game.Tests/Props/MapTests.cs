@@ -9,7 +9,7 @@ using static Game.Tests.Props.PropsScene;
 
 namespace Game.Tests.Props
 {
-    // W10: the HUD's minimap (MainUIPanel) in the big world, its area buttons, the activity page, the route, the big map.
+    // The HUD's minimap (MainUIPanel) in the big world, its area buttons, the activity page, the route, the big map.
     public class MapTests
     {
         static string[] Areas(Transform map) =>
@@ -18,7 +18,7 @@ namespace Game.Tests.Props
         static void Press(Transform button) => button.GetComponent<Button>().onClick.Invoke();
 
         [Fact]
-        public void W10_MinimapAreasOpenTheActivities_TheRouteClearsNearTheEnd_TheBigMapOpensAndCloses()
+        public void MinimapAreasOpenTheActivities_TheRouteClearsNearTheEnd_TheBigMapOpensAndCloses()
         {
             Boot();
             var mini = Host("Hotfix.Custom.UI.MiniMap").transform;

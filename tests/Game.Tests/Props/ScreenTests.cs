@@ -10,7 +10,7 @@ using static Game.Tests.Props.PropsScene;
 
 namespace Game.Tests.Props
 {
-    // W11: the shared big screen (its content and play state come from the game server) and the VR model showcase.
+    // The shared big screen (its content and play state come from the game server) and the VR model showcase.
     public class ScreenTests
     {
         const string Screen = @"
@@ -58,7 +58,7 @@ BigScreenPlayer
         static void Press(Transform t) => t.GetComponent<Button>().onClick.Invoke();
 
         [Fact]
-        public void W11_TheScreenJoinsOnTheSharedSlide_PagesVideoAndPauseGoThroughTheServer()
+        public void TheScreenJoinsOnTheSharedSlide_PagesVideoAndPauseGoThroughTheServer()
         {
             PlayerLoop.Reset();
             GameServer.Start();
@@ -98,7 +98,7 @@ BigScreenPlayer
         }
 
         [Fact]
-        public void W11_TheSelectorCreatesModel1001_GrabScaleAndPause()
+        public void TheSelectorCreatesModel1001_GrabScaleAndPause()
         {
             Boot(1);
             var hand = Player.Instance.leftHand.transform;

@@ -15,7 +15,7 @@ namespace Game.Tests.Settings
             list.GetComponentsInChildren<Text>().Where(t => t.name == "Name").Select(t => t.text).ToArray();
 
         [Fact]
-        public void H15_ItemsByTypeTab_Details_UseLowersTheCount()
+        public void ItemsByTypeTab_Details_UseLowersTheCount()
         {
             World.Start(4);
             var window = World.Open("UI/BackpackWindow.prefab");
@@ -57,7 +57,7 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
-        public void H15_AnEmptyPackageShowsTheEmptyNote()
+        public void AnEmptyPackageShowsTheEmptyNote()
         {
             World.Start(4, "xiaodu");
             var window = World.Open("UI/BackpackWindow.prefab");
@@ -73,7 +73,7 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
-        public void H15_QRWindowShowsTheQRImage_OrItsFailureTextWithoutTheService()
+        public void QRWindowShowsTheQRImage_OrItsFailureTextWithoutTheService()
         {
             World.Start(1);
             var errors = new List<string>();

@@ -33,7 +33,7 @@ namespace Game.Tests.Settings
     public class BraceletTests : WorldTest
     {
         [Fact]
-        public void H16_GazeOpensTheMenu_ButtonsOpenTheirWindows_MenuHidesAfter10s_GuideSteps()
+        public void GazeOpensTheMenu_ButtonsOpenTheirWindows_MenuHidesAfter10s_GuideSteps()
         {
             World.Start(1);
             // The Xiaodu guide hands over to the bracelet's step 1 (BeginnerGuideXiaodu).
@@ -107,7 +107,7 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
-        public void H17_TheHeadsetStartsTheRadioWithTheBracelet()
+        public void TheHeadsetStartsTheRadioWithTheBracelet()
         {
             World.Start(1);
             PlayerLoop.Run(2);
@@ -115,7 +115,7 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
-        public void H17_RadioConfig_StreamUrl_Toggle_ChoiceKept_RetriedAfterAFailedFetch()
+        public void RadioConfig_StreamUrl_Toggle_ChoiceKept_RetriedAfterAFailedFetch()
         {
             World.Start(4);
             // The HUD's radio button: child 0 shows while playing, child 1 while stopped.

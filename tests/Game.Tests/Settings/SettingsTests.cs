@@ -100,7 +100,7 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
-        public void H14_SettingsTab_MicBlockedWhileForbidden_VoiceRange_Pages_ExitLogin()
+        public void SettingsTab_MicBlockedWhileForbidden_VoiceRange_Pages_ExitLogin()
         {
             var window = OpenSettings(1);
             var client = ClientManager.Instance;
@@ -152,7 +152,7 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
-        public void H14_OnAPhoneTheMineLinkIsTheHostsMinePage()
+        public void OnAPhoneTheMineLinkIsTheHostsMinePage()
         {
             var output = HostAppRun.Run("--platform 2", "click Canvas/Panel/MainUIPanel/StatusAllatro/TopRight/Role", "frames 3",
                 "click Canvas/Window/SettingsWindow/MineTab/MyAccount", "frames 2");
@@ -160,7 +160,7 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
-        public void H14_MineTab_ShowsCoins_RefusesAnEmptyName_RenameKeepsTheNewName()
+        public void MineTab_ShowsCoins_RefusesAnEmptyName_RenameKeepsTheNewName()
         {
             // A name made at the role's creation is still in CreateName.roleName; the rename must not fall back to it.
             typeof(DllMain).Assembly.GetType("Hotfix.Standard.UI.Role.CreateName").GetField("roleName").SetValue(null, "旧名字");
@@ -199,7 +199,7 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
-        public void H14_Headset_StatusTabShowsClockAndBattery_RedoAvatarOffersItsTip()
+        public void Headset_StatusTabShowsClockAndBattery_RedoAvatarOffersItsTip()
         {
             World.Start(1);
             Baidu.VR.Zion.Internal.Core.Native.ZionDeviceInterface.Instance.Battery = 0.57f;
@@ -211,7 +211,7 @@ namespace Game.Tests.Settings
             Assert.Equal("57%", World.Text(window, "StatusTab/ElectricTxt"));
             Assert.True(World.Find(window, "StatusTab/Electric/Level3").activeSelf);
             Assert.True(World.Find(window, "StatusTab/LeftHandElectric/Level2").activeSelf);
-            // The redo-avatar button offers its tip on the headset too (O12 starts from there).
+            // The redo-avatar button offers its tip on the headset too, where redoing the avatar starts.
             World.Event(window, "MineTab/RedoAvatar", "Open_RedoAvatar");
             Assert.True(World.Find(window, "RedoAvatarTips").activeSelf);
             // The tip hides the avatar; its cancel, or the window's next show, brings the avatar back.
@@ -232,7 +232,7 @@ namespace Game.Tests.Settings
         }
 
         [Fact]
-        public void O12_RedoAvatar_NameGenderPreviewEditor_ChangeRole_Restart_ReturnGoesBackOnce()
+        public void RedoAvatar_NameGenderPreviewEditor_ChangeRole_Restart_ReturnGoesBackOnce()
         {
             var window = OpenSettings(2);
             // A rename the server refused (a taken name) leaves no pending name behind for the redo's ChangeRole.

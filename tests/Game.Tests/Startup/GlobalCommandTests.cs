@@ -13,7 +13,7 @@ using InternalType = Baidu.VR.Zion.Internal.Message.Type;
 
 namespace Game.Tests.Startup
 {
-    // S4: the global commands that the HUD, the bracelet and scene objects call on Hotfix.DllMain, and the relays of the
+    // The global commands that the HUD, the bracelet and scene objects call on Hotfix.DllMain, and the relays of the
     // main app's UI_OPEN/UI_CLOSE and ADD_AUDIO_EFFECT; in-process, after the start-up into the big world.
     public class GlobalCommandTests
     {
@@ -45,7 +45,7 @@ namespace Game.Tests.Startup
         }
 
         [Fact]
-        public void S4_ConfirmDialogsMoveThePlayer_CommandsReachTheServer_TheMainAppsRelaysWork()
+        public void ConfirmDialogsMoveThePlayer_CommandsReachTheServer_TheMainAppsRelaysWork()
         {
             var rig = Player.Instance.trackingOriginTransform;
             var start = rig.position;

@@ -3,14 +3,14 @@ using static Game.Tests.HostAppRun;
 
 namespace Game.Tests.Startup
 {
-    // S1–S3 from HostApp: start-up, space → scene routing, failures and restarts (Hotfix.DllMain against the game server stand-in).
+    // From HostApp: start-up, space → scene routing, failures and restarts (Hotfix.DllMain against the game server stand-in).
     public class StartupTests
     {
         const string Welcome = "Canvas/Window/WelcomeSpeechWindow";
         const string Dialog = "Canvas/Window/ServiceRetaining";
 
         [Fact]
-        public void S1_AccountWithRoleEntersTheWorld_AccountWithoutGoesToNewPlayer()
+        public void AccountWithRoleEntersTheWorld_AccountWithoutGoesToNewPlayer()
         {
             var vr = Run("--platform 1");
             Assert.Contains("DllMain::Main platform:1", vr);
@@ -28,7 +28,7 @@ namespace Game.Tests.Startup
         }
 
         [Fact]
-        public void S2_EachSpaceLoadsItsSceneBehindItsLoadingScene_AFailureGoesBackToTheBigWorld()
+        public void EachSpaceLoadsItsSceneBehindItsLoadingScene_AFailureGoesBackToTheBigWorld()
         {
             var routes = new[]
             {
@@ -50,7 +50,7 @@ namespace Game.Tests.Startup
         }
 
         [Fact]
-        public void S3_FailureDialogsRestart_OthersLoginRestarts_TheQueueWindowCountsDown()
+        public void FailureDialogsRestart_OthersLoginRestarts_TheQueueWindowCountsDown()
         {
             var login = Run("--platform 4", "server down", "server otherslogin", "wait 8", "server up", "click " + Dialog + "/Confirm", "wait 8");
             Assert.Contains("[Dialog] error_prompt: 服务器维护中 [retry]", login);

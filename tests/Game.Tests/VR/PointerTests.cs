@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.VR
 {
-    // A7 VR pointer (004): the input module drives LaserPointer, the cursor's PointerEvent, Teleport
+    // VR pointer (004): the input module drives LaserPointer, the cursor's PointerEvent, Teleport
     // and TouchEventModule from the engine's mouse and touch input; ControllerStick draws the stick.
     public class PointerTests
     {

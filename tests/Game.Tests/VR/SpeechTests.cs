@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests.VR
 {
-    // A2 virtual-human speech client (001 WebSocketOfVTA) against the local speech service stand-in,
+    // Virtual-human speech client (001 WebSocketOfVTA) against the local speech service stand-in,
     // with the main app's frame pump (MainApp) driving its heartbeat.
     public class SpeechTests : IDisposable
     {

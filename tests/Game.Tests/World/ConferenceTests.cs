@@ -16,7 +16,7 @@ using static Game.Tests.World.WorldScenes;
 
 namespace Game.Tests.World
 {
-    // W5: the conference hall (the ConferenceHall scene holds WigwamController, its seats, stage and fly route, the meeting
+    // The conference hall (the ConferenceHall scene holds WigwamController, its seats, stage and fly route, the meeting
     // screen relaying the conference script to PtsController), entered from the big world through the game server.
     public class ConferenceTests
     {
@@ -40,7 +40,7 @@ namespace Game.Tests.World
         int othersTicks;
 
         [Fact]
-        public void W5_PlayersTakeSeats_TheScriptRunsImmersionFlightsAndTheForcedLeave_AnEarlyConfirmStopsTheCountdown()
+        public void PlayersTakeSeats_TheScriptRunsImmersionFlightsAndTheForcedLeave_AnEarlyConfirmStopsTheCountdown()
         {
             Start(null, null);
             Holds("ConferenceHall", Hall);

@@ -11,7 +11,7 @@ using static Game.Tests.World.WorldScenes;
 
 namespace Game.Tests.World
 {
-    // W6: the venue elevator (CGPlayer, held by the Balcony and XinPian scenes) and the lift trigger (ElevatorTrigger).
+    // The venue elevator (CGPlayer, held by the Balcony and XinPian scenes) and the lift trigger (ElevatorTrigger).
     public class ElevatorTests
     {
         // The cabin: its trigger, the car's three stops (up 30, middle 15, down 0), the car with its doors and the
@@ -69,7 +69,7 @@ XinPian
         static Transform Find(string path) => GameObject.Find(path).transform;
 
         [Fact]
-        public void W6_CabinPanelRidesToTheChosenFloor_TheLiftDialogMovesThePlayerUpAndDown()
+        public void CabinPanelRidesToTheChosenFloor_TheLiftDialogMovesThePlayerUpAndDown()
         {
             Start(null, null, "Balcony", Elevator);
             Holds("XinPian", () => { PrefabFile.Parse(Elevator); PrefabFile.Parse(Hall); });

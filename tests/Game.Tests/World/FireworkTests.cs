@@ -10,7 +10,7 @@ using static Game.Tests.World.WorldScenes;
 
 namespace Game.Tests.World
 {
-    // W7: the big world's cross-screen shows (BigWorldSceneManager routes CROSS_SCREEN_MSG to FireworkItem): fireworks, and a
+    // The big world's cross-screen shows (BigWorldSceneManager routes CROSS_SCREEN_MSG to FireworkItem): fireworks, and a
     // red-envelope shower that ends in a coupon from the game server.
     public class FireworkTests
     {
@@ -45,7 +45,7 @@ BigWorld
         }
 
         [Fact]
-        public void W7_FireworksPlayTheirEffect_ARedEnvelopeGivesACouponAndItsDialog()
+        public void FireworksPlayTheirEffect_ARedEnvelopeGivesACouponAndItsDialog()
         {
             Start(null, null, "BigWorld", BigWorld);
             // Back into the big world: the first scene's FireworkItem is gone and only the new one hears the shows.

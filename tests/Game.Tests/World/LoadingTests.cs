@@ -11,7 +11,7 @@ using static Game.Tests.World.WorldScenes;
 
 namespace Game.Tests.World
 {
-    // S6: the loading scenes that DllMain loads before a space's scene, each holding its loading component.
+    // The loading scenes that DllMain loads before a space's scene, each holding its loading component.
     public class LoadingTests
     {
         const string ElevatorLoading = @"
@@ -31,7 +31,7 @@ ElevatorLoading
         : Text";
 
         [Fact]
-        public void S6_LoadingCountsTo100AndCloses_TheLiftCountsFloors_TheHallPlaysItsCutScene()
+        public void LoadingCountsTo100AndCloses_TheLiftCountsFloors_TheHallPlaysItsCutScene()
         {
             var texts = new List<string>();
             Start(null, () => Note(texts, Object.FindObjectOfType<LoadingPanel>()?._loadingText.text),
