@@ -39,7 +39,7 @@ namespace MainAppParts
             for (int i = 0; i < 5000 && !done(); i++) { PlayerLoop.Step(); Thread.Sleep(2); }
         }
 
-        // A2: two texts to the speech stand-in, sent from a frame as the game does.
+        // Two texts to the speech stand-in, sent from a frame as the game does.
         static void Speech()
         {
             var vta = new WebSocketOfVTA();
@@ -59,12 +59,12 @@ namespace MainAppParts
                 vta.DownSubtitleAction = s => subtitle = s;
                 vta.Send(text, gender, d => data = d);
                 while (data == null) yield return null;
-                Console.WriteLine($"A2 speech {gender} \"{text}\": subtitle \"{subtitle}\", {data.BsValues.Length} blend-shape frames, audio {data.AudioClipMV.length:0.00} s at {data.AudioClipMV.frequency} Hz");
+                Console.WriteLine($"speech {gender} \"{text}\": subtitle \"{subtitle}\", {data.BsValues.Length} blend-shape frames, audio {data.AudioClipMV.length:0.00} s at {data.AudioClipMV.frequency} Hz");
             }
             end();
         }
 
-        // A4: the parts a caller writes to reach the protected shaping and swapping.
+        // The parts a caller writes to reach the protected shaping and swapping.
         class NosePart : FigureBonePart
         {
             public NosePart(FigureObject owner) : base(owner, 0, new[] { 1 }) { }
@@ -92,7 +92,7 @@ namespace MainAppParts
                 m_faceNodeDatas = new[] { new[] { new AxisValueData(0.02, 0, 0), new AxisValueData(0, 15, 0), new AxisValueData() } },
             });
             var nose = head.Find("Root_0/Nose");
-            Console.WriteLine($"A4 bone part: Nose at {nose.localPosition}, turned {nose.localEulerAngles.y:0} degrees");
+            Console.WriteLine($"bone part: Nose at {nose.localPosition}, turned {nose.localEulerAngles.y:0} degrees");
 
             var hair = new HairPart(figure)
             {
@@ -109,11 +109,11 @@ namespace MainAppParts
             hair.Wear(second);
             hair.SetColor(1);
             var strands = second.Find("Strands").GetComponent<SkinnedMeshRenderer>();
-            Console.WriteLine($"A4 mesh part: swapped {first.name} (shown {first.gameObject.activeSelf}) for {second.name} (shown {second.gameObject.activeSelf}) " +
+            Console.WriteLine($"mesh part: swapped {first.name} (shown {first.gameObject.activeSelf}) for {second.name} (shown {second.gameObject.activeSelf}) " +
                 $"under {second.parent.name}, skinned to the figure's nose {strands.rootBone == nose}; colour {hair.GetColor()}");
         }
 
-        // A5: a table, a state, an event and the loaders and timers.
+        // A table, a state, an event and the loaders and timers.
         class Items : CsvDataManager<Items>
         {
             Items() : base("items.csv") { }
@@ -125,10 +125,10 @@ namespace MainAppParts
         class HappyState : BaseState<Mood>
         {
             public HappyState(UnityEngine.Object owner) : base(owner) { m_stateType = Mood.Happy; }
-            public override void OnEnter() => Console.WriteLine($"A5 state: {Owner.name} enters {StateType}");
+            public override void OnEnter() => Console.WriteLine($"state: {Owner.name} enters {StateType}");
             public override void OnUpdate() { }
             public override void OnRepeat() { }
-            public override void OnExit() => Console.WriteLine($"A5 state: {Owner.name} leaves {StateType}");
+            public override void OnExit() => Console.WriteLine($"state: {Owner.name} leaves {StateType}");
         }
 
         class Picked : EventArgs { public string name; }
@@ -138,15 +138,15 @@ namespace MainAppParts
             Sprite sprite = null;
             app.StartCoroutine(LoadSpriteManager.GetInstance().Load("star.png", s => sprite = s));
             Until(() => sprite != null);
-            Console.WriteLine($"A5 sprite: star.png as {sprite.rect.width}x{sprite.rect.height}");
+            Console.WriteLine($"sprite: star.png as {sprite.rect.width}x{sprite.rect.height}");
 
             var items = InnerClassSingleton<Items>.GetInstance();
-            Console.WriteLine($"A5 csv items.csv ({items.Count} lines): {items.Rows}");
+            Console.WriteLine($"csv items.csv ({items.Count} lines): {items.Rows}");
 
             var grid = GameObjectResourcesManager.GetInstance().Get("Grid");
-            Console.WriteLine($"A5 prefab: Prefab/Grid put in the scene as {grid.name}, with {grid.GetComponent<GridLayoutGroup>().constraintCount} columns");
+            Console.WriteLine($"prefab: Prefab/Grid put in the scene as {grid.name}, with {grid.GetComponent<GridLayoutGroup>().constraintCount} columns");
 
-            UnityEventManager.GetInstance().AddEvent<Picked>(e => Console.WriteLine($"A5 event: picked {((Picked)e).name}"));
+            UnityEventManager.GetInstance().AddEvent<Picked>(e => Console.WriteLine($"event: picked {((Picked)e).name}"));
             UnityEventManager.GetInstance().TriggerEvent(new Picked { name = "scarf" });
 
             var state = new HappyState(grid);
@@ -160,17 +160,17 @@ namespace MainAppParts
             var tick = updates.AddTimerUpdateEvents(0.3f, () => ticks++);
             Until(() => ended >= 0);
             updates.RemoveCallBack(tick);
-            Console.WriteLine($"A5 timers: a 1 s end timer set at {start:0.00} s ended at {ended:0.00} s; a 0.3 s update timer ran {ticks} times until then");
+            Console.WriteLine($"timers: a 1 s end timer set at {start:0.00} s ended at {ended:0.00} s; a 0.3 s update timer ran {ticks} times until then");
         }
 
-        // A6: the grid's item and manager a caller writes.
+        // The grid's item and manager a caller writes.
         class Tab : ToggleItem
         {
             public Tab(Toggle toggle, int index, UnityEngine.Events.UnityAction<bool> action) : base(toggle, index, action) { }
             protected override void OnValueChanged(bool value)
             {
                 base.OnValueChanged(value);
-                Console.WriteLine($"A6 grid: item {m_index} toggled {(value ? "on" : "off")}, clickable {m_toggle.interactable}");
+                Console.WriteLine($"grid: item {m_index} toggled {(value ? "on" : "off")}, clickable {m_toggle.interactable}");
             }
         }
 
@@ -188,7 +188,7 @@ namespace MainAppParts
             tabs.ShowItem(2);
             PlayerLoop.Step();
             grid.GetChild(1).GetComponent<Toggle>().isOn = true;
-            Console.WriteLine($"A6 grid: {grid.childCount} items, {grid.rect.height} high; on: item {Enumerable.Range(0, grid.childCount).Single(i => grid.GetChild(i).GetComponent<Toggle>().isOn)}");
+            Console.WriteLine($"grid: {grid.childCount} items, {grid.rect.height} high; on: item {Enumerable.Range(0, grid.childCount).Single(i => grid.GetChild(i).GetComponent<Toggle>().isOn)}");
         }
     }
 }
