@@ -1,4 +1,4 @@
-// Stands in for Unity's prefab assets: reads the plain prefab text format (see /work/plan/ARCH.md) into a GameObject tree.
+// Stands in for Unity's prefab assets: reads the plain prefab text format into a GameObject tree.
 // One object or component per line, 2 spaces of indentation per level, "# comment", a leading "!" marks an inactive object.
 // Component lines ": Type key=value key=\"quoted\" list=[a, b]"; ": GameObject tag=… layer=…" sets the object's own values.
 // Values: numbers, bools, enum names ("A|B" for flags), vectors/quaternions (euler) "x,y,z", colours "r,g,b,a" or #RRGGBB(AA),

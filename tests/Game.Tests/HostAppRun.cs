@@ -7,7 +7,7 @@ using System.Text;
 namespace Game.Tests
 {
     // Runs HostApp as a child process (`dotnet HostApp.dll args`) with input lines on its standard input
-    // and returns what it printed, ending with "[exit N]". Used by the tests of the jobs that run from HostApp.
+    // and returns what it printed, ending with "[exit N]". Used by the tests that run HostApp.
     public static class HostAppRun
     {
         public static string Run(string args, params string[] lines) => Run(args, lines, 120);
