@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests.Hud
 {
     // The HUD, its notices, the avatar panel and the invite-code gate, run from HostApp.
-    public class HudJobTests
+    public class HudHostAppTests
     {
         const string Bar = "Canvas/Panel/MainUIPanel/StatusAllatro/TopRight/";
         const string Menu = "Canvas/Panel/MainUIPanel/StatusAllatro/Menu/";
