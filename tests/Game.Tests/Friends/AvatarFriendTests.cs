@@ -45,10 +45,10 @@ namespace Game.Tests.Friends
             FriendDefine.Disponse();
             FriendDefine.Init();
             Dispose();
-            AssetsCenter.Platform = 1;
+            AssetsCenter.Platform = DllMain.PLATFORM_VR;
             GameServer.Start();
             DllMain.DllLoaded();
-            DllMain.Main(1);
+            DllMain.Main(DllMain.PLATFORM_VR);
             Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "BigWorld" && GlobalData.Instance.Me != null, 30));
 
             new GameObject("EventSystem").AddComponent<LaserPointerInputModule>();

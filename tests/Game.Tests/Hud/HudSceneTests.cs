@@ -43,7 +43,7 @@ namespace Game.Tests.Hud
         [Fact]
         public void ToastShowsAndGoes_CanvasStacksPanelsAndWindows()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             Tips.ShowTips("恭喜你!    贝壳+1");
             PlayerLoop.Step(2);
             var toast = GameObject.Find("Canvas(Clone)/Tips/Tips(Clone)");
@@ -84,7 +84,7 @@ namespace Game.Tests.Hud
         [Fact]
         public void PlaceTagsAreReportedEveryTwoSeconds()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             TagManager(new Vector3(5, 0, 45));
             Assert.True(PlayerLoop.RunUntil(() => VoiceCheck.Instance.XiaoduTags.Length > 0, 3));
             Assert.Equal(new[] { "大世界", "会展中心", "10" }, VoiceCheck.Instance.XiaoduTags);
@@ -98,7 +98,7 @@ namespace Game.Tests.Hud
         [Fact]
         public void WithoutTagsOnlyTheCommonTagIsReportedEveryTwoSeconds()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             XiaoDuTags.items.Clear();
             TagManager(Vector3.zero);
             Assert.True(PlayerLoop.RunUntil(() => VoiceCheck.Instance.XiaoduTags.Length > 0, 3));
@@ -112,7 +112,7 @@ namespace Game.Tests.Hud
         [Fact]
         public void BadgesCountAgainAfterTheirReset()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             Object.Instantiate(AssetDatabaseFiles.Load<GameObject>("UI/MainUIPanel.prefab"));
             PlayerLoop.Step(2);
             StatusAllatro.SetFriendText(2);
@@ -129,7 +129,7 @@ namespace Game.Tests.Hud
         [Fact]
         public void VRMarqueeListenerSkipsThePopupRightAfterTheServersMessage()
         {
-            Boot(1);
+            Boot(DllMain.PLATFORM_VR);
             var listener = new GameObject("MarqueeListenerManager");
             listener.AddComponent<XRBehaviourUnity>().scriptClassName = "Hotfix.Standard.UI.MarqueeListenerManager";
             PlayerLoop.Step();

@@ -6,6 +6,7 @@ using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.Core.Native;
 using Baidu.VR.Zion.Internal.ILRuntimeAddition;
 using Baidu.Zion.Internal.UI;
+using Hotfix;
 using Hotfix.Core;
 using Hotfix.Standard;
 using Hotfix.Standard.Taxi;
@@ -26,7 +27,7 @@ namespace Game.Tests.Hud
         [Fact]
         public void ViolationNotice_ShowsTheTextOfItsCountAndCloses()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             var window = Script<ViolationNoticeWindow>(@"
 Notice
   : XRBehaviourUnity scriptClassName=Hotfix.Standard.UI.ViolationNoticeWindow ExtralDatas=[@Ok, @First, @Second, @Third]
@@ -52,7 +53,7 @@ Notice
         [Fact]
         public void VoiceInteraction_AsksForTheMicrophone()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             var window = Script<VoiceInteractionWindow>("Voice\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.UI.VoiceInteractionWindow");
             window.OnUIEventListener("openCheckPemission", window.BaseMono.gameObject);
             PlayerLoop.Step(2);
@@ -63,7 +64,7 @@ Notice
         [Fact]
         public void BackBorn_AsksToGoToTheSpawnPointOrCancels()
         {
-            Boot(1);
+            Boot(DllMain.PLATFORM_VR);
             var panel = Script<Hotfix.Standard.UI.VoiceCall.VR_BackBornPanel>("BackBorn\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.UI.VoiceCall.VR_BackBornPanel");
             panel.OnUIEventListener("BackBorn_Confirm", null);
             PlayerLoop.Step(2);
@@ -76,7 +77,7 @@ Notice
         [Fact]
         public void Permission_OpensTheAgreementInAWebView()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             var window = Script<PermissionWindow>(@"
 Permission
   : XRBehaviourUnity scriptClassName=Hotfix.Standard.UI.PermissionWindow ExtralDatas=[@Text, @Ok, @Agreement, @Privacy]
@@ -99,7 +100,7 @@ Permission
         [Fact]
         public void MessageTips_ShowsItsMessageAndCloses()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             var go = PrefabFile.Parse("Tips\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.UI.MessageTipsPanel\n  Text\n    : Text\n  Close\n    : Button");
             go.GetXRComponent<MessageTipsPanel>().message = "网络异常";
             PlayerLoop.Step();
@@ -112,7 +113,7 @@ Permission
         [Fact]
         public void FriendVerifyResult_TellsTheAnswerThenGoes()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             var phones = new GameObject("PhoneListenerManager");
             phones.AddComponent<XRBehaviourUnity>().scriptClassName = "Hotfix.Standard.UI.Bracelet.PhoneListenerManager";
             PlayerLoop.Step();
@@ -128,7 +129,7 @@ Permission
         [Fact]
         public void VREmoji_PutsAnEffectOverTheHeadForFiveSeconds()
         {
-            Boot(1);
+            Boot(DllMain.PLATFORM_VR);
             var emoji = PrefabFile.Parse("Emoji\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.UI.Emoji.VREmojiManager ExtralDatas=[@Return]\n  Return\n    : Button");
             emoji.GetComponent<XRBehaviourUnity>().OnUIEventListener("Emoji_Like", null);
             Assert.Equal(1, Player.Instance.hmdTransform.childCount);
@@ -139,7 +140,7 @@ Permission
         [Fact]
         public void TexiGetOn_ListsThePlacesToGo()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             var go = PrefabFile.Parse(@"
 GetOn
   : AudioTTS
@@ -159,7 +160,7 @@ GetOn
         [Fact]
         public void VersionCheck_EndsOnTheServicesAnswerAndReadsAForcedUpdate()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             string url = HttpProtocol.BaseUrl;
             HttpProtocol.BaseUrl = "http://127.0.0.1:9";
             try
@@ -180,7 +181,7 @@ GetOn
         [Fact]
         public void RequestPermission_WaitsForTheAnswerThenAsksForLocation()
         {
-            Boot(4);
+            Boot(DllMain.PLATFORM_PCWIN);
             var step = new CheckRequestPemission();
             PlayerLoop.Step(2);
             Assert.True(step.keepWaiting);

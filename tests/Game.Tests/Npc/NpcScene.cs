@@ -9,7 +9,7 @@ namespace Game.Tests.Npc
     // places each scene object as the scene would.
     static class NpcScene
     {
-        public static void Boot(int platform = 4)
+        public static void Boot(int platform = DllMain.PLATFORM_PCWIN)
         {
             PlayerLoop.Reset();
             GameServer.Start();

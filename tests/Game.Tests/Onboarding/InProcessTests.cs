@@ -49,7 +49,7 @@ namespace Game.Tests.Onboarding
         {
             try
             {
-                Start(1);
+                Start(DllMain.PLATFORM_VR);
                 var guide1 = new CheckGuide1Complete();
                 PlayerLoop.Run(1);
                 Assert.Null(Find("BeginnerGuideWindow1(Clone)/Skip")); // only the desktops wire skip
@@ -76,7 +76,7 @@ namespace Game.Tests.Onboarding
                 Assert.True(ZionDeviceInterface.Instance.HasUserAuthorizedPermission(PermissionType.RECORD_AUDIO));
                 Assert.True(VoiceCheck.Instance.Listening);
 
-                Start(2);
+                Start(DllMain.PLATFORM_MOBILE);
                 PlayerPrefs.SetInt("Course", 2);
                 Assert.False(new CheckGuide2Complete().keepWaiting);
                 PlayerPrefs.SetInt("Course", 0);
@@ -102,7 +102,7 @@ namespace Game.Tests.Onboarding
                 Assert.True(Done(mobile));
                 Assert.Equal(1, PlayerPrefs.GetInt("Course"));
 
-                Start(4);
+                Start(DllMain.PLATFORM_PCWIN);
                 var skipped = new CheckGuide1Complete();
                 PlayerLoop.Run(1);
                 Click("BeginnerGuideWindow1(Clone)/Skip");
@@ -120,7 +120,7 @@ namespace Game.Tests.Onboarding
             var models = AvatarModelManager.Instance;
             try
             {
-                Start(4);
+                Start(DllMain.PLATFORM_PCWIN);
                 foreach (var style in new[] { AvatarStyle.Style_3, AvatarStyle.Style_5, AvatarStyle.Style_7 })
                     models.CreateHighAvatarModelAsync(style, AvatarGender.Female);
                 AvatarModel Model(AvatarStyle style) => models.GetHighAvatarModel(style, AvatarGender.Female);

@@ -89,7 +89,7 @@ namespace Game.Tests.Photos
             PlayerLoop.Reset();
             GameServer.Start();
             DllMain.DllLoaded();
-            DllMain.Main(4);
+            DllMain.Main(DllMain.PLATFORM_PCWIN);
             Assert.True(PlayerLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BigWorld", 30));
             var file = Path.Combine(PathUtils.VideosFolderPath, "local.mp4");
             File.WriteAllBytes(file, new byte[] { 0, 0, 0, 8, (byte)'f', (byte)'r', (byte)'e', (byte)'e' });

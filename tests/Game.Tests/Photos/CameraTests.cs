@@ -48,13 +48,13 @@ namespace Game.Tests.Photos
             PlayerLoop.Reset();
             GameServer.Start();
             DllMain.DllLoaded();
-            DllMain.Main(1);
+            DllMain.Main(DllMain.PLATFORM_VR);
             Assert.True(PlayerLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BigWorld", 30));
             var album = GameServer.Instance.Materials.albums[1001];
 
             // The bracelet's camera panel: a 3 s countdown, then the shot is written, uploaded and shrinks to an icon.
             GameObject panel = null;
-            AssetsCenter.Platform = 1;
+            AssetsCenter.Platform = DllMain.PLATFORM_VR;
             try
             {
                 Addressables.InstantiateAsync(AssetsCenter.Instance.GetAssetsPath("UI/CameraShootPanel.prefab")).Completed += h => Hotfix.Standard.Zion.Instance.uiCanvas.Open(panel = h.Result);

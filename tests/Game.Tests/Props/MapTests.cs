@@ -2,6 +2,7 @@ using System.Linq;
 using Baidu.VR;
 using Baidu.VR.Zion.Global.Event;
 using Baidu.VR.Zion.Server;
+using Hotfix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -62,7 +63,7 @@ namespace Game.Tests.Props
         [Fact]
         public void OnTheHeadsetTheBraceletsMapShowsTheAreas_AndOpensTheBigMap()
         {
-            Boot(1);
+            Boot(DllMain.PLATFORM_VR);
             var bracelet = Object.FindObjectsOfType<Transform>().Single(t => t.name == "Bracelet");
             bracelet.Find("Model").GetComponent<TeleportEventListener>().OnHoverEnter(Teleport.GazeType.RightHand);
             var menu = bracelet.Find("PupWindowParent/BraceletMainPanel");

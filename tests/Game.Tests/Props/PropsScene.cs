@@ -18,7 +18,7 @@ namespace Game.Tests.Props
     // game server), where a test places each scene object as the scene would.
     static class PropsScene
     {
-        public static void Boot(int platform = 4, string account = null)
+        public static void Boot(int platform = DllMain.PLATFORM_PCWIN, string account = null)
         {
             PlayerLoop.Reset();
             GameServer.Start(account: account);
@@ -33,7 +33,7 @@ namespace Game.Tests.Props
             PlayerLoop.Reset();
             GameServer.Start(account: "nobody");
             DllMain.DllLoaded();
-            DllMain.Main(4);
+            DllMain.Main(DllMain.PLATFORM_PCWIN);
             Button lookAround = null;
             Assert.True(Until(() => (lookAround = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == "LookAround")) != null, 30));
             lookAround.onClick.Invoke();

@@ -2,6 +2,7 @@ using System.Linq;
 using Baidu.VR;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Server;
+using Hotfix;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -100,7 +101,7 @@ BigScreenPlayer
         [Fact]
         public void TheSelectorCreatesModel1001_GrabScaleAndPause()
         {
-            Boot(1);
+            Boot(DllMain.PLATFORM_VR);
             var hand = Player.Instance.leftHand.transform;
             var showcase = Place(@"
 Showcase

@@ -3,6 +3,7 @@ using System.Linq;
 using Baidu.VR.Zion;
 using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Server;
+using Hotfix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,7 +18,7 @@ namespace Game.Tests.Settings
         [Fact]
         public void ItemsByTypeTab_Details_UseLowersTheCount()
         {
-            World.Start(4);
+            World.Start(DllMain.PLATFORM_PCWIN);
             var window = World.Open("UI/BackpackWindow.prefab");
             PlayerLoop.Run(1.5f);
             var tabs = World.Find(window, "Tabs").transform;
@@ -59,7 +60,7 @@ namespace Game.Tests.Settings
         [Fact]
         public void AnEmptyPackageShowsTheEmptyNote()
         {
-            World.Start(4, "xiaodu");
+            World.Start(DllMain.PLATFORM_PCWIN, "xiaodu");
             var window = World.Open("UI/BackpackWindow.prefab");
             PlayerLoop.Run(1.5f);
             Assert.True(World.Find(window, "None").activeSelf);
@@ -75,7 +76,7 @@ namespace Game.Tests.Settings
         [Fact]
         public void QRWindowShowsTheQRImage_OrItsFailureTextWithoutTheService()
         {
-            World.Start(1);
+            World.Start(DllMain.PLATFORM_VR);
             var errors = new List<string>();
             Application.LogCallback log = (m, s, t) => { if (t == LogType.Error) errors.Add(m); };
             Application.logMessageReceived += log;

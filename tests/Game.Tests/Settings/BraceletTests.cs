@@ -6,6 +6,7 @@ using Baidu.VR.Zion.Internal;
 using Baidu.VR.Zion.Internal.Core.Native;
 using Baidu.VR.Zion.Server;
 using Baidu.Zion.Internal.UI;
+using Hotfix;
 using Hotfix.Standard;
 using Hotfix.Standard.UI;
 using Newtonsoft.Json.Linq;
@@ -35,7 +36,7 @@ namespace Game.Tests.Settings
         [Fact]
         public void GazeOpensTheMenu_ButtonsOpenTheirWindows_MenuHidesAfter10s_GuideSteps()
         {
-            World.Start(1);
+            World.Start(DllMain.PLATFORM_VR);
             // The Xiaodu guide hands over to the bracelet's step 1 (BeginnerGuideXiaodu).
             GuideManager.Instance.currStep = Hotfix.Custom.UI.BeginnerGuide.GuideStep.XIAODU;
             PlayerLoop.Step(2);
@@ -109,7 +110,7 @@ namespace Game.Tests.Settings
         [Fact]
         public void TheHeadsetStartsTheRadioWithTheBracelet()
         {
-            World.Start(1);
+            World.Start(DllMain.PLATFORM_VR);
             PlayerLoop.Run(2);
             Assert.Contains(Object.FindObjectsOfType<MediaPlayerCtrl>(), p => p.m_strFileName == "http://127.0.0.1:8600/radio/live.m3u8" && p.enabled);
         }
@@ -117,7 +118,7 @@ namespace Game.Tests.Settings
         [Fact]
         public void RadioConfig_StreamUrl_Toggle_ChoiceKept_RetriedAfterAFailedFetch()
         {
-            World.Start(4);
+            World.Start(DllMain.PLATFORM_PCWIN);
             // The HUD's radio button: child 0 shows while playing, child 1 while stopped.
             var button = new GameObject("Radio");
             new GameObject("On").transform.SetParent(button.transform);

@@ -92,7 +92,7 @@ namespace Game.Tests.Settings
     {
         static GameObject OpenSettings(int tab)
         {
-            World.Start(4);
+            World.Start(DllMain.PLATFORM_PCWIN);
             var window = World.Open("UI/SettingsWindow.prefab");
             World.Call(window, "ShowTab", tab);
             PlayerLoop.Run(0.5f);
@@ -201,7 +201,7 @@ namespace Game.Tests.Settings
         [Fact]
         public void Headset_StatusTabShowsClockAndBattery_RedoAvatarOffersItsTip()
         {
-            World.Start(1);
+            World.Start(DllMain.PLATFORM_VR);
             Baidu.VR.Zion.Internal.Core.Native.ZionDeviceInterface.Instance.Battery = 0.57f;
             var menu = Bracelet.OpenMenu();
             World.Event(menu, "Btns/Buttons/Setting", "open_setting");

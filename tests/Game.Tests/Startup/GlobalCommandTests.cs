@@ -22,7 +22,7 @@ namespace Game.Tests.Startup
             PlayerLoop.Reset();
             GameServer.Start();
             DllMain.DllLoaded();
-            DllMain.Main(4);
+            DllMain.Main(DllMain.PLATFORM_PCWIN);
             Assert.True(PlayerLoop.RunUntil(() => Scene() == "BigWorld", 30));
         }
 

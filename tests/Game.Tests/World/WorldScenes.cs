@@ -39,7 +39,7 @@ namespace Game.Tests.World
             for (int i = 0; i + 1 < scenes.Length; i += 2) Holds(scenes[i], scenes[i + 1]);
             GameServer.Start(account: account);
             DllMain.DllLoaded();
-            DllMain.Main(4);
+            DllMain.Main(DllMain.PLATFORM_PCWIN);
         }
 
         public static void Holds(string scene, string prefab) => holds[scene] = () => PrefabFile.Parse(prefab);
