@@ -313,11 +313,7 @@ namespace Hotfix.Custom.UI.BeginnerGuide
             nextBtn_VoiceTip.onClick.RemoveAllListeners();
             // Runs on the shared coroutine host because this object is being destroyed and could
             // not run its own coroutine.
-            if (!statusWindowRequested)
-            {
-                statusWindowRequested = true;
-                Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitStatusAllatroActive());
-            }
+            Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitStatusAllatroActive());
 
             playerJoystickController.opSet.Add(PlayerJoystickController.UserInteractionOperationSet.LocationTranslate);
             playerJoystickController.opSet.Add(PlayerJoystickController.UserInteractionOperationSet.RotationAround);
@@ -643,12 +639,8 @@ namespace Hotfix.Custom.UI.BeginnerGuide
         /// </summary>
         public void onXiaoduAwake()
         {
-            if (!statusWindowRequested)
-            {
-                statusWindowRequested = true;
-                Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitStatusAllatroActive());
-            }
             onComplete?.Invoke();
+            Singleton2<CoroutineZion>.Instance.StartCoroutine(WaitStatusAllatroActive());
         }
 
 
@@ -678,10 +670,12 @@ namespace Hotfix.Custom.UI.BeginnerGuide
 
         /// <summary>
         /// The half-second wait gives the status allatro time to reappear before it is looked up by
-        /// name.
+        /// name. Only the first start runs, so onXiaoduAwake and OnDestroy show one settings hint.
         /// </summary>
         private IEnumerator WaitStatusAllatroActive()
         {
+            if (statusWindowRequested) yield break;
+            statusWindowRequested = true;
             yield return new WaitForSeconds(0.5f);
             statusAllatroAllatroTopRight = GameObject.Find("StatusAllatro/TopRight");
             InstancePupWindow();
