@@ -100,7 +100,7 @@ namespace ALLATRO.Avatariaw.XS
                     UnityEngine.Debug.Log("语言生成形象的结果数据：" + result);
 
                     JsonData jdNetwork = JsonMapper.ToObject(result);
-                    jdNetwork = jdNetwork != null && jdNetwork.IsObject && jdNetwork.Keys.Contains("data") ? jdNetwork["data"] : null;
+                    jdNetwork = jdNetwork != null && jdNetwork.IsObject && jdNetwork.ContainsKey("data") ? jdNetwork["data"] : null;
                     if (jdNetwork == null)
                     {
                         Error = "result data is empty, ERROR.";
