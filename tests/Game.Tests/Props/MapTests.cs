@@ -94,8 +94,16 @@ namespace Game.Tests.Props
             Assert.True(Until(() => BigMapAreas().Length == 3));
             GameServer.Instance.Execute("enter 三星堆");
             Assert.True(Until(() => Areas(map).SequenceEqual(new[] { "301", "302" }), 20));
+            // A route started there before its big map opens shows on that big map too.
+            Press(map.Find("301"));
+            Transform page = null;
+            Assert.True(Until(() => (page = GameObject.Find("ActivityPage(Clone)")?.transform) != null));
+            Player.Instance.transform.position = new Vector3(-40, 0, -30);
+            Press(page.Find("Page/Navigation"));
+            Assert.True(Until(() => GameObject.Find("ActivityPage(Clone)") == null));
             Press(mini.Find("Open"));
             Assert.True(Until(() => BigMapAreas().SequenceEqual(new[] { "301", "302" })));
+            Assert.True(Until(() => GameObject.Find("BigMap(Clone)/EndRoute")?.activeSelf == true));
         }
     }
 }

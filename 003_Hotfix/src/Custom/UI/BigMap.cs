@@ -76,6 +76,10 @@ namespace Hotfix.Custom.UI
                 mapRender.texture = render;
                 camera.GetComponent<Camera>().targetTexture = render;
                 Standard.Zion.Instance.uiCanvas.Open(BaseMono.gameObject);
+                if (isShowNav)
+                {
+                    OnClickOpenNavigation(isShowNav, NavVector3);
+                }
             }
         }
 
