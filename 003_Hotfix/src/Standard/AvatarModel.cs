@@ -408,15 +408,15 @@ namespace Hotfix.Standard
 
         public void ShowHalf(bool immediately = false)
         {
-            // The marker's local scale stores the target orthographic size. Platform 1 reads it
-            // from x and other platforms from y.
-            float halfSize = cameraPosHalf.localScale.y;
-            if (DllMain.curPlatform == 1)
-            {
-                halfSize = cameraPosHalf.localScale.x;
-            }
             if (this.modelCamera != null && this.cameraPosHalf != null)
             {
+                // The marker's local scale stores the target orthographic size. Platform 1 reads it
+                // from x and other platforms from y.
+                float halfSize = cameraPosHalf.localScale.y;
+                if (DllMain.curPlatform == 1)
+                {
+                    halfSize = cameraPosHalf.localScale.x;
+                }
                 if (immediately)
                 {
                     this.modelCamera.transform.localPosition = this.cameraPosHalf.localPosition;
