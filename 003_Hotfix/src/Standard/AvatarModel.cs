@@ -434,13 +434,13 @@ namespace Hotfix.Standard
 
         public void ShowFull(bool immediately = false)
         {
-            float fullSize = cameraPosFull.localScale.y;
-            if (DllMain.curPlatform == 1)
-            {
-                fullSize = cameraPosFull.localScale.x;
-            }
             if (this.modelCamera != null && this.cameraPosFull != null)
             {
+                float fullSize = cameraPosFull.localScale.y;
+                if (DllMain.curPlatform == 1)
+                {
+                    fullSize = cameraPosFull.localScale.x;
+                }
                 if (immediately)
                 {
                     this.modelCamera.transform.localPosition = this.cameraPosFull.localPosition;
