@@ -126,6 +126,7 @@ namespace Hotfix.Standard
                     // The model is cached before the callbacks run, so a callback that looks it up
                     // by name finds it.
                     cachedAvatarModels.Add(modelName, model1);
+                    gameObject.SetActive(false);
                     if (cachedCallbacks.TryGetValue(modelName, out List<Action<AvatarModel>> callbackList))
                     {
                         for (int i = 0; i < callbackList.Count; i++)
@@ -135,8 +136,6 @@ namespace Hotfix.Standard
 
                         cachedCallbacks.Remove(modelName);
                     }
-
-                    gameObject.SetActive(false);
                 };
             }
         }
