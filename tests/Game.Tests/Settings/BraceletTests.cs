@@ -86,6 +86,9 @@ namespace Game.Tests.Settings
             World.Event(menu, "Btns/Buttons/Mic/Open", "mic_open");
             Assert.True(ClientManager.Instance.GetMicrophoneEnable());
             Assert.True(World.Find(menu, "Btns/Buttons/Mic/Close").activeSelf);
+            World.Event(menu, "Btns/Buttons/Mic/Close", "mic_close");
+            Assert.False(ClientManager.Instance.GetMicrophoneEnable());
+            Assert.True(World.Find(menu, "Btns/Buttons/Mic/Open").activeSelf);
             World.Event(menu, "Btns/Buttons/Xiaodu", "xiaodu");
             Assert.True(VoiceCheck.Instance.WindowOpen && VoiceCheck.Instance.Listening);
             bool radio = RadioManager.Instance.GetPlayStatus();

@@ -585,7 +585,8 @@ namespace Hotfix.Standard.UI.Bracelet
         /// </summary>
         private void OnClickCloseMicBtn()
         {
-            // Only the button state changes here; no voice message is sent.
+            // The voice message asks for the mic off and the speaker still on.
+            MessageDispatcher.SendMessageData(Type.START_VOICE.ToString(), new StartVoice { enableMic = false, enableSpeaker = true });
             _closeMicBtn.gameObject.SetActive(false);
             _openMicBtn.gameObject.SetActive(true);
         }
