@@ -219,16 +219,8 @@ namespace Hotfix.Standard
                 Zion.Instance.uiCanvas.Close(go);
                 UnityEngine.Object.Destroy(go);
 
+                MessageDispatcher.AddListener(Baidu.VR.Zion.Internal.Message.Type.REQUEST_PERMISSION_RESULT.ToString(), OnPermissionResult, true);
                 Baidu.VR.Singleton2<Baidu.VR.Zion.Internal.Core.Native.ZionDeviceInterface>.Instance.RequestPemission(new Baidu.VR.Zion.Internal.PermissionType[] { Baidu.VR.Zion.Internal.PermissionType.RECORD_AUDIO });
-                // The permission is read right after the request. The voice assistant starts only
-                // if access is already granted at that point, and it also needs a VoiceCheck
-                // instance, no guest logic and no cloud phone.
-                bool haspermission = Baidu.VR.Singleton2<Baidu.VR.Zion.Internal.Core.Native.ZionDeviceInterface>.Instance.HasUserAuthorizedPermission(Baidu.VR.Zion.Internal.PermissionType.RECORD_AUDIO);
-                if (haspermission && Baidu.VR.Singleton2<VoiceCheck>.Instance && !GuestLogic.NeedGuestLogic && !Baidu.VR.Singleton2<ClientManager>.Instance.CloudPhone)
-                {
-                    Baidu.VR.Singleton2<VoiceCheck>.Instance.StartXiaodu();
-                }
-
             };
             com.OnNotAgreeOpenSysPermissions += () =>
             {
@@ -237,6 +229,25 @@ namespace Hotfix.Standard
                 Zion.Instance.uiCanvas.Close(go);
                 UnityEngine.Object.Destroy(go);
             };
+        }
+
+        /// <summary>
+        /// The system dialog answers here, after the request. The voice assistant starts only if
+        /// access was granted, and it also needs a VoiceCheck instance, no guest logic and no cloud
+        /// phone.
+        /// </summary>
+        private void OnPermissionResult(IMessage rMessage)
+        {
+            if (((Baidu.VR.Zion.Internal.PermissionResultData)rMessage.Data).permissionType != Baidu.VR.Zion.Internal.PermissionType.RECORD_AUDIO)
+            {
+                return;
+            }
+            MessageDispatcher.RemoveListener(Baidu.VR.Zion.Internal.Message.Type.REQUEST_PERMISSION_RESULT.ToString(), OnPermissionResult, true);
+            bool haspermission = Baidu.VR.Singleton2<Baidu.VR.Zion.Internal.Core.Native.ZionDeviceInterface>.Instance.HasUserAuthorizedPermission(Baidu.VR.Zion.Internal.PermissionType.RECORD_AUDIO);
+            if (haspermission && Baidu.VR.Singleton2<VoiceCheck>.Instance && !GuestLogic.NeedGuestLogic && !Baidu.VR.Singleton2<ClientManager>.Instance.CloudPhone)
+            {
+                Baidu.VR.Singleton2<VoiceCheck>.Instance.StartXiaodu();
+            }
         }
     }
 }
