@@ -229,9 +229,10 @@ namespace Hotfix.Standard.UI.Bracelet
 
         public override void Awake()
         {
-            // The ExtralDatas indices must match the prefab's slot order; slot 2 is not read here.
+            // The ExtralDatas indices must match the prefab's slot order.
             _callPlayerName = BaseMono.ExtralDatas[0].parama.GetComponent<Text>();
             _time = BaseMono.ExtralDatas[1].parama.GetComponent<Text>();
+            _messageObj = BaseMono.ExtralDatas[2].parama.gameObject;
             _openMicBtn = BaseMono.ExtralDatas[3].parama.GetComponent<Button>();
             _closeMicBtn = BaseMono.ExtralDatas[4].parama.GetComponent<Button>();
             _callTip = BaseMono.ExtralDatas[5].parama.GetComponent<Transform>();
@@ -638,8 +639,7 @@ namespace Hotfix.Standard.UI.Bracelet
         /// </summary>
         public void OnReceiveMarqueeMessage()
         {
-            // Moves the title to local X 1 over 2 s and plays it 3 times; _messageObj must be set
-            // first.
+            // Moves the title to local X 1 over 2 s and plays it 3 times.
             _messageObj.transform.DOLocalMoveX(1, 2).SetLoops(3);//标题移动
         }
     }
