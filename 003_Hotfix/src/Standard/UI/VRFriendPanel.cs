@@ -259,6 +259,8 @@ namespace Hotfix.Standard.UI
         {
             Zion.Instance.uiCanvas.Close(this.window_VoiceCallPanel.BaseMono.gameObject);
             Zion.Instance.uiCanvas.Close(window_VoiceMiniCall.BaseMono.gameObject);
+            isPlay = false;
+            FriendLisShowTimeDic.Clear();
         }
 
         // 通话语音时长相关参数
@@ -271,6 +273,7 @@ namespace Hotfix.Standard.UI
         {
             // Truncating to int keeps durations in whole seconds.
             startVoice = (int) (Time.time);
+            isPlay = true;
         }
 
         public override void Update()
