@@ -11,8 +11,8 @@ using Xunit;
 
 namespace Game.Tests.Photos
 {
-    // The album on a phone lists the own photos and pages on scroll, deletes and saves a multi-selection,
-    // previews with next/prev; the friends' shares page on scroll too and are deleted from their own list; an
+    // The album on a phone lists the own photos and pages on scroll, deletes and saves a multi-selection (also
+    // when the friends' first page arrives after a switch back to the own tab), previews with next/prev; the friends' shares page on scroll too and are deleted from their own list; an
     // empty album says so.
     public class AlbumTests
     {
@@ -43,6 +43,7 @@ namespace Game.Tests.Photos
         {
             var output = HostAppRun.Run($"--platform 2 --data \"{Data()}\"",
                 "click Canvas/Panel/MainUIPanel/StatusAllatro/Menu/Album", "frames 10", $"scroll {Mine} 0", "frames 10", $"look {Mine}Viewport/Content/p1",
+                $"click {Album}Tabs/Friend", $"click {Album}Tabs/Mine", "frames 5",
                 $"click {Mine}MultiSelect", "frames 1", $"click {Mine}Viewport/Content/p25", $"click {Mine}Viewport/Content/p3", $"look {Album}SelectCount",
                 $"click {Mine}MultipleChoice/Save", "frames 5", $"click {Mine}MultipleChoice/Delete", "frames 1", $"click {Album}DeleteConfirm/Confirm", "frames 5",
                 $"click {Mine}Viewport/Content/p20", "frames 3", $"look {Album}Preview/MyTop/Name",

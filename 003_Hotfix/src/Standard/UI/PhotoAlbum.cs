@@ -322,10 +322,9 @@ namespace Hotfix.Standard.UI
 
             }
 
-            curListData = m_PhotoMineList;
-
             if (tog_MyPhotoAlbum.isOn)
             {
+                curListData = m_PhotoMineList;
                 // Clear the loading state first, then show the empty placeholder only if the list
                 // is still empty.
                 SetState(LoadState.None);
@@ -445,12 +444,11 @@ namespace Hotfix.Standard.UI
 
             }
 
-            curListData = m_PhotoFrientShare;
-
             // Loading and empty states change only while this tab is visible, so a late reply does
             // not overwrite the other tab's state.
             if (tog_FriendShare.isOn)
             {
+                curListData = m_PhotoFrientShare;
                 SetState(LoadState.None);
                 SetState(LoadState._null, m_PhotoFrientShare.ItemList.Count);
                 myAlbumView.GetComponent<ScrollRect>().SetLayoutVertical();
