@@ -12,8 +12,9 @@ using Xunit;
 namespace Game.Tests.Photos
 {
     // The album on a phone lists the own photos and pages on scroll, deletes and saves a multi-selection (also
-    // when the friends' first page arrives after a switch back to the own tab), previews with next/prev; the friends' shares page on scroll too and are deleted from their own list; an
-    // empty album says so.
+    // when the friends' first page arrives after a switch back to the own tab), previews with next/prev and
+    // deletes there; the friends' shares page on scroll too and are deleted from their own list; an empty album
+    // says so.
     public class AlbumTests
     {
         const string Album = "Canvas/Panel/panel_PhotoAlbum/";
@@ -48,6 +49,7 @@ namespace Game.Tests.Photos
                 $"click {Mine}MultipleChoice/Save", "frames 5", $"click {Mine}MultipleChoice/Delete", "frames 1", $"click {Album}DeleteConfirm/Confirm", "frames 5",
                 $"click {Mine}Viewport/Content/p20", "frames 3", $"look {Album}Preview/MyTop/Name",
                 $"click {Album}Preview/Last", $"click {Album}Preview/Save", "frames 3", $"click {Album}Preview/Next", $"click {Album}Preview/Next", $"click {Album}Preview/Save", "frames 3",
+                $"click {Album}Preview/Return", $"click {Mine}Viewport/Content/p24", "frames 3", $"click {Album}Preview/Delete", "frames 1", $"click {Album}Preview/DeleteConfirm/Confirm", "frames 3", $"look {Album}Preview/MyTop/Date",
                 $"click {Album}Preview/Return", $"click {Album}Tabs/Friend", "frames 5", $"scroll {Friends} 0", "frames 5", $"click {Friends}MultiSelect", "frames 1", $"click {Friends}Viewport/Content/s2",
                 $"click {Friends}MultipleChoice/Delete", "frames 1", $"click {Album}DeleteConfirm/Confirm", "frames 3",
                 $"click {Friends}Viewport/Content/s1", "frames 3", $"click {Album}Preview/Delete", "frames 1", $"click {Album}Preview/DeleteConfirm/Confirm", "frames 3",
@@ -62,13 +64,16 @@ namespace Game.Tests.Photos
             Assert.Equal(4, HostAppRun.Count(output, "Permission result: Granted"));
             Assert.False(File.Exists(saved[0]) || File.Exists(saved[1]));
             Assert.True(File.Exists(saved[2]) && File.Exists(saved[3]));
-            Assert.Equal(new[] { "[Server] MATERIAL_DELETE p3 deleted", "[Server] MATERIAL_DELETE p25 deleted" }, HostAppRun.Lines(output, "MATERIAL_DELETE p"));
+            Assert.Equal(new[] { "[Server] MATERIAL_DELETE p3 deleted", "[Server] MATERIAL_DELETE p25 deleted", "[Server] MATERIAL_DELETE p24 deleted" }, HostAppRun.Lines(output, "MATERIAL_DELETE p"));
             Assert.Contains($"[Look] {Album}Preview/MyTop/Name: shown \"芯片\"", output);
+            // The preview's first photo deleted, the preview moves on to the next one and dates it.
+            var p23 = System.DateTimeOffset.FromUnixTimeMilliseconds(1700000000000L + 23 * 60000).LocalDateTime.ToString("yyyy-MM-dd HH:mm");
+            Assert.Equal($"[Look] {Album}Preview/MyTop/Date: shown \"{p23}\"", HostAppRun.Lines(output, "Preview/MyTop/Date:").Single());
             // A friend's share leaves only the own share list, from the grid and from the preview alike.
             Assert.Equal(new[] { "[Server] SHARE_MATERIAL_DELETE s2 deleted", "[Server] SHARE_MATERIAL_DELETE s1 deleted" }, HostAppRun.Lines(output, "MATERIAL_DELETE s"));
             Assert.Equal(new[] { "[Server] GET_MATERIAL_SHARE_LIST 20 of 22 from 0", "[Server] GET_MATERIAL_SHARE_LIST 2 of 22 from 20" }, HostAppRun.Lines(output, "GET_MATERIAL_SHARE_LIST"));
             Assert.Equal(20, HostAppRun.Lines(output, "[Server] 1001 shares:").Single().Split(',').Length);
-            Assert.Equal(23, HostAppRun.Lines(output, "[Server] 1001 album:").Single().Split(',').Length);
+            Assert.Equal(22, HostAppRun.Lines(output, "[Server] 1001 album:").Single().Split(',').Length);
             Assert.DoesNotContain("[Exception]", output.Substring(output.IndexOf("> click")));
         }
 

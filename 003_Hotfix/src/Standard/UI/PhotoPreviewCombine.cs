@@ -433,10 +433,9 @@ namespace Hotfix.Standard.UI
                     ClosePreviewPage();
                     return;
                 }
-                // When the index is still in range, the page is rebuilt only if it has neighbours
-                // on both sides. Deleting the first item, or the second-to-last, returns without
-                // reopening.
-                if (assginIndex - 1 < 0 || assginIndex + 1 >= RecordData.Count)
+                // The page is rebuilt whenever the index is still in range, the first item and
+                // the second-to-last too.
+                if (assginIndex < 0 || assginIndex >= RecordData.Count)
                 {
                     Debug.Log("~~~跳出 最后一位或者你");
                     return;
