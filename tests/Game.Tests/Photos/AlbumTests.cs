@@ -50,7 +50,7 @@ namespace Game.Tests.Photos
                 $"click {Mine}Viewport/Content/p20", "frames 3", $"look {Album}Preview/MyTop/Name",
                 $"click {Album}Preview/Last", $"click {Album}Preview/Save", "frames 3", $"click {Album}Preview/Next", $"click {Album}Preview/Next", $"click {Album}Preview/Save", "frames 3",
                 $"click {Album}Preview/Return", $"click {Mine}Viewport/Content/p24", "frames 3", $"click {Album}Preview/Delete", "frames 1", $"click {Album}Preview/DeleteConfirm/Confirm", "frames 3", $"look {Album}Preview/MyTop/Date",
-                $"click {Album}Preview/Return", $"click {Album}Tabs/Friend", "frames 5", $"scroll {Friends} 0", "frames 5", $"click {Friends}MultiSelect", "frames 1", $"click {Friends}Viewport/Content/s2",
+                $"click {Album}Preview/Return", $"look {Mine}Viewport/Content/p24", $"click {Album}Tabs/Friend", "frames 5", $"scroll {Friends} 0", "frames 5", $"click {Friends}MultiSelect", "frames 1", $"click {Friends}Viewport/Content/s2",
                 $"click {Friends}MultipleChoice/Delete", "frames 1", $"click {Album}DeleteConfirm/Confirm", "frames 3",
                 $"click {Friends}Viewport/Content/s1", "frames 3", $"click {Album}Preview/Delete", "frames 1", $"click {Album}Preview/DeleteConfirm/Confirm", "frames 3",
                 "server as 1001 album", "server as 1001 shares");
@@ -69,6 +69,7 @@ namespace Game.Tests.Photos
             // The preview's first photo deleted, the preview moves on to the next one and dates it.
             var p23 = System.DateTimeOffset.FromUnixTimeMilliseconds(1700000000000L + 23 * 60000).LocalDateTime.ToString("yyyy-MM-dd HH:mm");
             Assert.Equal($"[Look] {Album}Preview/MyTop/Date: shown \"{p23}\"", HostAppRun.Lines(output, "Preview/MyTop/Date:").Single());
+            Assert.Equal(new[] { "none" }, HostAppRun.Looks(output, Mine + "Viewport/Content/p24"));
             // A friend's share leaves only the own share list, from the grid and from the preview alike.
             Assert.Equal(new[] { "[Server] SHARE_MATERIAL_DELETE s2 deleted", "[Server] SHARE_MATERIAL_DELETE s1 deleted" }, HostAppRun.Lines(output, "MATERIAL_DELETE s"));
             Assert.Equal(new[] { "[Server] GET_MATERIAL_SHARE_LIST 20 of 22 from 0", "[Server] GET_MATERIAL_SHARE_LIST 2 of 22 from 20" }, HostAppRun.Lines(output, "GET_MATERIAL_SHARE_LIST"));

@@ -57,7 +57,7 @@ namespace Hotfix.Standard.UI
         /// <summary>.
         /// 当前选中的模块数据
         /// </summary>
-        private ListDataRender curListData;
+        public ListDataRender curListData;
 
         #region 事件
 

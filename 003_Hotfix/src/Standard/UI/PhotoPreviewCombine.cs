@@ -416,6 +416,8 @@ namespace Hotfix.Standard.UI
             PhotoDefine.DeletePhotoFileCache(_temp.Record_photoFileCache, IsShare);
 
             previewGameContent.DeleteItem(_temp.Record_photoFileCache);
+            // The album's list, which the preview shows, loses the photo too.
+            PhotoAlbumClass.curListData.DeleteItem(_temp.Record_photoFileCache);
             // RecordData and the rendered list must shrink together to keep indices aligned.
             RecordData.RemoveAt(assginIndex);
 
