@@ -42,6 +42,7 @@ namespace Game.Tests.Photos
                 "point Player/LeftHand/Bracelet/Model", "frames 3", "ui album Player/LeftHand/Bracelet/PupWindowParent/BraceletMainPanel", "frames 10",
                 $"click {Album}CreateView/MyAlbumView/Viewport/Content/p3", "frames 5", $"look {Album}Preview/Name", $"click {Album}Preview/Last", "frames 3",
                 $"look {Album}Preview/Name", $"click {Album}Preview/Return", "frames 1", $"click {Album}Top/Friend", "frames 5", $"click {Album}CreateView/FriendShareView/Viewport/Content/p4", "frames 5",
+                $"look {Album}Preview/Scroll/Viewport/Content",
                 $"click {Album}Preview/ShareOrDelete/Share", "frames 5", $"click {Row}", $"look {Window}Count",
                 $"click {Row}/Selected", $"look {Window}Count", $"click {Row}/UnSelected", $"click {Window}Send", "frames 5",
                 $"look {Window}HeadTips/Text", "server as 1005 shares", $"click {Album}Preview/Return", "frames 1", $"click {Album}Top/Mine", "frames 5",
@@ -49,6 +50,8 @@ namespace Game.Tests.Photos
 
             var names = HostAppRun.Lines(output, "[Look] " + Album + "Preview/Name:");
             Assert.Equal(2, names.Select(n => n.Split(": shown ")[1]).Distinct().Count());
+            // A preview of a single share scrolls to its slide, not to no place.
+            Assert.DoesNotContain("NaN", HostAppRun.Lines(output, "[Look] " + Album + "Preview/Scroll/Viewport/Content:").Single());
             Assert.Equal(new[] { "1", "0" }, HostAppRun.Lines(output, "[Look] " + Window + "Count:").Select(l => l.Split(' ')[4]));
             Assert.Contains("[Server] MATERIAL_SHARE p4 to 1005 shared", output);
             Assert.EndsWith("shown \"分享成功\"", HostAppRun.Lines(output, "[Look] " + Window + "HeadTips/Text:").Single());

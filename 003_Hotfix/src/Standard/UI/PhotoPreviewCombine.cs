@@ -464,8 +464,8 @@ namespace Hotfix.Standard.UI
             for (int i = 0; i < scrollRect.content.transform.childCount; i++)
             {
                 // Slots are evenly spaced over 0..1. With 4 children they sit at 0, 1/3, 2/3 and
-                // 1. A single child divides by zero, giving NaN in float.
-                posList.Add((float)i / (float)(scrollRect.content.transform.childCount - 1));
+                // 1. A single child sits at 0.
+                posList.Add((float)i / (float)Mathf.Max(1, scrollRect.content.transform.childCount - 1));
             }
             Debug.Log("#####: curIndex" + curIndex);
             // A half-second tween scrolls to the chosen slot.
