@@ -53,13 +53,13 @@ namespace Hotfix.Standard
             NpcName = json.GetValue("NpcName", string.Empty);
 
             // Ids are separated by '|', for example "3|7|12" gives {3, 7, 12}.
-            string[] dialogArray = json.GetValue("BubbleDialogID", string.Empty).Split('|');
+            string[] dialogArray = json.GetValue("BubbleDialogID", string.Empty).Split(new[] { '|' }, System.StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < dialogArray.Length; i++)
             {
                 Debug.Log(dialogArray[i]);
             }
-            // int.Parse throws on any piece that is not a number, which includes the single empty
-            // piece produced when the key is missing.
+            // Empty pieces are dropped, so a missing or empty key gives no ids; int.Parse throws on
+            // any other piece that is not a number.
             BubbleDialogID = System.Array.ConvertAll(dialogArray, int.Parse);
 
             WalkSpeed = json.GetValue("WalkSpeed", 0);

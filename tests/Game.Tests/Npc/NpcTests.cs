@@ -79,6 +79,12 @@ Npc{id}
             Assert.False(orca.GetComponent<Animator>().GetBool("isSwimming"));
             Assert.InRange(orca.localPosition.x, 0, 19);
             Assert.Equal(0, orca.localPosition.y);
+
+            // An entry without bubble dialogs (the key missing or empty) loads with none, and the table with it.
+            var table = new Hotfix.Standard.NPCData();
+            table.ParseJson("[{\"NpcId\":4,\"AITree\":[]},{\"NpcId\":5,\"BubbleDialogID\":\"\",\"AITree\":[]}]");
+            Assert.Empty(table.NonPlayerDatas[4].BubbleDialogID);
+            Assert.Empty(table.NonPlayerDatas[5].BubbleDialogID);
         }
     
         [Fact]
