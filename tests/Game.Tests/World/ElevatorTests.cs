@@ -106,6 +106,13 @@ XinPian
             // The lift: up from the ground to 20, then down from 20 to 5, each ride over frames after "是".
             PrefabFile.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "World", "Scenes", "Lifts.prefab")));
             PlayerLoop.Step();
+            // Another player walking in opens the dialog too: "是" there rides no one and leaves the lifts free.
+            GameServer.Instance.Execute("as 1002 join");
+            Collider other = null;
+            Assert.True(Until(() => (other = GameObject.Find("Avatar 小度同学")?.GetComponentInChildren<Collider>()) != null, 2));
+            Physics.MoveIn(Find("Lifts/Lift").gameObject, other);
+            Dialog().confirmBtn.onClick.Invoke();
+            Physics.MoveOut(Find("Lifts/Lift").gameObject, other);
             foreach (var (lift, text, from, to) in new[] { ("Lifts/Lift", "是否前往上一层", 0f, 20f), ("Lifts/LiftTop", "是否前往下一层", 20f, 5f) })
             {
                 Physics.MoveIn(Find(lift).gameObject, collider);

@@ -128,11 +128,10 @@ namespace Hotfix.Standard.BigWorld.Elevator
 
         void OnJump(Collider other)
         {
-            // Locks before the player check, so a collider with no Player parent also leaves every
-            // elevator locked.
-            IsCanJump = false;
-            if (other.transform.parent.GetComponent<Player>() != null)
+            // Only the player's ride locks the elevators; any other collider leaves them free.
+            if (other.transform.parent != null && other.transform.parent.GetComponent<Player>() != null)
             {
+                IsCanJump = false;
                 //设置临时父级物体
                 temp_player_parent.localPosition = new Vector3(0f, 0f, 0f);
                 player_transform = other.transform.parent;//获取玩家 transform
