@@ -126,9 +126,15 @@ Npc{id}
         {
             NpcScene.Boot();
             var player = Player.Instance.gameObject.AddComponent<CapsuleCollider>();
+            GameServer.Instance.NpcObjects[301].vars.Clear();
             var npc = PrefabFile.Parse("TransNpc\n  : NetworkObject Id=301\n  : XRBehaviourUnity scriptClassName=Hotfix.Standard.NPC.TransNpc ExtralDatas=[@.]");
             var requests = npc.GetComponent<NetworkObject>().SentRequests;
             PlayerLoop.Step(2);
+            // Before the server names its platforms the NPC neither transfers nor shows a notice.
+            npc.SendMessage("OnTriggerEnter", player);
+            Assert.False(PlayerLoop.RunUntil(() => Object.FindObjectOfType<CommonRemindWindow>() != null, 1));
+            GameServer.Instance.Execute("var 301 trans_platform_available 1,1,0,0,0");
+            PlayerLoop.Step();
             npc.SendMessage("OnTriggerEnter", player);
             CommonRemindWindow notice = null;
             Assert.True(PlayerLoop.RunUntil(() => (notice = Object.FindObjectOfType<CommonRemindWindow>()) != null, 2));

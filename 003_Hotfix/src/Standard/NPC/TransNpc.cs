@@ -122,14 +122,14 @@ namespace Hotfix.Standard.NPC
             // 掉用示例
             OnEncounter += () =>
             {
-                // The client's own platform must be enabled; otherwise the notice lists the enabled
-                // ones.
+                // The client's own platform must be enabled; otherwise, once the server has sent
+                // them, the notice lists the enabled ones.
                 if (currentAvailable)  //当前平台不支持传送至某些平台时，弹出提示框
                 {
                     Debug.Log("Trans Start Transfer");
                     Transfer();
                 }
-                else
+                else if (platforms_available != null)
                 {
                     // The notice window is created on every encounter and closed by its confirm
                     // button.
