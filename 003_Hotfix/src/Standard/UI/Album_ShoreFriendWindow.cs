@@ -196,6 +196,10 @@ namespace Hotfix.Standard.UI
         //创建好友列表
         private void GetFriendList(FriendReponse friendReponse)
         {
+            // The window may have been closed before the list arrived; OnDestroy has then
+            // cleared the statics and the rows have no content to go in.
+            if (BaseMono == null)
+                return;
             for (int i = 0; i < friendReponse.data.friends.Length; i++)
             {
                 // One row per friend from the template. Rows are never cleared here, so a second

@@ -119,6 +119,10 @@ namespace Hotfix.Standard.UI
         /// <param name="friendReponse"></param>
         private void GetFriendList(FriendReponse friendReponse)
         {
+            // The window may have been closed before the list arrived; OnDestroy has then
+            // cleared the statics and the rows have no content to go in.
+            if (BaseMono == null)
+                return;
             for (int i = 0; i < friendReponse.data.friends.Length; i++)
             {
                 // Each row is a new instance and is used as its own key in SelectFriendDic. Every

@@ -196,8 +196,7 @@ namespace Hotfix.Standard.UI
             {
                 friendToggles[i].interactable = false;
             }
-            // The callback can arrive after the panel is destroyed; GetFriendList then touches
-            // toggles of a dead object.
+            // The callback can arrive after the panel is destroyed; GetFriendList then returns.
             FriendDefine.GetFriendList(GlobalData.Instance.Me.NetworkId, GetFriendList);
 
             if (DllMain.curPlatform != 1)
@@ -288,6 +287,8 @@ namespace Hotfix.Standard.UI
         /// <param name="friendReponse"></param>
         void GetFriendList(FriendReponse friendReponse)
         {
+            if (BaseMono == null)
+                return;
             int num = 0;
             // Only the first three friends are shown. With fewer, the unused toggles remain
             // non-interactable, and with none the loop below does nothing.
