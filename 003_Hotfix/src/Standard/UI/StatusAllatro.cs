@@ -713,11 +713,9 @@ namespace Hotfix.Standard.UI
             Zion.Instance.uiCanvas.Open(emojiPanel);
 
             // Slides the panel so its right edge meets the right edge of the canvas over 0.5 s.
+            // The panel stays shown when the slide ends; its own close button or an emoji slides it out.
             emojiPanel.transform.DOLocalMoveX(UICanvas.canvasW - (emojiPanel.GetComponent<RectTransform>().sizeDelta.x / 2),
-                                            0.5f).OnComplete(() =>
-                                            {
-                                                Zion.Instance.uiCanvas.Close(BaseMono.transform);
-                                            });
+                                            0.5f);
         }
 
         private void HidEmojiPanel()
