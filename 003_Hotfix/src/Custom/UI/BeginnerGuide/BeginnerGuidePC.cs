@@ -678,7 +678,9 @@ namespace Hotfix.Custom.UI.BeginnerGuide
             statusWindowRequested = true;
             yield return new WaitForSeconds(0.5f);
             statusAllatroAllatroTopRight = GameObject.Find("StatusAllatro/TopRight");
-            InstancePupWindow();
+            // Without a status allatro on show the hint has no place to go, so none is loaded.
+            if (statusAllatroAllatroTopRight != null)
+                InstancePupWindow();
         }
 
     }
